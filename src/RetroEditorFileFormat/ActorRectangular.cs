@@ -1,0 +1,141 @@
+using System.Text;
+
+internal abstract class SizedEntity : PositionedPart
+{
+
+    public override void Update(float scale)
+    {
+        base.Update(scale);
+        width *= scale;
+        height *= scale;
+    }
+
+    private float width;
+
+    private float height;
+
+    /// <summary>
+    /// Main Constructor
+    /// </summary>
+    public SizedEntity(Level world, float x, float y, float width, float height) : base(world, x, y)
+    {
+        this.width = width;
+        this.height = height;
+    }
+
+    protected const string WidthKey = "width";
+
+    protected const string HeightKey = "height";
+
+    //Loading Constructor
+    public SizedEntity(Level world, ISettingsReader info) : base(world, info)
+    {
+        width = info.ReadFloat(StringTable.ewp(8865), 0);
+        height = info.ReadFloat(StringTable.ewp(8879), 0);
+    }
+
+    public override void SaveState(ISettingsWriter context)
+    {
+        base.SaveState(context);
+        context.WriteFloat(StringTable.ewp(8865), width);
+        context.WriteFloat(StringTable.ewp(8879), height);
+    }
+
+    [Editor(163)]
+    public float Width
+    {
+        get
+        {
+            return width;
+        }
+        set
+        {
+            if (value <= 0)
+            {
+                throw new EntityDefinitionException(StringTable.ewp(8916));
+            }
+            if ((width != value))
+            {
+                SizedEntity delta = (SizedEntity)Snapshot();
+                width = value;
+                World.__na6e6d93557fd8f8dac766a7b(this, delta);
+            }
+        }
+    }
+
+    [Editor(164)]
+    public float Height
+    {
+        get
+        {
+            return height;
+        }
+        set
+        {
+            if (value <= 0)
+            {
+                throw new EntityDefinitionException(StringTable.ewp(8896));
+            }
+            if ((height != value))
+            {
+                SizedEntity delta = (SizedEntity)Snapshot();
+                height = value;
+                World.__na6e6d93557fd8f8dac766a7b(this, delta);
+            }
+        }
+    }
+
+    public override bool IntersectsRect(IBounds viewPort, float marginX, float marginY)
+    {
+        return viewPort.OverlapsWithMargin(this.PositionX - marginX, this.PositionY - marginY, this.Width, this.Height, FixedValues.Setting01);
+    }
+
+    public override bool IntersectsCircle(Vector center, float radius)
+    {
+        return Collision.emt(center, radius, new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height));
+    }
+
+    public override bool IntersectsSegment(Vector start, Vector end)
+    {
+        return Collision.eml(new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height), start, end);
+    }
+
+    public bool ContainsPoint(Vector p, float margin)
+    {
+        return p.eon >= this.PositionX - margin && p.eon <= this.PositionX + this.Width + margin && p.eoo >= this.PositionY - margin && p.eoo <= this.PositionY + this.Height + margin;
+    }
+
+    public override void DrawOutline(IRenderContext renderContext, ISpriteBatch spriteBatch)
+    {
+        if (!this.Selected)
+        {
+            return;
+        }
+        renderContext.DrawBox(spriteBatch, this.PositionX, this.PositionY, this.PositionX + this.Width, this.PositionY, true);
+        renderContext.DrawBox(spriteBatch, this.PositionX, this.PositionY + this.Height, this.PositionX + this.Width, this.PositionY + this.Height, true);
+        renderContext.DrawBox(spriteBatch, this.PositionX, this.PositionY, this.PositionX, this.PositionY + this.Height, true);
+        renderContext.DrawBox(spriteBatch, this.PositionX + this.Width, this.PositionY, this.PositionX + this.Width, this.PositionY + this.Height, true);
+    }
+
+    public void DrawText(IRenderContext renderContext, ISpriteBatch spriteBatch, StringBuilder text, Rgba color)
+    {
+        float minWorldX = this.PositionX;
+        float minWorldY = this.PositionY;
+        float maxWorldX = this.PositionX + this.Width;
+        float maxWorldY = this.PositionY + this.Height;
+        renderContext.__nc52c5cb159fd21bc7eede5ba(ref minWorldX, ref minWorldY);
+        renderContext.__nc52c5cb159fd21bc7eede5ba(ref maxWorldX, ref maxWorldY);
+        float screenWidth = maxWorldX - minWorldX;
+        float screenHeight = maxWorldY - minWorldY;
+        float h2;
+        if (screenWidth < screenHeight)
+        {
+            h2 = screenWidth * .5f;
+        }
+        else
+        {
+            h2 = screenHeight * .5f;
+        }
+        spriteBatch.DrawWrappedText(2, h2, minWorldX, minWorldY, screenWidth, screenHeight, text, (SpriteFlags)5, (Alignment)0, color, false, null);
+    }
+}

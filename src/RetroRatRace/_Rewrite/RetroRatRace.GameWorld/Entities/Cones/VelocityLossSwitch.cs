@@ -1,0 +1,286 @@
+using System;
+
+class VelocityLossSwitch : Segment
+{
+	protected const string VelocityLossDecimalKey = "velocitylossdecimal";
+	protected const string SwitchStateKey = "switchstate";
+	protected const string SwitchStateSentKey = "switchstatesent";
+
+	float _velocityLoss;
+	SwitchStates _sentSwitchState;
+	float _alphaTransition;
+	SwitchStates _switchState = SwitchStates.On;
+
+	Glimmer _velocity = new Glimmer();
+
+	public VelocityLossSwitch(Level map, float x, float z, float width, float height, float velocityLoss, SwitchStates state, SwitchStates switchState)
+		: base(map, x, z, width, height)
+	{
+		//
+		// fields
+		//
+		_velocityLoss = velocityLoss;
+		_switchState = state;
+		_sentSwitchState = switchState;
+	}
+
+	public VelocityLossSwitch(Level map, ISettingsReader node)
+		: base(map, node)
+	{
+		//
+		// fields
+		//
+		_velocityLoss = node.ReadFloat(VelocityLossDecimalKey, 0);
+		_switchState = (SwitchStates)Enum.Parse(typeof(SwitchStates), node.ReadString(SwitchStateKey, "On"));
+		_sentSwitchState = (SwitchStates)Enum.Parse(typeof(SwitchStates), node.ReadString(SwitchStateSentKey, "Off"));
+	}
+
+	public override void SaveState(ISettingsWriter node)
+	{
+		base.SaveState(node);
+		node.WriteFloat(VelocityLossDecimalKey, _velocityLoss);
+		node.WriteString(SwitchStateKey, SwitchState.ToString());
+		node.WriteString(SwitchStateSentKey, SentSwitchState.ToString());
+	}
+
+	/// <summary>
+	/// 0...0.9
+	/// </summary>
+	[Editor(147u)]
+	public float VelocityLossDecimal
+	{
+		get
+		{
+			return _velocityLoss;
+		}
+		set
+		{
+			if (_velocityLoss != value)
+			{
+				//
+				// Value must be between 0...0.9
+				//
+				if (value < 0 || value > 0.9f)
+				{
+					throw new EntityDefinitionException("value must be between 0...0.9");
+				}
+				//
+				VelocityLossSwitch holder = (VelocityLossSwitch)Snapshot();
+				_velocityLoss = value;
+				World.OnPropertyChanged(this, holder);
+			}
+		}
+	}
+
+	[Editor(173u)]
+	public SwitchStates SwitchState
+	{
+		get
+		{
+			return _switchState;
+		}
+		set
+		{
+			if (_switchState != value)
+			{
+				VelocityLossSwitch holder = (VelocityLossSwitch)Snapshot();
+
+				_switchState = value;
+
+				World.OnPropertyChanged(this, holder);
+			}
+		}
+	}
+
+	[Editor(174u)]
+	public SwitchStates SentSwitchState
+	{
+		get
+		{
+			return _sentSwitchState;
+		}
+		set
+		{
+			if (_sentSwitchState != value)
+			{
+				VelocityLossSwitch holder = (VelocityLossSwitch)Snapshot();
+
+				_sentSwitchState = value;
+
+				World.OnPropertyChanged(this, holder);
+			}
+		}
+	}
+
+	public override GameEntity CopyAt(Vector position)
+	{
+		return new VelocityLossSwitch(World, Start.X + position.X, Start.Z + position.Z, End.X + position.X, End.Z + position.Z, _velocityLoss, _switchState, _sentSwitchState);
+	}
+
+	public override string Description
+	{
+		get { return "Valve"; }
+	}
+
+	public override uint Category
+	{
+		get { return 4; }
+	}
+
+	public override float Width
+	{
+		get { return FixedValues.Setting16; }
+	}
+
+	public override void Simulate(float gameTimeElapsed)
+	{
+		glow.Value -= 0.03f;
+		_velocity.Travel += 0.015f;
+		//
+		// it's fading if I'm off.
+		//
+		if (_switchState == SwitchStates.On)
+		{
+			_alphaTransition += 0.1f;
+			//
+			if (_alphaTransition > 1)
+			{
+				_alphaTransition = 1;
+			}
+		}
+		else
+		{
+			_alphaTransition -= 0.1f;
+			//
+			if (_alphaTransition < 0)
+			{
+				_alphaTransition = 0;
+			}
+		}
+	}
+
+	public override bool IsTriggerable
+	{
+		get { return true; }
+	}
+
+	public override void OnSwitchChanged(SwitchStates switchState, float delaySeconds, uint switchId)
+	{
+		//
+		// Turning me on/off.
+		//
+		_switchState = switchState;
+	}
+
+	public override bool IsResettable
+	{
+		get { return true; }
+	}
+
+	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	{
+		float bottomAlpha = _alphaTransition;
+
+		if (isActiveKey)
+		{
+			if (_switchState == SwitchStates.On)
+			{
+				_alphaTransition = 1;
+			}
+			else
+			{
+				_alphaTransition = 0.35f;
+			}
+		}
+
+		var clampedAlpha = glow.Transition(_velocity.Transition(FixedValues.Setting12, FixedValues.Setting13), _velocity.Transition(FixedValues.Setting14, FixedValues.Setting15));
+		clampedAlpha *= 1 - (_velocityLoss * 0.75f);   // reduce alpha up to 75%.
+
+		float bottomColorValue = 1 - (_velocityLoss * 0.5f);  // reduce color up to 50% darker.
+
+		drawer.DrawSprite(stretch,
+							5,
+							Start.X,
+							Start.Z,
+							End.X,
+							End.Z,
+							clampedAlpha,
+							new Rgba(bottomColorValue, bottomColorValue, 1, glow.Transition(0.75f * bottomAlpha, 1 * bottomAlpha))
+							);
+
+		if (glow.Value != 0)
+		{
+			//
+			// drawing the glow for Start/End.
+			//
+			float blueColorValue = glow.Interpolate(FixedValues.Setting17, FixedValues.Setting19);
+			float valueYColorValue = glow.Interpolate(FixedValues.Setting18, FixedValues.Setting20);
+
+			Rgba valveBlueColor = new Rgba(bottomColorValue, bottomColorValue, 1, glow.Value);
+
+			drawer.DrawSprite(stretch,
+								8,
+								Start.X,
+								Start.Z,
+								End.X,
+								End.Z,
+								blueColorValue,
+								valveBlueColor);
+
+			drawer.DrawIcon(stretch,
+								6,
+								Start.X,
+								Start.Z,
+								valueYColorValue,
+								valveBlueColor);
+
+			drawer.DrawIcon(stretch,
+								6,
+								End.X,
+								End.Z,
+								valueYColorValue,
+								valveBlueColor);
+		}
+	}
+
+	public override bool IsSolid
+	{
+		get { return _switchState == SwitchStates.On; }
+	}
+
+	public override bool IsInteractive
+	{
+		get { return _switchState == SwitchStates.On; }
+	}
+
+	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	{
+		Vector position;
+
+		if (HitTestEndpoint(sniffProperties.Position, RatController.ImpulseStrength, out position))
+		{
+			glow.Value = 1;
+			_velocity.Travel = 0.5f;
+			sniffProperties.Collide(position, levelData, true, _velocityLoss);
+			PropagateSwitch(_sentSwitchState, 32f, 0u);
+		}
+	}
+
+	public override bool IsSolid2
+	{
+		get { return true; }
+	}
+
+	public override bool IsHazard
+	{
+		get { return true; }
+	}
+
+	public override void OnHit(bool hit)
+	{
+		if (hit)
+		{
+			glow.Value += 0.03f;
+		}
+	}
+}

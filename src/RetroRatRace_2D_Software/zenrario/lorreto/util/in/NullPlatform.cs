@@ -1,0 +1,10 @@
+internal partial class NullPlatform : IDialogue
+{
+    public bool IsEnabled
+    {
+        get
+        {
+            return true;
+        }
+    }
+}

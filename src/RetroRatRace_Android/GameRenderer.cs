@@ -1,0 +1,910 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Android.App;
+using Android.Views;
+using OpenTK.Platform.Android;
+internal abstract class GameRenderer : IRoomVisitor, IEntityPool, IStatsQuery, ISpriteBatch, IPlayerStats {
+public bool HasItem(uint slot) {
+if (!IsPrimarySlot(slot)) {
+return false;
+}
+return primarySlots[(int)slot].IsActive;
+}
+public float CursorX {
+get {
+return ToScreenX(NormalizedX);
+}
+}
+public float CursorY {
+get {
+return ToScreenY(NormalizedY);
+}
+}
+public TouchState GetItemIcon(uint slot) {
+if (!IsPrimarySlot(slot)) {
+return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
+}
+return new TouchState(HasItem(slot), CursorX, CursorY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY));
+}
+public void ResetPrimaryTouches() {
+for (int a = 0; a < PrimarySlotCount; a++) {
+primarySlots[a].Reset();
+}
+}
+public uint GetSecondaryCount() {
+return SecondarySlotCount;
+}
+public bool IsUnlocked(uint slot) {
+if (!IsSecondarySlot(slot)) {
+return false;
+}
+return secondarySlots[(int)slot].IsActive;
+}
+public float GetBestTime(uint slot) {
+if (!IsSecondarySlot(slot)) {
+return 0f;
+}
+return ToScreenX(secondarySlots[(int)slot].StartX);
+}
+public float GetSecondaryY(uint slot) {
+if (!IsSecondarySlot(slot)) {
+return 0f;
+}
+return ToScreenY(secondarySlots[(int)slot].StartY);
+}
+public TouchState GetSecondaryTouch(uint slot) {
+if (!IsSecondarySlot(slot)) {
+return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
+}
+return new TouchState(secondarySlots[(int)slot].IsActive, ToScreenX(secondarySlots[(int)slot].StartX), ToScreenY(secondarySlots[(int)slot].StartY), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY));
+}
+public void Save() {
+for (int a = 0; a < SecondarySlotCount; a++) {
+secondarySlots[a].Reset();
+}
+}
+public bool IsCollected(uint index) {
+if (index >= medals.Count) {
+return false;
+}
+return medals[(int)index].HasGold;
+}
+public IMedalData GetMedal(uint index) {
+if (index >= medals.Count) {
+return nullMedal;
+}
+return medals[(int)index];
+}
+public void Begin() {
+if (!GameEngine.Instance.Settings.ShowCursor) {
+return;
+}
+float x = CursorX;
+float y = CursorY;
+spawnCallback.Invoke(this, x, y, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
+}
+protected void StartPrimaryTouch(uint slot, float x, float y) {
+if (!IsPrimarySlot(slot)) {
+return;
+}
+primarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
+GameEngine.Instance.ScreenManager.PrintAt(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+}
+protected void MovePrimaryTouches(float x, float y) {
+for (uint c = 0u; c < PrimarySlotCount; c++) {
+primarySlots[(int)c].Move(x, y, GameEngine.Instance.ElapsedMilliseconds);
+}
+}
+public void Tick() {
+frameNumber++;
+long now = GameEngine.Instance.ElapsedMilliseconds;
+for (uint b = 0u; b < PrimarySlotCount; b++) {
+primarySlots[(int)b].Update(now);
+}
+for (uint c = 0u; c < SecondarySlotCount; c++) {
+secondarySlots[(int)c].Update(now);
+}
+}
+protected void EndPrimaryTouch(uint slot, float x, float y) {
+if (!IsPrimarySlot(slot)) {
+return;
+}
+GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), GameEngine.Instance.ElapsedMilliseconds, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY)));
+primarySlots[(int)slot].Reset();
+}
+protected void CancelPrimaryTouches() {
+for (uint a = 0u; a < PrimarySlotCount; a++) {
+primarySlots[(int)a].Reset();
+}
+}
+protected void StartSecondaryTouch(uint slot, float x, float y) {
+if (!IsSecondarySlot(slot)) {
+return;
+}
+secondarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
+GameEngine.Instance.ScreenManager.PrintRight(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+}
+protected void MoveSecondaryTouch(uint slot, float x, float y) {
+if (!IsSecondarySlot(slot)) {
+return;
+}
+secondarySlots[(int)slot].Move(x, y, GameEngine.Instance.ElapsedMilliseconds);
+}
+protected void EndSecondaryTouch(uint slot, float x, float y) {
+if (!IsSecondarySlot(slot)) {
+return;
+}
+secondarySlots[(int)slot].Update(GameEngine.Instance.ElapsedMilliseconds);
+GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY)));
+secondarySlots[(int)slot].Reset();
+}
+protected void CancelSecondaryTouch(uint slot) {
+if (!IsSecondarySlot(slot)) {
+return;
+}
+secondarySlots[(int)slot].Reset();
+}
+protected uint? FindFreeSlot() {
+for (uint a = 0u; a < SecondarySlotCount; a++) {
+if (!IsUnlocked(a)) {
+return new uint?(a);
+}
+}
+return null;
+}
+public SlotGroup GetSlot(uint font) {
+return layout.GetSlotGroup(font);
+}
+public void Unload(uint font) {
+EnsureAttached();
+layout.Unload(font);
+}
+public void VisitTile(uint font, uint id, PixelCanvas canvas, bool firstFlag, bool secondFlag) {
+using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46728), "")) {
+EnsureAttached();
+layout.VisitTile(font, id, canvas, canvas.CenterX, canvas.CenterY, firstFlag, secondFlag);
+}
+}
+public void VisitRow(uint font, PixelCanvas canvas, uint columns, uint rows, bool firstFlag, bool secondFlag) {
+using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46757), "")) {
+EnsureAttached();
+layout.VisitRow(font, 0u, canvas, columns, rows, canvas.CenterX, canvas.CenterY, firstFlag, secondFlag);
+}
+}
+public void VisitCell(uint font, uint id, PixelCanvas canvas, uint columns, uint rows) {
+using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46813), "")) {
+EnsureAttached();
+layout.VisitCell(font, id, canvas, columns, rows, canvas.CenterX, canvas.CenterY);
+}
+}
+public void VisitZone(uint font, uint baseSize, float lineSpacing, float baseline, List<KerningPair> kerning, uint version) {
+using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46793), "")) {
+EnsureAttached();
+layout.SetFontMetrics(font, new FontMetrics(baseSize, lineSpacing, baseline, kerning, version));
+}
+}
+public bool IsVisited(uint font) {
+EnsureAttached();
+return layout.IsVisited(font);
+}
+public IBounds Range {
+get {
+return Animator;
+}
+}
+public void ResetSpawn() {
+spawnCallback = new SpawnCallback(DrawDefaultCursor);
+}
+public void RegisterSpawn(SpawnCallback callback) {
+this.spawnCallback = callback;
+}
+public void Spawn(uint sheet, uint sprite, float scale, Alignment alignment, Rgba colour) {
+this.cursorSheet = sheet;
+this.cursorSprite = sprite;
+this.cursorScale = scale;
+this.cursorAlignment = alignment;
+this.cursorColour = colour;
+}
+private static void DrawDefaultCursor(ISpriteBatch batch, float x, float y, uint sheet, uint sprite, float scale, Alignment alignment, Rgba colour) {
+if (GameEngine.Instance.GameLoop.GetTotal(sheet, sprite) == 0f) {
+float tSize = GameEngine.Instance.GameLoop.Range.CenterX * 1f / 50f;
+float armLength = tSize * 1.5f;
+float armThickness = tSize * 1.1f;
+float length = GameEngine.Instance.GameLoop.Range.CenterX / 150f;
+Random ran = new Random();
+Rgba r = new Rgba((float)ran.NextDouble(), (float)ran.NextDouble(), (float)ran.NextDouble(), 1f);
+batch.DrawRing(x, y, x, y + armLength, length, Alignment.Lines, r);
+batch.DrawRing(x + tSize, y + armThickness, x, y + armLength, length, Alignment.Lines, r);
+batch.DrawRing(x, y, x + tSize, y + armThickness, length, Alignment.Lines, r);
+return;
+}
+batch.DrawLabel(sheet, sprite, x, y, 0f, scale, alignment, colour);
+}
+public float GetTotal(uint font, uint glyph) {
+return layout.GetTotal(font, glyph);
+}
+public float GetAverage(uint font, uint glyph) {
+return layout.GetAverage(font, glyph);
+}
+public float GetMaximum(uint font, uint glyph) {
+return layout.GetMaximum(font, glyph);
+}
+public float GetMinimum(uint font, uint glyph) {
+return layout.GetMinimum(font, glyph);
+}
+public float GetVariance(uint font, uint glyph) {
+return layout.GetVariance(font, glyph);
+}
+public Rgb GetSnapshot(uint font, uint glyph) {
+return layout.GetSnapshot(font, glyph);
+}
+public float MeasureText(uint font, float size, uint textId, float? offset = default(float?)) {
+if (textId == TextTable.DefaultId) {
+return 0f;
+}
+return MeasureWrapped(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId), offset);
+}
+public float MeasureWidth(uint font, float size, uint textId) {
+if (textId == TextTable.DefaultId) {
+return 0f;
+}
+return MeasureTextWidth(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId));
+}
+public float MeasureWrapped(uint font, float size, StringBuilder text, float? offset = default(float?)) {
+float yOffset = -(float)layout.GetFontMetrics(font).Version;
+if (offset.HasValue) {
+yOffset += offset.Value;
+}
+return LayoutText(font, size, 0f, 0f, 0f, text, SpriteFlags.None, yOffset, false, 0, TextPass.Width);
+}
+public float MeasureTextWidth(uint font, float size, StringBuilder text) {
+float lHeight = layout.GetFontMetrics(font).LineSpacing * size;
+return MeasureHeight(text, lHeight);
+}
+public void Submit(Rgba colour) {
+DrawGrid(Range.Left, Range.Top, Range.CenterX, Range.CenterY, Alignment.Lines, colour);
+}
+public void DrawSprite(uint font, uint id, float x, float y, float scale, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue));
+layout.DrawSprite(font, id, x, y, scale);
+}
+public void DrawAligned(uint font, uint id, float x, float y, float rotation, float scale, float depth, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue));
+layout.DrawAligned(font, id, x, y, rotation, scale, depth);
+}
+public void DrawSprite(uint font, uint id, float x, float y, float scale, Alignment alignment, Rgba colour) {
+DispatchLayer(alignment);
+SetColor(colour);
+layout.DrawSprite(font, id, x, y, scale);
+}
+public void DrawAligned(uint font, uint id, float x, float y, float rotation, float scale, float depth, Alignment alignment, Rgba colour) {
+DispatchLayer(alignment);
+SetColor(colour);
+layout.DrawAligned(font, id, x, y, rotation, scale, depth);
+}
+public void DrawLabel(uint font, uint id, float x, float y, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue));
+layout.DrawLabel(font, id, x, y);
+}
+public void DrawLabel(uint font, uint id, float x, float y, float rotation, float scale, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue));
+layout.DrawLabel(font, id, x, y, rotation, scale);
+}
+public void DrawLabel(uint font, uint id, float x, float y, float rotation, float scale, float depth, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue));
+layout.DrawLabel(font, id, x, y, rotation, scale, depth);
+}
+public void DrawLabel(uint font, uint id, float x, float y, Alignment alignment, Rgba colour) {
+DispatchLayer(alignment);
+SetColor(colour);
+layout.DrawLabel(font, id, x, y);
+}
+public void DrawLabel(uint font, uint id, float x, float y, float rotation, float scale, Alignment alignment, Rgba colour) {
+DispatchLayer(alignment);
+SetColor(colour);
+layout.DrawLabel(font, id, x, y, rotation, scale);
+}
+public void DrawLabel(uint font, uint id, float x, float y, float rotation, float scale, float depth, Alignment alignment, Rgba colour) {
+DispatchLayer(alignment);
+SetColor(colour);
+layout.DrawLabel(font, id, x, y, rotation, scale, depth);
+}
+public void ApplyEffect(SpriteBatch batch) {
+DispatchLayer(batch.Alignment);
+layout.ApplyEffect(batch);
+}
+public void DrawSpan(uint sheet, float x, float y, float scale, Alignment alignment) {
+DispatchLayer(alignment);
+SetColor(new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+spriteBatch.BeginSprite(sheet, alignment);
+spriteBatch.Place(x, y, scale);
+spriteBatch.End(this);
+}
+public void DrawSpan(uint sheet, float x, float y, float scale, Alignment alignment, uint index, Rgba colour) {
+DrawSpan(sheet, x, y, scale, alignment);
+SlotGroup group = layout.GetSlotGroup(sheet);
+if (group != null && index < group.Count) {
+float left = x + group[index].OffsetX(group[0u]) * group[0u].ScaleX * scale;
+float top = y + group[index].OffsetY(group[0u]) * group[0u].ScaleY * scale;
+float width = group[index].Width * scale;
+float height = group[index].Height * scale;
+DrawGrid(left, top, width, height, Alignment.Quads, colour);
+}
+}
+public void DrawWrapped(uint font, float size, float x, float y, float width, float height, uint textId, SpriteFlags flags, Alignment alignment, Rgba colour, float? offset = default(float?)) {
+if (textId == TextTable.DefaultId) {
+return;
+}
+DrawWrappedText(font, size, x, y, width, height, GameEngine.Instance.TouchInput.BuildLabel(textId), flags, alignment, colour, false, offset);
+}
+public void DrawWrappedText(uint font, float size, float x, float y, float width, float height, StringBuilder text, SpriteFlags flags, Alignment alignment, Rgba colour, bool showCaret = false, float? offset = default(float?)) {
+using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46816), "")) {
+DispatchLayer(alignment);
+SetColor(colour);
+FontMetrics metrics = layout.GetFontMetrics(font);
+if (metrics.BaseSize == 0u) {
+return;
+}
+if ((flags & SpriteFlags.CenterVertical) != 0) {
+y += (height - MeasureHeight(text, metrics.LineSpacing * size)) / 2f;
+}
+else if ((flags & SpriteFlags.Bottom) != 0) {
+y += height - MeasureHeight(text, metrics.LineSpacing * size);
+}
+y = y + metrics.Baseline * size;
+float spacing = -(float)metrics.Version;
+if (offset.HasValue) {
+spacing += offset.Value;
+}
+spriteBatch.BeginText(font, alignment, colour);
+LayoutText(font, size, x, y, width, text, flags, spacing, showCaret, 0, TextPass.Draw);
+spriteBatch.End(this);
+}
+}
+private float LayoutText(uint font, float size, float x, float y, float width, StringBuilder text, SpriteFlags flags, float spacing, bool showCaret, int start, TextPass pass) {
+FontMetrics metrics = layout.GetFontMetrics(font);
+float widest = 0f;
+float scale = size / metrics.BaseSize;
+float lineHeight = metrics.LineSpacing * size;
+float lineStart = x;
+uint previous = 0u;
+for (int i = start; i < text.Length; i++) {
+uint c = text[i];
+if (c < 32u || (c >= 127u && c <= 159u)) {
+if (c == 10u) {
+if (x - lineStart > widest) {
+widest = x - lineStart;
+}
+x = lineStart;
+y += lineHeight;
+previous = 0u;
+if (pass == TextPass.Measure) {
+return widest;
+}
+}
+}
+else {
+if (x == lineStart && pass == TextPass.Draw) {
+float lineWidth = LayoutText(font, size, x, y, width, text, flags, spacing, false, i, TextPass.Measure);
+if ((flags & SpriteFlags.CenterHorizontal) != 0) {
+x += (width - lineWidth) / 2f;
+}
+else if ((flags & SpriteFlags.Right) != 0) {
+x += width - lineWidth;
+}
+}
+if ((flags & SpriteFlags.NoKerning) == 0 && previous != 0u) {
+x += metrics.GetKerning((char)previous, (char)c) * size;
+}
+float advance = (GetTotal(font, c) - 3f + spacing) * scale;
+GetAverage(font, c);
+if (pass == TextPass.Draw) {
+spriteBatch.AddGlyph(c, x, y, 0f, scale);
+}
+previous = c;
+x += advance;
+}
+}
+if (pass == TextPass.Draw & showCaret) {
+float capHeight = (GetMinimum(font, 65u) - 1f) * scale;
+float barHeight = (GetMinimum(font, 124u) - 1f) * scale;
+float barExtra = barHeight - capHeight;
+float caretShift = (GetAverage(font, 124u) - 3f) * scale - barHeight - barExtra;
+y -= caretShift * 0.5f;
+if (x == lineStart) {
+if ((flags & SpriteFlags.CenterHorizontal) != 0) {
+x += width / 2f;
+}
+if ((flags & SpriteFlags.Right) != 0) {
+x += width;
+}
+x = x + (GetMaximum(font, 124u) - 1f) * scale;
+}
+spriteBatch.AddGlyph(124u, x, y, 0f, scale);
+}
+if (x - lineStart > widest) {
+widest = x - lineStart;
+}
+return widest;
+}
+private float MeasureHeight(StringBuilder text, float lineHeight) {
+float h = lineHeight;
+for (int i = 0; i < text.Length; i++) {
+if (text[i] == '\n') {
+h += lineHeight;
+}
+}
+return h;
+}
+private void DrawFlashBox(Alignment alignment, Rgba colour, float x, float y, float width, float height) {
+if (flashAlpha == 60) {
+flashAlpha = 80;
+}
+else {
+flashAlpha = 60;
+}
+DrawGrid(x, y, width, height, Alignment.Lines, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, flashAlpha));
+DispatchLayer(alignment);
+SetColor(colour);
+}
+public void DrawCharacter(uint font, float size, float x, float y, float width, float height, char character, SpriteFlags flags, Alignment alignment, Rgba colour) {
+throw new EngineException(StringTable.Get(46860));
+}
+public void DrawFrame(float size, Rgba colour, uint font) {
+float lineWidth = size / 8f;
+float markerSize = size / 2f;
+Rgba inverse = new Rgba(1f - colour.RedFraction, 1f - colour.GreenFraction, 1f - colour.BlueFraction, colour.AlphaFraction);
+for (uint slot = 0u; slot < GetSecondaryCount(); slot++) {
+StringBuilder sb = new StringBuilder();
+sb.Append(slot);
+if (IsUnlocked(slot)) {
+TouchState touch = GetSecondaryTouch(slot);
+DrawGrid(touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, Alignment.Lines, colour);
+DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignment.Lines, colour);
+DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
+DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+StringBuilder sb2 = new StringBuilder();
+sb2.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Range.CenterX, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+}
+}
+for (uint num = 0u; num < 2u; num++) {
+StringBuilder sb3 = new StringBuilder();
+sb3.Append(num);
+if (HasItem(num)) {
+TouchState touch = GetItemIcon(num);
+DrawGrid(touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, Alignment.Lines, colour);
+DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignment.Lines, colour);
+DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
+DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+StringBuilder sb4 = new StringBuilder();
+sb4.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Range.CenterX, size, sb4, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+}
+}
+}
+public float GetScore() {
+GameEngine.Instance.DefaultTheme.SetValue(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval, true);
+return GameEngine.Instance.MinUpdateInterval;
+}
+public float UserScale {
+get {
+if (!GameEngine.Instance.ScreenStack.IsLoaded) {
+return GameEngine.Instance.MinUpdateInterval;
+}
+return GameEngine.Instance.DefaultTheme.GetValue(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval);
+}
+set {
+GameEngine.Instance.DefaultTheme.SetValue(StringTable.Get(46908), (int)value, true);
+}
+}
+public float ApplyDeadZone(float value) {
+float a = this.UserScale * 0.01f;
+if (value <= a) {
+return 0f;
+}
+if (value > 1f) {
+value = 1f;
+}
+float b = 1f - a;
+if (b == 0f) {
+return 0f;
+}
+return (value - a) / b;
+}
+private void EnsureAttached() {
+if (!IsAttached) {
+throw new EngineException(StringTable.Get(46929));
+}
+}
+private bool IsPrimarySlot(uint slot) {
+return slot < PrimarySlotCount;
+}
+private bool IsSecondarySlot(uint slot) {
+return slot < SecondarySlotCount;
+}
+private float ToScreenX(float value) {
+return Range.Left + value * Range.CenterX;
+}
+private float ToScreenY(float value) {
+return Range.Top + value * Range.CenterY;
+}
+protected abstract float NormalizedX { get; }
+protected abstract float NormalizedY { get; }
+protected abstract void SetColor(Rgba colour);
+protected void DispatchLayer(Alignment layer) {
+switch (layer) {
+case Alignment.Lines:
+BeginLines();
+break;
+case Alignment.Quads:
+BeginQuads();
+break;
+case Alignment.Triangles:
+BeginTriangles();
+break;
+case Alignment.Glyphs:
+BeginGlyphs();
+break;
+default:
+throw new EngineException(StringTable.Get(46745));
+}
+}
+protected abstract void BeginLines();
+protected abstract void BeginQuads();
+protected abstract void BeginTriangles();
+protected abstract void BeginGlyphs();
+internal GameRenderer() {
+Animator = new ValueTween(new ValueTween.ChangeHandler(OnValueChanged));
+layout = new LayoutEngine(this);
+for (int i = 0; i < primarySlots.Length; i++) {
+primarySlots[i] = default(TouchSlot);
+}
+for (int j = 0; j < secondarySlots.Length; j++) {
+secondarySlots[j] = default(TouchSlot);
+}
+spawnCallback = new SpawnCallback(DrawDefaultCursor);
+for (uint num = 0u; num < 4u; num++) {
+medals.Add(Services.CreateLoader(num));
+}
+}
+public void ResetLayout() {
+layout.Dispose();
+layout = new LayoutEngine(this);
+}
+public void Release() {
+layout.Dispose();
+}
+public uint LayoutVersion {
+get {
+return layout.LayoutVersion;
+}
+}
+public long FrameNumber {
+get {
+return frameNumber;
+}
+}
+static GameRenderer() {
+}
+#region tBaseFields
+internal abstract void Initialize(Activity activity, View view, bool primaryOption, GameScreen screen, bool secondaryOption, string firstText, string secondText);
+internal abstract AndroidGameView GameView { get; }
+internal abstract bool IsSurfaceReady { get; }
+internal abstract bool IsPaused { set; }
+internal abstract void OnValueChanged();
+internal abstract bool IsAttached { get; }
+internal abstract void Resume();
+internal abstract GameRenderer.NamePair[] NamePairs { get; }
+public abstract void UpdateInput();
+public abstract void UpdateInput(bool force);
+public abstract IInventory ViewArea { get; }
+public abstract int ActiveLayer { get; set; }
+public abstract void Recycle();
+public abstract void Submit(Rgb colour);
+public abstract void SetClip(float x, float y, float width, float height);
+public abstract void Flush();
+public abstract void DrawGrid(float x, float y, float width, float height, Alignment alignment, Rgba colour);
+public abstract void DrawGrid(float x, float y, float width, float height, Alignment alignment, Rgba topLeft, Rgba topRight, Rgba bottomLeft, Rgba bottomRight);
+public abstract void DrawStrip(float x, float y, float width, float height, Rgb colour, float alpha);
+public abstract void DrawRing(float x1, float y1, float x2, float y2, float thickness, Alignment alignment, Rgba colour);
+public abstract string GetButtonName(ButtonCode button);
+public abstract bool IsButtonDown(ButtonCode button);
+public abstract float GetButtonTime(ButtonCode button);
+public abstract bool WasButtonPressed(ButtonCode button);
+public abstract bool IsFocusable { get; }
+protected ValueTween Animator;
+private long frameNumber;
+private SpawnCallback spawnCallback;
+private uint cursorSprite;
+private Alignment cursorAlignment;
+private LayoutEngine layout;
+protected const uint PrimarySlotCount = 2u;
+protected const uint SecondarySlotCount = 10u;
+private uint cursorSheet = 2000000u;
+private float cursorScale = 1f;
+private Rgba cursorColour = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
+private SpriteBatch spriteBatch = new SpriteBatch(StringTable.Get(46696), 40u, false);
+private TouchSlot[] primarySlots = new TouchSlot[2];
+private TouchSlot[] secondarySlots = new TouchSlot[10];
+private List<IMedalData> medals = new List<IMedalData>();
+private NullEntry nullMedal = new NullEntry();
+private static byte flashAlpha;
+#endregion
+internal struct NamePair
+{
+public string Key;
+public string Value;
+public NamePair(string key, string value)
+{
+Key = key;
+Value = value;
+}
+}
+private enum TextPass {
+Draw,
+Measure,
+Width
+}
+}
+internal class ValueTween : IBounds {
+internal delegate void ChangeHandler();
+private ValueTween.ChangeHandler changeHandler;
+private bool rangeDriven;
+private float min;
+private float targetMin;
+private float sourceUnits = 1f;
+private float targetUnits = 1f;
+private float anchor = 0.5f;
+private float max = 1f;
+private float targetMax = 1f;
+internal ValueTween(ValueTween.ChangeHandler handler) {
+Shrink(-100f, 100f, 0.5f);
+changeHandler = handler;
+}
+internal void SetUnits(float source, float target) {
+if (source == 0f) {
+source = 1f;
+}
+if (target == 0f) {
+target = 1f;
+}
+sourceUnits = source;
+targetUnits = target;
+if (rangeDriven) {
+SetRange(min, max, anchor);
+} else {
+Shrink(targetMin, targetMax, anchor);
+}
+}
+public void SetRange(float from, float to, float pivot) {
+rangeDriven = true;
+anchor = pivot;
+min = from;
+max = to;
+float num = Math.Abs(to - from);
+float num2 = targetUnits / sourceUnits * num;
+targetMin = -pivot * num2;
+targetMax = (1f - pivot) * num2;
+if (changeHandler != null) {
+changeHandler();
+}
+}
+public void Shrink(float from, float to, float pivot) {
+rangeDriven = false;
+anchor = pivot;
+targetMin = from;
+targetMax = to;
+float num = Math.Abs(to - from);
+float num2 = sourceUnits / targetUnits * num;
+min = -pivot * num2;
+max = (1f - pivot) * num2;
+if (changeHandler != null) {
+changeHandler();
+}
+}
+public float Min {
+get {
+return min;
+}
+}
+public float Max {
+get {
+return max;
+}
+}
+public float TargetMin {
+get {
+return targetMin;
+}
+}
+public float TargetMax {
+get {
+return targetMax;
+}
+}
+public float Center {
+get {
+return min + (max - min)/2f;
+}
+}
+public float TargetCenter {
+get {
+return targetMin + (targetMax - targetMin)/2f;
+}
+}
+public float Span {
+get {
+return Math.Abs(max - min);
+}
+}
+public float TargetSpan {
+get {
+return Math.Abs(targetMax - targetMin);
+}
+}
+public bool Contains(float x, float y, float margin)
+{
+if (x > Max + margin)
+{
+return false;
+}
+if (y > TargetMax + margin)
+{
+return false;
+}
+if (x < Min - margin)
+{
+return false;
+}
+if (y < TargetMin - margin)
+{
+return false;
+}
+return true;
+}
+public bool Intersects(float x1, float y1, float x2, float y2, float margin)
+{
+float left;
+float width;
+if (x1 < x2)
+{
+left = x1;
+width = x2 - x1;
+}
+else
+{
+left = x2;
+width = x1 - x2;
+}
+float top;
+float height;
+if (y1 < y2)
+{
+top = y1;
+height = y2 - y1;
+}
+else
+{
+top = y2;
+height = y1 - y2;
+}
+return OverlapsWithMargin(left, top, width, height, margin);
+}
+public bool Overlaps(float x, float y, float width, float height)
+{
+if (x > Max)
+{
+return false;
+}
+if (y > TargetMax)
+{
+return false;
+}
+if (x + width < Min)
+{
+return false;
+}
+if (y + height < TargetMin)
+{
+return false;
+}
+return true;
+}
+public bool OverlapsWithMargin(float x, float y, float width, float height, float margin)
+{
+if (x > Max + margin)
+{
+return false;
+}
+if (y > TargetMax + margin)
+{
+return false;
+}
+if (x + width < Min - margin)
+{
+return false;
+}
+if (y + height < TargetMin - margin)
+{
+return false;
+}
+return true;
+}
+}
+internal struct TouchSlot {
+private bool isActive;
+private float currentX;
+private float currentY;
+private long lastTime;
+private long startTime;
+private float originX;
+private float originY;
+public void Start(float x, float y, long time) {
+isActive = true;
+currentX = x;
+currentY = y;
+lastTime = time;
+startTime = time;
+originX = x;
+originY = y;
+}
+public void Move(float x, float y, long time) {
+if(!isActive) return;
+currentX = x;
+currentY = y;
+lastTime = time;
+}
+public void Update(long time) {
+if(!isActive) return;
+lastTime = time;
+}
+public void Reset() {
+isActive = false;
+currentX = 0f;
+currentY = 0f;
+lastTime = 0L;
+startTime = 0L;
+originX = 0f;
+originY = 0f;
+}
+public bool IsActive {
+get {
+return isActive;
+}
+}
+public float StartX {
+get {
+return currentX;
+}
+}
+public float StartY {
+get {
+return currentY;
+}
+}
+public long Duration {
+get {
+if(lastTime <= startTime) return 0L;
+return lastTime - startTime;
+}
+}
+public float LastX {
+get {
+return originX;
+}
+}
+public float LastY {
+get {
+return originY;
+}
+}
+}

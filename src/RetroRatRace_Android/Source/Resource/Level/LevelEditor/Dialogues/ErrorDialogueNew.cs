@@ -1,0 +1,9 @@
+using System;
+
+class EntityDefinitionException : Exception
+{
+    public EntityDefinitionException(string pMessage) : base(pMessage)
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace RetroRatRace.GameWorld.Entities.ResultsIntermission
+{
+    public enum Medal
+    {
+        None,
+        Bronze,
+        Silver,
+        Gold,
+    }
+}

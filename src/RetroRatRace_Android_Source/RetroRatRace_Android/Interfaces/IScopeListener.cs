@@ -1,0 +1,6 @@
+public interface IScopeListener
+{
+    void Begin(Binding binding);
+
+    void End(Binding binding);
+}

@@ -1,0 +1,7 @@
+internal enum Phase
+{
+    Start,
+    Middle,
+    Late,
+    Finish
+}

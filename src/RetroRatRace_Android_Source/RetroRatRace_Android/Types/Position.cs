@@ -1,0 +1,5 @@
+internal struct Position
+{
+    public int X;
+    public int Y;
+}

@@ -1,0 +1,5 @@
+internal enum Toggle
+{
+    Off,
+    On
+}

@@ -1,0 +1,4 @@
+internal abstract class ImageSourceBase : GameRenderer {
+    protected ImageSourceBase() {
+    }
+}

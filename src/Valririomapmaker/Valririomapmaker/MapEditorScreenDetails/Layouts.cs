@@ -1,0 +1,234 @@
+class MapSlotDialog : GlowButtonBase
+{
+    const int slotCount = 5;
+
+    ListItem[] slots = new ListItem[slotCount];
+
+    ListPager pager;
+    ArrowButton previousButton;
+    ArrowButton nextButton;
+
+    ScalableWidget playButton;
+    ScalableWidget backButton;
+
+    public MapSlotDialog()
+    {
+    }
+
+    public override void OnEnter()
+    {
+        base.OnEnter();
+
+        for (int i = 0; i < slotCount; i++)
+        {
+            slots[i] = new ListItem(SkinLayout.Instance);
+            slots[i].SetText(StringTable.Get(3026) + i);
+            AddChild(slots[i], true);
+        }
+
+        previousButton = new ArrowButton(SkinLayout.Instance, 82u);
+        AddChild(previousButton, false);
+
+        nextButton = new ArrowButton(SkinLayout.Instance, 83u);
+        AddChild(nextButton, false);
+
+        pager = new ListPager(previousButton, nextButton, slots);
+
+        playButton = new ScalableWidget(SkinLayout.Instance);
+        playButton.SetTextId(33u);
+        AddChild(playButton, true);
+
+        backButton = new ScalableWidget(SkinLayout.Instance);
+        backButton.SetTextId(5u);
+        AddChild(backButton, true);
+    }
+
+    public override void OnShowing()
+    {
+        pager.SetEntries(Level.ListMaps(Level.LevelId.Custom));
+    }
+
+    public override void OnSelected(ChildWidget sender)
+    {
+        if (sender == playButton)
+        {
+            ListItem selected = slots[0].NextSelected;
+            if (selected == null)
+                return;
+
+            GameSession.Instance.StartLevel(true, Level.LevelId.Custom, selected.Text.ToString(), "");
+            TransitionTo(ComponentHub.Instance.StartStopScreen, HoverScale / 2f, 100f, false);
+        }
+        if (sender == backButton)
+        {
+            Activate();
+        }
+    }
+
+    public override void Activate()
+    {
+        SwitchTo(ComponentHub.Instance.BrakeControl, false);
+    }
+}
+
+abstract class TextEntryPanelBase : GlowButtonBase
+{
+    protected LabelElement nameLabel;
+    protected TextBox2 nameField;
+    protected ScalableWidget createButton;
+    protected ScalableWidget enterButton;
+    protected ScalableWidget cancelEntryButton;
+    protected Binding entryDialog;
+
+    protected TextEntryPanelBase()
+    {
+    }
+
+    protected abstract uint GetPromptId();
+
+    protected abstract void CreateFolder();
+
+    public virtual void SetPrefill(string text)
+    {
+        nameField.SetText(text);
+    }
+
+    public override void OnEnter()
+    {
+        base.OnEnter();
+
+        nameLabel = new LabelElement(SkinLayout.Instance.SmallBoxStyle, GetPromptId());
+        AddChild(nameLabel, true);
+
+        AddChild(new Divider(SkinLayout.Instance), true);
+
+        nameField = new TextBox2(SkinLayout.Instance);
+        nameField.AllowedChars = StringTable.Get(3035);
+        nameField.MaxLength = 20u;
+        AddChild(nameField, true);
+
+        AddChild(new Divider(SkinLayout.Instance), true);
+
+        createButton = new ScalableWidget(SkinLayout.Instance, 0u);
+        AddChild(createButton, true);
+
+        enterButton = new ScalableWidget(SkinLayout.Instance, 1u);
+        AddChild(enterButton, true);
+
+        cancelEntryButton = new ScalableWidget(SkinLayout.Instance, 4u);
+        AddChild(cancelEntryButton, true);
+        cancelEntryButton.Shown = false;
+        cancelEntryButton.Slot = enterButton.Slot;
+
+        entryDialog = new Binding(SkinLayout.Instance);
+    }
+
+    public override void OnSelected(ChildWidget sender)
+    {
+        if (sender == createButton || sender == nameField)
+        {
+            if (nameField.Text == "")
+            {
+                entryDialog.ShowMessage(this, 13u, 0u);
+                return;
+            }
+            CreateFolder();
+            return;
+        }
+
+        if (sender == enterButton)
+        {
+            Activate();
+            return;
+        }
+
+        if (sender == cancelEntryButton)
+        {
+            GameEngine.Instance.ScreenStack.Reset();
+            SwitchTo(ComponentHub.Instance.BrakeControl, false);
+        }
+    }
+
+    protected string EnteredName()
+    {
+        return nameField.Text;
+    }
+
+    protected void ShowEntryError(uint messageId)
+    {
+        entryDialog.ShowMessage(this, messageId, 0u);
+    }
+}
+
+class CreateFolderPanel : TextEntryPanelBase
+{
+    public CreateFolderPanel()
+    {
+    }
+
+    protected override uint GetPromptId()
+    {
+        return 18u;
+    }
+
+    public override void OnShown()
+    {
+        enterButton.Shown = GameEngine.Instance.ScreenStack.Depth != 0u;
+        cancelEntryButton.Shown = !enterButton.Shown;
+    }
+
+    public override void Activate()
+    {
+        if (GameEngine.Instance.ScreenStack.Depth != 0u)
+            SwitchTo(ComponentHub.Instance.BonusTimer, false);
+    }
+
+    protected override void CreateFolder()
+    {
+        if (!GameEngine.Instance.ScreenStack.CanCreate(EnteredName()))
+        {
+            ShowEntryError(15u);
+            return;
+        }
+
+        GameEngine.Instance.ScreenStack.Create(EnteredName());
+        SwitchTo(ComponentHub.Instance.BrakeControl, false);
+    }
+}
+
+class RenameFolderPanel : TextEntryPanelBase
+{
+    string originalName;
+
+    public RenameFolderPanel()
+    {
+    }
+
+    public override void SetPrefill(string text)
+    {
+        originalName = text;
+        base.SetPrefill(text);
+    }
+
+    protected override uint GetPromptId()
+    {
+        return 19u;
+    }
+
+    public override void Activate()
+    {
+        SwitchTo(ComponentHub.Instance.BonusTimer, false);
+    }
+
+    protected override void CreateFolder()
+    {
+        if (!GameEngine.Instance.ScreenStack.Rename(originalName, EnteredName()))
+        {
+            ShowEntryError(16u);
+            return;
+        }
+
+        SwitchTo(ComponentHub.Instance.BonusTimer, false);
+        ComponentHub.Instance.BonusTimer.ShowFolder(EnteredName());
+    }
+}

@@ -1,0 +1,480 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+class MenuPanel : UiScreen {
+
+    public const float PanelRatio = 0.35f;
+    uint                           appearanceCombo;
+    float                          panelWidthPercentage;
+    float                          panelHeightPercentage;
+    List<MenuItem>                 commands = new List<MenuItem>();
+
+    RootPanel                      rootPanel;
+    ScrollHandle                   commandLine;
+    TextButton                     logButton;
+    TextButton                     helpButton;
+    TextButton                     cancelButton;
+    float                          scrollOffset = 0f;
+    float?                         dragStartOffset;
+    uint                           dragPointerIndex;
+    float?                         secondDragStartOffset;
+
+    const float                    ExtendedHeightRatio = 0.75f;
+    const float                    StandardHeightRatio = 0.35f;
+    const string                   HelpCommandName = "HELP";
+
+#region Properties
+    public override bool IsContainer {
+        get { return true; }
+    }
+#endregion
+
+    public MenuPanel(uint configAppearanceCombo, float panelWidthPercentage, float panelHeightPercentage, List<MenuItem> customCommands) {
+        appearanceCombo = configAppearanceCombo;
+        this.panelWidthPercentage = panelWidthPercentage;
+        this.panelHeightPercentage = panelHeightPercentage;
+
+        commands.Add( new MenuItem( new string[] { "help" }, "Print available commands", new MenuItem.ib(CmdHelp), false ) );
+        commands.Add( new MenuItem( new string[] { "dl" }, "Dump log", new MenuItem.ib(CmdDumpLog), false ) );
+        commands.Add( new MenuItem( new string[] { "achievements" }, "View achievements", new MenuItem.ig(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "characters" }, "View characters", new MenuItem.ig(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "edit", "config" }, "Edit configuration", new MenuItem.ig(CmdEditConfig), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "levels" }, "Edit levels", new MenuItem.ig(CmdEditLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "powerups" }, "Edit powerups", new MenuItem.ig(CmdEditPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "timetricks" }, "Edit time tricks", new MenuItem.ig(CmdEditTimeTricks), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "achievements" }, "List all achievement parameters", new MenuItem.ib(CmdListAchievements), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "levels" }, "List all level parameters", new MenuItem.ib(CmdListLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "powerups" }, "List all powerup parameters", new MenuItem.ib(CmdListPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "fonts" }, "List all fonts", new MenuItem.ib(CmdListFonts), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "music" }, "List all background music function calls", new MenuItem.ib(CmdListMusic), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "dom" }, "List display object model", new MenuItem.ib(CmdListDom), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "timetricks" }, "List assembly details", new MenuItem.ib(CmdListAssembly), false ) );
+        if( GameEngine.Instance.Settings.ftf ) {
+            commands.Add( new MenuItem( new string[] { "dead", "car" }, "Car Dead state", new MenuItem.ib(CmdCarDead), false ) );
+        }
+        commands.Add( new MenuItem( new string[] { "dead", "rat" }, "Rat Dead state", new MenuItem.ib(CmdRatDead), false ) );
+        foreach( MenuItem thisItem in customCommands ) {
+            commands.Add( thisItem );
+        }
+    }
+
+#region Construction
+    public override void __n3114c4ff5dc468eb97abec67() {
+        rootPanel = new RootPanel();
+
+        commandLine = new ScrollHandle(appearanceCombo);
+
+        logButton = new TextButton(appearanceCombo, "Log Enabled", new Rgb(0.25f, 1.00f, 0.25f));
+        helpButton = new TextButton(appearanceCombo, "Configure view to exit console command entry mode", new Rgb(0.25f, 0.65f, 1.00f));
+        cancelButton = new TextButton(appearanceCombo, "Cancel", new Rgb(1.00f, 0.25f, 0.00f));
+
+        commandLine.AllowedCharacters = commandLine.CharacterSet;
+        commandLine.MaxLength = (uint)80;
+
+        rootPanel.cpq(commandLine);
+        rootPanel.cpq(logButton);
+        rootPanel.cpq(helpButton);
+        rootPanel.cpq(cancelButton);
+
+        AddListener( rootPanel );
+
+    }
+
+    public override void Refresh() {
+        SetFocus(commandLine);
+        scrollOffset = 0f;
+    }
+#endregion
+
+    public override void OnActivityChanged(bool requestPostGeometryUpdate) {
+        float visibleWidth = GameEngine.Instance.Game.Area.fst;
+        float thePanelHeight = GameEngine.Instance.Game.Area.fsu * panelWidthPercentage * 0.01f;
+        float widthPadding = thePanelHeight * 0.1f;
+        float childHeightPadding = thePanelHeight * 0.1f;
+        float childHeight = thePanelHeight - widthPadding * 2f;
+        
+        rootPanel.Height = thePanelHeight;
+        
+        cancelButton.fxc = visibleWidth - childHeight - widthPadding;
+        LayoutChild(cancelButton, widthPadding, childHeight);
+        
+        helpButton.fxc = cancelButton.fxc - childHeight - childHeightPadding;
+        LayoutChild(helpButton, widthPadding, childHeight);
+        
+        logButton.fxc = helpButton.fxc - childHeight - childHeightPadding;
+        LayoutChild(logButton, widthPadding, childHeight);
+
+        commandLine.fxc = widthPadding;
+        LayoutChild(commandLine, widthPadding, childHeight );
+        commandLine.fxe = logButton.fxc - widthPadding - childHeightPadding;
+
+        UpdateScrolling(requestPostGeometryUpdate);
+    }
+
+    void LayoutChild(Widget child, float verticalPadding, float height) {
+        child.fxd = verticalPadding;
+        child.fxf = height;
+        child.fxe = height;
+    }
+
+#region Rendering
+    public override void __n1ffad09302ebe76872c58430(ISpriteBatch batcher) {
+        Rgba bottomBorderColour = new Rgba(0f,0f,0f, frk);
+        Rgba topBorderColour = new Rgba(0f,0f,0f, frk * 0.75f);
+        Rgba shortBar = new Rgba(1f,1f,1f, frk * 0.125f);
+        Rgba shortBarEmptied = new Rgba(1f,1f,1f, frk * 0.0f);
+
+        if( frg ) {
+            base.fri.Render(batcher);
+        }
+
+        float panelContentWidth = batcher.Bounds.fsu * (panelHeightPercentage * 0.01f);
+        float panelContentHPos = batcher.Bounds.fsn;
+        float panelContentVPos = rootPanel.ComputedY + rootPanel.Height;
+        float panelContentHeight = batcher.Bounds.fst;
+        float barheight = ConsoleContentHeight;
+        barheight *= BonusMeter.eqk(frk, BonusMeter.TweenMode.enq);
+        // border
+        batcher.DrawGrid(batcher.Bounds.fsn, batcher.Bounds.fsp, batcher.Bounds.fst, rootPanel.Height + barheight, Alignment.enq, bottomBorderColour, bottomBorderColour, topBorderColour, topBorderColour);
+        // panel content
+        batcher.DrawGrid(batcher.Bounds.fsn, batcher.Bounds.fsp+rootPanel.Height + barheight, batcher.Bounds.fst, panelContentWidth*0.5f, Alignment.enq, shortBar, shortBar, shortBarEmptied, shortBarEmptied);
+
+        float pcHeight = batcher.MeasureTextWidth(appearanceCombo, panelContentWidth, Logger.Instance.Buffer ) - barheight;
+        if( scrollOffset > pcHeight )
+            scrollOffset = pcHeight;
+        if( scrollOffset < 0f )
+            scrollOffset = 0f;
+        batcher.__n061561183fa6cbfe57e03444(panelContentHPos, panelContentVPos, panelContentHeight, barheight);
+        batcher.DrawWrappedText( appearanceCombo, panelContentWidth, panelContentHPos, panelContentVPos + scrollOffset, panelContentHeight, barheight, Logger.Instance.Buffer, SpriteFlags.xgg, Alignment.enq, new Rgba( 1.0f, 1.0f, 1.0f, frk), false, null );
+        batcher.Flush();
+    }
+    
+    public override void OnPostRender(ISpriteBatch batcher, bool protrude) {
+        if( frg &&  !frl && !protrude) {
+            batcher.Begin();
+        }
+    }
+#endregion
+
+#region Unused methods
+    public override void __n8bb086125749b84f96ba5c06() {
+    }
+
+    protected override void ReleaseFocus() {}
+
+#endregion
+
+#region Events
+    public override void OnEngaged(Widget component) {
+        if( component == commandLine || component == logButton /* enter command line*/) {
+#region command line processing
+            // reset view offset
+            scrollOffset = 0f;
+            
+            // process command
+            ProcessCommand( commandLine.Text );
+            commandLine.SetText("");        // clear command line field
+#endregion
+        }else if( component == helpButton /* help */ ) {
+            ProcessCommand( "help" );      // list all commands
+        }else if( component == cancelButton /* cancel */ ) {
+            ShowHelp();
+        }
+    }
+
+    void ProcessCommand(string line) {
+        if (line != "") {
+            foreach (MenuItem test in commands) {
+                if (test.cmg(line))
+                    return;
+            }
+            Logger.Instance.LogWarning("");
+            Logger.Instance.LogWarning("Unrecognised Command: " + line.ToUpper());
+            Logger.Instance.WriteBlankLine();
+            Logger.Instance.LogWarning("Type help or <enter> for a list of commands.");
+        } else {
+            Logger.Instance.LogWarning("");
+            Logger.Instance.LogWarning("Type a command and press enter.");
+        }
+    }
+
+    public void ShowHelp() {
+        cip( fri, PanelRatio, 0f, true);
+    }
+#endregion
+
+#region Callbacks
+    public override void OnKeyDown(ButtonCode key) {
+        if (key == ButtonCode.kcd) {
+            scrollOffset += ConsoleContentHeight * 0.75f;
+        }
+        if (key == ButtonCode.kce) {
+            scrollOffset -= ConsoleContentHeight * 0.75f;
+        }
+    }
+
+    public override void ClearFocus() {
+        ShowHelp();
+    }
+#endregion
+
+#region touch
+    public override void __n13717ef2873c471090065994(uint pIdx, TouchState pDetails) {
+        if (HitTest(pDetails.EndX, pDetails.EndY))
+            return;
+        
+        // handle scrolling
+        dragStartOffset = scrollOffset;
+        dragPointerIndex = pIdx;
+    }
+
+    public override void __nf581dfef8831c1633ffe6f53(uint pIdx, TouchState pDetails) {
+        if (HitTest(pDetails.EndX, pDetails.EndY))
+            return;
+
+        secondDragStartOffset = scrollOffset;
+    }
+#endregion
+
+    void UpdateScrolling(bool consumeDrags) {
+        
+        IPlayerStats theTouchHandler = GameEngine.Instance.GameSurface;
+
+        if( dragStartOffset != null && !consumeDrags ) {
+            TouchState positionDetails = theTouchHandler.GetItemIcon(dragPointerIndex);
+            if (positionDetails.IsDown) {
+                scrollOffset = dragStartOffset.Value + positionDetails.StartY - positionDetails.EndY;
+            } else {
+                dragStartOffset = null;
+            }
+        }
+        if( secondDragStartOffset != null && !consumeDrags ) {
+            TouchState positionDetails = theTouchHandler.__n484a6faa015631815fedf69a(0);
+            if (positionDetails.IsDown) {
+                scrollOffset = secondDragStartOffset.Value + positionDetails.StartY - positionDetails.EndY;
+            } else {
+                secondDragStartOffset = null;
+            }
+        }
+
+        float scrollSpeed = ScrollSpeedBase * 0.5f;
+        if (theTouchHandler.IsButtonDown(ButtonCode.UpArrow)) {
+            scrollOffset += scrollSpeed;
+        }
+        if (theTouchHandler.IsButtonDown(ButtonCode.DownArrow)) {
+            scrollOffset -= scrollSpeed;
+        }
+    }
+
+    float ScrollSpeedBase {
+        get { return GameEngine.Instance.Game.Area.fsu * (panelHeightPercentage * 0.01f); }
+    }
+    
+    float ConsoleContentHeight {
+        get {
+            if( GameEngine.Instance.Settings.ftf)
+                return GameEngine.Instance.Game.Area.fsu * ExtendedHeightRatio - rootPanel.Height;
+
+            return GameEngine.Instance.Game.Area.fsu * StandardHeightRatio - rootPanel.Height;
+        }
+    }
+
+#region Commands
+
+    void CmdHelp() {
+#region help
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Available Console Commands:");
+        foreach (MenuItem thisCommand in commands) {
+            Logger.Instance.LogWarning(thisCommand.fuq + "\t" + thisCommand.fur );
+        }
+#endregion
+    }
+
+    void CmdDumpLog() {
+#region dump log
+        GameEngine.Instance.Resume();
+#endregion
+    }
+
+    void CmdPassThrough(string[] tokens) {
+#region view achievements & characters - pass through
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Command: " + String.Join("\t", tokens));
+#endregion
+    }
+
+    void CmdEditConfig(string[] tokens) {
+#region edit config
+        string theCmd = String.Join("\t", tokens);
+        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+        XmlWriter writer = CreateFragmentWriter( sb );
+        writer.WriteElementString("ct", Logger.Instance.Buffer.ToString() );
+        writer.Close();
+        if( GameEngine.Instance.Network.ValidateProfile( theCmd, sb.ToString() ) ) {
+            Logger.Instance.WriteBlankLine();
+            Logger.Instance.LogWarning("Upload received.");
+        }
+#endregion
+    }
+
+    void CmdEditLevels(string[] tokens) {
+#region edit levels
+        string theCmd = String.Join("\t", tokens);
+        if( GameEngine.Instance.Network.ValidateProfile(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + mb.gfl.gfr) ) {
+            if( GameEngine.Instance.ScreenStack.ftb) {
+                Logger.Instance.WriteBlankLine();
+                Logger.Instance.LogWarning("Level logic reset & restart.");
+            } else {
+                Logger.Instance.WriteBlankLine();
+                Logger.Instance.LogWarning("New levels logic in use");
+            }
+        }
+#endregion
+    }
+
+    void CmdEditTimeTricks(string[] tokens) {
+#region edit timetricks
+        string theCmd = String.Join("\t", tokens);
+        if( GameEngine.Instance.Network.ValidateProfile( theCmd, TimeTricksXml ) ) {
+            Logger.Instance.WriteBlankLine();
+            Logger.Instance.LogWarning("Empty <ettxml/>");
+        }
+#endregion
+    }
+
+    string TimeTricksXml {
+        get {
+            XmlWriterSettings wSettings = new XmlWriterSettings();
+            wSettings.OmitXmlDeclaration = true;
+            wSettings.ConformanceLevel = ConformanceLevel.Fragment;
+            wSettings.Indent = true;
+            wSettings.IndentChars = "\t";
+
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            XmlWriter newWriter = System.Xml.XmlWriter.Create(sb, wSettings);
+            newWriter.WriteElementString("ettxml", GameEngine.Instance.Settings.fti );
+            newWriter.Flush();
+            newWriter.Close();
+            return sb.ToString();
+        }
+    }
+
+    XmlWriter CreateFragmentWriter( System.Text.StringBuilder sb ) {
+        XmlWriterSettings wSettings = new XmlWriterSettings();
+        wSettings.OmitXmlDeclaration = true;
+        wSettings.ConformanceLevel = ConformanceLevel.Fragment;
+        return XmlWriter.Create(sb, wSettings );
+    }
+
+    void CmdEditPowerups(string[] tokens) {
+#region Edit powerups
+        string theCmd = String.Join("\t", tokens);
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Empty <pmxml/>");
+#endregion
+    }
+
+    void CmdListAchievements() {
+#region list achievements
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Achievements");
+        CmdListLevels();
+        CmdListPowerups();
+        CmdListFonts();
+        CmdListMusic();
+#endregion
+    }
+
+    void CmdListLevels() {
+#region list levels
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Level Defs");
+
+        IResourceRegistry theLevelDefs = GameEngine.Instance.PlatformHost;
+        for( uint i = (uint)0; i < theLevelDefs.Count; ++i ) {
+            if (theLevelDefs.Contains(i))
+                Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
+            else
+                Logger.Instance.LogWarning("\t" + i.ToString() + ".\tfalse or not described");
+        }
+#endregion
+    }
+
+    void CmdListPowerups() {
+#region list powerups
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Powerup Defs");
+        
+        IResourceRegistry thePowerupDefs = GameEngine.Instance.PlatformHost;
+        for( uint i = (uint)0; i < thePowerupDefs.Revision; i++ ) {
+            if (thePowerupDefs.Release(i))
+                Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
+            else
+                Logger.Instance.LogWarning("\t" + i.ToString() + ".\tfalse or not described");
+        }
+#endregion
+    }
+
+    void CmdListFonts() {
+#region list fonts
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("\tfont\tPoints");
+        GameRenderer theFonts = GameEngine.Instance.GameLoop;
+        for( uint fontIndex = (uint)0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
+            if (theFonts.IsVisited(fontIndex))
+                Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\t" + theFonts.GetSlot(fontIndex).gkh );
+            else
+                Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\tfalse or not described");
+        }
+#endregion
+    }
+
+    void CmdListMusic() {
+#region list music
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Music");
+        IGridBuffer theMusicControl = GameEngine.Instance.TouchInput;
+        foreach( uint i in theMusicControl.Cells ) {
+            if (theMusicControl.IsOccupied(i)) {
+                Logger.Instance.LogWarning("\t" + i.ToString() + "\ttrue");
+            } else {
+                Logger.Instance.LogWarning("\t" + i.ToString() + "\tfalse or not described");
+            }
+        }
+#endregion
+    }
+
+    void CmdListDom() {
+#region list display object model
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Display Object Model");
+        Logger.Instance.LogWarning( "\tWindow width\t" + Services.FileSystem.gfd );
+        Logger.Instance.LogWarning( "\tWindow height\t" + Services.Storage.gfd );
+#endregion
+    }
+
+    void CmdListAssembly() {
+#region list Assembly details
+        Logger.Instance.WriteBlankLine();
+        Logger.Instance.LogWarning("Assembly Details\t" + GameEngine.Instance.Settings.fti );
+#endregion
+    }
+
+    void CmdCarDead() {
+#region spoof - car dead
+        ShowHelp();
+        Services.FileSystem.__na93030941cb71fddde3a7d34();
+#endregion
+    }
+
+    void CmdRatDead() {
+#region spoof - rat dead
+        ShowHelp();
+        Services.Storage.__na93030941cb71fddde3a7d34();
+#endregion
+    }
+
+#endregion
+}

@@ -1,0 +1,78 @@
+abstract class MessageSenderBase : IProfileStore {
+#region Appspace API reference
+    const string MessageSenderUrl = "http://messaging.example/appmsg/msgsender.php";
+    const string DataSenderUrl = "http://messaging.example/appmsg/appdatasender.php";
+    
+    public abstract void SaveProfile(string thisUrl);
+
+    public void ReceiveMessage(string thisUrl) {
+    }
+
+    public bool HasProfile(string name) {
+        try {
+            FormPoster post = new FormPoster();
+            post.AddField("Upload", "Upload");
+            post.AddField("ty_pe_id", "1");
+            post.AddField("name", name);
+            post.AddField("AppName", GameEngine.Instance.CallingAssembly.GetName().Name);
+            post.AddField("AppVer", GameEngine.Instance.CallingAssembly.GetName().Version.ToString());
+            post.AddField("AppPn", Services.Debugger.gfs );
+            foreach (GameRenderer.NamePair item in GameEngine.Instance.GameLoop.NamePairs)
+            {
+                post.AddField(item.Key, item.Value);
+            }
+            post.PostForm("http://messaging.example/appmsg/msgsender.php");
+            return true;
+        }
+        catch (System.Exception ex)
+        {
+            Logger.Instance.LogWarning("Exception caught,");
+            Logger.Instance.LogWarning(ex.Message);
+            Logger.Instance.WriteBlankLine();
+        }
+
+        return false;
+    }
+
+    public bool ValidateProfile(string name, string hypertext) {
+        try {
+            FormPoster post = new FormPoster();
+            post.AddField("upload", "upload");
+            post.AddField("name", name);
+            post.AddField("AppName", GameEngine.Instance.CallingAssembly.GetName().Name);
+            post.AddField("AppVer", GameEngine.Instance.CallingAssembly.GetName().Version.ToString());
+            post.AddField("AppPn", Services.Debugger.gfs );
+            foreach (GameRenderer.NamePair item in GameEngine.Instance.GameLoop.NamePairs)
+            {
+                post.AddField(item.Key.ToLower(), item.Value); // server side db table col names will be in lowercase - but keep this all the same to ease the passing of data
+            }
+            post.AddField("hypertext", hypertext);
+            post.PostForm("http://messaging.example/appmsg/appdatasender.php");
+            return true;
+        } catch (System.Exception ex) {
+            Logger.Instance.LogWarning("Exception caught,");
+            Logger.Instance.LogWarning(ex.Message);
+            Logger.Instance.WriteBlankLine();
+        }
+        return false;
+    }
+
+
+    public string LoadProfile(string url) {
+        // protect characters used as command sequence delimiters (send them to the external application as a 'url')
+        return url.Replace(" ", "%20");
+    }
+#endregion
+
+    public void __n5b26a8476570decd62b86e54() {
+        SaveProfile( "http://www.facebook.com/SampleGames");
+    }
+
+    public void ExportProfiles() {
+        SaveProfile( "http://twitter.com/SampleGames" );
+    }
+
+    public void ImportProfiles() {
+        SaveProfile("http://blog.samplegames.example/" );
+    }
+}

@@ -1,0 +1,58 @@
+internal class AudioOptionsScreen : GlowButtonBase {
+    private LabelElement titleLabel;
+    private LabelElement musicLabel;
+    private Slider musicSlider;
+    private LabelElement effectsLabel;
+    private Slider effectsSlider;
+    private ScalableWidget defaultsButton;
+    private ScalableWidget backButton;
+    public override void OnEnter() {
+        base.OnEnter();
+        titleLabel = new LabelElement(SkinLayout.Instance.LargeBoxStyle, 52u);
+        AddChild(titleLabel, true);
+        AddChild(new Divider(SkinLayout.Instance, 2f), true);
+        musicLabel = new LabelElement(SkinLayout.Instance, 53u);
+        AddChild(musicLabel, true);
+        musicSlider = new Slider(SkinLayout.Instance);
+        AddChild(musicSlider, true);
+        AddChild(new Divider(SkinLayout.Instance), true);
+        effectsLabel = new LabelElement(SkinLayout.Instance, 54u);
+        AddChild(effectsLabel, true);
+        effectsSlider = new Slider(SkinLayout.Instance);
+        AddChild(effectsSlider, true);
+        AddChild(new Divider(SkinLayout.Instance, 2f), true);
+        defaultsButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 55u);
+        AddChild(defaultsButton, true);
+        AddChild(new Divider(SkinLayout.Instance, 1f), true);
+        backButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 5u);
+        AddChild(backButton, true);
+    }
+    public override void OnShowing() {
+        musicSlider.Percent = GameEngine.Instance.HostView.MusicVolume;
+        effectsSlider.Percent = GameEngine.Instance.HostView.EffectsVolume;
+    }
+    public override void OnTick() {
+        if (musicSlider.IsDragging && GameEngine.Instance.ElapsedTicks2 % 60 == 0L) {
+            GameEngine.Instance.HostView.PlaySound(1u, 4u, 35f, 1f);
+        }
+    }
+    public override void OnFocusGained(ChildWidget widget) {
+        if (widget == musicSlider) {
+            GameEngine.Instance.HostView.MusicVolume = musicSlider.Percent;
+        } else if (widget == effectsSlider) {
+            GameEngine.Instance.HostView.EffectsVolume = effectsSlider.Percent;
+        }
+    }
+    public override void OnSelected(ChildWidget button) {
+        if (button == defaultsButton) {
+            musicSlider.Percent = GameEngine.Instance.HostView.DefaultMusicVolume();
+            effectsSlider.Percent = GameEngine.Instance.HostView.DefaultEffectsVolume();
+        }
+        if (button == backButton) {
+            Activate();
+        }
+    }
+    public override void Activate() {
+        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+
+internal class ParticleEmitter {
+    private const int SparkCapacity = 250;
+    private const int DustCapacity = 350;
+    private ObjectPool<Particle> sparks = new ObjectPool<Particle>(StringTable.Get(3099), 250u);
+    private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), 350u);
+    private Random random = new Random();
+    private SpriteBatch batch = new SpriteBatch(StringTable.Get(3111), (uint)Math.Max(250, 350), true);
+    public void SetVisible(bool clear) {
+        if (clear) {
+            dust.Clear();
+        }
+        sparks.Clear();
+    }
+    public void ResetParticles() {
+        dust.Update();
+        sparks.Update();
+    }
+    public void EmitBurst(ISpriteBatch cam, float per) {
+        dust.Draw(batch, cam, 0f, 0f, 7u, Alignment.BlendSrc1Src, per);
+    }
+    public void EmitRing(ISpriteBatch cam, float per) {
+        sparks.Draw(batch, cam, 0f, 0f, 7u, Alignment.BlendSrc1Src, per);
+    }
+    public void SpawnDust(float y, float barY, float barW, float barH) {
+        Particle particle = dust.Acquire();
+        if (particle != null) {
+            y += barW * 0.5f;
+            barY = barY + barH * (float)random.NextDouble();
+            float speed = GameEngine.Instance.Game.Viewport.CenterX * 0.006f * (0.125f + 0.375f * (float)random.NextDouble());
+            float scale = 0.65f + 0.25f * (float)random.NextDouble();
+            if (random.Next() % 2 == 0) {
+                y -= 12f;
+                speed *= -1f;
+            } else {
+                y += 1f;
+            }
+            float alpha = 0.5f;
+            float size = (0.3f + 0.2f * (float)random.NextDouble()) * scale;
+            float irPerMs = alpha / 500f;
+            float life = 6f + 8f * (float)random.NextDouble();
+            particle.Spawn(y, barY, speed, 0f, size, irPerMs, life, 1.0015f, 4u);
+        }
+    }
+    public void SpawnDebris(float ax, float ay, float rw, float rh, float power) {
+        Particle particle = sparks.Acquire();
+        if (particle != null) {
+            ay = ay + (rh - rh / 3.5f) / 2f;
+            rh /= 3.5f;
+            float offsetX = (float)random.NextDouble() * rw;
+            float offsetY = (float)random.NextDouble() * rh;
+            ax += offsetX;
+            ay += offsetY;
+            float speed = 0.125f + 0.375f * (float)random.NextDouble();
+            if (rw == 0f) {
+                if (random.NextDouble() < 0.5) {
+                    speed = 0f - speed;
+                }
+            } else if (offsetX < rw / 2f) {
+                speed = 0f - speed;
+            }
+            float alpha = 0.5f;
+            float size = (0.2f + 0.3f * (float)random.NextDouble()) * power;
+            float irPerMs = alpha / 150f;
+            if (rw == 0f) {
+                size *= 0.35f;
+            }
+            float life = 3f + 5f * (float)random.NextDouble();
+            particle.Spawn(ax, ay, speed, 0f, size, irPerMs, life, 1.0015f, 4u);
+        }
+    }
+}
