@@ -10,14 +10,14 @@ internal class TopFlameRow : FlameJetGroup
     protected override void Populate(Level world)
     {
         // get viewport rect
-        var rect = GameEngine.Instance.Game.fsv;
+        var rect = GameEngine.Instance.Game.Bounds;
 
         // spawn configurations
         var y1 = rect.Bottom + 60;
-        var stop1 = rect.Top + rect.CenterY * .65f;
+        var stop1 = rect.Top + rect.Height * .65f;
 
         var y2 = rect.Bottom + 40;
-        var stop2 = rect.Top + rect.CenterY * .33f;
+        var stop2 = rect.Top + rect.Height * .33f;
 
         // colors/thicknesses
         var lineColor = 16u;
@@ -28,7 +28,7 @@ internal class TopFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * .33f, y1),
+                new Vector(rect.Left + rect.Width * .5f * .33f, y1),
                 new Vector(0.15f, -0.5f),
                 new Vector(0f, (-0.005f)),
                 stop1,
@@ -42,7 +42,7 @@ internal class TopFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * .66f, y2),
+                new Vector(rect.Left + rect.Width * .5f * .66f, y2),
                 new Vector(0.1f, -0.6f),
                 new Vector(0, (-0.01f)),
                 stop2,
@@ -56,7 +56,7 @@ internal class TopFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * 1.33f, y2),
+                new Vector(rect.Left + rect.Width * .5f * 1.33f, y2),
                 new Vector(-0.1f, -0.6f),
                 new Vector(0f, (-0.01f)),
                 stop2,
@@ -69,7 +69,7 @@ internal class TopFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * 1.66f, y1),
+                new Vector(rect.Left + rect.Width * .5f * 1.66f, y1),
                 new Vector(-0.15f, -0.5f),
                 new Vector(0, (-0.005f)),
                 stop1,
@@ -106,14 +106,14 @@ internal class OffsetFlameRow : FlameJetGroup
     private void AddRow(Level world, float screenShrink, float screenOffsetX, float screenOffsetY)
     {
         // get viewport rect
-        var rect = GameEngine.Instance.Game.fsv;
+        var rect = GameEngine.Instance.Game.Bounds;
 
         // spawn configurations
         var y1 = rect.Bottom + 80 + screenOffsetX;
-        var stop1 = rect.Top + (rect.CenterY * .65f) + screenOffsetY;
+        var stop1 = rect.Top + (rect.Height * .65f) + screenOffsetY;
 
         var y2 = rect.Bottom + 40 + screenOffsetX;
-        var stop2 = rect.Top + (rect.CenterY * .33f) + screenOffsetY;
+        var stop2 = rect.Top + (rect.Height * .33f) + screenOffsetY;
 
         // colors/thicknesses
         var lineColor = 12u;
@@ -124,7 +124,7 @@ internal class OffsetFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * (.33f - screenShrink), y1),
+                new Vector(rect.Left + rect.Width * .5f * (.33f - screenShrink), y1),
                 new Vector(0.15f, -0.5f),
                 new Vector(0, -0.01f),
                 stop1,
@@ -137,7 +137,7 @@ internal class OffsetFlameRow : FlameJetGroup
         );
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * (.66f - screenShrink), y2),
+                new Vector(rect.Left + rect.Width * .5f * (.66f - screenShrink), y2),
                 new Vector(0.15f, -0.5f),
                 new Vector(0, -0.01f),
                 stop2,
@@ -150,7 +150,7 @@ internal class OffsetFlameRow : FlameJetGroup
         );
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * (1.33f + screenShrink), y2),
+                new Vector(rect.Left + rect.Width * .5f * (1.33f + screenShrink), y2),
                 new Vector(-0.15f, -0.5f),
                 new Vector(0, -0.01f),
                 stop2,
@@ -162,7 +162,7 @@ internal class OffsetFlameRow : FlameJetGroup
         );
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * (1.66f + screenShrink), y1),
+                new Vector(rect.Left + rect.Width * .5f * (1.66f + screenShrink), y1),
                 new Vector(-0.15f, -0.5f),
                 new Vector(0, -0.01f),
                 stop1,
@@ -205,14 +205,14 @@ internal class FlameWave : FlameJetGroup
         {
             var start = new Vector(0, 0, angle, 50);
             Vector start2 = start;
-            start2.eoo += offset;
+            start2.Y += offset;
 
             AddFlame(world,
                 new FlameJet(world,
                     start2,
                     new Vector(0, -1),
                     new Vector(0, -0.005f),
-                    start.eoo,
+                    start.Y,
                     100,
                     lineColor,
                     bloodColor,
@@ -245,17 +245,17 @@ internal class ArcFlameRow : FlameJetGroup
     protected override void Populate(Level world)
     {
         // get viewport rect
-        var rect = GameEngine.Instance.Game.fsv;
+        var rect = GameEngine.Instance.Game.Bounds;
 
         // spawn configurations
         var y1 = rect.Bottom + 60;
-        var stop1 = rect.Top + rect.CenterY * .8f;
+        var stop1 = rect.Top + rect.Height * .8f;
 
         var y2 = rect.Bottom + 50;
-        var stop2 = rect.Top + rect.CenterY * .55f;
+        var stop2 = rect.Top + rect.Height * .55f;
 
         var y3 = rect.Bottom + 40;
-        var stop3 = rect.Top + rect.CenterY * .3f;
+        var stop3 = rect.Top + rect.Height * .3f;
 
         // colors/thicknesses
         var lineColor = 14u;
@@ -266,7 +266,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * .25f, y1),
+                new Vector(rect.Left + rect.Width * .5f * .25f, y1),
                 new Vector(0.15f, -0.5f),
                 new Vector(0f, (-0.005f)),
                 stop1,
@@ -280,7 +280,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * .5f, y2),
+                new Vector(rect.Left + rect.Width * .5f * .5f, y2),
                 new Vector(0.125f, -0.55f),
                 new Vector(0, (-0.0075f)),
                 stop2,
@@ -294,7 +294,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * .75f, y3),
+                new Vector(rect.Left + rect.Width * .5f * .75f, y3),
                 new Vector(0.1f, -0.6f),
                 new Vector(0, (-0.01f)),
                 stop3,
@@ -307,7 +307,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * 1.25f, y3),
+                new Vector(rect.Left + rect.Width * .5f * 1.25f, y3),
                 new Vector(-0.1f, -0.6f),
                 new Vector(0, (-0.01f)),
                 stop3,
@@ -320,7 +320,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * 1.5f, y2),
+                new Vector(rect.Left + rect.Width * .5f * 1.5f, y2),
                 new Vector(-0.125f, -0.55f),
                 new Vector(0, (-0.0075f)),
                 stop2,
@@ -333,7 +333,7 @@ internal class ArcFlameRow : FlameJetGroup
 
         AddFlame(world,
             new FlameJet(world,
-                new Vector(rect.Left + rect.CenterX * .5f * 1.75f, y1),
+                new Vector(rect.Left + rect.Width * .5f * 1.75f, y1),
                 new Vector(-0.15f, -0.5f),
                 new Vector(0, (-0.005f)),
                 stop1,
@@ -395,7 +395,7 @@ internal abstract class FlameJetGroup : GameEntity
     protected void AddFlame(Level world, FlameJet flame)
     {
         this.flames.Add(flame);
-        world.yo(Guid.NewGuid().ToString(), flame);
+        world.AddEntity(Guid.NewGuid().ToString(), flame);
     }
 
     public override bool IntersectsCircle(Vector center, float radius)
@@ -414,7 +414,7 @@ internal abstract class FlameJetGroup : GameEntity
 
     public override GameEntity CopyAt(Vector offset)
     {
-        throw new EngineException(StringTable.ewp(8837));
+        throw new EngineException(StringTable.Get(8837));
     }
 
 
@@ -422,7 +422,7 @@ internal abstract class FlameJetGroup : GameEntity
     {
         get
         {
-            throw new EngineException(StringTable.ewp(8837));
+            throw new EngineException(StringTable.Get(8837));
         }
     }
 
@@ -448,11 +448,11 @@ internal abstract class FlameJetGroup : GameEntity
 
         if (anyOut)
         {
-            labelFade.gnf += 0.01f;
+            labelFade.Value += 0.01f;
         }
         else
         {
-            labelFade.gnf -= 0.01f;
+            labelFade.Value -= 0.01f;
         }
 
         if (allLit)
@@ -467,16 +467,16 @@ internal abstract class FlameJetGroup : GameEntity
         return true;
     }
 
-    public override void DrawMesh(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
+    public override void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
     {
     }
 
     public override void DrawOverlay(IRenderContext renderContext, ISpriteBatch spriteBatch, bool highlighted)
     {
-        var color = new Rgba(.5f, 1, 1, labelFade.gnh * .9f);
+        var color = new Rgba(.5f, 1, 1, labelFade.Current * .9f);
 
-        spriteBatch.DrawWrapped(3, 18f * labelFade.eqj(.4f, 1f),
-            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.gnh * 5, spriteBatch.Bounds.CenterX - 20, 60, SpriteId, (SpriteFlags)5, (Alignment)1, color, 2f);
+        spriteBatch.DrawWrapped(3, 18f * labelFade.Lerp(.4f, 1f),
+            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.Current * 5, spriteBatch.Bounds.Width - 20, 60, SpriteId, (SpriteFlags)5, (Alignment)1, color, 2f);
     }
 
     public override bool IsSolid

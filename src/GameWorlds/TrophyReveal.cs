@@ -81,11 +81,11 @@ internal class MedalSparkle : GameEntity
 
         for (uint i = 0; i < 5; ++i)
         {
-            target.ekm(new Vertex(i * step, outerRadius, vertexColor, vertexThickness));
+            target.AddVertex(new Vertex(i * step, outerRadius, vertexColor, vertexThickness));
         }
         for (uint i = 0; i < 5; ++i)
         {
-            target.ekm(new Vertex((i + (1.0f / 2)) * step, innerRadius, vertexColor, vertexThickness));
+            target.AddVertex(new Vertex((i + (1.0f / 2)) * step, innerRadius, vertexColor, vertexThickness));
         }
         for (uint index = 0; index < 5; ++index)
         {
@@ -94,8 +94,8 @@ internal class MedalSparkle : GameEntity
             {
                 next = 0;
             }
-            target.ekn(new Edge(index, index + 5, edgeColor, edgeThickness));
-            target.ekn(new Edge(next, index + 5, edgeColor, edgeThickness));
+            target.AddEdge(new Edge(index, index + 5, edgeColor, edgeThickness));
+            target.AddEdge(new Edge(next, index + 5, edgeColor, edgeThickness));
         }
     }
     public override bool IntersectsCircle(Vector center, float radius)
@@ -114,60 +114,60 @@ internal class MedalSparkle : GameEntity
 
     public override GameEntity CopyAt(Vector offset)
     {
-        throw new EngineException(StringTable.ewp(8837));
+        throw new EngineException(StringTable.Get(8837));
     }
 
     public override string Description
     {
         get
         {
-            throw new EngineException(StringTable.ewp(8837));
+            throw new EngineException(StringTable.Get(8837));
         }
     }
 
     public override void Simulate(float elapsed)
     {
-        if (GameSession.Instance.State.Progress.gnf == 0)
+        if (GameSession.Instance.State.Progress.Value == 0)
         {
             return;
         }
 
         Pose pose = default(Pose);
-        pose.eli();
-        pose.eln(spin.gna);
-        spin.gna += 4;
+        pose.SetIdentity();
+        pose.Rotate(spin.Angle);
+        spin.Angle += 4;
 
-        IBounds viewport = GameEngine.Instance.Game.fsv;
+        IBounds viewport = GameEngine.Instance.Game.Bounds;
 
-        float y = viewport.Top + 65 - GameSession.Instance.Renderer.fbf * 1.75f;
+        float y = viewport.Top + 65 - GameSession.Instance.Renderer.Tilt * 1.75f;
 
         float x;
 
         if (alternate)
         {
-            x = viewport.Right - 40 + GameSession.Instance.Renderer.fbf;
+            x = viewport.Right - 40 + GameSession.Instance.Renderer.Tilt;
         }
         else
         {
-            x = viewport.Left + 40 - GameSession.Instance.Renderer.fbf;
+            x = viewport.Left + 40 - GameSession.Instance.Renderer.Tilt;
         }
 
-        pose.elj(x, y, -GameSession.Instance.Renderer.fbf * 10);
-        mesh.gmx = pose;
-        mesh.ekq(800, true);
+        pose.Translate(x, y, -GameSession.Instance.Renderer.Tilt * 10);
+        mesh.Transform = pose;
+        mesh.Project(800, true);
 
-        if (GameSession.Instance.Renderer.fbf <= 0f)
+        if (GameSession.Instance.Renderer.Tilt <= 0f)
         {
             for (uint i = 0; i < 2; ++i)
             {
-                uint index = (uint)random.Next((int)mesh.gmv);
-                FloatCommandBase value = mesh.ekj(index);
-                GameSession.Instance.Effects.qv(
-                    GameSession.Instance.Renderer.fbc + x,
-                    GameSession.Instance.Renderer.fbd + y,
-                    GameSession.Instance.Renderer.fbc + value.elx,
-                    GameSession.Instance.Renderer.fbd + value.ely,
-                    (mesh.eki(0) as Vertex).ColorId,
+                uint index = (uint)random.Next((int)mesh.VertexCount);
+                FloatCommandBase value = mesh.GetPoint(index);
+                GameSession.Instance.Effects.SpawnDust(
+                    GameSession.Instance.Renderer.OriginX + x,
+                    GameSession.Instance.Renderer.OriginY + y,
+                    GameSession.Instance.Renderer.OriginX + value.X,
+                    GameSession.Instance.Renderer.OriginY + value.Y,
+                    (mesh.GetVertex(0) as Vertex).ColorId,
                     GameSession.Instance.Renderer.ScaleToPixels(sparkScale),
                     sparkLife);
             }
@@ -179,9 +179,9 @@ internal class MedalSparkle : GameEntity
         return true;
     }
 
-    public override void DrawMesh(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
+    public override void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
     {
-        mesh.ekr(matrix, GameSession.Instance.Renderer.ScaleToPixels(.8f));
+        mesh.Draw(matrix, GameSession.Instance.Renderer.ScaleToPixels(.8f));
     }
 
     public override bool IsSolid
@@ -246,7 +246,7 @@ internal class ResultsPanel : GameEntity
         if (best == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None)
         {
             AppendText(84);
-            text.AppendFormat(StringTable.ewp(8843), level.fbq);
+            text.AppendFormat(StringTable.Get(8843), level.BronzeTime);
             AppendText(85);
             textColor = new Rgba(1, 0, .05f, 1);
         }
@@ -255,13 +255,13 @@ internal class ResultsPanel : GameEntity
             if (earned == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Bronze)
             {
                 AppendText(86);
-                text.AppendFormat(StringTable.ewp(8892), level.fbp);
+                text.AppendFormat(StringTable.Get(8892), level.SilverTime);
                 textColor = new Rgba(.75f, .5f, .15f, 1);
             }
             else if (earned == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Silver)
             {
                 AppendText(87);
-                text.AppendFormat(StringTable.ewp(8892), level.fbo);
+                text.AppendFormat(StringTable.Get(8892), level.GoldTime);
                 textColor = new Rgba(.85f, .85f, 1, 1);
             }
             else
@@ -285,22 +285,22 @@ internal class ResultsPanel : GameEntity
         else if (best == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Silver)
         {
             AppendText(91);
-            text.AppendFormat(StringTable.ewp(8892), level.fbo);
+            text.AppendFormat(StringTable.Get(8892), level.GoldTime);
         }
         else if (best == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Bronze)
         {
             AppendText(92);
-            text.AppendFormat(StringTable.ewp(8892), level.fbp);
+            text.AppendFormat(StringTable.Get(8892), level.SilverTime);
         }
 
         if (earned != RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None)
         {
-            base.World.yo(Guid.NewGuid().ToString(), new MedalSparkle(base.World, earned, false));
+            base.World.AddEntity(Guid.NewGuid().ToString(), new MedalSparkle(base.World, earned, false));
         }
 
         if (best != RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None)
         {
-            base.World.yo(Guid.NewGuid().ToString(), new MedalSparkle(base.World, best, true));
+            base.World.AddEntity(Guid.NewGuid().ToString(), new MedalSparkle(base.World, best, true));
         }
 
         earnedMedal = earned;
@@ -325,7 +325,7 @@ internal class ResultsPanel : GameEntity
 
     private void AppendText(uint item)
     {
-        text.Append(GameEngine.Instance.TouchInput.__n08a71eea3db5431062a04b09(item));
+        text.Append(GameEngine.Instance.TouchInput.BuildLabel(item));
     }
 
     private RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal MedalFor(Level level, float score)
@@ -334,15 +334,15 @@ internal class ResultsPanel : GameEntity
         {
             return RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None;
         }
-        if (score <= level.fbo)
+        if (score <= level.GoldTime)
         {
             return RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Gold;
         }
-        if (score <= level.fbp)
+        if (score <= level.SilverTime)
         {
             return RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Silver;
         }
-        if (score <= level.fbq)
+        if (score <= level.BronzeTime)
         {
             return RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Bronze;
         }
@@ -364,7 +364,7 @@ internal class ResultsPanel : GameEntity
         return true;
     }
 
-    public override void DrawMesh(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
+    public override void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
     {
     }
 
@@ -374,12 +374,12 @@ internal class ResultsPanel : GameEntity
 
     public override void DrawOverlay(IRenderContext renderContext, ISpriteBatch spriteBatch, bool highlighted)
     {
-        var c = new Rgba(textColor.RedFraction, textColor.GreenFraction, textColor.BlueFraction, GameSession.Instance.Renderer.ScaleToPixels(.75f) * glimmer.eqv(.75f, 1f));
+        var c = new Rgba(textColor.RedFraction, textColor.GreenFraction, textColor.BlueFraction, GameSession.Instance.Renderer.ScaleToPixels(.75f) * glimmer.Oscillate(.75f, 1f));
 
-        spriteBatch.DrawWrappedText(3, GameSession.Instance.Renderer.ScaleToPixels(12f) * glimmer.eqv(.99f, 1f),
+        spriteBatch.DrawWrappedText(3, GameSession.Instance.Renderer.ScaleToPixels(12f) * glimmer.Oscillate(.99f, 1f),
             spriteBatch.Bounds.Left + 10,
-            spriteBatch.Bounds.Top + 30 + GameSession.Instance.Renderer.fbf * .25f,
-            spriteBatch.Bounds.CenterX - 20,
+            spriteBatch.Bounds.Top + 30 + GameSession.Instance.Renderer.Tilt * .25f,
+            spriteBatch.Bounds.Width - 20,
             40,
             text,
             (SpriteFlags)5,
@@ -390,31 +390,31 @@ internal class ResultsPanel : GameEntity
 
         spriteBatch.DrawAligned(7, 6,
             spriteBatch.Bounds.Left,
-            spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.fbf * .125f,
+            spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.Tilt * .125f,
             spriteBatch.Bounds.Right,
-            spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.fbf * .125f,
-            GameSession.Instance.Renderer.ScaleToPixels(30f) * glimmer.eqv(.8f, 1), (Alignment)1,
-            new Rgba(GameSession.Instance.Renderer.ScaleToPixels(.4f) * glimmer.eqv(.8f, 1f)));
+            spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.Tilt * .125f,
+            GameSession.Instance.Renderer.ScaleToPixels(30f) * glimmer.Oscillate(.8f, 1), (Alignment)1,
+            new Rgba(GameSession.Instance.Renderer.ScaleToPixels(.4f) * glimmer.Oscillate(.8f, 1f)));
     }
 
     public override GameEntity CopyAt(Vector offset)
     {
-        throw new EngineException(StringTable.ewp(8837));
+        throw new EngineException(StringTable.Get(8837));
     }
 
     public override string Description
     {
         get
         {
-            throw new EngineException(StringTable.ewp(8837));
+            throw new EngineException(StringTable.Get(8837));
         }
     }
 
     public override void Simulate(float elapsed)
     {
-        if (GameSession.Instance.Renderer.fbf == 0f)
+        if (GameSession.Instance.Renderer.Tilt == 0f)
         {
-            glimmer.gnj += 0.01f;
+            glimmer.Phase += 0.01f;
         }
     }
 

@@ -8,12 +8,12 @@ internal interface IRenderContext
 {
     TouchState ToScreen(TouchState touch, bool clamp = false);
     float ScaleToPixels(float value);
-    void ToPixels(ref float x, ref float y);
-    void ToPixels(float scale, ref float x, ref float y);
+    void Project(ref float x, ref float y);
+    void Project(float scale, ref float x, ref float y);
 
     bool IsReady { get; }
-    float Scale { get; }
-    float Opacity { get; }
+    float OriginX { get; }
+    float OriginY { get; }
 
     void DrawRect(IMeshWriter mesh, float x, float y, float width, float height, float alpha);
     void DrawSprite(IMeshWriter mesh, uint spriteId, float x, float y, float width, float height, float depth);
@@ -25,20 +25,20 @@ internal interface IRenderContext
     void DrawRect(IMeshWriter mesh, float x, float y, float width, float height, float depth = 0f, float alpha = 1f);
     void DrawMedal(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal medal, bool showRibbon = true);
     void DrawBanner(IMeshWriter mesh, float x, float y, float width, float height, float angle, float alpha, Rgba topColour, Rgba bottomColour);
-    void DrawActor(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, Rgb colour, bool flip);
+    void DrawCornerBox(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, Rgb colour, bool flip);
     void DrawActorFlipped(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, Rgb colour, bool flipX, bool flipY);
     void DrawActorPair(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, Rgb firstColour, Rgb secondColour, float blend, bool flip);
     void DrawActorGrid(IMeshWriter mesh, float x, float y, float width, float height, float angle, float originX, float originY, Rgb firstColour, Rgb secondColour, int columns, int rows, bool flipX, bool flipY);
 
-    Vector Viewport { get; set; }
+    Vector AnchorSegment { get; set; }
 
     void DrawBox(ISpriteBatch batch, float x, float y, float width, float height, bool filled);
     void DrawBox(ISpriteBatch batch, float x, float y, float width, float height, bool filled, float thickness, Rgba colour);
     void DrawBoxOutline(ISpriteBatch batch, float x, float y, float width, float height, bool filled, float thickness, Rgba colour);
     void DrawLabel(ISpriteBatch batch, float x, float y, bool centred, float scale, Rgba colour);
-    void DrawOverlay(IMeshWriter mesh, float x, float y, float scale, ResultsOverlay.DisplayFlags flags, bool animate);
+    void DrawPointer(IMeshWriter mesh, float x, float y, float scale, ResultsOverlay.DisplayFlags flags, bool animate);
     void DrawMarker(ISpriteBatch batch, float scale, ResultsOverlay.DisplayFlags flags);
-    void DrawText(ISpriteBatch batch, StringBuilder text, float scale);
+    void DrawTitle(ISpriteBatch batch, StringBuilder text, float scale);
 }
 
 internal interface ISceneObserver
@@ -49,10 +49,10 @@ internal interface ISceneObserver
 
 internal enum LevelStatus
 {
-    Pending = 0,
-    Active = 1,
-    Cleared = 2,
-    Failed = 3,
+    Single = 0,
+    Toggle = 1,
+    On = 2,
+    Off = 3,
 }
 
 internal interface ISettingsReader
@@ -77,11 +77,11 @@ internal interface IGameSession
     bool TrySelectAt(Vector position, float radius, LevelStatus status);
     void SelectAll();
 
-    uint FrameCount { get; }
+    uint SelectedCount { get; }
 
     bool TryGetSelected(ref object selected);
     void ResetAll();
-    bool HitTest(Vector position, float radius);
+    bool IsSelectedAt(Vector position, float radius);
     void CollectActions(Vector position, ActionList addActions, ActionList removeActions);
     void BindRemoveHandlers(ActionList actions);
     bool ReplaceEntity(GameEntity oldEntity, GameEntity newEntity, ActionList actions);
@@ -91,8 +91,8 @@ internal interface IGameSession
     void Tick(float elapsed);
     void HandleInteraction(RatController rat, IMotionTracker motion);
     void WriteEntries(ISettingsWriter settings, XmlWriter writer);
-    void Remove(GameEntity entity);
-    void Remove(Segment segment);
+    void Link(GameEntity entity);
+    void Link(Segment segment);
     uint ComputeKeyChecksum();
 }
 
@@ -365,6 +365,15 @@ public enum Alignment
     Center = 1,
     Right = 2,
     Justify = 3,
+    Lines = 0,
+    Quads = 1,
+    Triangles = 2,
+    Glyphs = 3,
+    None = 0,
+    TopLeft = 0,
+    enq = 0,
+    BlendSrc1Src = 1,
+    BlendSrc0 = 2,
 }
 
 public enum ButtonCode
@@ -499,11 +508,74 @@ public enum ButtonCode
     Button127 = 127,
     Button128 = 128,
     Button129 = 129,
+    // Android keycodes, so a device key maps straight onto a button.
+    Back = 4,
+    GamepadBack = 4,
+    Key1 = 8,
+    Key2 = 9,
+    Key3 = 10,
+    DPadUp = 19,
+    DPadDown = 20,
+    DPadLeft = 21,
+    DPadRight = 22,
+    Action = 23,
+    Up = 19,
+    Down = 20,
+    Left = 21,
+    Right = 22,
+    UpArrow = 19,
+    DownArrow = 20,
+    V = 50,
+    Space = 62,
+    Enter = 66,
+    Delete = 67,
+    Backspace = 67,
+    Stop = 86,
+    PageUp = 92,
+    PageDown = 93,
+    ButtonA = 96,
+    ButtonB = 97,
+    Cancel = 97,
+    ButtonX = 99,
+    ButtonY = 100,
+    ShoulderLeft = 102,
+    ShoulderRight = 103,
+    Start = 108,
+    ButtonStart = 108,
+    Escape = 111,
+    ControlLeft = 113,
+    ControlRight = 114,
+    Keypad1 = 145,
+    Keypad2 = 146,
+    Keypad3 = 147,
+    // Buttons with no Android keycode.
+    LeftStickUp = 200,
+    LeftStickDown = 201,
+    LeftStickLeft = 202,
+    LeftStickRight = 203,
+    StickUp = 200,
+    StickDown = 201,
+    StickLeft = 202,
+    StickRight = 203,
+    ThumbstickLeft = 202,
+    ThumbstickRight = 203,
+    RightStickUp = 204,
+    RightStickDown = 205,
+    RightStickLeft = 206,
+    RightStickRight = 207,
+    Primary = 208,
+    Pointer = 208,
+    MouseLeft = 208,
+    // Keyboard arrows (a device sends them as the DPad keycodes).
+    ArrowUp = 209,
+    ArrowDown = 210,
+    ArrowLeft = 211,
+    ArrowRight = 212,
 }
 
 internal interface ITextPrinter
 {
-    void ClearButtonHint(ButtonCode button);
+    void OnButtonDown(ButtonCode button);
     void SetButtonHint(ButtonCode button);
     void WriteChar(char character);
     void PrintAt(uint textId, TouchState position);
@@ -527,16 +599,16 @@ internal interface IPlayerStats
 
     bool HasItem(uint itemId = 0u);
 
-    float Lives { get; }
-    float Coins { get; }
+    float PointerX { get; }
+    float PointerY { get; }
 
     TouchState GetItemIcon(uint itemId = 0u);
-    void ResetProgress();
-    uint GetLevelCount();
+    void ResetPrimaryTouches();
+    uint GetSecondaryCount();
     bool IsUnlocked(uint level);
     float GetBestTime(uint level);
-    float GetParTime(uint level);
-    TouchState GetLevelIcon(uint level);
+    float GetSecondaryY(uint level);
+    TouchState GetSecondaryTouch(uint level);
     void Save();
     bool IsCollected(uint itemId);
     IMedalData GetMedal(uint level);
@@ -550,24 +622,24 @@ internal interface ILogSink
 
 internal interface IGameContext
 {
-    long ElapsedTicks { get; }
-    IDialogue Dialogue { get; }
-    IAudioBank Audio { get; }
-    ILogSink Log { get; }
+    long ElapsedTicks2 { get; }
+    IDialogue InputState { get; }
+    IAudioBank Settings { get; }
+    ILogSink Sound { get; }
 
     void Initialize();
 
-    IGridBuffer Grid { get; }
-    IEventQueue Events { get; }
-    IPathService Paths { get; }
-    IPathService Storage { get; }
-    IResourceTable Resources { get; }
-    IConfigStore Config { get; }
-    IEntityPool Pool { get; }
-    IStatsQuery StatsQuery { get; }
-    IPlayerStats PlayerStats { get; }
-    IMotionTracker Motion { get; }
-    IProfileStore Profiles { get; }
+    IGridBuffer TouchInput { get; }
+    IEventQueue KeyInput { get; }
+    IPathService DefaultFont { get; }
+    IPathService SecondaryFont { get; }
+    IResourceTable ScreenStack { get; }
+    IConfigStore DefaultTheme { get; }
+    IEntityPool Game { get; }
+    IStatsQuery GameInterface { get; }
+    IPlayerStats GameSurface { get; }
+    IMotionTracker HostView { get; }
+    IProfileStore Network { get; }
 
     void Tick();
     bool HandleInput(GameScreen screen);
@@ -577,26 +649,26 @@ internal interface IGameContext
 
 internal interface IMotionTracker
 {
-    float GetSpeed();
+    float DefaultEffectsVolume();
 
-    float Gravity { get; set; }
+    float EffectsVolume { get; set; }
 
-    void SetMotion(uint id, uint target, float value, float weight = 1f);
+    void PlayEffect(uint id, uint target, float value, float weight = 1f);
     void SetMotionCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
     void SetEase(uint id, uint target, float value, float weight = 1f);
     void SetEaseCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
-    float GetDuration();
+    float DefaultMusicVolume();
 
-    float Friction { get; set; }
+    float MusicVolume { get; set; }
 
     void SetTarget(uint id, float x, float y, bool immediate);
     bool IsMoving(uint id);
 
-    float MaxSpeed { get; }
-    float MinSpeed { get; }
-    float Acceleration { set; }
-    float Drag { get; }
-    float Mass { get; }
+    float MusicDuration { get; }
+    float MusicPosition { get; }
+    float MusicPlaybackRate { set; }
+    float PrimaryMusicLevel { get; }
+    float SecondaryMusicLevel { get; }
 }
 
 public interface ISpriteBatch
@@ -609,9 +681,9 @@ public interface ISpriteBatch
     void SetClip(float x, float y, float width, float height);
     void Flush();
     void Begin();
-    void DrawCentered(uint fontId, uint textId, float x, float y, float scale, Alignment alignment);
+    void DrawSprite(uint fontId, uint textId, float x, float y, float scale, Alignment alignment);
     void DrawAligned(uint fontId, uint textId, float x, float y, float width, float height, float scale, Alignment alignment);
-    void DrawCentered(uint fontId, uint textId, float x, float y, float scale, Alignment alignment, Rgba colour);
+    void DrawSprite(uint fontId, uint textId, float x, float y, float scale, Alignment alignment, Rgba colour);
     void DrawAligned(uint fontId, uint textId, float x, float y, float width, float height, float scale, Alignment alignment, Rgba colour);
     void DrawLabel(uint fontId, uint textId, float x, float y, Alignment alignment);
     void DrawLabel(uint fontId, uint textId, float x, float y, float width, float height, Alignment alignment);
@@ -659,16 +731,16 @@ internal delegate void SpawnCallback(ISpriteBatch batch, float x, float y, uint 
 
 internal interface IEntityPool
 {
-    IBounds Area { get; }
+    IBounds Bounds { get; }
 
     void Spawn(uint fontId, uint textId, float scale, Alignment alignment, Rgba colour);
     void RegisterSpawn(SpawnCallback callback);
-    void Open();
-    void Close();
-    void SetVisible(bool visible);
+    void ResetScale();
+    void Clear();
+    void SetKeyboardVisible(bool visible);
 
-    IInventory Inventory { get; }
-    int Capacity { get; set; }
+    IInventory Display { get; }
+    int ScalePercent { get; set; }
 
     void Recycle();
 }
@@ -692,7 +764,7 @@ internal interface IEventQueue
 
 internal interface IRoomVisitor
 {
-    void MarkVisited(uint roomId);
+    void Unload(uint roomId);
     void VisitTile(uint x, uint y, PixelCanvas canvas, bool flipX = false, bool flipY = false);
     void VisitRow(uint row, PixelCanvas canvas, uint start, uint count, bool flipX = false, bool flipY = false);
     void VisitCell(uint x, uint y, PixelCanvas canvas, uint width, uint height);
@@ -705,15 +777,14 @@ internal interface IResourceTable
     uint Count { get; }
 
     string GetNameById(uint id);
-    bool HasResource(string name);
-    bool IsLoaded(string name);
-    bool TryGetPath(string name, string path);
+    bool CanCreate(string name);
+    void Create(string name);
+    bool Rename(string name, string newName);
     bool Exists(string name);
     void Unload(string name);
-    void UnloadAll();
 
     bool IsOpen { get; }
-    string RootPath { get; }
+    string CurrentLevelName { get; }
 
     void Reload();
 }
@@ -732,6 +803,30 @@ public enum SpriteFlags
     Outlined = 4,
     Shadowed = 8,
     Glow = 16,
+    // Text layout flags.
+    None = 0,
+    Default = 0,
+    TopLeft = 0,
+    xgg = 0,
+    CenterHorizontal = 1,
+    Right = 2,
+    RightAligned = 2,
+    CenterVertical = 4,
+    MiddleLeft = 4,
+    gcc = 4,
+    Center = 5,
+    Centered = 5,
+    MiddleCenter = 5,
+    MiddleAligned = 5,
+    gcd = 5,
+    MiddleRight = 6,
+    Bottom = 8,
+    BottomLeft = 8,
+    BottomRight = 10,
+    NoKerning = 32,
+    Outline = 64,
+    Shadow = 128,
+    Fit = 256,
 }
 
 internal interface IStatsQuery
@@ -739,7 +834,7 @@ internal interface IStatsQuery
     float GetTotal(uint statId, uint level);
     float GetAverage(uint statId, uint level);
     float GetMaximum(uint statId, uint level);
-    float GetMinimum(uint statId, uint level);
+    float GetSpriteHeight(uint statId, uint level);
     float GetVariance(uint statId, uint level);
     Rgb GetSnapshot(uint statId, uint level);
     float MeasureText(uint fontId, float scale, uint textId, float? maxWidth = null);
@@ -751,12 +846,10 @@ internal interface IStatsQuery
 internal interface IConfigStore
 {
     List<string> GetKeys();
-    int GetIndex(string key);
-    int GetIndex(string key, int defaultValue);
-    string GetName(string key);
-    string GetName(string key, string defaultValue);
-    void SetValue(string key, int value, bool save = true);
-    void SetValue(string key, string value, bool save = true);
+    int ReadInt(string key, int defaultValue = 0);
+    string ReadString(string key, string defaultValue = "");
+    void Write(string key, int value, bool save = true);
+    void Write(string key, string value, bool save = true);
 }
 
 internal interface IGridBuffer
@@ -770,20 +863,25 @@ internal interface IGridBuffer
 
 internal interface IAudioBank
 {
-    bool MusicEnabled { get; }
+    bool ShowCursor { get; }
     bool SfxEnabled { get; }
-    bool Muted { get; }
-    string[] TrackNames { get; }
-    string CurrentTrack { get; }
-    string NextTrack { get; }
-    string PreviousTrack { get; }
+    bool AutoRun { get; }
+    string[] TestDeviceIds { get; }
+    string SuggestedName { get; }
+    string AssemblyDetails { get; }
+    int VersionMajor { get; }
+    int VersionMinor { get; }
 
-    string[] GetTracks(uint start, uint count);
-    string GetDefaultTrack();
+    string[] GetTextLines(uint first, uint count);
 
-    string LastTrack { get; }
+    bool AlternateLayout { get; }
+    bool ShowExtraOptions { get; }
+    bool HasExitButton { get; }
+    bool UseTopToolbar { get; }
+    bool IsLargeScreen { get; }
+    bool TouchControls { get; }
 
-    void StopAll();
+    void ShowHelp();
 }
 
 internal interface IFileSystem
@@ -807,31 +905,29 @@ internal interface IPathService
     bool IsSamePath(string first, string second);
     StreamWriter OpenWriteAt(string directory, string fileName);
     StreamReader OpenReadAt(string directory, string fileName);
-    bool Combine(string first, string second, string result);
-    bool MakeRelative(string path, string basePath);
 }
 
 internal interface IInventory
 {
-    AspectRatio Primary { get; }
-    AspectRatio Secondary { get; }
+    AspectRatio NativeMode { get; }
+    AspectRatio CurrentMode { get; }
 
-    List<AspectRatio> GetByRank(ResultRank rank);
-    void Add(AspectRatio item);
-    void Clear();
-    void Sort();
+    List<AspectRatio> GetModes(ResultRank rank);
+    void SetMode(AspectRatio item);
+    void RevertMode();
+    void ConfirmMode();
 
-    ResultGrade Grade { get; set; }
+    ResultGrade Quality { get; set; }
 }
 
 internal enum ResultRank
 {
     [Id(2000000008u)]
-    Bronze = 0,
+    Wide = 0,
     [Id(2000000009u)]
-    Silver = 1,
+    Other = 1,
     [Id(2000000010u)]
-    Gold = 2,
+    All = 2,
 }
 
 internal enum ResultGrade
@@ -844,25 +940,30 @@ internal enum ResultGrade
 
 internal interface IProfileStore
 {
-    bool HasProfile(string name);
+    bool TryConnect(string name);
     bool ValidateProfile(string name, string data);
     string LoadProfile(string name);
     void SaveProfile(string name);
-    void ClearProfiles();
-    void ExportProfiles();
-    void ImportProfiles();
+    void ShowLeaderboards();
+    void ShowAchievements();
+    void ShowMoreGames();
 }
 
 internal interface IDialogue
 {
-    void Advance();
+    void Connect();
 
-    bool IsOpen { get; }
+    bool IsConnected { get; }
 
-    bool HasLine(string key);
+    bool TryCreateProfile(string name);
 
-    string CurrentLine { get; }
-    uint LineCount { get; }
+    string AllowedNameChars { get; }
+    uint MaxNameLength { get; }
+
+    bool DebugMode { get; }
+    bool IsEnabled { get; }
+
+    void ShowMore();
 }
 
 internal interface IMedalData

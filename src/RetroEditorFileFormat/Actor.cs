@@ -16,7 +16,7 @@ internal abstract class GameEntity
 
     public abstract bool IntersectsRect(IBounds viewPort, float marginX, float marginY);
 
-    public abstract void DrawMesh(IRenderContext renderContext, IMeshWriter matrix, bool highlighted);
+    public abstract void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted);
 
     public abstract bool IsSolid
     {

@@ -30,15 +30,15 @@ internal abstract class SizedEntity : PositionedPart
     //Loading Constructor
     public SizedEntity(Level world, ISettingsReader info) : base(world, info)
     {
-        width = info.ReadFloat(StringTable.ewp(8865), 0);
-        height = info.ReadFloat(StringTable.ewp(8879), 0);
+        width = info.ReadFloat(StringTable.Get(8865), 0);
+        height = info.ReadFloat(StringTable.Get(8879), 0);
     }
 
     public override void SaveState(ISettingsWriter context)
     {
         base.SaveState(context);
-        context.WriteFloat(StringTable.ewp(8865), width);
-        context.WriteFloat(StringTable.ewp(8879), height);
+        context.WriteFloat(StringTable.Get(8865), width);
+        context.WriteFloat(StringTable.Get(8879), height);
     }
 
     [Editor(163)]
@@ -52,13 +52,13 @@ internal abstract class SizedEntity : PositionedPart
         {
             if (value <= 0)
             {
-                throw new EntityDefinitionException(StringTable.ewp(8916));
+                throw new EntityDefinitionException(StringTable.Get(8916));
             }
             if ((width != value))
             {
                 SizedEntity delta = (SizedEntity)Snapshot();
                 width = value;
-                World.__na6e6d93557fd8f8dac766a7b(this, delta);
+                World.OnPropertyChanged(this, delta);
             }
         }
     }
@@ -74,13 +74,13 @@ internal abstract class SizedEntity : PositionedPart
         {
             if (value <= 0)
             {
-                throw new EntityDefinitionException(StringTable.ewp(8896));
+                throw new EntityDefinitionException(StringTable.Get(8896));
             }
             if ((height != value))
             {
                 SizedEntity delta = (SizedEntity)Snapshot();
                 height = value;
-                World.__na6e6d93557fd8f8dac766a7b(this, delta);
+                World.OnPropertyChanged(this, delta);
             }
         }
     }
@@ -92,17 +92,17 @@ internal abstract class SizedEntity : PositionedPart
 
     public override bool IntersectsCircle(Vector center, float radius)
     {
-        return Collision.emt(center, radius, new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height));
+        return Collision.CircleRect(center, radius, new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height));
     }
 
     public override bool IntersectsSegment(Vector start, Vector end)
     {
-        return Collision.eml(new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height), start, end);
+        return Collision.RectSegment(new Vector(this.PositionX, this.PositionY), new Vector(this.Width, this.Height), start, end);
     }
 
     public bool ContainsPoint(Vector p, float margin)
     {
-        return p.eon >= this.PositionX - margin && p.eon <= this.PositionX + this.Width + margin && p.eoo >= this.PositionY - margin && p.eoo <= this.PositionY + this.Height + margin;
+        return p.X >= this.PositionX - margin && p.X <= this.PositionX + this.Width + margin && p.Y >= this.PositionY - margin && p.Y <= this.PositionY + this.Height + margin;
     }
 
     public override void DrawOutline(IRenderContext renderContext, ISpriteBatch spriteBatch)
@@ -123,8 +123,8 @@ internal abstract class SizedEntity : PositionedPart
         float minWorldY = this.PositionY;
         float maxWorldX = this.PositionX + this.Width;
         float maxWorldY = this.PositionY + this.Height;
-        renderContext.__nc52c5cb159fd21bc7eede5ba(ref minWorldX, ref minWorldY);
-        renderContext.__nc52c5cb159fd21bc7eede5ba(ref maxWorldX, ref maxWorldY);
+        renderContext.Project(ref minWorldX, ref minWorldY);
+        renderContext.Project(ref maxWorldX, ref maxWorldY);
         float screenWidth = maxWorldX - minWorldX;
         float screenHeight = maxWorldY - minWorldY;
         float h2;

@@ -75,11 +75,11 @@ internal class StatusBarPanel : ObjectEditor
 
     private static float PanelLeft
     {
-        get { return GameEngine.Instance.Game.Area.Left + 48.0f; }
+        get { return GameEngine.Instance.Game.Bounds.Left + 48.0f; }
     }
 
     public StatusBarPanel()
-        : base(PanelLeft, GameEngine.Instance.Game.Area.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, ((PanelLayout2)SkinLayout.Instance).Resources, 107u, 2u, 3u)
+        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, ((PanelLayout2)SkinLayout.Instance).Resources, 107u, 2u, 3u)
     { }
 
     protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -109,7 +109,7 @@ internal class StatusBarPanel : ObjectEditor
 
     public override void Reposition()
     {
-        SetOrigin(PanelLeft, GameEngine.Instance.Game.Area.Top);
+        SetOrigin(PanelLeft, GameEngine.Instance.Game.Bounds.Top);
     }
 
     public class HighlightPanel : TextLabel2
@@ -121,7 +121,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void Draw(UiScreen parentPanelForm, SpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         { }
 
-        public override void DrawContent(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
+        public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 192);
             batch.DrawWrapped(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
@@ -137,7 +137,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         { }
 
-        public override void DrawContent(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
+        public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 128);
             batch.DrawWrapped(2u, 4.5f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
@@ -153,7 +153,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         { }
 
-        public override void DrawContent(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
+        public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba color = new Rgba(0, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
@@ -182,7 +182,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void Draw(UiScreen parentPanelForm, SpriteBatch spriteBatcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         { }
 
-        public override void DrawContent(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
+        public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba color = new Rgba(0, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
@@ -701,7 +701,7 @@ internal class GameEngine : IGameContext
 
     public OpenTK.Platform.Android.AndroidGameView GameView
     {
-        get { return AppHost.Renderer.GameView; }
+        get { return AppHost.Instance.GameView; }
     }
 
     public void Stop()
@@ -780,7 +780,7 @@ internal class GameEngine : IGameContext
 
     public string BuildName
     {
-        get { return screenResources.Name; }
+        get { return screenResources.CurrentLevelName; }
     }
 
     public long ElapsedTicks2
@@ -973,7 +973,7 @@ public abstract class GameScreen : ITextPrinter
 
     public virtual bool IsActive
     {
-        get { return (GameEngine.Instance.ScreenManager.IsCurrent(this)); }
+        get { return (GameEngine.Instance.ScreenManager.IsActive(this)); }
     }
 
     public GameScreen CurrentScreen
@@ -988,7 +988,7 @@ public abstract class GameScreen : ITextPrinter
 
     public virtual float TransitionPercent
     {
-        get { return (GameEngine.Instance.ScreenManager.GetOverflow(this)); }
+        get { return (GameEngine.Instance.ScreenManager.GetTransitionPercent(this)); }
     }
 
     public float TransitionFraction

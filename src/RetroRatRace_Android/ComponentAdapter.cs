@@ -15,15 +15,15 @@ internal abstract class ComponentAdapter : UiScreen
     {
     }
 
-    public override void Render(ISpriteBatch batch)
+    public override void DrawContent(ISpriteBatch batch)
     {
     }
 
-    public override void Reset()
+    public override void OnFrameEnd()
     {
     }
 
-    public override float Value
+    public override float TransitionPercent
     {
         get
         {
@@ -31,7 +31,7 @@ internal abstract class ComponentAdapter : UiScreen
         }
     }
 
-    public override bool IsEnabled
+    public override bool IsActive
     {
         get
         {

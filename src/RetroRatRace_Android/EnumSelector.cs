@@ -64,7 +64,7 @@ internal class EnumSelector : ScalableWidget
             this.display.Append(this.CurrentLabel);
         }
 
-        batch.DrawWrappedText(this.TextId, this.ScaledWidth(hover), x, y, this.Width, this.Height, this.display, this.Alignment, this.Font, drawColor.ScaleAlphaPercent(container.Value), false, new float?(this.Spacing));
+        batch.DrawWrappedText(this.TextId, this.ScaledWidth(hover), x, y, this.Width, this.Height, this.display, this.Alignment, this.Font, drawColor.ScaleAlphaPercent(container.TransitionPercent), false, new float?(this.Spacing));
     }
 
     protected System.Text.StringBuilder CurrentLabel

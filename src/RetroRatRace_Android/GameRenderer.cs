@@ -11,12 +11,12 @@ return false;
 }
 return primarySlots[(int)slot].IsActive;
 }
-public float CursorX {
+public float PointerX {
 get {
 return ToScreenX(NormalizedX);
 }
 }
-public float CursorY {
+public float PointerY {
 get {
 return ToScreenY(NormalizedY);
 }
@@ -25,7 +25,7 @@ public TouchState GetItemIcon(uint slot) {
 if (!IsPrimarySlot(slot)) {
 return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
 }
-return new TouchState(HasItem(slot), CursorX, CursorY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY));
+return new TouchState(HasItem(slot), PointerX, PointerY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY));
 }
 public void ResetPrimaryTouches() {
 for (int a = 0; a < PrimarySlotCount; a++) {
@@ -80,8 +80,8 @@ public void Begin() {
 if (!GameEngine.Instance.Settings.ShowCursor) {
 return;
 }
-float x = CursorX;
-float y = CursorY;
+float x = PointerX;
+float y = PointerY;
 spawnCallback.Invoke(this, x, y, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
 }
 protected void StartPrimaryTouch(uint slot, float x, float y) {
@@ -188,7 +188,7 @@ public bool IsVisited(uint font) {
 EnsureAttached();
 return layout.IsVisited(font);
 }
-public IBounds Range {
+public IBounds Bounds {
 get {
 return Animator;
 }
@@ -208,10 +208,10 @@ this.cursorColour = colour;
 }
 private static void DrawDefaultCursor(ISpriteBatch batch, float x, float y, uint sheet, uint sprite, float scale, Alignment alignment, Rgba colour) {
 if (GameEngine.Instance.GameLoop.GetTotal(sheet, sprite) == 0f) {
-float tSize = GameEngine.Instance.GameLoop.Range.CenterX * 1f / 50f;
+float tSize = GameEngine.Instance.GameLoop.Bounds.Width * 1f / 50f;
 float armLength = tSize * 1.5f;
 float armThickness = tSize * 1.1f;
-float length = GameEngine.Instance.GameLoop.Range.CenterX / 150f;
+float length = GameEngine.Instance.GameLoop.Bounds.Width / 150f;
 Random ran = new Random();
 Rgba r = new Rgba((float)ran.NextDouble(), (float)ran.NextDouble(), (float)ran.NextDouble(), 1f);
 batch.DrawRing(x, y, x, y + armLength, length, Alignment.Lines, r);
@@ -230,8 +230,8 @@ return layout.GetAverage(font, glyph);
 public float GetMaximum(uint font, uint glyph) {
 return layout.GetMaximum(font, glyph);
 }
-public float GetMinimum(uint font, uint glyph) {
-return layout.GetMinimum(font, glyph);
+public float GetSpriteHeight(uint font, uint glyph) {
+return layout.GetSpriteHeight(font, glyph);
 }
 public float GetVariance(uint font, uint glyph) {
 return layout.GetVariance(font, glyph);
@@ -263,7 +263,7 @@ float lHeight = layout.GetFontMetrics(font).LineSpacing * size;
 return MeasureHeight(text, lHeight);
 }
 public void Submit(Rgba colour) {
-DrawGrid(Range.Left, Range.Top, Range.CenterX, Range.CenterY, Alignment.Lines, colour);
+DrawGrid(Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, Alignment.Lines, colour);
 }
 public void DrawSprite(uint font, uint id, float x, float y, float scale, Alignment alignment) {
 DispatchLayer(alignment);
@@ -412,8 +412,8 @@ x += advance;
 }
 }
 if (pass == TextPass.Draw & showCaret) {
-float capHeight = (GetMinimum(font, 65u) - 1f) * scale;
-float barHeight = (GetMinimum(font, 124u) - 1f) * scale;
+float capHeight = (GetSpriteHeight(font, 65u) - 1f) * scale;
+float barHeight = (GetSpriteHeight(font, 124u) - 1f) * scale;
 float barExtra = barHeight - capHeight;
 float caretShift = (GetAverage(font, 124u) - 3f) * scale - barHeight - barExtra;
 y -= caretShift * 0.5f;
@@ -472,7 +472,7 @@ DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - mar
 DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
 StringBuilder sb2 = new StringBuilder();
 sb2.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Range.CenterX, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
 for (uint num = 0u; num < 2u; num++) {
@@ -487,27 +487,27 @@ DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - mar
 DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
 StringBuilder sb4 = new StringBuilder();
 sb4.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Range.CenterX, size, sb4, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb4, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
 }
 public float GetScore() {
-GameEngine.Instance.DefaultTheme.SetValue(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval, true);
+GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval, true);
 return GameEngine.Instance.MinUpdateInterval;
 }
-public float UserScale {
+public float Health {
 get {
-if (!GameEngine.Instance.ScreenStack.IsLoaded) {
+if (!GameEngine.Instance.ScreenStack.IsOpen) {
 return GameEngine.Instance.MinUpdateInterval;
 }
-return GameEngine.Instance.DefaultTheme.GetValue(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval);
+return GameEngine.Instance.DefaultTheme.ReadInt(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval);
 }
 set {
-GameEngine.Instance.DefaultTheme.SetValue(StringTable.Get(46908), (int)value, true);
+GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), (int)value, true);
 }
 }
 public float ApplyDeadZone(float value) {
-float a = this.UserScale * 0.01f;
+float a = this.Health * 0.01f;
 if (value <= a) {
 return 0f;
 }
@@ -532,10 +532,10 @@ private bool IsSecondarySlot(uint slot) {
 return slot < SecondarySlotCount;
 }
 private float ToScreenX(float value) {
-return Range.Left + value * Range.CenterX;
+return Bounds.Left + value * Bounds.Width;
 }
 private float ToScreenY(float value) {
-return Range.Top + value * Range.CenterY;
+return Bounds.Top + value * Bounds.Height;
 }
 protected abstract float NormalizedX { get; }
 protected abstract float NormalizedY { get; }
@@ -606,8 +606,11 @@ internal abstract void Resume();
 internal abstract GameRenderer.NamePair[] NamePairs { get; }
 public abstract void UpdateInput();
 public abstract void UpdateInput(bool force);
-public abstract IInventory ViewArea { get; }
-public abstract int ActiveLayer { get; set; }
+public abstract IInventory Display { get; }
+public abstract int ScalePercent { get; set; }
+public abstract void ResetScale();
+public abstract void Clear();
+public abstract void SetKeyboardVisible(bool visible);
 public abstract void Recycle();
 public abstract void Submit(Rgb colour);
 public abstract void SetClip(float x, float y, float width, float height);
@@ -620,7 +623,7 @@ public abstract string GetButtonName(ButtonCode button);
 public abstract bool IsButtonDown(ButtonCode button);
 public abstract float GetButtonTime(ButtonCode button);
 public abstract bool WasButtonPressed(ButtonCode button);
-public abstract bool IsFocusable { get; }
+public abstract bool IsAlive { get; }
 protected ValueTween Animator;
 private long frameNumber;
 private SpawnCallback spawnCallback;
@@ -680,12 +683,12 @@ target = 1f;
 sourceUnits = source;
 targetUnits = target;
 if (rangeDriven) {
-SetRange(min, max, anchor);
+Grow(min, max, anchor);
 } else {
 Shrink(targetMin, targetMax, anchor);
 }
 }
-public void SetRange(float from, float to, float pivot) {
+public void Grow(float from, float to, float pivot) {
 rangeDriven = true;
 anchor = pivot;
 min = from;
@@ -711,61 +714,61 @@ if (changeHandler != null) {
 changeHandler();
 }
 }
-public float Min {
+public float Left {
 get {
 return min;
 }
 }
-public float Max {
+public float Right {
 get {
 return max;
 }
 }
-public float TargetMin {
+public float Top {
 get {
 return targetMin;
 }
 }
-public float TargetMax {
+public float Bottom {
 get {
 return targetMax;
 }
 }
-public float Center {
+public float CenterX {
 get {
 return min + (max - min)/2f;
 }
 }
-public float TargetCenter {
+public float CenterY {
 get {
 return targetMin + (targetMax - targetMin)/2f;
 }
 }
-public float Span {
+public float Width {
 get {
 return Math.Abs(max - min);
 }
 }
-public float TargetSpan {
+public float Height {
 get {
 return Math.Abs(targetMax - targetMin);
 }
 }
 public bool Contains(float x, float y, float margin)
 {
-if (x > Max + margin)
+if (x > Right + margin)
 {
 return false;
 }
-if (y > TargetMax + margin)
+if (y > Bottom + margin)
 {
 return false;
 }
-if (x < Min - margin)
+if (x < Left - margin)
 {
 return false;
 }
-if (y < TargetMin - margin)
+if (y < Top - margin)
 {
 return false;
 }
@@ -801,19 +804,19 @@ return OverlapsWithMargin(left, top, width, height, margin);
 }
 public bool Overlaps(float x, float y, float width, float height)
 {
-if (x > Max)
+if (x > Right)
 {
 return false;
 }
-if (y > TargetMax)
+if (y > Bottom)
 {
 return false;
 }
-if (x + width < Min)
+if (x + width < Left)
 {
 return false;
 }
-if (y + height < TargetMin)
+if (y + height < Top)
 {
 return false;
 }
@@ -821,19 +824,19 @@ return true;
 }
 public bool OverlapsWithMargin(float x, float y, float width, float height, float margin)
 {
-if (x > Max + margin)
+if (x > Right + margin)
 {
 return false;
 }
-if (y > TargetMax + margin)
+if (y > Bottom + margin)
 {
 return false;
 }
-if (x + width < Min - margin)
+if (x + width < Left - margin)
 {
 return false;
 }
-if (y + height < TargetMin - margin)
+if (y + height < Top - margin)
 {
 return false;
 }

@@ -171,7 +171,7 @@ public class LabelElement : ChildWidget
             this.Text,
             this.alignment,
             this.Font,
-            drawColor.ScaleAlphaPercent(container.Value), false, new float?(this.Spacing));
+            drawColor.ScaleAlphaPercent(container.TransitionPercent), false, new float?(this.Spacing));
     }
 
     public float TextWidth

@@ -155,7 +155,7 @@ internal class ListItem : ScalableWidget
             drawColor = this.ToDisabledColor(drawColor);
         }
 
-        batch.DrawWrappedText(this.TextId, this.ScaledWidth(hover), x, y, this.Width, this.Height, this.Text, this.Alignment, this.Font, drawColor.ScaleAlphaPercent(container.Value), false, new float?(this.Spacing));
+        batch.DrawWrappedText(this.TextId, this.ScaledWidth(hover), x, y, this.Width, this.Height, this.Text, this.Alignment, this.Font, drawColor.ScaleAlphaPercent(container.TransitionPercent), false, new float?(this.Spacing));
     }
 
     internal override void Activate()

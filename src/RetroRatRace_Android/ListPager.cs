@@ -28,13 +28,13 @@ internal class ListPager
             item.NavigateDown += new ChildWidget.WidgetHandler(this.PageForward);
         }
 
-        listHeight = this.items[listItems.Length - 1].Y + this.items[listItems.Length - 1].Height - this.items[0].Y;
+        listHeight = this.items[listItems.Length - 1].OffsetY + this.items[listItems.Length - 1].Height - this.items[0].OffsetY;
         this.previousButton.SetPosition(
-            this.items[0].X - this.previousButton.Width,
-            this.items[0].Y + (listHeight - this.previousButton.Height) / 2f);
+            this.items[0].OffsetX - this.previousButton.Width,
+            this.items[0].OffsetY + (listHeight - this.previousButton.Height) / 2f);
         this.nextButton.SetPosition(
-            this.items[0].X + this.items[0].Width,
-            this.items[0].Y + (listHeight - this.nextButton.Height) / 2f);
+            this.items[0].OffsetX + this.items[0].Width,
+            this.items[0].OffsetY + (listHeight - this.nextButton.Height) / 2f);
     }
 
     public void Reset()

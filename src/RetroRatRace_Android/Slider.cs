@@ -11,6 +11,7 @@ public class Slider : ChildWidget
     private float percent;
     private float decreaseHeld;
     private float increaseHeld;
+    private bool dragging;
 
     public Slider(PanelLayout2 layout) : this(layout.SliderStyle)
     {
@@ -29,6 +30,12 @@ public class Slider : ChildWidget
         this.percent = 0f;
         this.decreaseHeld = 0f;
         this.increaseHeld = 0f;
+        this.dragging = false;
+    }
+
+    public bool IsDragging
+    {
+        get { return this.dragging; }
     }
 
     public Alignment Font
@@ -127,6 +134,7 @@ public class Slider : ChildWidget
     {
         if (!active)
         {
+            this.dragging = false;
             return;
         }
 
@@ -179,7 +187,7 @@ public class Slider : ChildWidget
             render = this.renderer;
         }
 
-        render(batch, x, y, container.Value, hover, this);
+        render(batch, x, y, container.TransitionPercent, hover, this);
     }
 
     public static void DrawDefault(ISpriteBatch batch, float x, float y, float alpha, float hover, Slider slider)
@@ -259,8 +267,11 @@ public class Slider : ChildWidget
         IPlayerStats input = GameEngine.Instance.GameSurface;
         if (!input.IsUnlocked(0u) && !input.IsButtonDown(ButtonCode.Pointer))
         {
+            this.dragging = false;
             return;
         }
+
+        this.dragging = true;
 
         float position;
         if (input.IsUnlocked(0u))
@@ -269,7 +280,7 @@ public class Slider : ChildWidget
         }
         else
         {
-            position = input.Lives;
+            position = input.PointerX;
         }
 
         float offset = position - x - this.ThumbSize - this.TrackPadding;

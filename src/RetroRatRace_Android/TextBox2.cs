@@ -187,7 +187,7 @@ internal class TextBox2 : ChildWidget
             drawColor = this.ToDisabledColor(drawColor);
         }
 
-        bool showCaret = this.HasFocus && this.IsCaretOn && container.Value == 100f;
+        bool showCaret = this.HasFocus && this.IsCaretOn && container.TransitionPercent == 100f;
         batch.DrawWrappedText(
             this.TextId,
             this.ScaledSize(hover),
@@ -195,7 +195,7 @@ internal class TextBox2 : ChildWidget
             this.text,
             this.Alignment,
             this.Font,
-            drawColor.ScaleAlphaPercent(container.Value),
+            drawColor.ScaleAlphaPercent(container.TransitionPercent),
             showCaret,
             new float?(this.LetterSpacing));
     }
@@ -213,7 +213,7 @@ internal class TextBox2 : ChildWidget
         get { return this.IsEnabled; }
     }
 
-    public override bool IsFocusable
+    public override bool IsTextInput
     {
         get { return this.IsEnabled; }
     }

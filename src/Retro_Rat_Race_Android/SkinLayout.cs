@@ -19,17 +19,17 @@ class SkinLayout : PanelLayout2
         listPanel = new HighlightSpec(LabelStyle.X, LabelStyle.Y, LabelStyle.Width, LabelStyle.Height);
         widePanel = new HighlightSpec(HighlightStyle.X, HighlightStyle.Y, HighlightStyle.Width * 1.1f, HighlightStyle.Height * 1.25f);
 
-        Resources.dcl = new Binding.VoidHandler(ShowHud);
-        Resources.dcm = new Binding.ResetHandler(HideHud);
-        Resources.dcn = new Binding.ChangeHandler(DrawFrame);
+        Resources.Typeface = new Binding.VoidHandler(ShowHud);
+        Resources.IconSet = new Binding.ResetHandler(HideHud);
+        Resources.Theme = new Binding.ChangeHandler(DrawFrame);
         LabelStyle.TextId = 0x02;
         LabelStyle.BackColor = HighlightColor;
         ButtonStyle.TextId = 0x02;
         ButtonStyle.BackColor = HighlightColor;
         ButtonStyle.Size *= 0.6f;
-        TextBoxStyle.dcx = 0x02;
-        TextBoxStyle.ddd = SelectionBackColor;
-        TextBoxStyle.dde = SelectionHoverColor;
+        TextBoxStyle.TextId = 0x02;
+        TextBoxStyle.BackColor = SelectionBackColor;
+        TextBoxStyle.FocusColor = SelectionHoverColor;
         TextBoxStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawFocusGlow);
         TextBoxStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
         HighlightStyle.TextId = 0x03;
@@ -46,7 +46,7 @@ class SkinLayout : PanelLayout2
         SelectionStyle.TextId = 2;
         SelectionStyle.BackColor = SelectionBackColor;
         SelectionStyle.HoverColor = SelectionHoverColor;
-        SelectionStyle.dcw = SelectionTextColor;
+        SelectionStyle.SelectedColor = SelectionTextColor;
         SelectionStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawSelectionGlow);
         SelectionStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
         ScrollBarStyle.TextId = 3;
@@ -79,11 +79,11 @@ class SkinLayout : PanelLayout2
         widePanel.ReleaseHandler = new ChildWidget.ElementPainter(DrawHighlight);
         widePanel.PressHandler = new ChildWidget.ElementAligner(DrawStandard);
 
-        SliderStyle.ddf = new Slider.RenderDelegate(DrawBorderedBox);
-        SliderStyle.ddj = 1f;
-        SliderStyle.ddk = 1f;
-        SliderStyle.ddh = SliderBackColor;
-        SliderStyle.ddi = SliderThumbColor;
+        SliderStyle.Renderer = new Slider.RenderDelegate(DrawBorderedBox);
+        SliderStyle.ThumbSize = 1f;
+        SliderStyle.TrackPadding = 1f;
+        SliderStyle.BackColor = SliderBackColor;
+        SliderStyle.ThumbColor = SliderThumbColor;
         SliderStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawFocusGlow);
         SliderStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
 
@@ -135,7 +135,7 @@ class SkinLayout : PanelLayout2
     {
         get
         {
-            if (GameEngine.Instance.Settings.ftf)
+            if (GameEngine.Instance.Settings.TouchControls)
             {
                 return CompactWidth;
             }
@@ -150,7 +150,7 @@ class SkinLayout : PanelLayout2
     {
         get
         {
-            if (GameEngine.Instance.Settings.ftf)
+            if (GameEngine.Instance.Settings.TouchControls)
             {
                 return CompactHeight;
             }
@@ -233,12 +233,12 @@ class SkinLayout : PanelLayout2
 
     public static void ShowHud()
     {
-        ComponentHub.Instance.PauseMenu.bsl(true);
+        ComponentHub.Instance.PauseMenu.SetVisible(true);
     }
 
     public static void HideHud()
     {
-        ComponentHub.Instance.PauseMenu.bsm();
+        ComponentHub.Instance.PauseMenu.ResetParticles();
     }
 
     public static void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
@@ -252,16 +252,16 @@ class SkinLayout : PanelLayout2
         Rgba edgeBright = new Rgba(0x20, 0x80, 0x80, 0xd0).ScaleAlphaPercent(alpha);
         Rgba edgeMid = new Rgba(0x0c, 0x30, 0x30, 0xd0).ScaleAlphaPercent(alpha);
         batch.Submit(fill.ScaleAlphaPercent(alpha));
-        batch.DrawGrid(bounds.Left, y, bounds.CenterX, height, Alignment.None, body);
+        batch.DrawGrid(bounds.Left, y, bounds.Width, height, Alignment.None, body);
         float edgeHeight = height * 0.15f;
-        batch.DrawGrid(bounds.Left, y, bounds.CenterX, edgeHeight, Alignment.Center, edgeMid, edgeBright, edgeDim, edgeClear);
-        batch.DrawGrid(bounds.Left, y + height - edgeHeight, bounds.CenterX, edgeHeight, Alignment.Center, edgeClear, edgeDim, edgeBright, edgeMid);
+        batch.DrawGrid(bounds.Left, y, bounds.Width, edgeHeight, Alignment.Center, edgeMid, edgeBright, edgeDim, edgeClear);
+        batch.DrawGrid(bounds.Left, y + height - edgeHeight, bounds.Width, edgeHeight, Alignment.Center, edgeClear, edgeDim, edgeBright, edgeMid);
 
         if (opaque)
         {
             alpha = 100;
         }
-        ComponentHub.Instance.PauseMenu.bso(batch, alpha / 100f);
+        ComponentHub.Instance.PauseMenu.EmitRing(batch, alpha / 100f);
     }
 
     public static void DrawHighlight(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget)
@@ -271,16 +271,16 @@ class SkinLayout : PanelLayout2
             return;
         }
 
-        float centerY = y + widget.fzp * 0.5f;
-        float width = widget.fzo;
+        float centerY = y + widget.Height * 0.5f;
+        float width = widget.Width;
         if (widget is LabelElement)
         {
             width = ((LabelElement)widget).TextWidth;
         }
         width = width * 2.5f + 50f;
-        float left = x + widget.fzo / 2f - width / 2f;
-        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.fzp * 1.25f, Alignment.Center, new Rgba(160, 255, 255, 128).ScaleAlphaPercent(alpha));
-        batch.DrawAligned(7, 6, batch.Bounds.Left, centerY, batch.Bounds.Right, centerY, widget.fzp * 3f, Alignment.Center, new Rgba(64, 255, 255, 32).ScaleAlphaPercent(alpha));
+        float left = x + widget.Width / 2f - width / 2f;
+        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.Height * 1.25f, Alignment.Center, new Rgba(160, 255, 255, 128).ScaleAlphaPercent(alpha));
+        batch.DrawAligned(7, 6, batch.Bounds.Left, centerY, batch.Bounds.Right, centerY, widget.Height * 3f, Alignment.Center, new Rgba(64, 255, 255, 32).ScaleAlphaPercent(alpha));
     }
 
     public static void DrawSelectionGlow(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget)
@@ -290,15 +290,15 @@ class SkinLayout : PanelLayout2
             return;
         }
 
-        float centerY = y + widget.fzp * 0.5f;
-        float width = widget.fzo;
+        float centerY = y + widget.Height * 0.5f;
+        float width = widget.Width;
         if (widget is LabelElement)
         {
             width = ((LabelElement)widget).TextWidth;
         }
         width += 40f;
-        float left = x + widget.fzo / 2f - width / 2f;
-        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.fzp * 1.25f, Alignment.Center, new Rgba(192, 255, 255, 64).ScaleAlphaPercent(alpha));
+        float left = x + widget.Width / 2f - width / 2f;
+        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.Height * 1.25f, Alignment.Center, new Rgba(192, 255, 255, 64).ScaleAlphaPercent(alpha));
     }
 
     public static void DrawFocusGlow(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget)
@@ -308,8 +308,8 @@ class SkinLayout : PanelLayout2
             return;
         }
 
-        float centerY = y + widget.fzp * 0.5f;
-        float width = widget.fzo;
+        float centerY = y + widget.Height * 0.5f;
+        float width = widget.Width;
         if (widget is LabelElement)
         {
             width = ((LabelElement)widget).TextWidth;
@@ -319,23 +319,23 @@ class SkinLayout : PanelLayout2
             width = ((TextBox2)widget).TextWidth;
         }
         width *= 2;
-        float left = x + widget.fzo / 2f - width / 2f;
-        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.fzp * 2f, Alignment.Center, new Rgba(192, 255, 255, 64).ScaleAlphaPercent(alpha));
+        float left = x + widget.Width / 2f - width / 2f;
+        batch.DrawAligned(7, 6, left, centerY, left + width, centerY, widget.Height * 2f, Alignment.Center, new Rgba(192, 255, 255, 64).ScaleAlphaPercent(alpha));
     }
 
     public static void DrawBorderedBox(ISpriteBatch batch, float x, float y, float alpha,
         float hover, Slider slider)
     {
-        sliderBatch.cnw(7, Alignment.Center);
+        sliderBatch.Begin(7, Alignment.Center);
 
         Rgba color = slider.BackColor;
         if (hover > 0)
         {
             color = color.LerpPercent(slider.ThumbColor, hover);
         }
-        if (!slider.fzr)
+        if (!slider.IsEnabled)
         {
-            color = slider.cxo(color);
+            color = slider.ToDisabledColor(color);
         }
         color = color.ScaleAlphaPercent(alpha);
         Rgba lineColor = color.ScaleAlpha(0.75f);
@@ -344,21 +344,21 @@ class SkinLayout : PanelLayout2
 
         float left = x + slider.ThumbSize * 0.5f;
         float top = y + slider.ThumbSize * 0.5f;
-        float right = x + slider.fzo - slider.ThumbSize * 0.5f;
-        float bottom = y + slider.fzp - slider.ThumbSize * 0.5f;
+        float right = x + slider.Width - slider.ThumbSize * 0.5f;
+        float bottom = y + slider.Height - slider.ThumbSize * 0.5f;
 
-        sliderBatch.__n2c8e939d06f2070831c95831(3, left, top, right, top, FixedValues.Setting37, lineColor);
-        sliderBatch.__n2c8e939d06f2070831c95831(3, left, bottom, right, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.__n2c8e939d06f2070831c95831(3, left, top, left, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.__n2c8e939d06f2070831c95831(3, right, top, right, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.__nd5d026dcae6185bc3607fa3b(2, left, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.__nd5d026dcae6185bc3607fa3b(2, right, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.__nd5d026dcae6185bc3607fa3b(2, left, bottom, FixedValues.Setting38, cornerColor);
-        sliderBatch.__nd5d026dcae6185bc3607fa3b(2, right, bottom, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteTexCoord(3, left, top, right, top, FixedValues.Setting37, lineColor);
+        sliderBatch.WriteTexCoord(3, left, bottom, right, bottom, FixedValues.Setting37, lineColor);
+        sliderBatch.WriteTexCoord(3, left, top, left, bottom, FixedValues.Setting37, lineColor);
+        sliderBatch.WriteTexCoord(3, right, top, right, bottom, FixedValues.Setting37, lineColor);
+        sliderBatch.WriteNormal(2, left, top, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteNormal(2, right, top, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteNormal(2, left, bottom, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteNormal(2, right, bottom, FixedValues.Setting38, cornerColor);
         float inset = slider.ThumbSize + slider.TrackPadding;
-        sliderBatch.__n61d9464c03ce779de432cf09(8, x + inset, y + inset, (slider.fzo - inset * 2f) * slider.Percent / 100f, slider.fzp - inset * 2f, fillColor);
+        sliderBatch.WriteMaterial(8, x + inset, y + inset, (slider.Width - inset * 2f) * slider.Percent / 100f, slider.Height - inset * 2f, fillColor);
 
-        sliderBatch.cob(batch);
+        sliderBatch.End(batch);
     }
 
     public static void DrawStandard(float x, float y, float alpha, ChildWidget widget)
@@ -382,20 +382,20 @@ class SkinLayout : PanelLayout2
         float width;
         if (widget is ScalableWidget)
         {
-            width = ((ScalableWidget)widget).gbg;
-            x += (widget.fzo - width) / 2f;
+            width = ((ScalableWidget)widget).TextWidth;
+            x += (widget.Width - width) / 2f;
         }
         else if (widget is TextBox2)
         {
             width = ((TextBox2)widget).TextWidth;
-            x += (widget.fzo - width) / 2f;
+            x += (widget.Width - width) / 2f;
         }
         else
         {
-            width = widget.fzo;
+            width = widget.Width;
         }
-        ComponentHub.Instance.PauseMenu.bsq(x, y, width, widget.fzp, scale);
+        ComponentHub.Instance.PauseMenu.SpawnDebris(x, y, width, widget.Height, scale);
     }
 
-    private static SpriteBatch sliderBatch = new SpriteBatch(StringTable.ewp(3157), 0x09, true);
+    private static SpriteBatch sliderBatch = new SpriteBatch(StringTable.Get(3157), 0x09, true);
 }

@@ -13,7 +13,7 @@ internal class WaveReader
 	public	const	string	SwvExtension		= "swv";
 
 	// Load a Wav file.
-	public static WaveData ReadWave (Stream keStream)
+	public static WaveData ReadWave (System.IO.Stream keStream)
 	{
 		int tgChannels;
 		int tgBitsPerSample;
@@ -27,7 +27,7 @@ internal class WaveReader
 	}
 
 	// Read Wav file data.
-	public static byte [] ReadWaveData (Stream keStream, out int tgChannels, out int tgBitsPerSample, out int tgSampleRate)
+	public static byte [] ReadWaveData (System.IO.Stream keStream, out int tgChannels, out int tgBitsPerSample, out int tgSampleRate)
 	{
 		if (keStream == null)
 			throw (new ArgumentNullException ("Stream"));

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public class DockedRegion : IWidget
+public abstract class DockedRegion : IWidget
 {
    public const float Auto = -1e+06f;
    public DockedRegion.DockSide Edge { get { return this.edge; } }
@@ -12,6 +12,7 @@ public class DockedRegion : IWidget
    {
       Near = 0,
       Far = 1,
+      Center = 2,
    }
 
    public enum DockAlignment
@@ -47,7 +48,7 @@ public class DockedRegion : IWidget
    {
       get 
       {
-         IBounds area = GameEngine.Instance.Game.Area;
+         IBounds area = GameEngine.Instance.Game.Bounds;
             
          if( this.width == -1e+06f )
             return area.Left;
@@ -57,7 +58,7 @@ public class DockedRegion : IWidget
                return area.Left;
             else
                if( this.alignment == DockedRegion.DockAlignment.Center )
-                  return area.Left + ( ( area.CenterX - this.width ) / 2.0f ); 
+                  return area.Left + ( ( area.Width - this.width ) / 2.0f ); 
                else
                   return area.Right - this.width;
          }
@@ -69,9 +70,11 @@ public class DockedRegion : IWidget
       get
       {
          if( this.edge == DockedRegion.DockSide.Near )
-            return GameEngine.Instance.Game.Area.Top + this.Offset;
+            return GameEngine.Instance.Game.Bounds.Top + this.Offset;
+         else if( this.edge == DockedRegion.DockSide.Center )
+            return GameEngine.Instance.Game.Bounds.Top + ( GameEngine.Instance.Game.Bounds.Height - this.Height ) / 2.0f + this.Offset;
          else
-            return GameEngine.Instance.Game.Area.Bottom - this.Height - this.Offset;
+            return GameEngine.Instance.Game.Bounds.Bottom - this.Height - this.Offset;
       }
    }
 
@@ -80,7 +83,7 @@ public class DockedRegion : IWidget
       get
       {
          if( this.width == -1e+06f)
-            return GameEngine.Instance.Game.Area.CenterX;
+            return GameEngine.Instance.Game.Bounds.Width;
          else
             return this.width;
       }
@@ -152,7 +155,7 @@ public class ScalableWidget : LabelElement
          color = color.LerpPercent( this.overlay, highlight );
 
       if( !this.IsEnabled )
-         color = this.DimColor( color );
+         color = this.ToDisabledColor( color );
 
       batch.DrawWrappedText( this.TextId, this.ScaledWidth( highlight ), x, y, this.Width, this.Height, this.Text, this.Alignment, this.Font, color.ScaleAlphaPercent( container.TransitionPercent ), false, this.Spacing );
    }   
@@ -187,7 +190,7 @@ public abstract class WidgetContainer : IInputSink
    private const int RepeatStart = -3;
 
    public abstract void Activate();
-   public virtual void OnEnter() {}
+   public new virtual void OnEnter() {}
    public virtual void OnShowing() {}
    public virtual void OnShown() {}
    public virtual void OnUpdating() {}
@@ -212,6 +215,7 @@ public abstract class WidgetContainer : IInputSink
    [Flags] public enum AnchorFlags
    {
       Unset = 0,
+      Default = 0,
       VerticalCenterAlt = 1,
       CenterBoth = 5,
       CenterEnd = 9,
@@ -222,8 +226,6 @@ public abstract class WidgetContainer : IInputSink
       HorizontalCenter = 4,
       HorizontalEnd = 8,
    }
-
-   public virtual float AnimationSpeed { get { return( 0.25f ); } }
 
    public WidgetContainer( PanelLayout2 layout ) : 
       this( layout.Metrics )
@@ -321,12 +323,12 @@ public abstract class WidgetContainer : IInputSink
          IEntityPool game = GameEngine.Instance.Game;
 
          if( ( this.anchor & WidgetContainer.AnchorFlags.HorizontalCenter ) != 0 )
-            return game.Area.Left + this.marginLeft + ( ( game.Area.CenterX - this.marginLeft - this.marginRight - this.Width ) / 2.0f );
+            return game.Bounds.Left + this.marginLeft + ( ( game.Bounds.Width - this.marginLeft - this.marginRight - this.Width ) / 2.0f );
          else 
             if( ( this.anchor & WidgetContainer.AnchorFlags.HorizontalEnd ) != 0 )
-               return game.Area.Left + game.Area.CenterX - this.marginRight - this.Width;
+               return game.Bounds.Left + game.Bounds.Width - this.marginRight - this.Width;
             else
-               return game.Area.Left + this.marginLeft;
+               return game.Bounds.Left + this.marginLeft;
       }
    }
 
@@ -340,12 +342,12 @@ public abstract class WidgetContainer : IInputSink
          IEntityPool game = GameEngine.Instance.Game;
 
          if( ( this.anchor & WidgetContainer.AnchorFlags.VerticalCenter ) != 0 )
-            return game.Area.Top + this.marginTop + ( ( game.Area.CenterY - this.marginTop - this.marginBottom - this.Height ) / 2.0f );
+            return game.Bounds.Top + this.marginTop + ( ( game.Bounds.Height - this.marginTop - this.marginBottom - this.Height ) / 2.0f );
          else
             if( ( this.anchor & WidgetContainer.AnchorFlags.VerticalEnd ) != 0 )
-               return game.Area.Top +  game.Area.CenterY - this.marginBottom - this.Height;
+               return game.Bounds.Top +  game.Bounds.Height - this.marginBottom - this.Height;
             else
-               return game.Area.Top + this.marginTop;
+               return game.Bounds.Top + this.marginTop;
       }
    }
 
@@ -403,10 +405,10 @@ public abstract class WidgetContainer : IInputSink
       
    private void UpdateHighlights()
    {
-      float step = 100.0f / this.AnimationSpeed / FrameRate;
+      float step = 100.0f / this.PressScale / FrameRate;
       foreach( ChildWidget child in this.children )
         if( ( this.HasFocus( child ) || !child.IsInteractive && child == this.hovered )
-           && this.IsVisible )
+           && this.IsActive )
            child.AdjustHighlight( step );
         else
            child.AdjustHighlight( -step );
@@ -414,9 +416,9 @@ public abstract class WidgetContainer : IInputSink
 
    public virtual void DrawUnderlay( ISpriteBatch batch, float x, float y, float width, float height )
    {
-      if( this.Backdrop != null && !this.Backdrop.IsContainer && this.IsVisible && this.TransitionPercent < 100.0f )
+      if( this.BackgroundScreen != null && !this.BackgroundScreen.IsContainer && this.IsActive && this.TransitionPercent < 100.0f )
       { 
-         this.Backdrop.Render( batch );
+         this.BackgroundScreen.Render( batch );
 
          this.DrawFrame( batch, x, y, width, height );
       }
@@ -435,7 +437,7 @@ public abstract class WidgetContainer : IInputSink
          this.entered = true;
       }
       if( this.owner!= null)
-         this.owner.Process();
+         this.owner.Show();
       this.OnShowing();
 
       engaged = null;
@@ -445,7 +447,7 @@ public abstract class WidgetContainer : IInputSink
       IPlayerStats stats = GameEngine.Instance.GameSurface;
 
       foreach( ChildWidget child in this.children )
-         if( child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.Lives, stats.Coins ) )
+         if( child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.PointerX, stats.PointerY ) )
             this.hovered = child;
 
       this.upRepeat = RepeatStart;
@@ -473,7 +475,7 @@ public abstract class WidgetContainer : IInputSink
          this.owner.Tick();
       this.OnUpdating();
       this.UpdateHighlights();
-      if( this.TransitionPercent >= 100.0f )
+      if( this.TransitionPercent >= 100.0f && !this.IsDialogOpen )
          this.UpdateInput();
       this.OnUpdated();
       this.OnLateUpdate();
@@ -482,14 +484,14 @@ public abstract class WidgetContainer : IInputSink
    public override void Hide()
    {
       if( this.owner != null)
-         this.owner.ResetHover();
+         this.owner.Hide();
       this.hovered = null;
       this.UpdateHighlights();
    }
 
    public override void Unload() {}
 
-   public override void Draw( ISpriteBatch batch )
+   public override void Render( ISpriteBatch batch )
    {
       this.DrawUnderlay( batch, this.ResolvedX, this.ResolvedY, this.Width, this.Height );
 
@@ -497,8 +499,8 @@ public abstract class WidgetContainer : IInputSink
 
       this.DrawForeground( batch, this.ResolvedX, this.ResolvedY, this.Width, this.Height );
 
-      if( this.Backdrop != null && this.Backdrop.IsContainer && this.Backdrop.TransitionPercent > 0.0f )
-         this.Backdrop.Render( batch );
+      if( this.BackgroundScreen != null && this.BackgroundScreen.IsContainer && this.BackgroundScreen.TransitionPercent > 0.0f )
+         this.BackgroundScreen.Render( batch );
 
       if( this.owner != null )
          owner.Render(batch);
@@ -511,13 +513,16 @@ public abstract class WidgetContainer : IInputSink
       if( this.TransitionPercent < 100.0f )
          return;
 
+      ChildWidget previous;
       switch( button )
       {
          case ButtonCode.ArrowUp:
          case ButtonCode.DPadUp:
          case ButtonCode.LeftStickUp:
          case ButtonCode.RightStickUp:
+            previous = this.focused;
             this.FocusPrevious();
+            this.OnNavigated( previous, true );
             if( this.focused != null && this.focused.IsTextInput )
                this.selected = this.focused;
             return;
@@ -525,7 +530,9 @@ public abstract class WidgetContainer : IInputSink
          case ButtonCode.DPadDown:
          case ButtonCode.LeftStickDown:
          case ButtonCode.RightStickDown:
+            previous = this.focused;
             this.FocusNext();
+            this.OnNavigated( previous, false );
             if( this.focused != null && this.focused.IsTextInput )
                this.selected = this.focused;
             return;
@@ -534,14 +541,14 @@ public abstract class WidgetContainer : IInputSink
          case ButtonCode.LeftStickLeft:
          case ButtonCode.RightStickLeft:
             if( this.focused != null )
-                  this.focused.OnLeft();
+                  this.focused.Decrement();
             return;
          case ButtonCode.ArrowRight:
          case ButtonCode.DPadRight:
          case ButtonCode.LeftStickRight:
          case ButtonCode.RightStickRight:
             if( this.focused != null )
-                this.focused.OnRight();
+                this.focused.Increment();
             return;
          case ButtonCode.Enter:
          case ButtonCode.Space:
@@ -554,7 +561,7 @@ public abstract class WidgetContainer : IInputSink
             
             if( this.focused != null )
             {
-               this.focused.Press();
+               this.focused.Activate();
                this.OnSelected( this.focused );
                this.ToggleEngaged( this.focused );
                return;
@@ -562,7 +569,7 @@ public abstract class WidgetContainer : IInputSink
             else
                if( this.selected != null && button == ButtonCode.Enter )
                {
-                  this.selected.Press();
+                  this.selected.Activate();
                   this.OnSelected( this.selected );
                   return;
                }
@@ -570,13 +577,13 @@ public abstract class WidgetContainer : IInputSink
          case ButtonCode.MouseLeft:
             {
                IPlayerStats stats = GameEngine.Instance.GameSurface;
-               this.ClickAt( stats.Lives, stats.Coins );
+               this.ClickAt( stats.PointerX, stats.PointerY );
                return;
             }
          case ButtonCode.Backspace:
             if( this.selected != null )
             {
-               this.selected.DeleteChar();
+               this.selected.Backspace();
                this.SetFocus( this.selected, true );
             }
             return;
@@ -602,7 +609,7 @@ public abstract class WidgetContainer : IInputSink
       
       if( this.selected != null )
       {
-         this.selected.InsertChar( character );
+         this.selected.TypeChar( character );
          this.SetFocus( this.selected, true );
       }
    }
@@ -610,13 +617,13 @@ public abstract class WidgetContainer : IInputSink
    public override void HandleMouseMove( uint button, TouchState touch )
    {
       if (this.owner != null)
-          owner.HandleMouseDown(button, touch);
+          owner.HandleMouseMove(button, touch);
    }
       
    public override void HandleClick( uint button, TouchState touch )
    {
       if (this.owner != null)
-          owner.HandleMouseUp(button, touch);
+          owner.HandleClick(button, touch);
 
       if( this.TransitionPercent < 100.0f )
          return; 
@@ -636,11 +643,11 @@ public abstract class WidgetContainer : IInputSink
          if( this.hovered.IsTextInput )
          {
             this.selected = this.hovered;
-            this.hovered.Press();
+            this.hovered.Activate();
          }
          else
          {
-            this.hovered.Press();
+            this.hovered.Activate();
             this.OnSelected( this.hovered );
          }
          this.ToggleEngaged( this.hovered );
@@ -701,7 +708,7 @@ public abstract class WidgetContainer : IInputSink
 
       foreach( ChildWidget child in this.children )
          if( child != this.hovered && stats.IsUnlocked(0) &&
-              child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.GetBestTime(0), stats.GetPointerY(0) ) )
+              child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.GetBestTime(0), stats.GetSecondaryY(0) ) )
          {
             this.hovered = child;
             this.SetFocus( child );
@@ -709,7 +716,7 @@ public abstract class WidgetContainer : IInputSink
          }
 
       foreach( ChildWidget child in this.children )
-         if( child != this.hovered && child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.Lives, stats.Coins ) )
+         if( child != this.hovered && child.HitTest( this, this.ChildX( child ), this.ChildY( child ), stats.PointerX, stats.PointerY ) )
          {
             this.hovered = child;
             this.SetFocus( child );
@@ -851,6 +858,16 @@ public abstract class WidgetContainer : IInputSink
    private bool HasFocus( ChildWidget child )
    {
       return( child == this.focused );
+   }
+
+   private void OnNavigated( ChildWidget previous, bool up )
+   {
+      if( previous == null || previous == this.focused )
+         return;
+
+      if( this.focused != null )
+         this.focused.OnFocusReceived( this, previous );
+      previous.Navigate( this.focused, up );
    }
 
    private void ToggleEngaged( ChildWidget child )

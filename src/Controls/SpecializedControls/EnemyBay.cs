@@ -28,7 +28,7 @@ internal class FlameJet : GameEntity
 
     private Random random = new Random();
 
-    private ObjectPool<Particle> particles = new ObjectPool<Particle>(StringTable.ewp(8853), 200);
+    private ObjectPool<Particle> particles = new ObjectPool<Particle>(StringTable.Get(8853), 200);
 
     private Accumulator spin = new Accumulator(0);
 
@@ -44,7 +44,7 @@ internal class FlameJet : GameEntity
     {
         get
         {
-            return HasStopped && !particles.gnq;
+            return HasStopped && !particles.HasActive;
         }
     }
 
@@ -53,8 +53,8 @@ internal class FlameJet : GameEntity
         set
         {
             pulsing = value;
-            velocity.epd(0.1f);
-            acceleration.eon = Math.Abs(acceleration.eoo);
+            velocity.Scale(0.1f);
+            acceleration.X = Math.Abs(acceleration.Y);
         }
     }
 
@@ -82,15 +82,15 @@ internal class FlameJet : GameEntity
     public static void BuildShape(Mesh target, float width, float height, uint vertexColor, float vertexThickness,
         uint edgeColor, float edgeThickness)  //Creates the lines for the shape
     {
-        target.ekm(new Vertex(0, 0, 0, vertexColor, vertexThickness));
-        target.ekm(new Vertex(-width, (height * .25f), 0, vertexColor, vertexThickness));
-        target.ekm(new Vertex(0, -(height * .75f), 0, vertexColor, vertexThickness));
-        target.ekm(new Vertex(width, (height * .25f), 0, vertexColor, vertexThickness));
+        target.AddVertex(new Vertex(0, 0, 0, vertexColor, vertexThickness));
+        target.AddVertex(new Vertex(-width, (height * .25f), 0, vertexColor, vertexThickness));
+        target.AddVertex(new Vertex(0, -(height * .75f), 0, vertexColor, vertexThickness));
+        target.AddVertex(new Vertex(width, (height * .25f), 0, vertexColor, vertexThickness));
 
-        target.ekn(new Edge(0, 1, edgeColor, edgeThickness));
-        target.ekn(new Edge(1, 2, edgeColor, edgeThickness));
-        target.ekn(new Edge(2, 3, edgeColor, edgeThickness));
-        target.ekn(new Edge(3, 0, edgeColor, edgeThickness));
+        target.AddEdge(new Edge(0, 1, edgeColor, edgeThickness));
+        target.AddEdge(new Edge(1, 2, edgeColor, edgeThickness));
+        target.AddEdge(new Edge(2, 3, edgeColor, edgeThickness));
+        target.AddEdge(new Edge(3, 0, edgeColor, edgeThickness));
     }
 
     public override bool IntersectsCircle(Vector center, float radius)
@@ -108,14 +108,14 @@ internal class FlameJet : GameEntity
 
     public override GameEntity CopyAt(Vector offset)
     {
-        throw new EngineException(StringTable.ewp(8837));
+        throw new EngineException(StringTable.Get(8837));
     }
 
     public override string Description
     {
         get
         {
-            throw new EngineException(StringTable.ewp(8837));
+            throw new EngineException(StringTable.Get(8837));
         }
     }
 
@@ -124,26 +124,26 @@ internal class FlameJet : GameEntity
         if (!HasStopped)
         {
             UpdatePulse();
-            IBounds viewport = GameEngine.Instance.Game.fsv;
+            IBounds viewport = GameEngine.Instance.Game.Bounds;
 
-            var ease = (1f - (position.eoo - viewport.Height) / (viewport.Bottom - viewport.Height)) * 70;
+            var ease = (1f - (position.Y - viewport.Height) / (viewport.Bottom - viewport.Height)) * 70;
             if (ease > 70) ease = 70;
 
-            position.eoz(velocity);
-            spin.gna += 4;
+            position.Add(velocity);
+            spin.Angle += 4;
 
             if (thrusting)
             {
                 GameEngine.Instance.HostView.SetEase(3, 1, ease, 1);
-                velocity.eoz(acceleration);
+                velocity.Add(acceleration);
             }
 
             Pose pose = default(Pose);
-            pose.eli();
-            pose.eln(spin.gna);
-            pose.elj(position.eon, position.eoo, 0);
-            mesh.gmx = pose;
-            mesh.ekp();
+            pose.SetIdentity();
+            pose.Rotate(spin.Angle);
+            pose.Translate(position.X, position.Y, 0);
+            mesh.Transform = pose;
+            mesh.Update();
 
             if (GameEngine.Instance.ElapsedTicks2 % 2 == 0)  // every other tick
             {
@@ -153,11 +153,11 @@ internal class FlameJet : GameEntity
             if (HasStopped)
             {
                 var intensity = 1 + .5f * (float)random.NextDouble();
-                GameEngine.Instance.HostView.__ndda48569bfc6d60795556a5d(0, 2, 100, intensity);
+                GameEngine.Instance.HostView.PlayEffect(0, 2, 100, intensity);
                 Burst();
             }
         }
-        particles.erj();
+        particles.Update();
     }
 
     private void UpdatePulse()
@@ -171,7 +171,7 @@ internal class FlameJet : GameEntity
                 if (thrusting)
                 {
                     toggleCountdown = random.Next(5, 12);
-                    acceleration.eon = -acceleration.eon;
+                    acceleration.X = -acceleration.X;
                 }
                 else
                 {
@@ -190,11 +190,11 @@ internal class FlameJet : GameEntity
         return true;
     }
 
-    public override void DrawMesh(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
+    public override void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted)
     {
         if (!HasStopped)
-            mesh.ekr(matrix, 1);
-        particles.erm(matrix, 0, 0);
+            mesh.Draw(matrix, 1);
+        particles.Draw(matrix, 0, 0);
     }
 
     public override bool IsSolid
@@ -221,7 +221,7 @@ internal class FlameJet : GameEntity
     {
         get
         {
-            return position.eoo <= stopHeight;
+            return position.Y <= stopHeight;
         }
     }
 
@@ -231,13 +231,13 @@ internal class FlameJet : GameEntity
 
         if (thrusting)
         {
-            color = (mesh.eki(0) as Vertex).ColorId;
+            color = (mesh.GetVertex(0) as Vertex).ColorId;
         }
         else
         {
             color = 18;
         }
-        var particle = particles.eri();
+        var particle = particles.GetNextResource();
         if (particle != null)
         {
             float direction = 160 + (float)random.NextDouble() * 40;
@@ -245,7 +245,7 @@ internal class FlameJet : GameEntity
             float friction = .1f + .20000002f * (float)random.NextDouble();
             float size = .8f + (float)random.NextDouble() * .2f;
 
-            particle.esw(position.eon, position.eoo, direction, speed, friction, size, size / 120, FixedValues.Instance.Tuning09, FixedValues.Instance.Tuning10, color);
+            particle.SetParticle(position.X, position.Y, direction, speed, friction, size, size / 120, FixedValues.Instance.Tuning09, FixedValues.Instance.Tuning10, color);
         }
     }
 
@@ -253,7 +253,7 @@ internal class FlameJet : GameEntity
     {
         for (var i = 0; i < burstCount; ++i)
         {
-            SpawnBurstParticle(position.eon, position.eoo, 5, velocity.eon, velocity.eoo);
+            SpawnBurstParticle(position.X, position.Y, 5, velocity.X, velocity.Y);
         }
     }
 
@@ -264,7 +264,7 @@ internal class FlameJet : GameEntity
         {
             if (random.Next(3) == 0)
             {
-                c = (mesh.eki(0) as Vertex).ColorId;
+                c = (mesh.GetVertex(0) as Vertex).ColorId;
             }
             else
             {
@@ -275,7 +275,7 @@ internal class FlameJet : GameEntity
         {
             if (random.Next(2) == 0)
             {
-                c = (mesh.eki(0) as Vertex).ColorId;
+                c = (mesh.GetVertex(0) as Vertex).ColorId;
             }
             else
             {
@@ -283,7 +283,7 @@ internal class FlameJet : GameEntity
             }
         }
 
-        var po = particles.eri();
+        var po = particles.GetNextResource();
         if (po != null)
         {
             float dir = random.Next(0, 359);
@@ -293,8 +293,8 @@ internal class FlameJet : GameEntity
             float start = .05f + (float).45f * (float)random.NextDouble();
             float end = .75f;
 
-            po.esw(x, y, dir, vel, fric, end, end / lf, FixedValues.Instance.Tuning19, FixedValues.Instance.Tuning20, c);
-            po.esy(inheritX * start, inheritY * start);
+            po.SetParticle(x, y, dir, vel, fric, end, end / lf, FixedValues.Instance.Tuning19, FixedValues.Instance.Tuning20, c);
+            po.SetVelocity(inheritX * start, inheritY * start);
         }
     }
 }

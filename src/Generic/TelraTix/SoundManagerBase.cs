@@ -151,7 +151,7 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 		if (this.keAudios == null)
 			return;
 
-		this.rgVolumeFactor = this.EffectVolume / 100f;
+		this.rgVolumeFactor = this.EffectsVolume / 100f;
 
 		for (UInt32 tgI=0; tgI<tgMaxResource; tgI++)
 			this.keResourceGroups[tgI].Update (this.keResourcePlayers[tgI], this.rgVolumeFactor, this, tgI);
@@ -288,24 +288,24 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 	}
 
 	// Reset sound volume to default
-	public float GetSpeed ()
+	public float DefaultEffectsVolume ()
 	{
-		GameEngine.Instance.DefaultTheme.SetValue (StringTable.Get (46497), GameEngine.Instance.ContentWidth, true);
+		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46497), GameEngine.Instance.ContentWidth, true);
 
 		return (GameEngine.Instance.ContentWidth);
 	}
 
 	// Get or set sound volume
-	public float EffectVolume {
+	public float EffectsVolume {
 		get {
-			if (!GameEngine.Instance.ScreenStack.IsActive)
+			if (!GameEngine.Instance.ScreenStack.IsOpen)
 				return (GameEngine.Instance.ContentWidth);
 
-			return (GameEngine.Instance.DefaultTheme.GetValue (StringTable.Get (46497), GameEngine.Instance.ContentWidth));
+			return (GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46497), GameEngine.Instance.ContentWidth));
 		}
 
 		set {
-			GameEngine.Instance.DefaultTheme.SetValue (StringTable.Get (46497), (int) value, true);
+			GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46497), (int) value, true);
 		}
 	}
 
@@ -367,9 +367,9 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 	}
 
 	// Reset music volume to default
-	public float GetDuration ()
+	public float DefaultMusicVolume ()
 	{
-		GameEngine.Instance.DefaultTheme.SetValue (StringTable.Get (46559), GameEngine.Instance.ContentHeight, true);
+		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46559), GameEngine.Instance.ContentHeight, true);
 
 		return (GameEngine.Instance.ContentHeight);
 	}
@@ -379,10 +379,10 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 		get {
 			float rgVolume;
 
-			if (!GameEngine.Instance.ScreenStack.IsActive)
+			if (!GameEngine.Instance.ScreenStack.IsOpen)
 				rgVolume = GameEngine.Instance.ContentHeight;
 			else
-				rgVolume = GameEngine.Instance.DefaultTheme.GetValue (StringTable.Get (46559), GameEngine.Instance.ContentHeight);
+				rgVolume = GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46559), GameEngine.Instance.ContentHeight);
 
 			if (this.rgMusicVolumeLast != rgVolume) {
 				float rgScale;
@@ -405,7 +405,7 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 		}
 
 		set {
-			GameEngine.Instance.DefaultTheme.SetValue (StringTable.Get (46559), (int) value, true);
+			GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46559), (int) value, true);
 		}
 	}
 

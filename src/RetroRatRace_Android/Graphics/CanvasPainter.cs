@@ -18,7 +18,7 @@ internal class CanvasPainter
         {
             if (value == null)
             {
-                throw new EngineException(StringTable.GetString(36336));
+                throw new EngineException(StringTable.Get(36336));
             }
 
             canvas = value;

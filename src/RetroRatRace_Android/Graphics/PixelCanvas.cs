@@ -39,12 +39,12 @@ internal class PixelCanvas
     {
         if (width == 0)
         {
-            throw new EngineException(StringTable.GetString(36237));
+            throw new EngineException(StringTable.Get(36237));
         }
 
         if (height == 0)
         {
-            throw new EngineException(StringTable.GetString(36267));
+            throw new EngineException(StringTable.Get(36267));
         }
 
         baseWidth = width;

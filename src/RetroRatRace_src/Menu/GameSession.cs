@@ -64,7 +64,7 @@ class GameSession
 
   public bool IsLevelUnlocked(Level.LevelId id, string name)
   {
-    return Level.IsUnlocked(id, name);
+    return Level.MapExists(id, name);
   }
 
   public bool IsPendingReward
@@ -147,15 +147,15 @@ class GameSession
     entities.Reset();
     currentLevel.Initialize();
     levelTitle = new StringBuilder(currentLevel.Title);
-    fade.Target = 0f;
+    fade.Value = 0f;
     displayFlags = default(ResultsOverlay.DisplayFlags);
     if (ProgressStore.Instance.IsUnlocked)
     {
-      displayFlags |= ResultsOverlay.DisplayFlags.Unlocked;
+      displayFlags |= ResultsOverlay.DisplayFlags.SkipPrimary;
     }
     if (ProgressStore.Instance.HintsEnabled)
     {
-      displayFlags |= ResultsOverlay.DisplayFlags.Hints;
+      displayFlags |= ResultsOverlay.DisplayFlags.SkipSecondary;
     }
     isRunning = true;
   }
@@ -272,11 +272,11 @@ class GameSession
     effects.ApplyForceField(rat, GameEngine.Instance.HostView);
     if (!State.HasVelocity && State.IsInteractive)
     {
-      fade.Target += 0.03f;
+      fade.Value += 0.03f;
     }
     else
     {
-      fade.Target -= 0.03f;
+      fade.Value -= 0.03f;
     }
     if (rat.ShowsResults)
     {
@@ -446,7 +446,7 @@ class GameSession
       }
       if (showControls && GameEngine.Instance.Settings.TouchControls)
       {
-        overlay.DrawTouchControls(hudBatch, pointerPosition.X, pointerPosition.Y, fade.Current, displayFlags,
+        overlay.DrawPointer(hudBatch, pointerPosition.X, pointerPosition.Y, fade.Current, displayFlags,
           rat.IsInteractive);
       }
       hudBatch.End(batcher);

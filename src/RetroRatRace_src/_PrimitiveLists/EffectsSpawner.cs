@@ -36,11 +36,11 @@ internal class EffectsSpawner
 
   public void StopAll()
   {
-    drops.Compact();
-    sticks.Compact();
-    lines.Compact();
-    flakes.Compact();
-    particles.Compact();
+    drops.Update();
+    sticks.Update();
+    lines.Update();
+    flakes.Update();
+    particles.Update();
   }
 
   public void DrawEffects(ISpriteBatch batcher, IMeshWriter meshWriter, float xpos, float ypos, float scale)
@@ -78,7 +78,7 @@ internal class EffectsSpawner
       float decay = FixedValues.Setting39 * (0.25f + strength * 0.75f);
       drop.SetParticle(position.X, position.Y, angle - spread + (float)rand.NextDouble() * (spread * 2f), speed,
         time, size, baseSize / 45f, decay, 0.98f, 5u);
-      drop.SetMove(velocity.X, velocity.Y);
+      drop.SetVelocity(velocity.X, velocity.Y);
     }
   }
 
@@ -116,23 +116,23 @@ internal class EffectsSpawner
       if (stick.IsActive && stick.Intersects(start, end))
       {
         Vector span = stick.Start;
-        span = span.Minus(stick.End);
+        span = span.Subtract(stick.End);
         float length = span.Length;
         uint sparkleCount = (uint)(length * 1.9f);
         uint twinkleCount = (uint)(length * 0.66f * 1.9f);
         Vector direction = Vector.Subtract(stick.End, stick.Start);
         for (uint j = 0u; j < sparkleCount; j++)
         {
-          Vector point = Vector.Add(stick.Start, Vector.Multiply(direction, (float)rand.NextDouble()));
+          Vector point = Vector.Add(stick.Start, Vector.Scaled(direction, (float)rand.NextDouble()));
           GameSession.Instance.Effects.SpawnSparkle(point.X, point.Y, stick.Velocity.X, stick.Velocity.Y);
         }
         for (uint j = 0u; j < twinkleCount; j++)
         {
-          Vector point = Vector.Add(stick.Start, Vector.Multiply(direction, (float)rand.NextDouble()));
+          Vector point = Vector.Add(stick.Start, Vector.Scaled(direction, (float)rand.NextDouble()));
           GameSession.Instance.Effects.SpawnTwinkle(point.X, point.Y, stick.Velocity.X, stick.Velocity.Y);
         }
         stick.IsActive = false;
-        tracker.Shake(0u, 2u, 50f, 1f);
+        tracker.PlayEffect(0u, 2u, 50f, 1f);
         segment.OnHit(true);
       }
     }
@@ -163,7 +163,7 @@ internal class EffectsSpawner
       Particle drop = drops[i];
       if (drop.IsActive && drop.IsWithin(rat.Position, RatController.ContactRadius))
       {
-        drop.SetVelocity(Vector.Multiply(rat.Velocity, 2f));
+        drop.SetVelocity(Vector.Scaled(rat.Velocity, 2f));
         drop.Size *= 0.5f;
         drop.Speed *= 0.5f;
       }
@@ -197,7 +197,7 @@ internal class EffectsSpawner
       float glowXInc = 0.75f;
       glowFlake.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning11, FixedValues.Instance.Tuning12, 10u);
-      glowFlake.SetMove(speed * scale, speedY * scale);
+      glowFlake.SetVelocity(speed * scale, speedY * scale);
     }
   }
 
@@ -220,7 +220,7 @@ internal class EffectsSpawner
       float gibSpeed = 0.25f;
       explodeFlake.SetParticle(xpos, ypos, size, time, 0.0f, scale, scale / speedX,
         decay, glowFinalAlpha, 9u);
-      explodeFlake.SetMove(speed * gibSpeed, speedY * gibSpeed);
+      explodeFlake.SetVelocity(speed * gibSpeed, speedY * gibSpeed);
     }
 
     Particle glowFlake = flakes.GetNextResource();
@@ -235,7 +235,7 @@ internal class EffectsSpawner
       float gibSpeed = 0.25f;
       glowFlake.SetParticle(xpos, ypos, glowSize, glowTime, 0.0f, glowXInc, glowXInc / glowSpeedX,
         glowDecay, glowFinalAlpha, 8u);
-      glowFlake.SetMove(speed * gibSpeed, speedY * gibSpeed);
+      glowFlake.SetVelocity(speed * gibSpeed, speedY * gibSpeed);
     }
   }
 
@@ -252,7 +252,7 @@ internal class EffectsSpawner
       float glowXInc = rand.Next(7, 10) * 0.1f;
       ringFlake.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning13, FixedValues.Instance.Tuning14, 11u);
-      ringFlake.SetMove(speed * scale, speedY * scale);
+      ringFlake.SetVelocity(speed * scale, speedY * scale);
     }
   }
 
@@ -309,7 +309,7 @@ internal class EffectsSpawner
       float glowXInc = 0.75f;
       losePart.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning15, FixedValues.Instance.Tuning16, 10u);
-      losePart.SetMove(angle * scale, speed * scale);
+      losePart.SetVelocity(angle * scale, speed * scale);
     }
   }
 
@@ -326,7 +326,7 @@ internal class EffectsSpawner
       float glowXInc = rand.Next(2, 5) * 0.1f;
       losePart.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning17, FixedValues.Instance.Tuning18, 11u);
-      losePart.SetMove(angle * scale, speed * scale);
+      losePart.SetVelocity(angle * scale, speed * scale);
     }
   }
 }

@@ -139,11 +139,11 @@ internal class CruiseSpeedRule : ICameraRig
         IPlayerStats stats = GameEngine.Instance.GameSurface;
         if (stats.IsAlive)
         {
-            float height = GameSession.Instance.GetHeightAt(stats.Lives, stats.Coins);
+            float height = GameSession.Instance.GetHeightAt(stats.PointerX, stats.PointerY);
             if (height > 0f)
             {
-                Accumulator position = new Accumulator(stats.Lives, stats.Coins);
-                if (Math.Abs(position.AngleDifference(new Accumulator(cruiseSpeed))) > 5f)
+                Accumulator position = new Accumulator(Geometry.Angle(stats.PointerX, stats.PointerY));
+                if (Math.Abs(position.DeltaTo(new Accumulator(cruiseSpeed))) > 5f)
                 {
                     overrideActive = false;
                 }
@@ -224,12 +224,12 @@ internal class YieldRule : ICameraRig
         IPlayerStats stats = GameEngine.Instance.GameSurface;
         if (GameEngine.Instance.GameSurface.IsUnlocked(0) && engaged)
         {
-            followSpeed = Geometry.Heading(
+            followSpeed = Geometry.Angle(
                 stats.GetBestTime(0),
-                stats.GetLastTime(0));
+                stats.GetSecondaryY(0));
             float height = GameSession.Instance.GetHeightAt(
                 stats.GetBestTime(0),
-                stats.GetLastTime(0));
+                stats.GetSecondaryY(0));
             if (height <= 0f)
             {
                 yieldRequested = true;
@@ -307,7 +307,8 @@ internal class BrakeRule : ICameraRig
                 stats.GetButtonTime(ButtonCode.StickDown);
             float angle;
             float magnitude;
-            Geometry.ToPolar(horizontal, vertical, out angle, out magnitude);
+            angle = Geometry.Angle(horizontal, -vertical);
+            magnitude = Geometry.Distance(horizontal, vertical);
             if (magnitude > 1f)
             {
                 magnitude = 1f;

@@ -39,12 +39,12 @@ internal class NoOpState : RatState
         get { return false; }
     }
 
-    public override bool IsBlocking(RatController rat)
+    public override bool AllowsPause(RatController rat)
     {
         return false;
     }
 
-    public override bool IsComplete(RatController rat)
+    public override bool ShowsResults(RatController rat)
     {
         return false;
     }

@@ -100,11 +100,11 @@ internal class StartStopScreen : UiScreen
         leftAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value0));
         AddListener(leftAnchor);
         backButton = new ToolbarIcons.ChevronLeftButton(0f);
-        leftAnchor.AddChild(backButton);
+        leftAnchor.AddItem(backButton);
         rightAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value1));
         AddListener(rightAnchor);
         pauseButton = new ToolbarIcons.PauseButton(0f);
-        rightAnchor.AddChild(pauseButton);
+        rightAnchor.AddItem(pauseButton);
     }
 
     public override void Refresh()
@@ -122,7 +122,7 @@ internal class StartStopScreen : UiScreen
         PushScreen(ComponentHub.Instance.BrakeControl, false);
     }
 
-    public override void DrawScreen(ISpriteBatch batch)
+    public override void DrawContent(ISpriteBatch batch)
     {
         if (NextScreen != null && TransitionPercent != 100f)
         {

@@ -19,14 +19,14 @@ class Lamp : Segment
     return new Lamp(World, Start.X + offset.X, Start.Y + offset.Y, End.X + offset.X, End.Y + offset.Y);
   }
 
-  public override string Description { get { return StringTable.Lookup(11579); } }
+  public override string Description { get { return StringTable.Get(11579); } }
   public override bool IsTriggerable { get { return true; } }
 
   public override void OnSwitchChanged(SwitchStates state, float duration, uint source)
   {
     ssLastState = state;
     fDuration = duration;
-    glow.Intensity = 1f;
+    glow.Value = 1f;
     PropagateSwitch(state, duration, source);
   }
 
@@ -34,36 +34,36 @@ class Lamp : Segment
 
   public override void Simulate(float gameTime)
   {
-    glow.Intensity -= 1f / fDuration;
+    glow.Value -= 1f / fDuration;
   }
 
   public override void Render(IRenderContext context, IMeshWriter mesh, bool editing)
   {
     float alpha = glow.Lerp(0.5f, 0.85f);
     Rgba color = new Rgba(SwitchablePart.PrimaryTint, alpha);
-    if (glow.Intensity != 0f)
+    if (glow.Value != 0f)
     {
       if (ssLastState == SwitchStates.On)
       {
-        color = color.LerpPercent(new Rgba(SwitchablePart.AccentTint, alpha), glow.Intensity * 100f);
+        color = color.LerpPercent(new Rgba(SwitchablePart.AccentTint, alpha), glow.Value * 100f);
       }
       else
       {
-        color = color.LerpPercent(new Rgba(SwitchablePart.SecondaryTint, alpha), glow.Intensity * 100f);
+        color = color.LerpPercent(new Rgba(SwitchablePart.SecondaryTint, alpha), glow.Value * 100f);
       }
     }
     context.DrawSprite(mesh, 9u, Start.X, Start.Y, End.X, End.Y, FixedValues.Setting23, color);
 
-    if (glow.Intensity != 0f)
+    if (glow.Value != 0f)
     {
       Rgb tint = SwitchablePart.SecondaryTint;
       if (ssLastState == SwitchStates.On)
       {
         tint = SwitchablePart.AccentTint;
       }
-      Rgba halo = new Rgba(tint, glow.Intensity * 0.4f);
-      context.DrawSprite(mesh, 8u, Start.X, Start.Y, End.X, End.Y, glow.Ease(FixedValues.Setting23, FixedValues.Setting25), halo);
-      context.DrawIcon(mesh, 6u, Start.X, Start.Y, glow.Ease(FixedValues.Setting24, FixedValues.Setting26), halo);
+      Rgba halo = new Rgba(tint, glow.Value * 0.4f);
+      context.DrawSprite(mesh, 8u, Start.X, Start.Y, End.X, End.Y, glow.Lerp(FixedValues.Setting23, FixedValues.Setting25), halo);
+      context.DrawIcon(mesh, 6u, Start.X, Start.Y, glow.Lerp(FixedValues.Setting24, FixedValues.Setting26), halo);
     }
   }
 

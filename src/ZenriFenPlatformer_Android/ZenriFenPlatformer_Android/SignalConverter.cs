@@ -15,16 +15,16 @@ class SignalConverter : SwitchablePart
 
   public SignalConverter(Level level, ISettingsReader reader) : base(level, reader)
   {
-    ctConverterType = (SignalConverterType)Enum.Parse(typeof(SignalConverterType), reader.ReadString(StringTable.Lookup(8268), StringTable.Lookup(8312)));
+    ctConverterType = (SignalConverterType)Enum.Parse(typeof(SignalConverterType), reader.ReadString(StringTable.Get(8268), StringTable.Get(8312)));
     Validate();
   }
 
-  public override string Description { get { return StringTable.Lookup(11626); } }
+  public override string Description { get { return StringTable.Get(11626); } }
 
   public override void SaveState(ISettingsWriter writer)
   {
     base.SaveState(writer);
-    writer.WriteString(StringTable.Lookup(8268), ConverterType.ToString());
+    writer.WriteString(StringTable.Get(8268), ConverterType.ToString());
   }
 
   [Editor(157u)]
@@ -37,7 +37,7 @@ class SignalConverter : SwitchablePart
       {
         SignalConverter previous = (SignalConverter)Snapshot();
         ctConverterType = value;
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -46,13 +46,13 @@ class SignalConverter : SwitchablePart
   {
     if (Width <= 0f || Height <= 0f)
     {
-      throw new EntityDefinitionException(StringTable.Lookup(8288));
+      throw new EntityDefinitionException(StringTable.Get(8288));
     }
   }
 
   public override void Activate(SwitchStates state, uint source)
   {
-    Timer.Intensity = 1f;
+    Timer.Value = 1f;
     switch (ctConverterType)
     {
       case SignalConverterType.NotGate:
@@ -106,7 +106,7 @@ class SignalConverter : SwitchablePart
       case SignalConverterType.NotGate:
         break;
     }
-    if (Timer.Intensity != 0f)
+    if (Timer.Value != 0f)
     {
       float outer = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting21);
       float inner = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting22);
@@ -115,7 +115,7 @@ class SignalConverter : SwitchablePart
       {
         tint = AccentTint;
       }
-      context.DrawActorFlipped(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, outer, inner, Timer.Intensity * 0.65f, tint, ctConverterType == SignalConverterType.NotGate, true);
+      context.DrawActorFlipped(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, outer, inner, Timer.Value * 0.65f, tint, ctConverterType == SignalConverterType.NotGate, true);
     }
   }
 

@@ -21,18 +21,18 @@ class SignalCounter : SwitchablePart
 
   public SignalCounter(Level level, ISettingsReader reader) : base(level, reader)
   {
-    iSignalsRequired = reader.ReadInt(StringTable.Lookup(8210), 2);
-    ssSwitchStateSent = (SwitchStates)Enum.Parse(typeof(SwitchStates), reader.ReadString(StringTable.Lookup(8194), StringTable.Lookup(8242)));
+    iSignalsRequired = reader.ReadInt(StringTable.Get(8210), 2);
+    ssSwitchStateSent = (SwitchStates)Enum.Parse(typeof(SwitchStates), reader.ReadString(StringTable.Get(8194), StringTable.Get(8242)));
     Validate();
   }
 
-  public override string Description { get { return StringTable.Lookup(11700); } }
+  public override string Description { get { return StringTable.Get(11700); } }
 
   public override void SaveState(ISettingsWriter writer)
   {
     base.SaveState(writer);
-    writer.WriteFloat(StringTable.Lookup(8210), SignalsRequired);
-    writer.WriteString(StringTable.Lookup(8194), SwitchStateSetting.ToString());
+    writer.WriteString(StringTable.Get(8210), SignalsRequired.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    writer.WriteString(StringTable.Get(8194), SwitchStateSetting.ToString());
   }
 
   [Editor(161u)]
@@ -49,7 +49,7 @@ class SignalCounter : SwitchablePart
       {
         SignalCounter previous = (SignalCounter)Snapshot();
         iSignalsRequired = value;
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -64,7 +64,7 @@ class SignalCounter : SwitchablePart
       {
         SignalCounter previous = (SignalCounter)Snapshot();
         ssSwitchStateSent = value;
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -73,7 +73,7 @@ class SignalCounter : SwitchablePart
   {
     if (Width <= 0f || Height <= 0f)
     {
-      throw new EntityDefinitionException(StringTable.Lookup(8254));
+      throw new EntityDefinitionException(StringTable.Get(8254));
     }
   }
 
@@ -85,13 +85,13 @@ class SignalCounter : SwitchablePart
       if (iSignalsReceived >= iSignalsRequired)
       {
         PropagateSwitch(ssSwitchStateSent, Duration, source);
-        Timer.Intensity = 1f;
-        GameEngine.Instance.HostView.Pulse(1u, 5u, 60f, 1f);
+        Timer.Value = 1f;
+        GameEngine.Instance.HostView.PlayEffect(1u, 5u, 60f, 1f);
         return;
       }
-      if (Timer.Intensity < 0.5f)
+      if (Timer.Value < 0.5f)
       {
-        Timer.Intensity = 0.5f;
+        Timer.Value = 0.5f;
       }
     }
     else
@@ -111,11 +111,11 @@ class SignalCounter : SwitchablePart
       tint = AccentTint;
     }
     context.DrawActorGrid(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, FixedValues.Setting17, FixedValues.Setting18, Timer.Lerp(0.5f, 1f), PrimaryTint, tint, iSignalsRequired, iSignalsReceived, true, true);
-    if (Timer.Intensity > 0f)
+    if (Timer.Value > 0f)
     {
       float outer = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting21);
       float inner = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting22);
-      context.DrawActorGrid(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, outer, inner, Timer.Intensity * 0.65f, tint, tint, iSignalsRequired, iSignalsReceived, false, true);
+      context.DrawActorGrid(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, outer, inner, Timer.Value * 0.65f, tint, tint, iSignalsRequired, iSignalsReceived, false, true);
     }
   }
 

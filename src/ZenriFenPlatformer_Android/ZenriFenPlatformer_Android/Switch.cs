@@ -14,13 +14,13 @@ class Switch : Segment
 
   public Switch(Level level, ISettingsReader reader) : base(level, reader)
   {
-    ssSwitchState = (SwitchStates)Enum.Parse(typeof(SwitchStates), reader.ReadString(StringTable.Lookup(12269), StringTable.Lookup(8209)));
+    ssSwitchState = (SwitchStates)Enum.Parse(typeof(SwitchStates), reader.ReadString(StringTable.Get(12269), StringTable.Get(8209)));
   }
 
   public override void SaveState(ISettingsWriter writer)
   {
     base.SaveState(writer);
-    writer.WriteString(StringTable.Lookup(12269), SwitchState.ToString());
+    writer.WriteString(StringTable.Get(12269), SwitchState.ToString());
   }
 
   public override GameEntity CopyAt(Vector offset)
@@ -28,7 +28,7 @@ class Switch : Segment
     return new Switch(World, Start.X + offset.X, Start.Y + offset.Y, End.X + offset.X, End.Y + offset.Y, SwitchState);
   }
 
-  public override string Description { get { return StringTable.Lookup(11501); } }
+  public override string Description { get { return StringTable.Get(11501); } }
   public override uint Category { get { return 2u; } }
   public override float Width { get { return FixedValues.Setting11; } }
 
@@ -42,14 +42,14 @@ class Switch : Segment
       {
         Switch previous = (Switch)Snapshot();
         ssSwitchState = value;
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
 
   public override void Simulate(float gameTime)
   {
-    glow.Intensity -= 0.01f;
+    glow.Value -= 0.01f;
     pValuesPerception.Phase += 0.02f;
 
     if (ssSwitchState == SwitchStates.On)
@@ -113,7 +113,7 @@ class Switch : Segment
     Vector hitPoint = new Vector(rat.Position);
     if (HitTestEndpoint(rat.Position, RatController.ContactRadius, out hitPoint) && rat.IsInteractive)
     {
-      glow.Intensity = 1f;
+      glow.Value = 1f;
       rat.BeginDefeat(tracker);
       GameSession.Instance.EndTimeTracking();
     }
@@ -123,7 +123,7 @@ class Switch : Segment
   {
     if (hit)
     {
-      glow.Intensity += 0.03f;
+      glow.Value += 0.03f;
     }
   }
 

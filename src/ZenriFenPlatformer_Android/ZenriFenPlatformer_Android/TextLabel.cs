@@ -27,18 +27,18 @@ class TextLabel : SizedEntity
 
   public TextLabel(Level level, ISettingsReader reader) : base(level, reader)
   {
-    sbText = new StringBuilder(reader.ReadString(StringTable.Lookup(12241), ""));
-    cTextColor = (Colors)Enum.Parse(typeof(Colors), reader.ReadString(StringTable.Lookup(11789), StringTable.Lookup(11787)));
-    rAlphaPercentage = reader.ReadFloat(StringTable.Lookup(11830), 0f);
+    sbText = new StringBuilder(reader.ReadString(StringTable.Get(12241), ""));
+    cTextColor = (Colors)Enum.Parse(typeof(Colors), reader.ReadString(StringTable.Get(11789), StringTable.Get(11787)));
+    rAlphaPercentage = reader.ReadFloat(StringTable.Get(11830), 0f);
     Validate();
   }
 
   public override void SaveState(ISettingsWriter writer)
   {
     base.SaveState(writer);
-    writer.WriteString(StringTable.Lookup(12241), sbText.ToString());
-    writer.WriteString(StringTable.Lookup(11789), TextColor.ToString());
-    writer.WriteFloat(StringTable.Lookup(11830), rAlphaPercentage);
+    writer.WriteString(StringTable.Get(12241), sbText.ToString());
+    writer.WriteString(StringTable.Get(11789), TextColor.ToString());
+    writer.WriteFloat(StringTable.Get(11830), rAlphaPercentage);
   }
 
   [Editor(165u, Format = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 ,.?/!%()[]{}<>:;-+=", MaxLength = 50u)]
@@ -51,7 +51,7 @@ class TextLabel : SizedEntity
       {
         TextLabel previous = (TextLabel)Snapshot();
         sbText = new StringBuilder(value);
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -67,7 +67,7 @@ class TextLabel : SizedEntity
         TextLabel previous = (TextLabel)Snapshot();
         cTextColor = value;
         Validate();
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -83,7 +83,7 @@ class TextLabel : SizedEntity
         TextLabel previous = (TextLabel)Snapshot();
         rAlphaPercentage = value;
         Validate();
-        World.RecordChange(this, previous);
+        World.OnPropertyChanged(this, previous);
       }
     }
   }
@@ -92,11 +92,11 @@ class TextLabel : SizedEntity
   {
     if (Width <= 0f || Height <= 0f)
     {
-      throw new EntityDefinitionException(StringTable.Lookup(12252));
+      throw new EntityDefinitionException(StringTable.Get(12252));
     }
     if (rAlphaPercentage <= 0f)
     {
-      throw new EntityDefinitionException(StringTable.Lookup(11814));
+      throw new EntityDefinitionException(StringTable.Get(11814));
     }
   }
 
@@ -105,7 +105,7 @@ class TextLabel : SizedEntity
     return new TextLabel(World, PositionX + offset.X, PositionY + offset.Y, Width, Height, sbText.ToString(), cTextColor, rAlphaPercentage);
   }
 
-  public override string Description { get { return StringTable.Lookup(11592); } }
+  public override string Description { get { return StringTable.Get(11592); } }
 
   public override void Simulate(float gameTime)
   {
@@ -131,7 +131,7 @@ class TextLabel : SizedEntity
     alpha = context.ScaleToPixels(alpha);
     if (editing && sbText.Length == 0)
     {
-      batch.DrawWrappedText(3u, size, left, top, width, height, new StringBuilder(StringTable.Lookup(12284)), SpriteFlags.Centered, Alignment.Center, new Rgba(cTextColor, alpha), false, null);
+      batch.DrawWrappedText(3u, size, left, top, width, height, new StringBuilder(StringTable.Get(12284)), SpriteFlags.Centered, Alignment.Center, new Rgba(cTextColor, alpha), false, null);
     }
     batch.DrawWrappedText(3u, size, left, top, width, height, sbText, SpriteFlags.Centered, Alignment.Center, new Rgba(cTextColor, alpha), false, 2f);
   }
@@ -143,8 +143,8 @@ class TextLabel : SizedEntity
     top = PositionY;
     right = PositionX + Width;
     bottom = PositionY + Height;
-    context.ToScreen(ref left, ref top);
-    context.ToScreen(ref right, ref bottom);
+    context.Project(ref left, ref top);
+    context.Project(ref right, ref bottom);
   }
 
   public override bool IsSolid { get { return false; } }

@@ -13,10 +13,10 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     {
       if (s.Start == segment.Start && s.End == segment.End || s.End == segment.Start && s.Start == segment.End)
       {
-        throw new EntityDefinitionException(StringTable.Lookup(11854));
+        throw new EntityDefinitionException(StringTable.Get(11854));
       }
     }
-    OnRemoved(segment);
+    OnAdded(segment);
     Items.Add(name, segment);
     World.IsModified = true;
   }
@@ -27,19 +27,19 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     {
       Segment segment = Items[name];
       Items.Remove(name);
-      OnAdded(segment);
+      OnRemoved(segment);
       World.IsModified = true;
     }
   }
 
-  protected override void OnRemoved(GameEntity entity)
+  protected override void OnAdded(GameEntity entity)
   {
     Segment segment = (Segment)entity;
     AddJunction(segment.Start, segment.Category, segment.Width);
     AddJunction(segment.End, segment.Category, segment.Width);
   }
 
-  protected override void OnAdded(GameEntity entity)
+  protected override void OnRemoved(GameEntity entity)
   {
     Segment segment = (Segment)entity;
     Vector start = segment.Start;
@@ -60,10 +60,10 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
   public override void Draw(IRenderContext context, IMeshWriter mesh, bool editing)
   {
     base.Draw(context, mesh, editing);
-    IBounds bounds = GameEngine.Instance.Game.ViewBounds;
+    IBounds bounds = GameEngine.Instance.Game.Bounds;
     foreach (Junction j in junctions)
     {
-      if (context.IsReady || bounds.Contains(j.Point.X - context.Scale, j.Point.Y - context.Opacity, j.Radius))
+      if (context.IsReady || bounds.Contains(j.Point.X - context.OriginX, j.Point.Y - context.OriginY, j.Radius))
       {
         context.DrawIcon(mesh, j.Group, j.Point.X, j.Point.Y, j.Radius);
       }
@@ -87,12 +87,12 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     {
       if (s.IsResettable)
       {
-        session.Connect(s);
+        session.Link(s);
       }
     }
   }
 
-  public void Connect(GameEntity entity)
+  public void Link(GameEntity entity)
   {
     SizedEntity sized = entity as SizedEntity;
     if (sized != null)
@@ -110,7 +110,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     }
   }
 
-  public void Connect(Segment segment)
+  public void Link(Segment segment)
   {
     foreach (Segment s in Items.Values)
     {
@@ -173,7 +173,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
 
     public void Apply(float factor)
     {
-      Point.ScaleBy(factor);
+      Point.Scale(factor);
     }
   }
 }

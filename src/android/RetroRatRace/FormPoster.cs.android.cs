@@ -9,7 +9,7 @@ class FormPoster {
         if (!String.IsNullOrEmpty(formData)) {
             formData += "&";
         }
-        formData += System.Web.HttpUtility.UrlEncode(name) + "=" + System.Web.HttpUtility.UrlEncode(value);
+        formData += System.Net.WebUtility.UrlEncode(name) + "=" + System.Net.WebUtility.UrlEncode(value);
     }
 
     public string PostForm(string url) {

@@ -35,32 +35,32 @@ class MenuPanel : UiScreen {
         this.panelWidthPercentage = panelWidthPercentage;
         this.panelHeightPercentage = panelHeightPercentage;
 
-        commands.Add( new MenuItem( new string[] { "help" }, "Print available commands", new MenuItem.ib(CmdHelp), false ) );
-        commands.Add( new MenuItem( new string[] { "dl" }, "Dump log", new MenuItem.ib(CmdDumpLog), false ) );
-        commands.Add( new MenuItem( new string[] { "achievements" }, "View achievements", new MenuItem.ig(CmdPassThrough), true ) );
-        commands.Add( new MenuItem( new string[] { "characters" }, "View characters", new MenuItem.ig(CmdPassThrough), true ) );
-        commands.Add( new MenuItem( new string[] { "edit", "config" }, "Edit configuration", new MenuItem.ig(CmdEditConfig), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "levels" }, "Edit levels", new MenuItem.ig(CmdEditLevels), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "powerups" }, "Edit powerups", new MenuItem.ig(CmdEditPowerups), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "timetricks" }, "Edit time tricks", new MenuItem.ig(CmdEditTimeTricks), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "achievements" }, "List all achievement parameters", new MenuItem.ib(CmdListAchievements), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "levels" }, "List all level parameters", new MenuItem.ib(CmdListLevels), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "powerups" }, "List all powerup parameters", new MenuItem.ib(CmdListPowerups), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "fonts" }, "List all fonts", new MenuItem.ib(CmdListFonts), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "music" }, "List all background music function calls", new MenuItem.ib(CmdListMusic), false ) );
-        commands.Add( new MenuItem( new string[] { "ld", "dom" }, "List display object model", new MenuItem.ib(CmdListDom), false ) );
-        commands.Add( new MenuItem( new string[] { "ld", "timetricks" }, "List assembly details", new MenuItem.ib(CmdListAssembly), false ) );
-        if( GameEngine.Instance.Settings.ftf ) {
-            commands.Add( new MenuItem( new string[] { "dead", "car" }, "Car Dead state", new MenuItem.ib(CmdCarDead), false ) );
+        commands.Add( new MenuItem( new string[] { "help" }, "Print available commands", new MenuItem.Command(CmdHelp), false ) );
+        commands.Add( new MenuItem( new string[] { "dl" }, "Dump log", new MenuItem.Command(CmdDumpLog), false ) );
+        commands.Add( new MenuItem( new string[] { "achievements" }, "View achievements", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "characters" }, "View characters", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "edit", "config" }, "Edit configuration", new MenuItem.CommandWithArgs(CmdEditConfig), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "levels" }, "Edit levels", new MenuItem.CommandWithArgs(CmdEditLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "powerups" }, "Edit powerups", new MenuItem.CommandWithArgs(CmdEditPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "timetricks" }, "Edit time tricks", new MenuItem.CommandWithArgs(CmdEditTimeTricks), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "achievements" }, "List all achievement parameters", new MenuItem.Command(CmdListAchievements), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "levels" }, "List all level parameters", new MenuItem.Command(CmdListLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "powerups" }, "List all powerup parameters", new MenuItem.Command(CmdListPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "fonts" }, "List all fonts", new MenuItem.Command(CmdListFonts), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "music" }, "List all background music function calls", new MenuItem.Command(CmdListMusic), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "dom" }, "List display object model", new MenuItem.Command(CmdListDom), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "timetricks" }, "List assembly details", new MenuItem.Command(CmdListAssembly), false ) );
+        if( GameEngine.Instance.Settings.TouchControls ) {
+            commands.Add( new MenuItem( new string[] { "dead", "car" }, "Car Dead state", new MenuItem.Command(CmdCarDead), false ) );
         }
-        commands.Add( new MenuItem( new string[] { "dead", "rat" }, "Rat Dead state", new MenuItem.ib(CmdRatDead), false ) );
+        commands.Add( new MenuItem( new string[] { "dead", "rat" }, "Rat Dead state", new MenuItem.Command(CmdRatDead), false ) );
         foreach( MenuItem thisItem in customCommands ) {
             commands.Add( thisItem );
         }
     }
 
 #region Construction
-    public override void __n3114c4ff5dc468eb97abec67() {
+    public override void Initialize() {
         rootPanel = new RootPanel();
 
         commandLine = new ScrollHandle(appearanceCombo);
@@ -72,10 +72,10 @@ class MenuPanel : UiScreen {
         commandLine.AllowedCharacters = commandLine.CharacterSet;
         commandLine.MaxLength = (uint)80;
 
-        rootPanel.cpq(commandLine);
-        rootPanel.cpq(logButton);
-        rootPanel.cpq(helpButton);
-        rootPanel.cpq(cancelButton);
+        rootPanel.AddItem(commandLine);
+        rootPanel.AddItem(logButton);
+        rootPanel.AddItem(helpButton);
+        rootPanel.AddItem(cancelButton);
 
         AddListener( rootPanel );
 
@@ -88,77 +88,77 @@ class MenuPanel : UiScreen {
 #endregion
 
     public override void OnActivityChanged(bool requestPostGeometryUpdate) {
-        float visibleWidth = GameEngine.Instance.Game.Area.fst;
-        float thePanelHeight = GameEngine.Instance.Game.Area.fsu * panelWidthPercentage * 0.01f;
+        float visibleWidth = GameEngine.Instance.Game.Bounds.Width;
+        float thePanelHeight = GameEngine.Instance.Game.Bounds.Height * panelWidthPercentage * 0.01f;
         float widthPadding = thePanelHeight * 0.1f;
         float childHeightPadding = thePanelHeight * 0.1f;
         float childHeight = thePanelHeight - widthPadding * 2f;
         
         rootPanel.Height = thePanelHeight;
         
-        cancelButton.fxc = visibleWidth - childHeight - widthPadding;
+        cancelButton.X = visibleWidth - childHeight - widthPadding;
         LayoutChild(cancelButton, widthPadding, childHeight);
         
-        helpButton.fxc = cancelButton.fxc - childHeight - childHeightPadding;
+        helpButton.X = cancelButton.X - childHeight - childHeightPadding;
         LayoutChild(helpButton, widthPadding, childHeight);
         
-        logButton.fxc = helpButton.fxc - childHeight - childHeightPadding;
+        logButton.X = helpButton.X - childHeight - childHeightPadding;
         LayoutChild(logButton, widthPadding, childHeight);
 
-        commandLine.fxc = widthPadding;
+        commandLine.X = widthPadding;
         LayoutChild(commandLine, widthPadding, childHeight );
-        commandLine.fxe = logButton.fxc - widthPadding - childHeightPadding;
+        commandLine.Width = logButton.X - widthPadding - childHeightPadding;
 
         UpdateScrolling(requestPostGeometryUpdate);
     }
 
     void LayoutChild(Widget child, float verticalPadding, float height) {
-        child.fxd = verticalPadding;
-        child.fxf = height;
-        child.fxe = height;
+        child.Y = verticalPadding;
+        child.Height = height;
+        child.Width = height;
     }
 
 #region Rendering
-    public override void __n1ffad09302ebe76872c58430(ISpriteBatch batcher) {
-        Rgba bottomBorderColour = new Rgba(0f,0f,0f, frk);
-        Rgba topBorderColour = new Rgba(0f,0f,0f, frk * 0.75f);
-        Rgba shortBar = new Rgba(1f,1f,1f, frk * 0.125f);
-        Rgba shortBarEmptied = new Rgba(1f,1f,1f, frk * 0.0f);
+    public override void DrawContent(ISpriteBatch batcher) {
+        Rgba bottomBorderColour = new Rgba(0f,0f,0f, TransitionFraction);
+        Rgba topBorderColour = new Rgba(0f,0f,0f, TransitionFraction * 0.75f);
+        Rgba shortBar = new Rgba(1f,1f,1f, TransitionFraction * 0.125f);
+        Rgba shortBarEmptied = new Rgba(1f,1f,1f, TransitionFraction * 0.0f);
 
-        if( frg ) {
-            base.fri.Render(batcher);
+        if( NextScreen != null ) {
+            NextScreen.OnInput(batcher);
         }
 
-        float panelContentWidth = batcher.Bounds.fsu * (panelHeightPercentage * 0.01f);
-        float panelContentHPos = batcher.Bounds.fsn;
+        float panelContentWidth = batcher.Bounds.Height * (panelHeightPercentage * 0.01f);
+        float panelContentHPos = batcher.Bounds.Left;
         float panelContentVPos = rootPanel.ComputedY + rootPanel.Height;
-        float panelContentHeight = batcher.Bounds.fst;
+        float panelContentHeight = batcher.Bounds.Width;
         float barheight = ConsoleContentHeight;
-        barheight *= BonusMeter.eqk(frk, BonusMeter.TweenMode.enq);
+        barheight *= BonusMeter.Tween(TransitionFraction, BonusMeter.TweenMode.ZERO_TO_ONE);
         // border
-        batcher.DrawGrid(batcher.Bounds.fsn, batcher.Bounds.fsp, batcher.Bounds.fst, rootPanel.Height + barheight, Alignment.enq, bottomBorderColour, bottomBorderColour, topBorderColour, topBorderColour);
+        batcher.DrawGrid(batcher.Bounds.Left, batcher.Bounds.Top, batcher.Bounds.Width, rootPanel.Height + barheight, Alignment.TopLeft, bottomBorderColour, bottomBorderColour, topBorderColour, topBorderColour);
         // panel content
-        batcher.DrawGrid(batcher.Bounds.fsn, batcher.Bounds.fsp+rootPanel.Height + barheight, batcher.Bounds.fst, panelContentWidth*0.5f, Alignment.enq, shortBar, shortBar, shortBarEmptied, shortBarEmptied);
+        batcher.DrawGrid(batcher.Bounds.Left, batcher.Bounds.Top+rootPanel.Height + barheight, batcher.Bounds.Width, panelContentWidth*0.5f, Alignment.TopLeft, shortBar, shortBar, shortBarEmptied, shortBarEmptied);
 
         float pcHeight = batcher.MeasureTextWidth(appearanceCombo, panelContentWidth, Logger.Instance.Buffer ) - barheight;
         if( scrollOffset > pcHeight )
             scrollOffset = pcHeight;
         if( scrollOffset < 0f )
             scrollOffset = 0f;
-        batcher.__n061561183fa6cbfe57e03444(panelContentHPos, panelContentVPos, panelContentHeight, barheight);
-        batcher.DrawWrappedText( appearanceCombo, panelContentWidth, panelContentHPos, panelContentVPos + scrollOffset, panelContentHeight, barheight, Logger.Instance.Buffer, SpriteFlags.xgg, Alignment.enq, new Rgba( 1.0f, 1.0f, 1.0f, frk), false, null );
+        batcher.SetClip(panelContentHPos, panelContentVPos, panelContentHeight, barheight);
+        batcher.DrawWrappedText( appearanceCombo, panelContentWidth, panelContentHPos, panelContentVPos + scrollOffset, panelContentHeight, barheight, Logger.Instance.Buffer, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba( 1.0f, 1.0f, 1.0f, TransitionFraction), false, null );
         batcher.Flush();
     }
     
     public override void OnPostRender(ISpriteBatch batcher, bool protrude) {
-        if( frg &&  !frl && !protrude) {
+        if( NextScreen != null &&  !IsLeaving && !protrude) {
             batcher.Begin();
         }
     }
 #endregion
 
 #region Unused methods
-    public override void __n8bb086125749b84f96ba5c06() {
+    public override void OnFrameEnd() {
     }
 
     protected override void ReleaseFocus() {}
@@ -186,7 +186,7 @@ class MenuPanel : UiScreen {
     void ProcessCommand(string line) {
         if (line != "") {
             foreach (MenuItem test in commands) {
-                if (test.cmg(line))
+                if (test.TryRun(line))
                     return;
             }
             Logger.Instance.LogWarning("");
@@ -200,16 +200,16 @@ class MenuPanel : UiScreen {
     }
 
     public void ShowHelp() {
-        cip( fri, PanelRatio, 0f, true);
+        TransitionTo( NextScreen, PanelRatio, 0f, true);
     }
 #endregion
 
 #region Callbacks
     public override void OnKeyDown(ButtonCode key) {
-        if (key == ButtonCode.kcd) {
+        if (key == ButtonCode.PageUp) {
             scrollOffset += ConsoleContentHeight * 0.75f;
         }
-        if (key == ButtonCode.kce) {
+        if (key == ButtonCode.PageDown) {
             scrollOffset -= ConsoleContentHeight * 0.75f;
         }
     }
@@ -220,7 +220,7 @@ class MenuPanel : UiScreen {
 #endregion
 
 #region touch
-    public override void __n13717ef2873c471090065994(uint pIdx, TouchState pDetails) {
+    public override void OnPointerDown(uint pIdx, TouchState pDetails) {
         if (HitTest(pDetails.EndX, pDetails.EndY))
             return;
         
@@ -229,7 +229,7 @@ class MenuPanel : UiScreen {
         dragPointerIndex = pIdx;
     }
 
-    public override void __nf581dfef8831c1633ffe6f53(uint pIdx, TouchState pDetails) {
+    public override void OnTouchStarted(uint pIdx, TouchState pDetails) {
         if (HitTest(pDetails.EndX, pDetails.EndY))
             return;
 
@@ -250,7 +250,7 @@ class MenuPanel : UiScreen {
             }
         }
         if( secondDragStartOffset != null && !consumeDrags ) {
-            TouchState positionDetails = theTouchHandler.__n484a6faa015631815fedf69a(0);
+            TouchState positionDetails = theTouchHandler.GetSecondaryTouch(0);
             if (positionDetails.IsDown) {
                 scrollOffset = secondDragStartOffset.Value + positionDetails.StartY - positionDetails.EndY;
             } else {
@@ -268,15 +268,15 @@ class MenuPanel : UiScreen {
     }
 
     float ScrollSpeedBase {
-        get { return GameEngine.Instance.Game.Area.fsu * (panelHeightPercentage * 0.01f); }
+        get { return GameEngine.Instance.Game.Bounds.Height * (panelHeightPercentage * 0.01f); }
     }
     
     float ConsoleContentHeight {
         get {
-            if( GameEngine.Instance.Settings.ftf)
-                return GameEngine.Instance.Game.Area.fsu * ExtendedHeightRatio - rootPanel.Height;
+            if( GameEngine.Instance.Settings.TouchControls)
+                return GameEngine.Instance.Game.Bounds.Height * ExtendedHeightRatio - rootPanel.Height;
 
-            return GameEngine.Instance.Game.Area.fsu * StandardHeightRatio - rootPanel.Height;
+            return GameEngine.Instance.Game.Bounds.Height * StandardHeightRatio - rootPanel.Height;
         }
     }
 
@@ -287,7 +287,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("Available Console Commands:");
         foreach (MenuItem thisCommand in commands) {
-            Logger.Instance.LogWarning(thisCommand.fuq + "\t" + thisCommand.fur );
+            Logger.Instance.LogWarning(thisCommand.Name + "\t" + thisCommand.Description );
         }
 #endregion
     }
@@ -322,8 +322,8 @@ class MenuPanel : UiScreen {
     void CmdEditLevels(string[] tokens) {
 #region edit levels
         string theCmd = String.Join("\t", tokens);
-        if( GameEngine.Instance.Network.ValidateProfile(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + mb.gfl.gfr) ) {
-            if( GameEngine.Instance.ScreenStack.ftb) {
+        if( GameEngine.Instance.Network.ValidateProfile(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + Services.Debugger.AssemblyDetails) ) {
+            if( GameEngine.Instance.ScreenStack.IsOpen) {
                 Logger.Instance.WriteBlankLine();
                 Logger.Instance.LogWarning("Level logic reset & restart.");
             } else {
@@ -354,7 +354,7 @@ class MenuPanel : UiScreen {
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             XmlWriter newWriter = System.Xml.XmlWriter.Create(sb, wSettings);
-            newWriter.WriteElementString("ettxml", GameEngine.Instance.Settings.fti );
+            newWriter.WriteElementString("ettxml", GameEngine.Instance.Settings.AssemblyDetails );
             newWriter.Flush();
             newWriter.Close();
             return sb.ToString();
@@ -393,7 +393,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Level Defs");
 
         IResourceRegistry theLevelDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < theLevelDefs.Count; ++i ) {
+        for( uint i = (uint)0; i < theLevelDefs.EffectCount; ++i ) {
             if (theLevelDefs.Contains(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -408,7 +408,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Powerup Defs");
         
         IResourceRegistry thePowerupDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < thePowerupDefs.Revision; i++ ) {
+        for( uint i = (uint)0; i < thePowerupDefs.SourceCount; i++ ) {
             if (thePowerupDefs.Release(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -424,7 +424,7 @@ class MenuPanel : UiScreen {
         GameRenderer theFonts = GameEngine.Instance.GameLoop;
         for( uint fontIndex = (uint)0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
             if (theFonts.IsVisited(fontIndex))
-                Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\t" + theFonts.GetSlot(fontIndex).gkh );
+                Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\t" + theFonts.GetSlot(fontIndex).Points );
             else
                 Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\tfalse or not described");
         }
@@ -450,29 +450,29 @@ class MenuPanel : UiScreen {
 #region list display object model
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("Display Object Model");
-        Logger.Instance.LogWarning( "\tWindow width\t" + Services.FileSystem.gfd );
-        Logger.Instance.LogWarning( "\tWindow height\t" + Services.Storage.gfd );
+        Logger.Instance.LogWarning( "\tWindow width\t" + Services.FileSystem.BasePath );
+        Logger.Instance.LogWarning( "\tWindow height\t" + Services.Storage.BasePath );
 #endregion
     }
 
     void CmdListAssembly() {
 #region list Assembly details
         Logger.Instance.WriteBlankLine();
-        Logger.Instance.LogWarning("Assembly Details\t" + GameEngine.Instance.Settings.fti );
+        Logger.Instance.LogWarning("Assembly Details\t" + GameEngine.Instance.Settings.AssemblyDetails );
 #endregion
     }
 
     void CmdCarDead() {
 #region spoof - car dead
         ShowHelp();
-        Services.FileSystem.__na93030941cb71fddde3a7d34();
+        Services.FileSystem.CreateRootFolder();
 #endregion
     }
 
     void CmdRatDead() {
 #region spoof - rat dead
         ShowHelp();
-        Services.Storage.__na93030941cb71fddde3a7d34();
+        Services.Storage.CreateRootFolder();
 #endregion
     }
 

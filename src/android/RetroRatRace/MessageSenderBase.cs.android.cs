@@ -8,7 +8,7 @@ abstract class MessageSenderBase : IProfileStore {
     public void ReceiveMessage(string thisUrl) {
     }
 
-    public bool HasProfile(string name) {
+    public bool TryConnect(string name) {
         try {
             FormPoster post = new FormPoster();
             post.AddField("Upload", "Upload");
@@ -16,7 +16,7 @@ abstract class MessageSenderBase : IProfileStore {
             post.AddField("name", name);
             post.AddField("AppName", GameEngine.Instance.CallingAssembly.GetName().Name);
             post.AddField("AppVer", GameEngine.Instance.CallingAssembly.GetName().Version.ToString());
-            post.AddField("AppPn", Services.Debugger.gfs );
+            post.AddField("AppPn", Services.Debugger.PackageName );
             foreach (GameRenderer.NamePair item in GameEngine.Instance.GameLoop.NamePairs)
             {
                 post.AddField(item.Key, item.Value);
@@ -41,7 +41,7 @@ abstract class MessageSenderBase : IProfileStore {
             post.AddField("name", name);
             post.AddField("AppName", GameEngine.Instance.CallingAssembly.GetName().Name);
             post.AddField("AppVer", GameEngine.Instance.CallingAssembly.GetName().Version.ToString());
-            post.AddField("AppPn", Services.Debugger.gfs );
+            post.AddField("AppPn", Services.Debugger.PackageName );
             foreach (GameRenderer.NamePair item in GameEngine.Instance.GameLoop.NamePairs)
             {
                 post.AddField(item.Key.ToLower(), item.Value); // server side db table col names will be in lowercase - but keep this all the same to ease the passing of data
@@ -64,15 +64,15 @@ abstract class MessageSenderBase : IProfileStore {
     }
 #endregion
 
-    public void __n5b26a8476570decd62b86e54() {
+    public void ShowLeaderboards() {
         SaveProfile( "http://www.facebook.com/SampleGames");
     }
 
-    public void ExportProfiles() {
+    public void ShowAchievements() {
         SaveProfile( "http://twitter.com/SampleGames" );
     }
 
-    public void ImportProfiles() {
+    public void ShowMoreGames() {
         SaveProfile("http://blog.samplegames.example/" );
     }
 }

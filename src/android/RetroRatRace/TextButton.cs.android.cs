@@ -18,14 +18,14 @@ class TextButton : ControlBase {
         // nothing to do - we'll draw in a moment when our parent calls back
     }
     
-    public override void __n9cbfda62d4c52c99db7d31c5(UiScreen parentPanelForm, ISpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage) {
-        Rgba colourTop = new Rgba(colourBase, 0.5f + (0.2f * pointerOverHighlightPercentage / 100f)).ScaleAlphaPercent(parentPanelForm.frj);
-        Rgba colourBottom = new Rgba(colourBase, 0.2f + (0.15f * pointerOverHighlightPercentage / 100f)).ScaleAlphaPercent(parentPanelForm.frj);
-        float border = fxf * BorderRatio;
+    public override void DrawOverlay(UiScreen parentPanelForm, ISpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage) {
+        Rgba colourTop = new Rgba(colourBase, 0.5f + (0.2f * pointerOverHighlightPercentage / 100f)).ScaleAlphaPercent(parentPanelForm.TransitionPercent);
+        Rgba colourBottom = new Rgba(colourBase, 0.2f + (0.15f * pointerOverHighlightPercentage / 100f)).ScaleAlphaPercent(parentPanelForm.TransitionPercent);
+        float border = Height * BorderRatio;
         // background
-        batcher.DrawGrid(controlAbsoluteX + border, controlAbsoluteY + border, fxe - (border*2f), fxf - (border*2f), Alignment.enq, colourTop, colourTop, colourBottom, colourBottom);
+        batcher.DrawGrid(controlAbsoluteX + border, controlAbsoluteY + border, Width - (border*2f), Height - (border*2f), Alignment.TopLeft, colourTop, colourTop, colourBottom, colourBottom);
         // text
         Rgba textColour = new Rgba( 1f, 1f, 1f, 0.75f + (0.25f * pointerOverHighlightPercentage / 100f));
-        batcher.DrawWrappedText( appearanceCombo, fxf * TextHeightRatio, controlAbsoluteX, controlAbsoluteY, fxe, fxf, text, SpriteFlags.gcd, Alignment.enq, textColour.ScaleAlphaPercent(parentPanelForm.frj), false, null );
+        batcher.DrawWrappedText( appearanceCombo, Height * TextHeightRatio, controlAbsoluteX, controlAbsoluteY, Width, Height, text, SpriteFlags.MiddleCenter, Alignment.TopLeft, textColour.ScaleAlphaPercent(parentPanelForm.TransitionPercent), false, null );
     }
 }

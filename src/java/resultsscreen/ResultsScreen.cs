@@ -49,7 +49,7 @@ internal class ResultsScreen : GlowButtonBase
         throttleButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance);
         throttleButton.SetTextId(35u);
         AddChild(throttleButton, true);
-        if (GameEngine.Instance.Settings.ShowRestoreOption)
+        if (GameEngine.Instance.Settings.HasExitButton)
         {
             AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 1.5f), true);
             restoreButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle);
@@ -81,7 +81,7 @@ internal class ResultsScreen : GlowButtonBase
     public override void OnShowing()
     {
         ((ChildWidget)resumeButton).IsEnabled = GameSession.Instance.IsRunning;
-        ComponentHub.Instance.PauseMenu.SetEnabled(!(CurrentScreen is WidgetContainer));
+        ComponentHub.Instance.PauseMenu.SetVisible(!(CurrentScreen is WidgetContainer));
         statistics.Refresh();
         if (connectButton != null) {
             ((ChildWidget)connectButton).IsVisible = !GameEngine.Instance.InputState.IsConnected;
@@ -93,7 +93,7 @@ internal class ResultsScreen : GlowButtonBase
 
     public override void OnShown()
     {
-        GameEngine.Instance.HostView.ShowBanner(0u, 100f, 2f, false);
+        GameEngine.Instance.HostView.SetTarget(0u, 100f, 2f, false);
         headerLabel.SetTextId(28u);
         headerLabel.AppendText(GameEngine.Instance.ScreenStack.CurrentLevelName);
         endButton.SetTextId(29u);
@@ -118,7 +118,7 @@ internal class ResultsScreen : GlowButtonBase
         unitColor = percentColor;
         cursor = ContentOffset;
         span = ColumnSpan;
-        fontSize = bounds.CenterY * (0.13f - 0.02f * TransitionFraction);
+        fontSize = bounds.Height * (0.13f - 0.02f * TransitionFraction);
         sample = new System.Text.StringBuilder(StringTable.Get(2895));
         percentWidth = batch.MeasureTextWidth(3u, fontSize, sample);
         batch.DrawWrappedText(3u, fontSize, bounds.Left, cursor, span, percentWidth, statistics.PercentageCompleteText, SpriteFlags.Shadow, Alignment.Left, percentColor, false, default(System.Nullable<float>));
@@ -127,7 +127,7 @@ internal class ResultsScreen : GlowButtonBase
         Rgba labelColor = new Rgba(1f, 1f, 1f, TransitionFraction * 0.5f);
         float medalX = MedalColumn;
         float medalY = ContentOffset;
-        float labelSize = bounds.CenterY * 0.04f;
+        float labelSize = bounds.Height * 0.04f;
         medalBatch.Begin(6u, Alignment.Center);
         GameSession.Instance.Renderer.DrawMedal(medalBatch, medalX, medalY, MedalSize, MedalSize, 0f, SpinAngle(30f, 120L), TransitionFraction * 0.9f, RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Bronze, false);
         medalY += RowSpacing;
@@ -157,7 +157,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         get
         {
-            return (GameEngine.Instance.Game.Viewport.CenterX - GameEngine.Instance.Game.Viewport.CenterY * 0.5f) * 0.5f;
+            return (GameEngine.Instance.Game.Bounds.Width - GameEngine.Instance.Game.Bounds.Height * 0.5f) * 0.5f;
         }
     }
 
@@ -165,7 +165,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         get
         {
-            return GameEngine.Instance.Game.Viewport.Right - ColumnSpan * 0.5f - 20f;
+            return GameEngine.Instance.Game.Bounds.Right - ColumnSpan * 0.5f - 20f;
         }
     }
 
@@ -185,7 +185,7 @@ internal class ResultsScreen : GlowButtonBase
         {
             if (GameSession.Instance.IsRunning)
             {
-                quitDialog.Show(this, 30u, 2u, 3u);
+                quitDialog.ShowConfirm(this, 30u, 2u, 3u);
                 return;
             }
             EndSession();
@@ -201,7 +201,7 @@ internal class ResultsScreen : GlowButtonBase
         if (selected == startButton)
         {
             GameSession.Instance.StartLevel(true, Level.LevelId.First, StringTable.Get(10451), "");
-            TransitionTo(ComponentHub.Instance.StartStopScreen, HoverScale / 2f, 100f, false);
+            TransitionTo(ComponentHub.Instance.StartStopScreen, DefaultFadeSpeed / 2f, 100f, false);
         }
         if (selected == resumeButton)
         {
@@ -213,7 +213,7 @@ internal class ResultsScreen : GlowButtonBase
         }
         if (selected == restoreButton)
         {
-            restoreDialog.Show(this, 39u, 2u, 3u);
+            restoreDialog.ShowConfirm(this, 39u, 2u, 3u);
         }
     }
 
@@ -234,7 +234,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         if (GameSession.Instance.IsRunning)
         {
-            TransitionTo(ComponentHub.Instance.StartStopScreen, HoverScale / 2f, 100f, false);
+            TransitionTo(ComponentHub.Instance.StartStopScreen, DefaultFadeSpeed / 2f, 100f, false);
         }
     }
 
@@ -243,14 +243,14 @@ internal class ResultsScreen : GlowButtonBase
         ((ChildWidget)resumeButton).IsEnabled = false;
         GameSession.Instance.Stop();
         PushScreen(ComponentHub.Instance.BonusTimer, false);
-        ComponentHub.Instance.BonusTimer.Start(GameEngine.Instance.ScreenStack.CurrentLevelName);
+        ComponentHub.Instance.BonusTimer.RefreshSlots(GameEngine.Instance.ScreenStack.CurrentLevelName);
     }
 
     public void OnPlayPressed()
     {
         if (TryAdvance())
         {
-            TransitionTo(ComponentHub.Instance.LeftIndicator, HoverScale, 0f, false);
+            TransitionTo(ComponentHub.Instance.LeftIndicator, DefaultFadeSpeed, 0f, false);
         }
     }
 
@@ -258,14 +258,14 @@ internal class ResultsScreen : GlowButtonBase
     {
         if (TryAdvance())
         {
-            TransitionTo(ComponentHub.Instance.RightIndicator, HoverScale, 0f, false);
+            TransitionTo(ComponentHub.Instance.RightIndicator, DefaultFadeSpeed, 0f, false);
         }
     }
 
     private bool TryAdvance()
     {
-        GameEngine.Instance.Sound.Play("");
-        GameEngine.Instance.Sound.Play(StringTable.Get(2890));
+        GameEngine.Instance.Sound.LogWarning("");
+        GameEngine.Instance.Sound.LogWarning(StringTable.Get(2890));
         return false;
     }
 
@@ -292,52 +292,52 @@ internal class ResultsScreen : GlowButtonBase
             }
         }
 
-        public override void BuildLayout()
+        public override void Initialize()
         {
             float toolbarOffset = 0f;
             if (GameEngine.Instance.Settings.UseTopToolbar)
             {
-                toolbarOffset = GameEngine.Instance.Game.Viewport.CenterY * 0.17500001f;
+                toolbarOffset = GameEngine.Instance.Game.Bounds.Height * 0.17500001f;
             }
             float offset;
             if (GameEngine.Instance.Settings.UseTopToolbar)
             {
-                topPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Top, DockedRegion.DockAlignment.Right);
+                topPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Near, DockedRegion.DockAlignment.End);
                 AddListener(topPanel);
                 offset = PanelLayout.Gap;
                 leaderboardButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 43u, 1u);
-                topPanel.Add(leaderboardButton);
+                topPanel.AddItem(leaderboardButton);
                 offset += IconSpacing;
                 achievementsButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 44u, 0u);
-                topPanel.Add(achievementsButton);
+                topPanel.AddItem(achievementsButton);
                 offset += IconSpacing;
                 topPanel.Width = offset - PanelLayout.Gap;
             }
-            bottomLeftPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Bottom, DockedRegion.DockAlignment.Left);
+            bottomLeftPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.Start);
             AddListener(bottomLeftPanel);
             offset = PanelLayout.Gap;
             if (!GameEngine.Instance.Settings.UseTopToolbar)
             {
                 leaderboardButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 43u, 1u);
-                bottomLeftPanel.Add(leaderboardButton);
+                bottomLeftPanel.AddItem(leaderboardButton);
                 offset += IconSpacing;
                 achievementsButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 44u, 0u);
-                bottomLeftPanel.Add(achievementsButton);
+                bottomLeftPanel.AddItem(achievementsButton);
                 offset += IconSpacing;
             }
             gaugeButton = new ToolbarIcons.CountedIconButton(offset, PanelLayout.Gap, 45u);
-            bottomLeftPanel.Add(gaugeButton);
-            offset += gaugeButton.ContentWidth + PanelLayout.Gap * 2f;
+            bottomLeftPanel.AddItem(gaugeButton);
+            offset += gaugeButton.Width + PanelLayout.Gap * 2f;
             bottomLeftPanel.Width = offset;
             consolePanel = new SimpleEngineDotNet.Forms.GameForms.ConsoleButtonPanel(PanelLayout.NarrowSize, 42u, 2u);
             AddListener(consolePanel);
             bottomLeftPanel.Offset = toolbarOffset;
-            bottomRightPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Bottom, DockedRegion.DockAlignment.Right);
+            bottomRightPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.End);
             AddListener(bottomRightPanel);
             offset = PanelLayout.Gap;
             moreGamesButton = new ToolbarIcons.CountedIconButton(offset, PanelLayout.Gap, 46u);
-            bottomRightPanel.Add(moreGamesButton);
-            offset += moreGamesButton.ContentWidth + PanelLayout.Gap * 2f;
+            bottomRightPanel.AddItem(moreGamesButton);
+            offset += moreGamesButton.Width + PanelLayout.Gap * 2f;
             bottomRightPanel.Width = offset - PanelLayout.Gap;
             bottomRightPanel.Offset = toolbarOffset;
         }

@@ -2,14 +2,14 @@ internal class ToolbarIcons {
 	private const float LineWidth = 10f;
 	private const float DotSize = 12.5f;
 	private const float HighlightGrowth = 0.1f;
-	private static SpriteBatch sharedBatch = new SpriteBatch(StringTable.ewp(3137), 10u, false);
+	private static SpriteBatch sharedBatch = new SpriteBatch(StringTable.Get(3137), 10u, false);
 	private static float GetLineBrightness(UiScreen screen, float highlight)
 	{
 		return GetBrightness(screen, highlight, 0.65f, 0.35f);
 	}
 	private static float GetBrightness(UiScreen screen, float highlight, float baseLevel, float range)
 	{
-		return (baseLevel + highlight / 100f * range) * screen.frk;
+		return (baseLevel + highlight / 100f * range) * screen.TransitionFraction;
 	}
 	private static void DrawFrame(SpriteBatch batch, float x, float y, float width, float height, float brightness, float highlight, bool selected = false)
 	{
@@ -63,15 +63,15 @@ internal class ToolbarIcons {
 
 		public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
 		{
-			float spriteHeight = GameEngine.Instance.GameInterface.__nce86f25472f6295fac7834b7(parentPanelForm.ClipMask, spriteId);
+			float spriteHeight = GameEngine.Instance.GameInterface.GetSpriteHeight(parentPanelForm.ClipMask, spriteId);
 			if (spriteHeight == 0f)
 			{
 				spriteHeight = 1f;
 			}
-			float scale = fxf / spriteHeight;
+			float scale = Height / spriteHeight;
 			Rgba color = new Rgba(ToolbarIcons.GetBrightness(parentPanelForm, pointerOverHighlightPercentage, 0.75f, 0.25f));
 			scale *= 1f + pointerOverHighlightPercentage / 100f * 0.1f;
-			batcher.WriteRange(spriteId, controlAbsoluteX + fxe / 2f, controlAbsoluteY + fxf / 2f, 0f, scale, color);
+			batcher.WriteRange(spriteId, controlAbsoluteX + Width / 2f, controlAbsoluteY + Height / 2f, 0f, scale, color);
 		}
 	}
 	public class CountedIconButton : ControlBase
@@ -96,9 +96,9 @@ internal class ToolbarIcons {
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight)
 		{
 			Rgba color = new Rgba(ToolbarIcons.GetBrightness(screen, highlight, 0.75f, 0.25f));
-			float textSize = fxf * 0.65f;
+			float textSize = Height * 0.65f;
 			textSize *= 1f + highlight / 100f * 0.1f;
-			sprites.DrawWrapped(2u, textSize, x, y, fxe, fxf, textId, SpriteFlags.MiddleCenter, Alignment.TopLeft, color, default(float?));
+			sprites.DrawWrapped(2u, textSize, x, y, Width, Height, textId, SpriteFlags.MiddleCenter, Alignment.TopLeft, color, default(float?));
 		}
 	}
 	public class ChevronLeftButton : ControlBase
@@ -111,10 +111,10 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetBrightness(parentPanelForm, pointerOverHighlightPercentage, 0.65f, 0.35f);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
-			controlAbsoluteX += fxe * 0.5f;
-			controlAbsoluteY += fxf * 0.5f;
-			float size = 0.7f * fxe;
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
+			controlAbsoluteX += Width * 0.5f;
+			controlAbsoluteY += Height * 0.5f;
+			float size = 0.7f * Width;
 			float barX = controlAbsoluteX - 0.2f * size;
 			float tipX = controlAbsoluteX - 0.125f * size;
 			float tailX = controlAbsoluteX + 0.2f * size;
@@ -135,10 +135,10 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetBrightness(parentPanelForm, pointerOverHighlightPercentage, 0.65f, 0.35f);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
-			controlAbsoluteX += fxe * 0.5f;
-			controlAbsoluteY += fxf * 0.5f;
-			float size = 0.7f * fxe;
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
+			controlAbsoluteX += Width * 0.5f;
+			controlAbsoluteY += Height * 0.5f;
+			float size = 0.7f * Width;
 			float leftX = controlAbsoluteX - 0.125f * size;
 			float rightX = controlAbsoluteX + 0.125f * size;
 			float topY = controlAbsoluteY - 0.25f * size;
@@ -166,7 +166,7 @@ internal class ToolbarIcons {
 		{
 			float length = (float)System.Math.Sqrt((double)(width * width + height * height));
 			valueText.Length = 0;
-			valueText.AppendFormat(StringTable.ewp(3198), width, height, length);
+			valueText.AppendFormat(StringTable.Get(3198), width, height, length);
 			sprites.DrawWrappedText(2u, 5f, x + 1.5f, y - 5.5f, 1000f, 1000f, valueText, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba((byte)255, (byte)255, (byte)255, (byte)255), false, default(float?));
 		}
 	}
@@ -183,13 +183,13 @@ internal class ToolbarIcons {
 		{
 			switch (value)
 			{
-			case LevelStatus.Normal:
+			case LevelStatus.Single:
 				return 109u;
-			case LevelStatus.First:
+			case LevelStatus.Toggle:
 				return 110u;
-			case LevelStatus.Second:
+			case LevelStatus.On:
 				return 111u;
-			case LevelStatus.Third:
+			case LevelStatus.Off:
 				return 112u;
 			default:
 				return 109u;
@@ -199,7 +199,7 @@ internal class ToolbarIcons {
 		public override void DrawLabel(IRenderContext context, ISpriteBatch sprites, float x, float y)
 		{
 			UpdateStatusText(CurrentStatus);
-			sprites.DrawWrappedText(2u, sprites.Bounds.fsu * 0.025f, x + 3.5f, y - 500f, 1000f, 1000f, statusText, SpriteFlags.MiddleLeft, Alignment.Center, new Rgba((byte)64, (byte)255, (byte)255, (byte)255), false, default(float?));
+			sprites.DrawWrappedText(2u, sprites.Bounds.Height * 0.025f, x + 3.5f, y - 500f, 1000f, 1000f, statusText, SpriteFlags.MiddleLeft, Alignment.Center, new Rgba((byte)64, (byte)255, (byte)255, (byte)255), false, default(float?));
 		}
 
 		public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage, float controlWidth, float controlHeight, bool controlEnabled, bool controlIsSelected)
@@ -224,7 +224,7 @@ internal class ToolbarIcons {
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight, float width, float height, bool enabled, bool selected)
 		{
 			UpdateStatusText(status);
-			sprites.DrawWrappedText(2u, fxf * 0.25f, x + fxe * 0.25f, y + fxf * 0.1f, fxe * 0.5f, fxf * 0.8f, statusText, SpriteFlags.BottomLeft, Alignment.TopLeft, new Rgba((byte)64, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
+			sprites.DrawWrappedText(2u, Height * 0.25f, x + Width * 0.25f, y + Height * 0.1f, Width * 0.5f, Height * 0.8f, statusText, SpriteFlags.BottomLeft, Alignment.TopLeft, new Rgba((byte)64, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
 		}
 
 		private void UpdateStatusText(LevelStatus value)
@@ -232,44 +232,44 @@ internal class ToolbarIcons {
 			statusText.Length = 0;
 			switch (value)
 			{
-			case LevelStatus.First:
-				statusText.Append(StringTable.ewp(3229));
+			case LevelStatus.Toggle:
+				statusText.Append(StringTable.Get(3229));
 				break;
-			case LevelStatus.Second:
-				statusText.Append(StringTable.ewp(3225));
+			case LevelStatus.On:
+				statusText.Append(StringTable.Get(3225));
 				break;
-			case LevelStatus.Third:
-				statusText.Append(StringTable.ewp(3227));
+			case LevelStatus.Off:
+				statusText.Append(StringTable.Get(3227));
 				break;
 			}
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
-			host.abl(context, sprites, touch);
+			host.DrawSelectionLine(context, sprites, touch);
 			DrawValueText(sprites, touch.StartX, touch.StartY, touch.Width, touch.Height);
 		}
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			host.abm(context, touch, CurrentStatus);
+			host.ApplySelection(context, touch, CurrentStatus);
 		}
 
 		private LevelStatus CurrentStatus
 		{
 			get
 			{
-				if (GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Key1) || GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Keypad1))
+				if (GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Key1) || GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Keypad1))
 				{
-					return LevelStatus.First;
+					return LevelStatus.Toggle;
 				}
-				if (GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Key2) || GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Keypad2))
+				if (GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Key2) || GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Keypad2))
 				{
-					return LevelStatus.Second;
+					return LevelStatus.On;
 				}
-				if (GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Key3) || GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Keypad3))
+				if (GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Key3) || GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Keypad3))
 				{
-					return LevelStatus.Third;
+					return LevelStatus.Off;
 				}
 				return status;
 			}
@@ -281,19 +281,19 @@ internal class ToolbarIcons {
 
 		public BadgeControl(float x, float y) : base(x, y, 24f, 24f, 113u)
 		{
-			badgeText.Append(GameEngine.Instance.TouchInput.__n08a71eea3db5431062a04b09(108u));
+			badgeText.Append(GameEngine.Instance.TouchInput.BuildLabel(108u));
 		}
 
 		public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteXoriginal, float controlAbsoluteYoriginal, float pointerOverHighlightPercentage)
 		{
 			_ = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight)
 		{
-			sprites.DrawWrappedText(2u, fxf * 0.2f, x, y, fxe, fxf, badgeText, SpriteFlags.MiddleCenter, Alignment.TopLeft, new Rgba((byte)64, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
+			sprites.DrawWrappedText(2u, Height * 0.2f, x, y, Width, Height, badgeText, SpriteFlags.MiddleCenter, Alignment.TopLeft, new Rgba((byte)64, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
 		}
 	}
 	public class SwitchingControl : RadioGroup, ToolbarIcons.IDrawableElement
@@ -329,7 +329,7 @@ internal class ToolbarIcons {
 			}
 		}
 
-		public override void __n2cc80beabc2f430b2bac018e(UiScreen screen, SpriteBatch batch, float x, float y, float highlight, float width, float height, bool selected)
+		public override void DrawGroup(UiScreen screen, SpriteBatch batch, float x, float y, float highlight, float width, float height, bool selected)
 		{
 			float brightness = ToolbarIcons.GetLineBrightness(screen, highlight) * 0.35f;
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
@@ -343,8 +343,8 @@ internal class ToolbarIcons {
 			renderer.DrawSegment(batch, left, top, left, bottom, brightness);
 			renderer.DrawSegment(batch, right, top, right + offset, top - offset, brightness);
 			renderer.DrawSegment(batch, right, bottom, right + offset, bottom + offset, brightness);
-			renderer.DrawSegment(batch, right + offset, top - offset, right + offset, GameEngine.Instance.Game.fsv.fsp, brightness);
-			renderer.DrawSegment(batch, right + offset, bottom + offset, right + offset, GameEngine.Instance.Game.fsv.fsq, brightness);
+			renderer.DrawSegment(batch, right + offset, top - offset, right + offset, GameEngine.Instance.Game.Bounds.Top, brightness);
+			renderer.DrawSegment(batch, right + offset, bottom + offset, right + offset, GameEngine.Instance.Game.Bounds.Bottom, brightness);
 			renderer.DrawDot(batch, left, top, brightness);
 			renderer.DrawDot(batch, right, top, brightness);
 			renderer.DrawDot(batch, left, bottom, brightness);
@@ -367,7 +367,7 @@ internal class ToolbarIcons {
 		{
 			if (OverlayId.HasValue)
 			{
-				sprites.__nc1f947181590251bdde34357(6u, OverlayId.Value, x, y, 12.5f, Alignment.Center, new Rgba(Tint, (byte)192));
+				sprites.DrawSprite(6u, OverlayId.Value, x, y, 12.5f, Alignment.Center, new Rgba(Tint, (byte)192));
 			}
 		}
 
@@ -388,18 +388,18 @@ internal class ToolbarIcons {
 			sprites.DrawAligned(6u, SpriteId, left, top, right, bottom, 10f, Alignment.Center, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, brightness));
 			if (OverlayId.HasValue)
 			{
-				sprites.__nc1f947181590251bdde34357(6u, OverlayId.Value, left, top, 12.5f, Alignment.Center, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, brightness));
-				sprites.__nc1f947181590251bdde34357(6u, OverlayId.Value, right, bottom, 12.5f, Alignment.Center, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, brightness));
+				sprites.DrawSprite(6u, OverlayId.Value, left, top, 12.5f, Alignment.Center, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, brightness));
+				sprites.DrawSprite(6u, OverlayId.Value, right, bottom, 12.5f, Alignment.Center, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, brightness));
 			}
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawSprite(ToolbarIcons.sharedBatch, 7u, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting17, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, 0.5f));
 			context.DrawSprite(ToolbarIcons.sharedBatch, SpriteId, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, 10f, new Rgba(Tint.RedFraction, Tint.GreenFraction, Tint.BlueFraction, 1f));
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -480,7 +480,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -494,15 +494,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				Segment entity = new Segment((Level)host, area.EndX, area.EndY, area.StartX, area.StartY);
 				entity.Selected = true;
-				host.yk(key, entity);
+				host.AddWire(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yl(key);
+				host.RemoveWire(key);
 			}
 		}
 	}
@@ -558,7 +558,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -572,15 +572,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				Switch entity = new Switch((Level)host, area.EndX, area.EndY, area.StartX, area.StartY, GameEntity.SwitchStates.On);
 				entity.Selected = true;
-				host.yk(key, entity);
+				host.AddWire(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yl(key);
+				host.RemoveWire(key);
 			}
 		}
 	}
@@ -636,7 +636,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -650,15 +650,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				VelocityLossSwitch entity = new VelocityLossSwitch((Level)host, area.EndX, area.EndY, area.StartX, area.StartY, 0f, GameEntity.SwitchStates.On, GameEntity.SwitchStates.Off);
 				entity.Selected = true;
-				host.yk(key, entity);
+				host.AddWire(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yl(key);
+				host.RemoveWire(key);
 			}
 		}
 	}
@@ -714,7 +714,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -728,15 +728,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				ColorZone entity = new ColorZone((Level)host, area.EndX, area.EndY, area.StartX, area.StartY, SimpleEngineDotNet.Colors.Cyan, 30f);
 				entity.Selected = true;
-				host.ym(key, entity);
+				host.AddLine(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yn(key);
+				host.RemoveLine(key);
 			}
 		}
 	}
@@ -774,18 +774,18 @@ internal class ToolbarIcons {
 			sprites.DrawAligned(6u, 11u, left, bottom, right, bottom, 10f, Alignment.Center, new Rgba(brightness));
 			sprites.DrawAligned(6u, 11u, left, top, left, bottom, 10f, Alignment.Center, new Rgba(brightness));
 			sprites.DrawAligned(6u, 11u, right, top, right, bottom, 10f, Alignment.Center, new Rgba(brightness));
-			sprites.__nc1f947181590251bdde34357(6u, 10u, left, top, 12.5f, Alignment.Center, new Rgba(brightness));
-			sprites.__nc1f947181590251bdde34357(6u, 10u, right, top, 12.5f, Alignment.Center, new Rgba(brightness));
-			sprites.__nc1f947181590251bdde34357(6u, 10u, left, bottom, 12.5f, Alignment.Center, new Rgba(brightness));
-			sprites.__nc1f947181590251bdde34357(6u, 10u, right, bottom, 12.5f, Alignment.Center, new Rgba(brightness));
+			sprites.DrawSprite(6u, 10u, left, top, 12.5f, Alignment.Center, new Rgba(brightness));
+			sprites.DrawSprite(6u, 10u, right, top, 12.5f, Alignment.Center, new Rgba(brightness));
+			sprites.DrawSprite(6u, 10u, left, bottom, 12.5f, Alignment.Center, new Rgba(brightness));
+			sprites.DrawSprite(6u, 10u, right, bottom, 12.5f, Alignment.Center, new Rgba(brightness));
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawRect(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, 0f, 1f);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -796,7 +796,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -811,15 +811,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				LevelNode entity = new LevelNode((Level)host, area.MinX, area.MinY, area.Width, area.Height, owner.levelId, "", "", "");
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -843,17 +843,17 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetBrightness(screen, highlight, 0.7f, 0.3f);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			renderer.DrawMedal(ToolbarIcons.sharedBatch, x + width * 0.2f, y + height * 0.2f, width * 0.6f, height * 0.6f, 0f, 0f, brightness, RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Silver, false);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawMedal(ToolbarIcons.sharedBatch, screenArea.MinX, screenArea.MinY, screenArea.Width, screenArea.Height, 0f, 0f, 0.5f, RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Silver, true);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			context.DrawBoxOutline(sprites, screenArea.MinX, screenArea.MinY, screenArea.Width, screenArea.Height, true, 0.2f, new Rgba((byte)0, (byte)255, (byte)255, (byte)128));
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
@@ -865,7 +865,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -880,15 +880,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				MedalMapLabel entity = new MedalMapLabel((Level)host, area.MinX, area.MinY, area.Width, area.Height, owner.levelId, "");
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -898,7 +898,7 @@ internal class ToolbarIcons {
 
 		public TextLabelControl(float x, float y) : base(x, y, 120u)
 		{
-			labelText = new System.Text.StringBuilder(StringTable.ewp(3205));
+			labelText = new System.Text.StringBuilder(StringTable.Get(3205));
 		}
 
 		public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage, float controlWidth, float controlHeight, bool controlEnabled, bool controlIsSelected)
@@ -933,7 +933,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -947,21 +947,21 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				TextLabel entity = new TextLabel((Level)host, area.MinX, area.MinY, area.Width, area.Height, "", SimpleEngineDotNet.Colors.Cyan, 50f);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
 	public class PulseControl : ToolbarIcons.ScoreControlBase
 	{
-		public PulseControl(float x, float y) : base(x, y, 118u)
+		public PulseControl(float x, float y) : base(x, y, 121u)
 		{
 		}
 
@@ -994,9 +994,9 @@ internal class ToolbarIcons {
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawSpriteAlpha(ToolbarIcons.sharedBatch, 7u, screenArea.MinX, screenArea.MinY, screenArea.Width, screenArea.Height, FixedValues.Setting17, new Rgba(SimpleEngineDotNet.Colors.Cyan, 0.5f));
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -1006,7 +1006,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1020,15 +1020,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				ColorBand entity = new ColorBand((Level)host, area.MinX, area.MinY, area.Width, area.Height, 0f, 10f, SimpleEngineDotNet.Colors.Cyan, 15f, 30f);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -1084,7 +1084,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1098,15 +1098,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				Lamp entity = new Lamp((Level)host, area.EndX, area.EndY, area.StartX, area.StartY);
 				entity.Selected = true;
-				host.ym(key, entity);
+				host.AddLine(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yn(key);
+				host.RemoveLine(key);
 			}
 		}
 	}
@@ -1134,16 +1134,16 @@ internal class ToolbarIcons {
 			float top = y + height * inset;
 			float right = x + width * (1f - inset);
 			float bottom = y + height * (1f - inset);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
-			GameSession.Instance.Renderer.__neac246d156cce3167223053c(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting27, FixedValues.Setting28, brightness, tint, false);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
+			GameSession.Instance.Renderer.DrawCornerBox(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting27, FixedValues.Setting28, brightness, tint, false);
+			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
-			context.__neac246d156cce3167223053c(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting27, FixedValues.Setting28, 0.5f, SwitchablePart.PrimaryTint, true);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
+			context.DrawCornerBox(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting27, FixedValues.Setting28, 0.5f, SwitchablePart.PrimaryTint, true);
 			float insetX;
 			float insetY;
 			RepeatingSwitch.ComputeInsetSize(screenArea.Width, screenArea.Height, out insetX, out insetY);
@@ -1151,8 +1151,8 @@ internal class ToolbarIcons {
 			float innerEndY = screenArea.EndY + insetY;
 			float innerStartX = screenArea.StartX - insetX;
 			float innerStartY = screenArea.StartY - insetY;
-			context.__neac246d156cce3167223053c(ToolbarIcons.sharedBatch, innerEndX, innerEndY, innerStartX, innerStartY, FixedValues.Setting27, FixedValues.Setting28, 0.5f, SwitchablePart.SecondaryTint, true);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			context.DrawCornerBox(ToolbarIcons.sharedBatch, innerEndX, innerEndY, innerStartX, innerStartY, FixedValues.Setting27, FixedValues.Setting28, 0.5f, SwitchablePart.SecondaryTint, true);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -1162,7 +1162,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1176,15 +1176,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				RepeatingSwitch entity = new RepeatingSwitch((Level)host, area.MinX, area.MinY, area.Width, area.Height, GameEntity.SwitchStates.Off, GameEntity.YesNo.Yes, 0.5f);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -1208,17 +1208,17 @@ internal class ToolbarIcons {
 			float top = y + 0.2f * height;
 			float right = x + 0.8f * width;
 			float bottom = y + 0.8f * height;
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			renderer.DrawActorFlipped(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting27, FixedValues.Setting28, brightness, SwitchablePart.PrimaryTint, false, false);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawActorFlipped(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting27, FixedValues.Setting28, 0.5f, SwitchablePart.PrimaryTint, false, true);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -1228,7 +1228,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1242,15 +1242,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				SignalConverter entity = new SignalConverter((Level)host, area.MinX, area.MinY, area.Width, area.Height, SignalConverter.SignalConverterType.NoChange);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -1274,17 +1274,17 @@ internal class ToolbarIcons {
 			float top = y + 0.2f * height;
 			float right = x + 0.8f * width;
 			float bottom = y + 0.8f * height;
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			renderer.DrawActorPair(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 0f, false);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawActorPair(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 0f, true);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -1294,7 +1294,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1308,15 +1308,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				DelayedSignalSwitch entity = new DelayedSignalSwitch((Level)host, area.MinX, area.MinY, area.Width, area.Height, GameEntity.YesNo.No, 1f, 0f, GameEntity.SwitchStates.Off);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -1340,17 +1340,17 @@ internal class ToolbarIcons {
 			float top = y + 0.2f * height;
 			float right = x + 0.8f * width;
 			float bottom = y + 0.8f * height;
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			renderer.DrawActorGrid(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 5, 2, true, false);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
 		public override void DrawWithAction(IRenderContext context, ISpriteBatch sprites, DocumentHost host, TouchState touch)
 		{
 			TouchState screenArea = context.ToScreen(touch, true);
-			ToolbarIcons.sharedBatch.cnw(6u, Alignment.Center);
+			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
 			context.DrawActorGrid(ToolbarIcons.sharedBatch, screenArea.EndX, screenArea.EndY, screenArea.StartX, screenArea.StartY, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 3, 0, true, true);
-			ToolbarIcons.sharedBatch.cob(sprites);
+			ToolbarIcons.sharedBatch.End(sprites);
 			DrawValueText(sprites, touch.StartX, touch.StartY, screenArea.Width, screenArea.Height);
 		}
 
@@ -1360,7 +1360,7 @@ internal class ToolbarIcons {
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
-			placement.host.abh(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
+			placement.host.Execute(new Level.Callback(placement.Place), new Level.Callback(placement.Remove));
 		}
 		internal sealed class PendingPlacement
 		{
@@ -1374,15 +1374,15 @@ internal class ToolbarIcons {
 
 			internal void Place()
 			{
-				host.abq();
+				host.ClearSelection();
 				SignalCounter entity = new SignalCounter((Level)host, area.MinX, area.MinY, area.Width, area.Height, 3, GameEntity.SwitchStates.Off);
 				entity.Selected = true;
-				host.yo(key, entity);
+				host.AddEntity(key, entity);
 			}
 
 			internal void Remove()
 			{
-				host.yp(key);
+				host.RemoveEntity(key);
 			}
 		}
 	}
@@ -1401,9 +1401,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.6f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.6f * Width;
 			float[] xs = new float[16];
 			float[] ys = new float[16];
 			xs[0] = centerX - 0.3f * size;
@@ -1453,7 +1453,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight)
@@ -1463,7 +1463,7 @@ internal class ToolbarIcons {
 			countText.Append(count);
 			if (count > 0u)
 			{
-				sprites.DrawWrappedText(2u, fxf * 0.2f, x + fxe * 0.15f, y + fxf * 0.1f, fxe * 0.7f, fxf * 0.8f, countText, SpriteFlags.BottomRight, Alignment.TopLeft, new Rgba((byte)192, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
+				sprites.DrawWrappedText(2u, Height * 0.2f, x + Width * 0.15f, y + Height * 0.1f, Width * 0.7f, Height * 0.8f, countText, SpriteFlags.BottomRight, Alignment.TopLeft, new Rgba((byte)192, (byte)255, (byte)255, (byte)255).ScaleAlphaPercent(70f + 0.3f * highlight), false, default(float?));
 			}
 		}
 	}
@@ -1477,9 +1477,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[16];
 			float[] ys = new float[16];
 			xs[0] = centerX - 0.5f * size;
@@ -1531,7 +1531,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[dotIndex], ys[dotIndex], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class XIcon : ControlBase
@@ -1544,17 +1544,17 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float left = controlAbsoluteX + fxe * 0.33f;
-			float right = controlAbsoluteX + fxe * 0.66f;
-			float top = controlAbsoluteY + fxf * 0.33f;
-			float bottom = controlAbsoluteY + fxf * 0.66f;
+			float left = controlAbsoluteX + Width * 0.33f;
+			float right = controlAbsoluteX + Width * 0.66f;
+			float top = controlAbsoluteY + Height * 0.33f;
+			float bottom = controlAbsoluteY + Height * 0.66f;
 			renderer.DrawSegment(batcher, left, top, right, bottom, brightness);
 			renderer.DrawSegment(batcher, left, bottom, right, top, brightness);
 			renderer.DrawDot(batcher, left, top, brightness);
 			renderer.DrawDot(batcher, right, top, brightness);
 			renderer.DrawDot(batcher, left, bottom, brightness);
 			renderer.DrawDot(batcher, right, bottom, brightness);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class CheckIcon : ControlBase
@@ -1567,12 +1567,12 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float left = controlAbsoluteX + fxe * 0.3f;
-			float foldX = controlAbsoluteX + fxe * 0.54999995f;
-			float right = controlAbsoluteX + fxe * 0.7f;
-			float top = controlAbsoluteY + fxf * 0.25f;
-			float foldY = controlAbsoluteY + fxf * 0.4f;
-			float bottom = controlAbsoluteY + fxf * 0.75f;
+			float left = controlAbsoluteX + Width * 0.3f;
+			float foldX = controlAbsoluteX + Width * 0.54999995f;
+			float right = controlAbsoluteX + Width * 0.7f;
+			float top = controlAbsoluteY + Height * 0.25f;
+			float foldY = controlAbsoluteY + Height * 0.4f;
+			float bottom = controlAbsoluteY + Height * 0.75f;
 			renderer.DrawSegment(batcher, left, top, foldX, top, brightness);
 			renderer.DrawSegment(batcher, foldX, top, right, foldY, brightness);
 			renderer.DrawSegment(batcher, foldX, top, foldX, foldY, brightness);
@@ -1586,7 +1586,7 @@ internal class ToolbarIcons {
 			renderer.DrawDot(batcher, right, foldY, brightness);
 			renderer.DrawDot(batcher, left, bottom, brightness);
 			renderer.DrawDot(batcher, right, bottom, brightness);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class BoltIcon : ControlBase
@@ -1599,9 +1599,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.6f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.6f * Width;
 			float[] xs = new float[9];
 			float[] ys = new float[9];
 			xs[0] = centerX - 0.5f * size;
@@ -1635,7 +1635,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class FileIcon : ControlBase
@@ -1648,9 +1648,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[13];
 			float[] ys = new float[13];
 			xs[0] = centerX - 0.5f * size;
@@ -1694,7 +1694,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class DocumentIcon : ControlBase
@@ -1707,9 +1707,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[22];
 			float[] ys = new float[22];
 			xs[0] = centerX - 0.5f * size;
@@ -1783,7 +1783,7 @@ internal class ToolbarIcons {
 				}
 			}
 			renderer.DrawDot(batcher, xs[21], ys[21], brightness);
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class TriangleIcon : ControlBase
@@ -1796,9 +1796,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[3];
 			float[] ys = new float[3];
 			xs[0] = centerX + 0.5f * size;
@@ -1814,7 +1814,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class FlagLeftIcon : ControlBase
@@ -1827,9 +1827,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[8];
 			float[] ys = new float[8];
 			xs[0] = centerX - 0.5f * size;
@@ -1859,7 +1859,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 	public class FlagRightIcon : ControlBase
@@ -1872,9 +1872,9 @@ internal class ToolbarIcons {
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
 			float brightness = ToolbarIcons.GetLineBrightness(parentPanelForm, pointerOverHighlightPercentage);
-			float centerX = controlAbsoluteXoriginal + fxe * 0.5f;
-			float centerY = controlAbsoluteYoriginal + fxf * 0.5f;
-			float size = 0.5f * fxe;
+			float centerX = controlAbsoluteXoriginal + Width * 0.5f;
+			float centerY = controlAbsoluteYoriginal + Height * 0.5f;
+			float size = 0.5f * Width;
 			float[] xs = new float[8];
 			float[] ys = new float[8];
 			xs[0] = centerX + 0.5f * size;
@@ -1904,7 +1904,7 @@ internal class ToolbarIcons {
 			{
 				renderer.DrawDot(batcher, xs[index], ys[index], brightness);
 			}
-			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, fxe, fxf, brightness, pointerOverHighlightPercentage, false);
+			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
 }

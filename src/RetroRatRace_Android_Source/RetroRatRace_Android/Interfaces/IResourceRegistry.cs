@@ -2,7 +2,7 @@ using System;
 
 internal interface IResourceRegistry : IMotionTracker, IDisposable
 {
-    uint Count { get; }
+    uint EffectCount { get; }
 
     bool Contains(uint id);
 
@@ -10,7 +10,7 @@ internal interface IResourceRegistry : IMotionTracker, IDisposable
 
     void Rename(uint id, string name);
 
-    uint Revision { get; }
+    uint SourceCount { get; }
 
     bool Release(uint id);
 
@@ -26,5 +26,5 @@ internal interface IResourceRegistry : IMotionTracker, IDisposable
 
     void Shutdown();
 
-    void Place(uint id, uint targetId, float x, float y);
+    void PlayLoop(uint id, uint targetId, float x, float y);
 }

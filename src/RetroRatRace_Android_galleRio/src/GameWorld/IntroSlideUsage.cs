@@ -103,12 +103,12 @@ class ResultsState : RatState
 		slider.Tick(elapsedSec);
 		slider.ClampToTarget();
 		
-		slider.Progress.TimeNorm += 0.025f;
+		slider.Progress.Value += 0.025f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ONE_TO_ZERO;
 		
-		GameSession.Instance.Renderer.CounterOffset = slider.Progress.GetTimeTan(0f, 90f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(0f, 90f);
 
-		if(slider.Progress.TimeNorm == 1f)
+		if(slider.Progress.Value == 1f)
 		{
 			GameSession.Instance.StartLevel(false, slider.Result, slider.Title, slider.Subtitle);
 		}
@@ -167,12 +167,12 @@ class IntroState : RatState
 		slider.Move(crossing, false);
 		slider.Tick(elapsedSec);
 		
-		slider.Progress.TimeNorm += 0.0125f;
+		slider.Progress.Value += 0.0125f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ZERO_TO_ONE;
 		
-		GameSession.Instance.Renderer.CounterOffset = slider.Progress.GetTimeTan(-500f, 0f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(-500f, 0f);
 		
-		if(slider.Progress.TimeNorm == 1f)
+		if(slider.Progress.Value == 1f)
 		{
 			this.Transition(slider, PlayState.Instance);
 			
@@ -237,9 +237,9 @@ class ExitState : RatState
 		
 		float switchSpeedInSec = 1f / switchSpeed;
 		
-		slider.Progress.TimeNorm += switchSpeedInSec;
+		slider.Progress.Value += switchSpeedInSec;
 		
-		if(slider.Progress.TimeNorm == 1f)
+		if(slider.Progress.Value == 1f)
 		{
 			slider.EnterNextState(false);
 		}
@@ -294,12 +294,12 @@ class DefeatState : RatState
 	
 	public override void Update(RatController slider, float elapsedSec, bool crossing)
 	{
-		slider.Progress.TimeNorm += 0.025f;
+		slider.Progress.Value += 0.025f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ONE_TO_ZERO;
 		
-		GameSession.Instance.Renderer.CounterOffset = slider.Progress.GetTimeTan(0f, -500f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(0f, -500f);
 		
-		if(slider.Progress.TimeNorm == 1f)
+		if(slider.Progress.Value == 1f)
 		{
 			this.OnFinished(slider);
 		}
@@ -366,9 +366,9 @@ class SpinState : RatState
 		
 		float switchSpeedInSec = 1f / switchSpeed;
 		
-		slider.Progress.TimeNorm += switchSpeedInSec;
+		slider.Progress.Value += switchSpeedInSec;
 		
-		if(slider.Progress.TimeNorm == 1f)
+		if(slider.Progress.Value == 1f)
 		{
 			slider.EnterNextState(true);
 		}
@@ -416,7 +416,7 @@ class SpinState : RatState
 	
 	private float SpinProgress(RatController slider)
 	{
-		return this.SpinRate * slider.Progress.TimeNorm;
+		return this.SpinRate * slider.Progress.Value;
 	}
 }
 

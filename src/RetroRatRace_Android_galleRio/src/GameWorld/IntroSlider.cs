@@ -207,16 +207,16 @@ class RatController
 		if(this.groundModel == null)
 		{
 			this.groundModel = CreateRingShape();
-			this.ground.Angle = 0f;
+			this.ground.Phase = 0f;
 		}
 		
-		GameSession.Instance.Renderer.CounterOffset = -500f;
+		GameSession.Instance.Renderer.Tilt = -500f;
 		
 		lastDescKeyName = "";
 		lastDescSpecialKeyName = "";
 		lastEffect = PreResultsEffects.None;
 		
-		this.ttAlpha.TimeNorm = 0f;
+		this.ttAlpha.Value = 0f;
 		
 		this.lastPickup = null;
 		
@@ -236,7 +236,7 @@ class RatController
 	
 	public void Step(float elapsedSeconds, bool crossing)
 	{
-		this.ground.Angle += 0.025f;
+		this.ground.Phase += 0.025f;
 
 		this.state.Update(this, elapsedSeconds, crossing);
 	}
@@ -317,7 +317,7 @@ class RatController
 		if(this.rampageTimer >= 0.1f)
 		{
 			this.oldRatPos.Decay(0.02f);
-			this.ground.Angle = 1f;
+			this.ground.Phase = 1f;
 		}
 		else
 		{
@@ -348,15 +348,15 @@ class RatController
 			if(horAlpha > 1f) horAlpha = 1f;
 			if(horAlpha > 0.1f)
 			{
-				GameSession.Instance.Effects.RenderHorizontalWeb(this.ratModel.GetVertex(1u).Translated(this.ratPos), this.ratModel.GetVertex(2u).Translated(this.ratPos), orig, horAlpha);
+				GameSession.Instance.Effects.SpawnHeavyStreak(this.ratModel.GetPoint(1u).Translated(this.ratPos), this.ratModel.GetPoint(2u).Translated(this.ratPos), orig, horAlpha);
 			}
 			
 			float vertAlpha = oldRatPos.Length * geomFactor;
 			if(vertAlpha > 1f) vertAlpha = 1f;
 			if(vertAlpha > 0.1f)
 			{
-				GameSession.Instance.Effects.RenderVerticalWeb(this.ratModel.GetVertex(0u).Translated(this.ratPos), this.ratModel.GetVertex(1u).Translated(this.ratPos), orig, vertAlpha);
-				GameSession.Instance.Effects.RenderVerticalWeb(this.ratModel.GetVertex(2u).Translated(this.ratPos), this.ratModel.GetVertex(3u).Translated(this.ratPos), orig, vertAlpha);
+				GameSession.Instance.Effects.SpawnStreak(this.ratModel.GetPoint(0u).Translated(this.ratPos), this.ratModel.GetPoint(1u).Translated(this.ratPos), orig, vertAlpha);
+				GameSession.Instance.Effects.SpawnStreak(this.ratModel.GetPoint(2u).Translated(this.ratPos), this.ratModel.GetPoint(3u).Translated(this.ratPos), orig, vertAlpha);
 			}
 		}
 		
@@ -369,7 +369,7 @@ class RatController
 		
 		float ease, speed;
 		Pose pose = new Pose();
-		pose.Reset();
+		pose.SetIdentity();
 		
 		if(this.flipAngle.Angle != 0f)
 		{
@@ -378,7 +378,7 @@ class RatController
 		
 		pose.Rotate(this.ratTime.Angle);
 		this.ratModel.Transform = pose;
-		this.ratModel.Update(elapsedSeconds, true);
+		this.ratModel.Project(elapsedSeconds, true);
 		
 		ease = 0.05f + 0.95f * (this.oldRatPos.Length / 4f);
 		speed = 25f + 50f * (this.oldRatPos.Length / 4f);
@@ -417,15 +417,15 @@ class RatController
 		if(this.state == null) return;
 		if(!this.state.IsInteractive) return;
 		
-		float scale = this.ground.Wave(10f, 11f);
+		float scale = this.ground.Oscillate(10f, 11f);
 		
 		Pose pose = new Pose();
-		pose.Reset();
+		pose.SetIdentity();
 		pose.Scale(scale);
 		
 		this.groundModel.Transform = pose;
-		this.groundModel.Refresh();
-		this.groundModel.Draw(writer, this.ground.Wave(0.25f, 0.5f));
+		this.groundModel.Update();
+		this.groundModel.Draw(writer, this.ground.Oscillate(0.25f, 0.5f));
 	}
 	
 	public void Lunge()
@@ -453,7 +453,7 @@ class RatController
 			this.oldRatPos.Scale(4f / comp);
 		}
 		
-		GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
 		
 		if(side < 0f)
 		{
@@ -468,7 +468,7 @@ class RatController
 	private void halfShiftRubberBand()
 	{
 		this.lunge = 0f;
-		this.ground.Angle = 1f;
+		this.ground.Phase = 1f;
 		
 		if(this.oldRatPos.Length < 0.01f)
 		{
@@ -508,20 +508,20 @@ class RatController
 		
 		if(absY < 0f)
 		{
-			GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		else if(absY > 0f)
 		{
-			GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		
 		if(absX < 0f)
 		{
-			GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 		else if(absX > 0f)
 		{
-			GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 	}
 	
@@ -536,7 +536,7 @@ class RatController
 		
 		if(comp >= 0.03f && factor > 0f)
 		{
-			GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, radAngle - 180f, RatController.ImpulseStrength, factor);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, radAngle - 180f, RatController.ImpulseStrength, factor);
 		}
 	}
 	
@@ -552,7 +552,7 @@ class RatController
 			return;
 		}
 		
-		GameSession.Instance.Effects.RenderVerticalWebEdge(this.ratPos, this.oldRatPos, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
 	}
 	
 	public void SteerFromInput()
@@ -625,7 +625,7 @@ class RatController
 				float f1 = 5f + (50f - 5f) * relativeDif100;
 				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
 				
-				tracker.Trigger(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, f1, f2);
 			}
 			
 			float comp = this.oldRatPos.Length;
@@ -664,7 +664,7 @@ class RatController
 				float f1 = 5f + (50f - 5f) * relativeDif100;
 				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
 				
-				tracker.Trigger(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, f1, f2);
 			}
 		}
 	}
@@ -673,22 +673,22 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.TimeNorm = 0f;
+		this.ttAlpha.Value = 0f;
 		
-		tracker.Trigger(0u, 2u, 100f, 1f);
+		tracker.PlayEffect(0u, 2u, 100f, 1f);
 		
 		this.SetState(ExitState.Instance);
 		
-		GameSession.Instance.Effects.SpawnBurst(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
+		GameSession.Instance.Effects.SpawnFlash(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
 		
 		for(uint i = 0; i < 150u; i++)
 		{
-			GameSession.Instance.Effects.SpawnSpark(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
+			GameSession.Instance.Effects.SpawnSplash(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
 		}
 		
 		for(uint i = 0; i < 120u; i++)
 		{
-			GameSession.Instance.Effects.SpawnStar(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
+			GameSession.Instance.Effects.SpawnRing(this.Position.X, this.Position.Y, RatController.Size, this.Velocity.X, this.Velocity.Y);
 		}
 	}
 	
@@ -696,7 +696,7 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.TimeNorm = 0f;
+		this.ttAlpha.Value = 0f;
 		
 		this.SetState(SpinState.Instance);
 		
@@ -705,7 +705,7 @@ class RatController
 	
 	private void scatterShards()
 	{
-		GameSession.Instance.Renderer.FocusOn(this.Position.X, this.Position.Y);
+		GameSession.Instance.Renderer.SetOrigin(this.Position.X, this.Position.Y);
 		
 		for(uint i = 0; i < this.ratModel.EdgeCount; i++)
 		{
@@ -713,23 +713,23 @@ class RatController
 			
 			this.ratModel.GetEdge(i, out from, out to);
 			
-			from.Offset(GameSession.Instance.Renderer.OffsetX, GameSession.Instance.Renderer.OffsetY);
-			to.Offset(GameSession.Instance.Renderer.OffsetX, GameSession.Instance.Renderer.OffsetY);
+			from.Offset(GameSession.Instance.Renderer.OriginX, GameSession.Instance.Renderer.OriginY);
+			to.Offset(GameSession.Instance.Renderer.OriginX, GameSession.Instance.Renderer.OriginY);
 			
-			GameSession.Instance.Effects.SpawnShard(from, to, this.Velocity);
+			GameSession.Instance.Effects.SpawnLine(from, to, this.Velocity);
 		}
 		
 		for(uint i = 0; i < this.ratModel.VertexCount; i++)
 		{
-			FloatCommandBase corner = this.ratModel.GetVertex(i);
+			FloatCommandBase corner = this.ratModel.GetPoint(i);
 			
-			GameSession.Instance.Effects.SpawnDust(corner.X + GameSession.Instance.Renderer.OffsetX, corner.Y + GameSession.Instance.Renderer.OffsetY, this.Velocity.X, this.Velocity.Y);
+			GameSession.Instance.Effects.SpawnPoint(corner.X + GameSession.Instance.Renderer.OriginX, corner.Y + GameSession.Instance.Renderer.OriginY, this.Velocity.Angle, this.Velocity.Length);
 		}
 	}
 	
 	public void EnterNextState(bool waitForInput)
 	{
-		this.ttAlpha.TimeNorm = 0f;
+		this.ttAlpha.Value = 0f;
 		
 		if(waitForInput && !AwaitInputState.ButtonHeld)
 		{
@@ -747,7 +747,7 @@ class RatController
 		this.oldRatPos.Decay(0.4f);
 		
 		Vector center = new Vector(this.lastPickup.PositionX + this.lastPickup.Width * 0.5f, this.lastPickup.PositionY + this.lastPickup.Height * 0.5f);
-		Vector dif = Vector.Difference(center, this.ratPos);
+		Vector dif = Vector.Subtract(center, this.ratPos);
 		
 		float dist = dif.Length;
 		float angle = dif.Angle;
@@ -772,7 +772,7 @@ class RatController
 		this.lastDescKeyName = title;
 		this.lastEffect = effects;
 		this.lastDescSpecialKeyName = subtitle;
-		this.ttAlpha.TimeNorm = 0f;
+		this.ttAlpha.Value = 0f;
 		this.lastPickup = pickup;
 		
 		this.SetState(ResultsState.Instance);

@@ -39,7 +39,7 @@ abstract class PositionedPart : GameEntity
 		set
 		{
 			this.x = value;
-			base.World.IsDirty = true;
+			base.World.IsModified = true;
 		}
 	}
 	
@@ -52,7 +52,7 @@ abstract class PositionedPart : GameEntity
 		set
 		{
 			this.y = value;
-			base.World.IsDirty = true;
+			base.World.IsModified = true;
 		}
 	}
 }
@@ -93,7 +93,7 @@ abstract class SwitchablePart : SizedEntity
 	
 	public override void Simulate(float elapsedSeconds)
 	{
-		this.counter.TimeNorm -= 1f / this.dimTotalTime;
+		this.counter.Value -= 1f / this.dimTotalTime;
 	}
 	
 	public virtual void Activate(SwitchStates switchStates, uint ticks)

@@ -8,7 +8,7 @@ namespace SimpleEngineDotNet.Forms.GameForms
       : base(DockedRegion.DockSide.Center, size) {
       _ConsoleButtonControl = new ConsoleButtonControl(size,
         toolTipStringResourceIdentifier, spriteFrame);
-      AddControlForm(_ConsoleButtonControl);
+      AddItem(_ConsoleButtonControl);
     }
 
     public ConsoleButtonControl ConsoleButton {
@@ -31,12 +31,12 @@ namespace SimpleEngineDotNet.Forms.GameForms
 
       public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteX,
         float controlAbsoluteY, float pointerOverHighlightPercentage) {
-        float scale = GameEngine.Instance.GameInterface.GetFrameWidth(parentPanelForm.ClipMask, _SpriteFrame);
+        float scale = GameEngine.Instance.GameInterface.GetSpriteHeight(parentPanelForm.ClipMask, _SpriteFrame);
         if (scale == 0) {
           scale = 1f;
         }
         scale = Height / scale;
-        Rgba color = new Rgba(parentPanelForm.Opacity * 1f);
+        Rgba color = new Rgba(parentPanelForm.TransitionFraction * 1f);
         batcher.WriteRange(_SpriteFrame, controlAbsoluteX + Width / 2f,
           controlAbsoluteY + Height / 2f, 0, scale, color);
       }

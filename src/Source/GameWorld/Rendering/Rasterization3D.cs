@@ -21,7 +21,7 @@ internal class ResultsOverlay : IRenderContext
     private System.Collections.Generic.Dictionary<RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal, Mesh> medalMeshes;
     public const float MinimumDepth = -500f;
     public const float MaximumDepth = 90f;
-    private float FadeStartDistance { get { return GameEngine.Instance.Settings.ftf ? CompactFadeDistance : DefaultFadeDistance; } }
+    private float FadeStartDistance { get { return GameEngine.Instance.Settings.TouchControls ? CompactFadeDistance : DefaultFadeDistance; } }
     public ResultsOverlay(bool fadeWithTilt)
     {
         this.fadeWithTilt = fadeWithTilt;
@@ -29,14 +29,14 @@ internal class ResultsOverlay : IRenderContext
         for (int i = 0; i < 6; i++)
         {
             Vector corner = new Vector();
-            corner.eor((float)i * 60f, 1f);
+            corner.SetPolar((float)i * 60f, 1f);
             if (i == 1 || i == 2)
             {
-                corner.eon = 1f;
+                corner.X = 1f;
             }
             if (i == 4 || i == 5)
             {
-                corner.eon = -1f;
+                corner.X = -1f;
             }
             this.hexagonCorners.Add(corner);
         }
@@ -55,7 +55,7 @@ internal class ResultsOverlay : IRenderContext
         medalMeshes.Add(RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.Gold, goldMesh);
         if (System.Enum.GetValues(typeof(RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal)).Length != medalMeshes.Count)
         {
-            throw new System.ApplicationException(StringTable.ewp(10687));
+            throw new System.ApplicationException(StringTable.Get(10687));
         }
     }
     public void SetOrigin(float x, float y)
@@ -153,8 +153,8 @@ internal class ResultsOverlay : IRenderContext
             y = this.ViewDistance * y / depth;
         }
     }
-    public bool IsTilted { get { return this.tilt != 0f; } }
-    public void DrawMarker(IMeshWriter writer, float x, float y, float size)
+    public bool IsReady { get { return this.tilt != 0f; } }
+    public void DrawShadow(IMeshWriter writer, float x, float y, float size)
     {
         float alpha = 0.1f;
         this.ProjectFaded(ref x, ref y, ref alpha);
@@ -296,16 +296,16 @@ internal class ResultsOverlay : IRenderContext
         x = x + (width * 0.5f);
         y = y + (height * 0.5f);
         Pose pose = new Pose();
-        pose.eli();
-        pose.eln(rotation);
-        pose.ell(width, height, 1f);
+        pose.SetIdentity();
+        pose.Rotate(rotation);
+        pose.Scale(width, height, 1f);
         if (projected)
         {
-            pose.elj((x - this.OriginX), (y - this.OriginY), (depth + this.ViewDistance - this.Tilt));
+            pose.Translate((x - this.OriginX), (y - this.OriginY), (depth + this.ViewDistance - this.Tilt));
         }
         else
         {
-            pose.elj(x, y, 0f);
+            pose.Translate(x, y, 0f);
         }
         Mesh medalMesh = medalMeshes[RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None];
         try
@@ -315,17 +315,17 @@ internal class ResultsOverlay : IRenderContext
         catch (System.Exception)
         {
         }
-        medalMesh.gmx = pose;
+        medalMesh.Transform = pose;
         if (projected)
         {
-            medalMesh.ekq(this.ViewDistance, false);
+            medalMesh.Project(this.ViewDistance, false);
             alpha = this.ScaleToPixels(alpha);
         }
         else
         {
-            medalMesh.ekp();
+            medalMesh.Update();
         }
-        medalMesh.ekr(writer, alpha);
+        medalMesh.Draw(writer, alpha);
     }
     public void DrawBanner(IMeshWriter writer, float x1, float y1, float x2, float y2, float depth, float thickness, Rgba frontColor, Rgba backColor)
     {
@@ -410,15 +410,15 @@ internal class ResultsOverlay : IRenderContext
         Vector previous = this.hexagonCorners[this.hexagonCorners.Count - 1];
         foreach (Vector corner in this.hexagonCorners)
         {
-            writer.WriteTexCoord(7u, centerX + (previous.eon * radiusX), centerY + (previous.eoo * radiusY), centerX + (corner.eon * radiusX), centerY + (corner.eoo * radiusY), lineWidth, lineColor);
-            writer.WriteNormal(6u, centerX + (previous.eon * radiusX), centerY + (previous.eoo * radiusY), ringSize, lineColor);
+            writer.WriteTexCoord(7u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), centerX + (corner.X * radiusX), centerY + (corner.Y * radiusY), lineWidth, lineColor);
+            writer.WriteNormal(6u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), ringSize, lineColor);
             previous = corner;
         }
         Vector dot = new Vector();
-        dot.eor(-360f * turn, 1f);
-        dot.eon *= (radiusX * 0.5f);
-        dot.eoo *= (radiusY * 0.5f);
-        writer.WriteNormal(6u, centerX + dot.eon, centerY + dot.eoo, ringSize * 1.5f, pointColor);
+        dot.SetPolar(-360f * turn, 1f);
+        dot.X *= (radiusX * 0.5f);
+        dot.Y *= (radiusY * 0.5f);
+        writer.WriteNormal(6u, centerX + dot.X, centerY + dot.Y, ringSize * 1.5f, pointColor);
     }
     public void DrawActorGrid(IMeshWriter writer, float x1, float y1, float x2, float y2, float lineWidth, float ringSize, float alpha, Rgb frameColor, Rgb barColor, int barCount, int filledCount, bool highlight, bool projected)
     {
@@ -459,19 +459,19 @@ internal class ResultsOverlay : IRenderContext
     }
     public void DrawPointer(IMeshWriter writer, float x, float y, float visibility, DisplayFlags flags, bool enabled)
     {
-        float distance = Geometry.eny(x, y);
+        float distance = Geometry.Distance(x, y);
         if ((distance < this.FadeStartDistance) || ((visibility > 0.5f) && ((flags & DisplayFlags.SkipPrimary) != DisplayFlags.SkipPrimary)))
         {
-            GameSession.Instance.State.apo(writer);
+            GameSession.Instance.State.DrawGlow(writer);
         }
         if (distance >= this.FadeStartDistance)
         {
-            bool pressed = GameEngine.Instance.GameSurface.__n8b1a86ab4b2d60b32c48a732(ButtonCode.Primary);
-            float angle = Geometry.eoa(x, y);
+            bool pressed = GameEngine.Instance.GameSurface.IsButtonDown(ButtonCode.Primary);
+            float angle = Geometry.Angle(x, y);
             this.DrawPointerHead(writer, x, y, enabled, pressed);
             float length = 2f + (4f * this.GetFadeFactor(distance));
-            this.DrawPointerArm(writer, x, y, x + Geometry.env(angle - PointerAngle, length), y + Geometry.enw(angle - PointerAngle, length), enabled, pressed);
-            this.DrawPointerArm(writer, x, y, x + Geometry.env(angle + PointerAngle, length), y + Geometry.enw(angle + PointerAngle, length), enabled, pressed);
+            this.DrawPointerArm(writer, x, y, x + Geometry.PolarX(angle - PointerAngle, length), y + Geometry.PolarY(angle - PointerAngle, length), enabled, pressed);
+            this.DrawPointerArm(writer, x, y, x + Geometry.PolarX(angle + PointerAngle, length), y + Geometry.PolarY(angle + PointerAngle, length), enabled, pressed);
         }
     }
     public void DrawMarker(ISpriteBatch batch, float fade, DisplayFlags flags)
@@ -480,7 +480,7 @@ internal class ResultsOverlay : IRenderContext
         uint secondLabel = 199u;
         uint thirdLabel = 195u;
         uint fourthLabel = 196u;
-        if (GameEngine.Instance.Settings.ftf)
+        if (GameEngine.Instance.Settings.TouchControls)
         {
             firstLabel = 198u; secondLabel = 197u; thirdLabel = 193u; fourthLabel = 194u;
         }
@@ -496,52 +496,52 @@ internal class ResultsOverlay : IRenderContext
         {
             Vector position;
             position = new Vector();
-            position.eor(GameSession.Instance.CurrentLevelTime - 180f, 45f);
-            position.eoo = position.eoo * 0.75f;
+            position.SetPolar(GameSession.Instance.CurrentLevelTime - 180f, 45f);
+            position.Y = position.Y * 0.75f;
             uint text = firstLabel;
             float width = batch.MeasureText(font, baseSize, text, null);
             float height = batch.MeasureWidth(font, baseSize, text);
-            float left = position.eon - (width * 0.5f);
-            float top = position.eoo - (height * 0.5f);
+            float left = position.X - (width * 0.5f);
+            float top = position.Y - (height * 0.5f);
             batch.DrawGrid(left - padding, top, width + (padding * 2f), height, Alignment.TopLeft, topLeft, topRight, bottomLeft, bottomRight);
-            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outline, Alignment.Center, new Rgba((byte)224, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
+            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outlined, Alignment.Center, new Rgba((byte)224, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
         }
         if ((flags & DisplayFlags.SkipPrimary) != DisplayFlags.SkipPrimary)
         {
             Vector position;
             position = new Vector();
-            position.eor(GameSession.Instance.CurrentLevelTime, 75f);
-            position.eoo = position.eoo * 0.75f;
+            position.SetPolar(GameSession.Instance.CurrentLevelTime, 75f);
+            position.Y = position.Y * 0.75f;
             uint text = secondLabel;
             float width = batch.MeasureText(font, baseSize, text, null);
             float height = batch.MeasureWidth(font, baseSize, text);
-            float left = position.eon - (width * 0.5f);
-            float top = position.eoo - (height * 0.5f);
+            float left = position.X - (width * 0.5f);
+            float top = position.Y - (height * 0.5f);
             batch.DrawGrid(left - padding, top, width + (padding * 2f), height, Alignment.TopLeft, topLeft, topRight, bottomLeft, bottomRight);
-            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outline, Alignment.Center, new Rgba((byte)224, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
+            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outlined, Alignment.Center, new Rgba((byte)224, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
         }
         if ((flags & DisplayFlags.SkipSecondary) != DisplayFlags.SkipSecondary)
         {
             uint text = thirdLabel;
             float width = batch.MeasureText(font, baseSize, text, null);
             float height = batch.MeasureWidth(font, baseSize, text);
-            float left = batch.Bounds.fsn + (PanelLayout.WideSize * 1.1f);
-            float top = batch.Bounds.fsp + (PanelLayout.WideSize * 0.25f);
+            float left = batch.Bounds.Left + (PanelLayout.WideSize * 1.1f);
+            float top = batch.Bounds.Top + (PanelLayout.WideSize * 0.25f);
             batch.DrawGrid(left - padding, top, width + (padding * 2f), height, Alignment.TopLeft, topLeft, topRight, bottomLeft, bottomRight);
-            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outline, Alignment.Center, new Rgba((byte)255, (byte)64, (byte)48, (byte)224).ScaleAlpha(fade), null);
+            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outlined, Alignment.Center, new Rgba((byte)255, (byte)64, (byte)48, (byte)224).ScaleAlpha(fade), null);
         }
         if ((flags & DisplayFlags.SkipPrimary) != DisplayFlags.SkipPrimary)
         {
             uint text = fourthLabel;
             float width = batch.MeasureText(font, baseSize, text, null);
             float height = batch.MeasureWidth(font, baseSize, text);
-            float left = (batch.Bounds.fso - (PanelLayout.WideSize * 1.1f)) - width;
-            float top = batch.Bounds.fsp + (PanelLayout.WideSize * 0.25f);
+            float left = (batch.Bounds.Right - (PanelLayout.WideSize * 1.1f)) - width;
+            float top = batch.Bounds.Top + (PanelLayout.WideSize * 0.25f);
             batch.DrawGrid(left - padding, top, width + (padding * 2f), height, Alignment.TopLeft, topLeft, topRight, bottomLeft, bottomRight);
-            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outline, Alignment.Center, new Rgba((byte)255, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
+            batch.DrawWrapped(font, textSize, left, top, width, height, text, SpriteFlags.Outlined, Alignment.Center, new Rgba((byte)255, (byte)255, (byte)255, (byte)192).ScaleAlpha(fade), null);
         }
     }
-    public void DrawCaption(ISpriteBatch batch, System.Text.StringBuilder text, float fade)
+    public void DrawTitle(ISpriteBatch batch, System.Text.StringBuilder text, float fade)
     {
         uint font = 3u;
         float baseSize = 18f;
@@ -549,17 +549,17 @@ internal class ResultsOverlay : IRenderContext
         float spacing = 2f;
         float width = batch.MeasureWrapped(font, baseSize, text, spacing);   // Text string width
         float height = 30f;
-        float left = batch.Bounds.fsn + ((batch.Bounds.fst - width) / 2f);
-        float top = batch.Bounds.fsp;
+        float left = batch.Bounds.Left + ((batch.Bounds.Width - width) / 2f);
+        float top = batch.Bounds.Top;
         Rgba barColor = new Rgba((byte)0, (byte)4, (byte)4, (byte)255).ScaleAlpha(fade);
         Rgba clearColor = new Rgba((byte)0, (byte)0, (byte)0, (byte)16).ScaleAlpha(fade);
-        batch.DrawGrid(batch.Bounds.fsn, top, batch.Bounds.fst, height * 1.5f, Alignment.TopLeft, barColor, barColor, clearColor, clearColor);
-        batch.DrawWrappedText(font, textSize, left, top, width, height, text, SpriteFlags.Outline | SpriteFlags.Shadow, Alignment.Center, new Rgba((byte)160, (byte)255, (byte)255, (byte)224).ScaleAlpha(fade), false, spacing);
+        batch.DrawGrid(batch.Bounds.Left, top, batch.Bounds.Width, height * 1.5f, Alignment.TopLeft, barColor, barColor, clearColor, clearColor);
+        batch.DrawWrappedText(font, textSize, left, top, width, height, text, SpriteFlags.Outlined | SpriteFlags.Shadowed, Alignment.Center, new Rgba((byte)160, (byte)255, (byte)255, (byte)224).ScaleAlpha(fade), false, spacing);
     }
     public void DrawFrameBorders(ISpriteBatch batch, IMeshWriter writer)
     {
-        this.DrawEdge(writer, batch.Bounds.fsn, 0f, -30f, 0f, 1f, 0.1f);
-        this.DrawEdge(writer, 30f, 0f, batch.Bounds.fso, 0f, 0.1f, 1f);
+        this.DrawEdge(writer, batch.Bounds.Left, 0f, -30f, 0f, 1f, 0.1f);
+        this.DrawEdge(writer, 30f, 0f, batch.Bounds.Right, 0f, 0.1f, 1f);
         this.DrawEdge(writer, 0f, -100f, 0f, -30f, 1f, 0.1f);
         this.DrawEdge(writer, 0f, 30f, 0f, 100f, 0.1f, 1f);
     }
@@ -575,31 +575,31 @@ internal class ResultsOverlay : IRenderContext
     {
         writer.WriteTexCoord(3u, x1, y1, x2, y2, FixedValues.Setting29, new Rgba(startAlpha), new Rgba(endAlpha));
     }
-    public void DrawFadeLeft(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
+    public void DrawFade(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = FadeBright(alpha);
         Rgba dim = FadeDim(alpha);
         writer.WriteMaterial(7u, x1, y1, x2, y2, bright, dim, dim, dim);
     }
-    public void DrawFadeRight(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
+    public void DrawFadeHighlighted(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = FadeBright(alpha);
         Rgba dim = FadeDim(alpha);
         writer.WriteMaterial(7u, x1, y1, x2, y2, dim, bright, dim, dim);
     }
-    public void DrawCheckerA(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
+    public void DrawFrame(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
         writer.WriteMaterial(7u, x1, y1, x2, y2, bright, dim, bright, dim);
     }
-    public void DrawCheckerB(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
+    public void DrawFrameHighlighted(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
         writer.WriteMaterial(7u, x1, y1, x2, y2, dim, bright, dim, bright);
     }
-    public void DrawFadeUniform(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
+    public void DrawStatusBar(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
@@ -611,7 +611,7 @@ internal class ResultsOverlay : IRenderContext
     }
     public void DrawBox(ISpriteBatch batch, float x1, float y1, float x2, float y2, bool projected, float width, Rgba color)
     {
-        if (this.anchorSegment.gnc != 0f)
+        if (this.anchorSegment.Length != 0f)
         {
             color = new Rgba(color.RedFraction, color.GreenFraction, color.BlueFraction, color.AlphaFraction * 2f);
             width = width * 0.5f;
@@ -621,10 +621,10 @@ internal class ResultsOverlay : IRenderContext
             this.Project(ref x1, ref y1);
             this.Project(ref x2, ref y2);
         }
-        x1 = x1 + this.anchorSegment.eon;
-        y1 = y1 + this.anchorSegment.eoo;
-        x2 = x2 + this.anchorSegment.eon;
-        y2 = y2 + this.anchorSegment.eoo;
+        x1 = x1 + this.anchorSegment.X;
+        y1 = y1 + this.anchorSegment.Y;
+        x2 = x2 + this.anchorSegment.X;
+        y2 = y2 + this.anchorSegment.Y;
         batch.DrawAligned(7u, 5u, x1, y1, x2, y2, FixedValues.Setting31 * width, Alignment.Center, color);
     }
     public void DrawBoxOutline(ISpriteBatch batch, float x, float y, float width, float height, bool projected, float lineWidth, Rgba color)
@@ -637,7 +637,7 @@ internal class ResultsOverlay : IRenderContext
     public void DrawLabel(ISpriteBatch batch, float x, float y, bool projected, float scale, Rgba color)
     {
         float alpha = color.AlphaFraction;
-        if (this.anchorSegment.gnc != 0f)
+        if (this.anchorSegment.Length != 0f)
         {
             alpha = alpha * 2f;
             scale = scale * 0.5f;
@@ -646,34 +646,34 @@ internal class ResultsOverlay : IRenderContext
         {
             this.ProjectFaded(ref x, ref y, ref alpha);
         }
-        x = x + this.anchorSegment.eon;
-        y = y + this.anchorSegment.eoo;
+        x = x + this.anchorSegment.X;
+        y = y + this.anchorSegment.Y;
         color = new Rgba(color.RedFraction, color.GreenFraction, color.BlueFraction, alpha);
-        batch.__nc1f947181590251bdde34357(7u, 4u, x, y, FixedValues.Setting32 * scale, Alignment.Center, color);
+        batch.DrawSprite(7u, 4u, x, y, FixedValues.Setting32 * scale, Alignment.Center, color);
     }
     public void DrawGrid(IMeshWriter writer)
     {
         IEntityPool game = GameEngine.Instance.Game;
         float alpha = 0.1f;
         float lineY = -this.originY;
-        for (; lineY > game.Area.fsp; lineY -= 5f)
+        for (; lineY > game.Bounds.Top; lineY -= 5f)
         {
-            this.DrawSegment(writer, game.Area.fsn, lineY, game.Area.fso, lineY, alpha);
+            this.DrawSegment(writer, game.Bounds.Left, lineY, game.Bounds.Right, lineY, alpha);
         }
         lineY = -this.originY + 5f;
-        for (; lineY < game.Area.fsq; lineY += 5f)
+        for (; lineY < game.Bounds.Bottom; lineY += 5f)
         {
-            this.DrawSegment(writer, game.Area.fsn, lineY, game.Area.fso, lineY, alpha);
+            this.DrawSegment(writer, game.Bounds.Left, lineY, game.Bounds.Right, lineY, alpha);
         }
         float lineX = -this.originX;
-        for (; lineX > game.Area.fsn; lineX -= 5f)
+        for (; lineX > game.Bounds.Left; lineX -= 5f)
         {
-            this.DrawSegment(writer, lineX, game.Area.fsp, lineX, game.Area.fsq, alpha);
+            this.DrawSegment(writer, lineX, game.Bounds.Top, lineX, game.Bounds.Bottom, alpha);
         }
         lineX = -this.originX + 5f;
-        for (; lineX < game.Area.fso; lineX += 5f)
+        for (; lineX < game.Bounds.Right; lineX += 5f)
         {
-            this.DrawSegment(writer, lineX, game.Area.fsp, lineX, game.Area.fsq, alpha);
+            this.DrawSegment(writer, lineX, game.Bounds.Top, lineX, game.Bounds.Bottom, alpha);
         }
     }
     private float SnapToGrid(float value)

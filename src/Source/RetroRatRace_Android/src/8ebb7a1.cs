@@ -59,7 +59,7 @@ internal class AtlasPacker {
         Logger.Instance.LogWarning(string.Concat(new object[] { StringTable.Get(35050), width, StringTable.Get(3247), height }));
         foreach (PackItem item in this.items) {
             if ((x + item.Width) + 1 > width) {
-                if (x == 1) {
+                if (item.Width + 2 > width) {
                     Logger.Instance.LogWarning(StringTable.Get(35098));
                     return null;
                 }

@@ -115,21 +115,21 @@ class MapEditor : UiScreen
         helpButton = new ToolbarIcons.CrossIcon(y);
         toolPanel.AddItem(helpButton);
 
-        float firstY = firstCategory.LayoutY;
+        float firstY = firstCategory.Y;
         toolPanel.AddItem(new Spacer());
-        signalLabelTool0 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Locked);
+        signalLabelTool0 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Single);
         firstY += 24f;
         toolPanel.AddItem(signalLabelTool0);
         firstCategory.AddChild(signalLabelTool0);
-        signalLabelTool1 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Unlocked);
+        signalLabelTool1 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Toggle);
         firstY += 24f;
         toolPanel.AddItem(signalLabelTool1);
         firstCategory.AddChild(signalLabelTool1);
-        signalLabelTool2 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Completed);
+        signalLabelTool2 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.On);
         firstY += 24f;
         toolPanel.AddItem(signalLabelTool2);
         firstCategory.AddChild(signalLabelTool2);
-        signalLabelTool3 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Mastered);
+        signalLabelTool3 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Off);
         firstY += 24f;
         toolPanel.AddItem(signalLabelTool3);
         firstCategory.AddChild(signalLabelTool3);
@@ -137,7 +137,7 @@ class MapEditor : UiScreen
         toolPanel.AddItem(badgeTool);
         firstCategory.AddChild(badgeTool);
 
-        float secondY = secondCategory.LayoutY;
+        float secondY = secondCategory.Y;
         toolPanel.AddItem(new Spacer());
         switchTool = new ToolbarIcons.SwitchControl(24f, secondY);
         secondY += 24f;
@@ -155,7 +155,7 @@ class MapEditor : UiScreen
         toolPanel.AddItem(lightTool);
         secondCategory.AddChild(lightTool);
 
-        float thirdY = thirdCategory.LayoutY;
+        float thirdY = thirdCategory.Y;
         toolPanel.AddItem(new Spacer());
         zigzagTool = new ToolbarIcons.ZigzagControl(24f, thirdY, levelId);
         thirdY += 24f;
@@ -173,7 +173,7 @@ class MapEditor : UiScreen
         toolPanel.AddItem(pulseTool);
         thirdCategory.AddChild(pulseTool);
 
-        float fourthY = fourthCategory.LayoutY;
+        float fourthY = fourthCategory.Y;
         toolPanel.AddItem(new Spacer());
         amplifierTool = new ToolbarIcons.AmplifierControl(24f, fourthY);
         fourthY += 24f;
@@ -196,7 +196,7 @@ class MapEditor : UiScreen
         fourthCategory.AddChild(delayTool);
 
         secondCategory.Select();
-        if (GameEngine.Instance.Settings.IsTouchScreen)
+        if (GameEngine.Instance.Settings.TouchControls)
             signalLabelTool0.Select();
         else
             signalLabelTool1.Select();
@@ -287,8 +287,8 @@ class MapEditor : UiScreen
 
         if (pinchStart.HasValue && input.IsUnlocked(0u) && input.IsUnlocked(1u))
         {
-            TouchState first = overlay.ToScreen(input.GetTouch(0u), false);
-            TouchState second = overlay.ToScreen(input.GetTouch(1u), false);
+            TouchState first = overlay.ToScreen(input.GetSecondaryTouch(0u), false);
+            TouchState second = overlay.ToScreen(input.GetSecondaryTouch(1u), false);
             Vector current = Midpoint(new Vector(first.EndX, first.EndY), new Vector(second.EndX, second.EndY));
             Vector start = Midpoint(new Vector(first.StartX, first.StartY), new Vector(second.StartX, second.StartY));
             overlay.SetOrigin(pinchStart.Value.X + current.X - start.X, pinchStart.Value.Y + current.Y - start.Y);
@@ -322,7 +322,7 @@ class MapEditor : UiScreen
         if (TransitionPercent != 100f && BackgroundScreen != null)
         {
             BackgroundScreen.Render(batch);
-            batch.Submit(new Rgba(0f, 0f, 0f, FadeAlpha));
+            batch.Submit(new Rgba(0f, 0f, 0f, TransitionFraction));
         }
         else
         {
@@ -331,7 +331,7 @@ class MapEditor : UiScreen
 
         spriteBatch.Begin(7u, Alignment.Center);
         overlay.DrawGrid(spriteBatch);
-        spriteBatch.Flush(batch);
+        spriteBatch.End(batch);
 
         Pose pose = new Pose();
         pose.SetIdentity();
@@ -342,21 +342,21 @@ class MapEditor : UiScreen
 
         spriteBatch.Begin(5u, Alignment.Center);
         ratMesh.Draw(spriteBatch, 1f);
-        spriteBatch.Flush(batch);
+        spriteBatch.End(batch);
 
         spriteBatch.Begin(6u, Alignment.Center);
         document.Draw(overlay, spriteBatch, batch, true);
-        spriteBatch.Flush(batch);
+        spriteBatch.End(batch);
 
         IBounds bounds = batch.Bounds;
-        float lineHeight = bounds.CenterY * 0.08f;
+        float lineHeight = bounds.Height * 0.08f;
         float titleHeight = lineHeight * 0.5f;
-        batch.DrawWrappedText(2u, titleHeight * 0.8f, bounds.Left, bounds.Top, bounds.CenterX, titleHeight, titleText, SpriteFlags.MiddleCenter, Alignment.None, new Rgba(0, 255, 255, 192), false, null);
+        batch.DrawWrappedText(2u, titleHeight * 0.8f, bounds.Left, bounds.Top, bounds.Width, titleHeight, titleText, SpriteFlags.MiddleCenter, Alignment.None, new Rgba(0, 255, 255, 192), false, null);
 
         Rgba nameColor = new Rgba(255, 128, 0);
         if (!document.IsModified)
             nameColor = new Rgba(0, 255, 0);
-        batch.DrawWrappedText(2u, lineHeight * 0.8f, bounds.Left, bounds.Top + titleHeight, bounds.CenterX, lineHeight, fileName, SpriteFlags.MiddleCenter, Alignment.None, nameColor, false, null);
+        batch.DrawWrappedText(2u, lineHeight * 0.8f, bounds.Left, bounds.Top + titleHeight, bounds.Width, lineHeight, fileName, SpriteFlags.MiddleCenter, Alignment.None, nameColor, false, null);
     }
 
     public override void OnPostRender(ISpriteBatch batch, bool begun)
@@ -367,7 +367,7 @@ class MapEditor : UiScreen
 
             IPlayerStats input = GameEngine.Instance.GameSurface;
             if (input.IsUnlocked(0u) && !pinchStart.HasValue)
-                DrawToolPreview(batch, input.GetTouch(0u));
+                DrawToolPreview(batch, input.GetSecondaryTouch(0u));
             if (input.HasItem(0u))
                 DrawToolPreview(batch, input.GetItemIcon(0u));
 
@@ -376,7 +376,7 @@ class MapEditor : UiScreen
 
             ToolbarIcons.IDrawableElement tool = firstCategory.SelectedSibling as ToolbarIcons.IDrawableElement;
             if (tool != null && GameEngine.Instance.GameSurface.IsAlive)
-                tool.DrawLabel(overlay, batch, GameEngine.Instance.GameSurface.Lives, GameEngine.Instance.GameSurface.Coins);
+                tool.DrawLabel(overlay, batch, GameEngine.Instance.GameSurface.PointerX, GameEngine.Instance.GameSurface.PointerY);
         }
 
         if (showHelp)
@@ -387,7 +387,7 @@ class MapEditor : UiScreen
     {
         Rgba labelColor = new Rgba(128, 255, 255, 255);
 
-        batch.DrawGrid(toolPanel.Left + toolPanel.Width, batch.Bounds.Top, batch.Bounds.CenterX - toolPanel.Width - actionPanel.Width, batch.Bounds.CenterY, Alignment.None, new Rgba(16, 16, 16, 192), new Rgba(8, 8, 8, 160), new Rgba(8, 8, 8, 160), new Rgba(0, 0, 0, 128));
+        batch.DrawGrid(toolPanel.ComputedX + toolPanel.Width, batch.Bounds.Top, batch.Bounds.Width - toolPanel.Width - actionPanel.Width, batch.Bounds.Height, Alignment.None, new Rgba(16, 16, 16, 192), new Rgba(8, 8, 8, 160), new Rgba(8, 8, 8, 160), new Rgba(0, 0, 0, 128));
 
         for (uint i = 0u; i < ((IWidget)toolPanel).ChildCount; i++)
         {
@@ -399,11 +399,11 @@ class MapEditor : UiScreen
             if (radio != null)
             {
                 if (radio.IsSelected)
-                    batch.DrawWrapped(2u, 5f, toolPanel.Left + toolPanel.Width + control.ScreenWidth * 0.25f, control.ScreenY, control.ScreenWidth, control.ScreenHeight, control.LabelId, SpriteFlags.TopLeft, Alignment.None, labelColor, null);
+                    batch.DrawWrapped(2u, 5f, toolPanel.ComputedX + toolPanel.Width + control.Width * 0.25f, control.ScreenY, control.Width, control.Height, control.LabelId, SpriteFlags.TopLeft, Alignment.None, labelColor, null);
             }
             else
             {
-                batch.DrawWrapped(2u, 5f, toolPanel.Left, control.ScreenY, control.ScreenWidth, control.ScreenHeight, control.LabelId, SpriteFlags.MiddleRight, Alignment.None, labelColor, null);
+                batch.DrawWrapped(2u, 5f, toolPanel.ComputedX, control.ScreenY, control.Width, control.Height, control.LabelId, SpriteFlags.MiddleRight, Alignment.None, labelColor, null);
             }
         }
 
@@ -411,10 +411,10 @@ class MapEditor : UiScreen
         {
             ControlBase button = actionPanel.GetItem(i) as ControlBase;
             if (button != null && button.IsVisible)
-                batch.DrawWrapped(2u, 5f, button.ScreenX - 250f - button.ScreenWidth * 0.25f, button.ScreenY, 250f, button.ScreenHeight, button.LabelId, SpriteFlags.BottomRight, Alignment.None, labelColor, null);
+                batch.DrawWrapped(2u, 5f, button.ScreenX - 250f - button.Width * 0.25f, button.ScreenY, 250f, button.Height, button.LabelId, SpriteFlags.BottomRight, Alignment.None, labelColor, null);
         }
 
-        batch.DrawWrapped(2u, 4f, batch.Bounds.Width, batch.Bounds.Top + batch.Bounds.CenterY * 0.1f, batch.Bounds.CenterX * 0.25f, batch.Bounds.CenterY, 137u, SpriteFlags.None, Alignment.None, labelColor, null);
+        batch.DrawWrapped(2u, 4f, batch.Bounds.Width, batch.Bounds.Top + batch.Bounds.Height * 0.1f, batch.Bounds.Width * 0.25f, batch.Bounds.Height, 137u, SpriteFlags.None, Alignment.None, labelColor, null);
     }
 
     public override void OnEngaged(Widget sender)
@@ -443,7 +443,7 @@ class MapEditor : UiScreen
             showHelp = !showHelp;
     }
 
-    public override void OnPromptResult(Binding sender)
+    public override void OnDialogResult(Binding sender)
     {
         if (sender == exitPrompt)
             Exit();
@@ -483,7 +483,7 @@ class MapEditor : UiScreen
     public override void OnTouchStarted(uint button, TouchState state)
     {
         IPlayerStats input = GameEngine.Instance.GameSurface;
-        if (button == 1u && input.IsUnlocked(0u) && input.GetTouch(0u).Timestamp <= 250L)
+        if (button == 1u && input.IsUnlocked(0u) && input.GetSecondaryTouch(0u).Timestamp <= 250L)
             pinchStart = new Vector(overlay.OriginX, overlay.OriginY);
     }
 
@@ -504,7 +504,7 @@ class MapEditor : UiScreen
     {
         if (document.IsModified)
         {
-            exitPrompt.AskConfirm(this, 97u, 0u, 1u);
+            exitPrompt.ShowConfirm(this, 97u, 0u, 1u);
             return;
         }
         Exit();
@@ -512,7 +512,7 @@ class MapEditor : UiScreen
 
     void Exit()
     {
-        TransitionTo(ComponentHub.Instance.BrakeControl, HoverScale, 100f, false);
+        TransitionTo(ComponentHub.Instance.BrakeControl, DefaultFadeSpeed, 100f, false);
     }
 
     void DrawToolPreview(ISpriteBatch batch, TouchState state)
@@ -551,7 +551,7 @@ class MapEditor : UiScreen
         if (document.IsModified)
         {
             uint messageId = fileName.ToString() == StringTable.Get(2948) ? 98u : 99u;
-            newPrompt.AskConfirm(this, messageId, 2u, 3u);
+            newPrompt.ShowConfirm(this, messageId, 2u, 3u);
             return;
         }
         NewMap();
@@ -570,7 +570,7 @@ class MapEditor : UiScreen
         if (document.IsModified)
         {
             uint messageId = fileName.ToString() == StringTable.Get(2948) ? 98u : 99u;
-            openPrompt.AskConfirm(this, messageId, 2u, 3u);
+            openPrompt.ShowConfirm(this, messageId, 2u, 3u);
             return;
         }
         ShowOpenDialog();

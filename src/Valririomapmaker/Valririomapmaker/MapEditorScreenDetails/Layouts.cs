@@ -57,7 +57,7 @@ class MapSlotDialog : GlowButtonBase
                 return;
 
             GameSession.Instance.StartLevel(true, Level.LevelId.Custom, selected.Text.ToString(), "");
-            TransitionTo(ComponentHub.Instance.StartStopScreen, HoverScale / 2f, 100f, false);
+            TransitionTo(ComponentHub.Instance.StartStopScreen, DefaultFadeSpeed / 2f, 100f, false);
         }
         if (sender == backButton)
         {
@@ -67,7 +67,7 @@ class MapSlotDialog : GlowButtonBase
 
     public override void Activate()
     {
-        SwitchTo(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.BrakeControl, false);
     }
 }
 
@@ -117,8 +117,8 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         cancelEntryButton = new ScalableWidget(SkinLayout.Instance, 4u);
         AddChild(cancelEntryButton, true);
-        cancelEntryButton.Shown = false;
-        cancelEntryButton.Slot = enterButton.Slot;
+        cancelEntryButton.IsVisible = false;
+        cancelEntryButton.OffsetY = enterButton.OffsetY;
 
         entryDialog = new Binding(SkinLayout.Instance);
     }
@@ -144,8 +144,8 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         if (sender == cancelEntryButton)
         {
-            GameEngine.Instance.ScreenStack.Reset();
-            SwitchTo(ComponentHub.Instance.BrakeControl, false);
+            GameEngine.Instance.ScreenStack.Reload();
+            PushScreen(ComponentHub.Instance.BrakeControl, false);
         }
     }
 
@@ -173,14 +173,14 @@ class CreateFolderPanel : TextEntryPanelBase
 
     public override void OnShown()
     {
-        enterButton.Shown = GameEngine.Instance.ScreenStack.Depth != 0u;
-        cancelEntryButton.Shown = !enterButton.Shown;
+        enterButton.IsVisible = GameEngine.Instance.ScreenStack.Count != 0u;
+        cancelEntryButton.IsVisible = !enterButton.IsVisible;
     }
 
     public override void Activate()
     {
-        if (GameEngine.Instance.ScreenStack.Depth != 0u)
-            SwitchTo(ComponentHub.Instance.BonusTimer, false);
+        if (GameEngine.Instance.ScreenStack.Count != 0u)
+            PushScreen(ComponentHub.Instance.BonusTimer, false);
     }
 
     protected override void CreateFolder()
@@ -192,7 +192,7 @@ class CreateFolderPanel : TextEntryPanelBase
         }
 
         GameEngine.Instance.ScreenStack.Create(EnteredName());
-        SwitchTo(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.BrakeControl, false);
     }
 }
 
@@ -217,7 +217,7 @@ class RenameFolderPanel : TextEntryPanelBase
 
     public override void Activate()
     {
-        SwitchTo(ComponentHub.Instance.BonusTimer, false);
+        PushScreen(ComponentHub.Instance.BonusTimer, false);
     }
 
     protected override void CreateFolder()
@@ -228,7 +228,7 @@ class RenameFolderPanel : TextEntryPanelBase
             return;
         }
 
-        SwitchTo(ComponentHub.Instance.BonusTimer, false);
-        ComponentHub.Instance.BonusTimer.ShowFolder(EnteredName());
+        PushScreen(ComponentHub.Instance.BonusTimer, false);
+        ComponentHub.Instance.BonusTimer.RefreshSlots(EnteredName());
     }
 }

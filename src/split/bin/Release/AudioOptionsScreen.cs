@@ -31,9 +31,9 @@ internal class AudioOptionsScreen : GlowButtonBase {
         musicSlider.Percent = GameEngine.Instance.HostView.MusicVolume;
         effectsSlider.Percent = GameEngine.Instance.HostView.EffectsVolume;
     }
-    public override void OnTick() {
+    public override void OnUpdated() {
         if (musicSlider.IsDragging && GameEngine.Instance.ElapsedTicks2 % 60 == 0L) {
-            GameEngine.Instance.HostView.PlaySound(1u, 4u, 35f, 1f);
+            GameEngine.Instance.HostView.PlayEffect(1u, 4u, 35f, 1f);
         }
     }
     public override void OnFocusGained(ChildWidget widget) {

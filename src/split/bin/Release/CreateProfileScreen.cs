@@ -30,10 +30,10 @@ internal class CreateProfileScreen : GlowButtonBase {
         successDialog = new Binding(SkinLayout.Instance);
         errorDialog = new Binding(SkinLayout.Instance);
     }
-    public override void OnButtonPressed(ButtonCode action) {
+    public override void HandleKeyDown(ButtonCode action) {
         IPlayerStats surface = GameEngine.Instance.GameSurface;
         if (!surface.IsButtonDown(ButtonCode.ControlLeft) && !surface.IsButtonDown(ButtonCode.ControlRight)) {
-            base.OnButtonPressed(action);
+            base.HandleKeyDown(action);
         } else {
             if (action == ButtonCode.V) {
                 UseSuggestedName();

@@ -31,7 +31,7 @@ internal class ExtrasScreen : GlowButtonBase {
         backButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 80u);
         AddChild(backButton, true);
     }
-    public void PlayHoverEffect() {
+    public void Flash() {
         TransitionTo(this, DefaultFadeSpeed, 100f, false);
     }
     public override void OnSelected(ChildWidget button) {

@@ -11,7 +11,7 @@ internal abstract class GlowButtonBase : WidgetContainer {
         }
     }
     public GlowButtonBase() : base(SkinLayout.Instance) {
-        Anchor = WidgetContainer.AnchorFlags.Center;
+        Anchor = WidgetContainer.AnchorFlags.CenterBoth;
         if (GameEngine.Instance.Settings.IsLargeScreen) {
             MarginTop = 50f;
         } else {
@@ -23,9 +23,9 @@ internal abstract class GlowButtonBase : WidgetContainer {
     }
     public override void OnLateUpdate() {
         ComponentHub.Instance.PauseMenu.ResetParticles();
-        IBounds viewport = GameEngine.Instance.Game.Viewport;
+        IBounds viewport = GameEngine.Instance.Game.Bounds;
         if (IsActive) {
-            ComponentHub.Instance.PauseMenu.SpawnDust(viewport.Left, viewport.Top + MarginTop * 0.375f, viewport.CenterX, MarginTop * 0.25f);
+            ComponentHub.Instance.PauseMenu.SpawnDust(viewport.Left, viewport.Top + MarginTop * 0.375f, viewport.Width, MarginTop * 0.25f);
         }
     }
     public override void DrawBackground(ISpriteBatch cam) {
@@ -53,17 +53,17 @@ internal abstract class GlowButtonBase : WidgetContainer {
         Rgba glowBright = new Rgba((byte)32, (byte)128, (byte)128, (byte)208).ScaleAlphaPercent(augment);
         Rgba glowDim = new Rgba((byte)16, (byte)64, (byte)64, (byte)208).ScaleAlphaPercent(augment);
         cam.Submit(background);
-        float bandHeight = bounds.CenterY * 0.1f;
-        cam.DrawGrid(bounds.Left, bounds.Bottom - bandHeight, bounds.CenterX, bandHeight, Alignment.BlendSrc1Src, edgeClear, edgeDim, glowBright, glowDim);
-        cam.DrawGrid(bounds.Left, bounds.Top, bounds.CenterX, bandHeight, Alignment.BlendSrc1Src, glowDim, glowBright, edgeDim, edgeClear);
+        float bandHeight = bounds.Height * 0.1f;
+        cam.DrawGrid(bounds.Left, bounds.Bottom - bandHeight, bounds.Width, bandHeight, Alignment.BlendSrc1Src, edgeClear, edgeDim, glowBright, glowDim);
+        cam.DrawGrid(bounds.Left, bounds.Top, bounds.Width, bandHeight, Alignment.BlendSrc1Src, glowDim, glowBright, edgeDim, edgeClear);
         if (drawStars) {
             ComponentHub.Instance.PauseMenu.EmitRing(cam, augment / 100f);
         }
         ComponentHub.Instance.PauseMenu.EmitBurst(cam, augment / 100f);
         float fade = augment * 0.01f;
-        float pulseX = 1f + 0.004f * glimmer.Intensity * fade;
-        float pulseY = 1f + 0.002f * glimmer.Intensity * fade;
-        float flicker = 0.85f + 0.15f * glimmer.Intensity;
+        float pulseX = 1f + 0.004f * glimmer.Oscillate(0f, 1f) * fade;
+        float pulseY = 1f + 0.002f * glimmer.Oscillate(0f, 1f) * fade;
+        float flicker = 0.85f + 0.15f * glimmer.Oscillate(0f, 1f);
         float scaleX = 0.65f * (4f - 3f * fade) * pulseX;
         float scaleY = 0.5f * (8f - 7f * fade) * pulseY;
         cam.DrawLabel(1u, 0u, 0f, cam.Bounds.Top + MarginTop * 0.5f, 0f, MarginTop / GameEngine.Instance.GameInterface.GetSpriteHeight(1u, 0u) * scaleX, MarginTop / GameEngine.Instance.GameInterface.GetSpriteHeight(1u, 0u) * scaleY, Alignment.BlendSrc1Src, new Rgba(1f, 1f, 1f, 0.6f * fade * flicker));

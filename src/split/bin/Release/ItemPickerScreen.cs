@@ -22,28 +22,28 @@ internal class ItemPickerScreen : GlowButtonBase {
         AddChild(titleLabel, true);
         AddChild(new Divider(SkinLayout.Instance), true);
         scaleLabel = new LabelElement(SkinLayout.Instance, 60u);
-        scaleLabel.BoxHeight *= 0.65f;
+        scaleLabel.Height *= 0.65f;
         scaleLabel.Size *= 0.65f;
         AddChild(scaleLabel, true);
         scaleSlider = new Slider(SkinLayout.Instance);
         AddChild(scaleSlider, true);
         resetScaleButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 61u);
-        resetScaleButton.BoxHeight *= 0.65f;
+        resetScaleButton.Height *= 0.65f;
         resetScaleButton.Size *= 0.65f;
         AddChild(resetScaleButton, true);
         AddChild(new Divider(SkinLayout.Instance), true);
         modeFilter = new EnumSelector(SkinLayout.Instance, 62u);
-        modeFilter.CurrentValue = (GameEngine.Instance.Game.Display.NativeMode.IsWidescreen ? ResultRank.Human : ResultRank.Computer);
-        modeFilter.BoxHeight *= 0.65f;
+        modeFilter.CurrentValue = (GameEngine.Instance.Game.Display.NativeMode.IsWidescreen ? ResultRank.Wide : ResultRank.Other);
+        modeFilter.Height *= 0.65f;
         modeFilter.Size *= 0.65f;
         if (GameEngine.Instance.Game.Display.NativeMode.IsWidescreen) {
             AddChild(modeFilter, true);
         }
         for (int i = 0; i < 5; i++) {
             modeItems[i] = new ListItem(SkinLayout.Instance);
-            modeItems[i].BoxWidth *= 0.65f;
-            modeItems[i].OffsetX = (Width - modeItems[i].BoxWidth) / 2f;
-            modeItems[i].BoxHeight *= 0.65f;
+            modeItems[i].Width *= 0.65f;
+            modeItems[i].OffsetX = (Width - modeItems[i].Width) / 2f;
+            modeItems[i].Height *= 0.65f;
             modeItems[i].Size *= 0.65f;
             AddChild(modeItems[i], true);
         }
@@ -54,7 +54,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         AddChild(nextButton, true);
         modePager = new ListPager(previousButton, nextButton, modeItems);
         qualitySelector = new EnumSelector(SkinLayout.Instance, 64u);
-        qualitySelector.BoxHeight *= 0.65f;
+        qualitySelector.Height *= 0.65f;
         qualitySelector.Size *= 0.65f;
         AddChild(qualitySelector, true);
         AddChild(new Divider(SkinLayout.Instance, 2f), true);

@@ -3,15 +3,15 @@ using System;
 internal class ParticleEmitter {
     private const int SparkCapacity = 250;
     private const int DustCapacity = 350;
-    private ObjectPool<Particle> sparks = new ObjectPool<Particle>(StringTable.Get(3099), 250u);
-    private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), 350u);
+    private ObjectPool<Particle> sparks = new ObjectPool<Particle>(StringTable.Get(3099), 250);
+    private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), 350);
     private Random random = new Random();
     private SpriteBatch batch = new SpriteBatch(StringTable.Get(3111), (uint)Math.Max(250, 350), true);
     public void SetVisible(bool clear) {
         if (clear) {
-            dust.Clear();
+            dust.Reset();
         }
-        sparks.Clear();
+        sparks.Reset();
     }
     public void ResetParticles() {
         dust.Update();
@@ -24,11 +24,11 @@ internal class ParticleEmitter {
         sparks.Draw(batch, cam, 0f, 0f, 7u, Alignment.BlendSrc1Src, per);
     }
     public void SpawnDust(float y, float barY, float barW, float barH) {
-        Particle particle = dust.Acquire();
+        Particle particle = dust.GetNextResource();
         if (particle != null) {
             y += barW * 0.5f;
             barY = barY + barH * (float)random.NextDouble();
-            float speed = GameEngine.Instance.Game.Viewport.CenterX * 0.006f * (0.125f + 0.375f * (float)random.NextDouble());
+            float speed = GameEngine.Instance.Game.Bounds.Width * 0.006f * (0.125f + 0.375f * (float)random.NextDouble());
             float scale = 0.65f + 0.25f * (float)random.NextDouble();
             if (random.Next() % 2 == 0) {
                 y -= 12f;
@@ -44,7 +44,7 @@ internal class ParticleEmitter {
         }
     }
     public void SpawnDebris(float ax, float ay, float rw, float rh, float power) {
-        Particle particle = sparks.Acquire();
+        Particle particle = sparks.GetNextResource();
         if (particle != null) {
             ay = ay + (rh - rh / 3.5f) / 2f;
             rh /= 3.5f;

@@ -76,14 +76,14 @@ internal class SaveSlotMenu : GlowButtonBase {
                 messageDialog.ShowMessage(this, 17u, 0u);
             } else {
                 PushScreen(ComponentHub.Instance.ScoreBoard, false);
-                ComponentHub.Instance.ScoreBoard.SetProfile("");
+                ComponentHub.Instance.ScoreBoard.SetPrefill("");
             }
         } else if (button == editButton) {
             if (GetSelectedName() == "") {
                 messageDialog.ShowMessage(this, 11u, 0u);
             } else {
                 PushScreen(ComponentHub.Instance.LaneSensor, false);
-                ComponentHub.Instance.LaneSensor.SetProfile(GetSelectedName());
+                ComponentHub.Instance.LaneSensor.SetPrefill(GetSelectedName());
             }
         } else if (button == deleteButton) {
             if (GetSelectedName() == "") {

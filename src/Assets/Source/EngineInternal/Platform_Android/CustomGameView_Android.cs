@@ -138,26 +138,26 @@ namespace SimpleEngineDotNet._EngineInternal.Display.Platform_OpenGLES
 
                 if (keyCode == Keycode.Back)
                 {
-                    GameEngine.Instance.ScreenManager.OnButtonPressed(ButtonCode.Back);
+                    GameEngine.Instance.ScreenManager.SetButtonHint(ButtonCode.Back);
                 }
                 else if (e.UnicodeChar == '\n')
                 {
-                    GameEngine.Instance.ScreenManager.OnKeyPressed(ButtonCode.Enter);
+                    GameEngine.Instance.ScreenManager.OnButtonDown(ButtonCode.Enter);
                 }
                 else if (e.UnicodeChar != 0)
                 {
-                    GameEngine.Instance.ScreenManager.OnCharTyped((char)e.UnicodeChar);
+                    GameEngine.Instance.ScreenManager.WriteChar((char)e.UnicodeChar);
                 }
                 else
                 {
                     // backspace and return got converted by android to DPadLeft and DPadRight, does not know how to convert this afaict
                     if (e.KeyCode == Keycode.Del) // backspace
                     {
-                        GameEngine.Instance.ScreenManager.OnKeyPressed(ButtonCode.Delete);
+                        GameEngine.Instance.ScreenManager.OnButtonDown(ButtonCode.Delete);
                     }
                     else if (e.KeyCode == Keycode.Enter) // .. return key
                     {
-                        GameEngine.Instance.ScreenManager.OnKeyPressed(ButtonCode.Enter);
+                        GameEngine.Instance.ScreenManager.OnButtonDown(ButtonCode.Enter);
                     }
                 }
 
@@ -177,7 +177,7 @@ namespace SimpleEngineDotNet._EngineInternal.Display.Platform_OpenGLES
                             char c = str[i];
                             if (c != 0)
                             {
-                                GameEngine.Instance.ScreenManager.OnCharTyped(c);
+                                GameEngine.Instance.ScreenManager.WriteChar(c);
                             }
                         }
                     }
@@ -188,14 +188,14 @@ namespace SimpleEngineDotNet._EngineInternal.Display.Platform_OpenGLES
                     {
                         if (e.UnicodeChar != 0)
                         {
-                            GameEngine.Instance.ScreenManager.OnCharTyped((char)e.UnicodeChar);
+                            GameEngine.Instance.ScreenManager.WriteChar((char)e.UnicodeChar);
                         }
                         else
                         {
                             // backspace and return got converted by android to DPadLeft and DPadRight, does not know how to convert this afaict
                             if (e.KeyCode == Keycode.Del) // backspace
                             {
-                                GameEngine.Instance.ScreenManager.OnKeyPressed(ButtonCode.Delete);
+                                GameEngine.Instance.ScreenManager.OnButtonDown(ButtonCode.Delete);
                             }
                         }
                     }

@@ -19,7 +19,7 @@ internal class CallbackRegistry : IEventQueue
     /// <summary>
     /// Add polling handler
     /// </summary>
-    public void Register(uint id, ItemCallback callback, bool loadNow)
+    public void Enqueue(uint id, ItemCallback callback, bool loadNow)
     {
         if (this.handlers.Keys.Contains(id))
         {
@@ -40,15 +40,15 @@ internal class CallbackRegistry : IEventQueue
     /// <summary>
     /// Add polling text
     /// </summary>
-    public void Register(uint id, string path, bool loadNow)
+    public void Enqueue(uint id, string path, bool loadNow)
     {
-        Register(id, path, false, false, loadNow);
+        Enqueue(id, path, false, false, loadNow);
     }
 
     /// <summary>
     /// Add polling text (2)
     /// </summary>
-    public void Register(uint id, string path, bool optionA, bool optionB, bool loadNow)
+    public void Enqueue(uint id, string path, bool optionA, bool optionB, bool loadNow)
     {
         var loader = new SpriteLoader(path, optionA, optionB);
 
@@ -108,7 +108,7 @@ internal class CallbackRegistry : IEventQueue
     /// <summary>
     /// Count of all staty items
     /// </summary>
-    public uint Count
+    public uint PendingCount
     {
         get
         {
@@ -119,7 +119,7 @@ internal class CallbackRegistry : IEventQueue
     /// <summary>
     /// Count of all confirmed items
     /// </summary>
-    public uint ActiveCount
+    public uint TickCount
     {
         get
         {

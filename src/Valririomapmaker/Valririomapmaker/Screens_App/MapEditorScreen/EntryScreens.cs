@@ -46,7 +46,7 @@ abstract class TextPromptBase : WidgetContainer
         else
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(GameEngine.Instance.TouchInput.GetText(resultId));
+            sb.Append(GameEngine.Instance.TouchInput.BuildLabel(resultId));
             sb.Append(StringTable.Get(14472));
             sb.Append(extraInfo);
             resultLabel.ShowText(this, sb, 0u);
@@ -103,7 +103,7 @@ abstract class TextPromptBase : WidgetContainer
 
     public override void OnLateUpdate()
     {
-        ComponentHub.Instance.PauseMenu.Tick();
+        ComponentHub.Instance.PauseMenu.ResetParticles();
     }
 
     public override void DrawBackground(ISpriteBatch batch)
@@ -113,7 +113,7 @@ abstract class TextPromptBase : WidgetContainer
         else
             batch.Submit(new Rgb(0, 0, 0));
 
-        ComponentHub.Instance.PauseMenu.Draw(batch, TransitionPercent / 100f);
+        ComponentHub.Instance.PauseMenu.EmitRing(batch, TransitionPercent / 100f);
     }
 
     public override void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height)
@@ -217,7 +217,7 @@ class SaveMapDialog : TextPromptBase
         {
             if (Level.MapExists(Map2.Map, EnteredText))
             {
-                overwritePrompt.AskConfirm(this, 103u, 0u, 1u);
+                overwritePrompt.ShowConfirm(this, 103u, 0u, 1u);
                 return;
             }
 
@@ -229,7 +229,7 @@ class SaveMapDialog : TextPromptBase
         }
     }
 
-    public override void OnPromptResult(Binding sender)
+    public override void OnDialogResult(Binding sender)
     {
         if (sender == overwritePrompt)
         {

@@ -209,16 +209,16 @@ class DelayedSignalSwitch : SwitchablePart
 		get { return true; }
 	}
 
-	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
 	{
 		float imageColorA;
 		if (_isRunning == YesNo.Yes)
 		{
-			imageColorA = Timer.Transition(0.85f, 1);
+			imageColorA = Timer.Lerp(0.85f, 1);
 		}
 		else
 		{
-			imageColorA = Timer.Transition(0.5f, 1);
+			imageColorA = Timer.Lerp(0.5f, 1);
 		}
 		//
 		var pressDownColor = SwitchablePart.SecondaryTint;
@@ -252,8 +252,8 @@ class DelayedSignalSwitch : SwitchablePart
 		//
 		if (Timer.Value > 0)
 		{
-			float u = Timer.Transition(FixedValues.Setting17, FixedValues.Setting21);
-			float v = Timer.Transition(FixedValues.Setting18, FixedValues.Setting22);
+			float u = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting21);
+			float v = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting22);
 
 			drawer.DrawActorPair(stretch,
 					PositionX,
@@ -290,6 +290,6 @@ class DelayedSignalSwitch : SwitchablePart
 	//
 	public override GameEntity CopyAt(Vector position)
 	{
-		return new DelayedSignalSwitch(World, PositionX + position.X, PositionY + position.Z, Width, Height, _isRunning, _delayToTrigger, _delayCounter, _signalSwitchState);
+		return new DelayedSignalSwitch(World, PositionX + position.X, PositionY + position.Y, Width, Height, _isRunning, _delayToTrigger, _delayCounter, _signalSwitchState);
 	}
 }

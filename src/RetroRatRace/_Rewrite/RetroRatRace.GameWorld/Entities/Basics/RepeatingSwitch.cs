@@ -222,9 +222,9 @@ class RepeatingSwitch : SwitchablePart
 		}
 	}
 
-	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
 	{
-		float imageColorA = Timer.Transition(0.5f, 1);
+		float imageColorA = Timer.Lerp(0.5f, 1);
 		//
 		// The bottom base.
 		//
@@ -232,10 +232,10 @@ class RepeatingSwitch : SwitchablePart
 		//
 		float hSpring, vSpring;
 		ComputeInsetSize(Width, Height, out hSpring, out vSpring);
-		vSpring = _pressDownAnimation.Transition(vSpring, vSpring * 1.66f);
-		hSpring = _pressDownAnimation.Transition(hSpring, hSpring * 1.66f);
+		vSpring = _pressDownAnimation.Lerp(vSpring, vSpring * 1.66f);
+		hSpring = _pressDownAnimation.Lerp(hSpring, hSpring * 1.66f);
 
-		drawer.DrawQuad(stretch,
+		drawer.DrawCornerBox(stretch,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -256,9 +256,9 @@ class RepeatingSwitch : SwitchablePart
 			pressDownColor = SwitchablePart.AccentTint;
 		}
 
-		imageColorA *= _pressDownAnimation.Transition(1.5f, 0.25f);
+		imageColorA *= _pressDownAnimation.Lerp(1.5f, 0.25f);
 
-		drawer.DrawQuad(stretch,
+		drawer.DrawCornerBox(stretch,
 				PositionX + hSpring,
 				PositionY + vSpring,
 				PositionX + Width - hSpring,
@@ -273,10 +273,10 @@ class RepeatingSwitch : SwitchablePart
 		//
 		if (_pressDownAnimation.Value != 0)
 		{
-			float u = Timer.Transition(FixedValues.Setting17, FixedValues.Setting19);
-			float v = Timer.Transition(FixedValues.Setting18, FixedValues.Setting20);
+			float u = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting19);
+			float v = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting20);
 
-			drawer.DrawQuad(stretch,
+			drawer.DrawCornerBox(stretch,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -314,7 +314,7 @@ class RepeatingSwitch : SwitchablePart
 	{
 		if (_pressDownAnimation.Value < 1 && IntersectsCircle(sniffProperties.Position, RatController.ImpulseStrength))
 		{
-			levelData.InsertSoundEffect(1u, 4u, 35f, 1f);
+			levelData.PlayEffect(1u, 4u, 35f, 1f);
 
 			PropagateSwitch(_switchState, 32f, 0u);
 
@@ -327,6 +327,6 @@ class RepeatingSwitch : SwitchablePart
 	//
 	public override GameEntity CopyAt(Vector position)
 	{
-		return new RepeatingSwitch(World, PositionX + position.X, PositionY + position.Z, Width, Height, _switchState, _isRepeatable, _resetTimeDelay);
+		return new RepeatingSwitch(World, PositionX + position.X, PositionY + position.Y, Width, Height, _switchState, _isRepeatable, _resetTimeDelay);
 	}
 }

@@ -185,7 +185,7 @@ class ColorBand : SizedEntity
 
 	public override GameEntity CopyAt(Vector position)
 	{
-		return new ColorBand(World, PositionX + position.X, PositionY + position.Z, Width, Height, _bottomZ, _heightZ, _color, _bottomAlphaPercent, _topAlphaPercent);
+		return new ColorBand(World, PositionX + position.X, PositionY + position.Y, Width, Height, _bottomZ, _heightZ, _color, _bottomAlphaPercent, _topAlphaPercent);
 	}
 
 	public override string Description
@@ -197,7 +197,7 @@ class ColorBand : SizedEntity
 	{
 	}
 
-	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
 	{
 		drawer.DrawBanner(stretch, PositionX, PositionY, PositionX + Width, PositionY + Height, _bottomZ, _heightZ, new Rgba(_color, _bottomAlphaPercent / 100), new Rgba(_color, _topAlphaPercent / 100));
 	}

@@ -58,8 +58,8 @@ class MedalMapLabel : SizedEntity
 		//
 		_medal = ProgressStore.Instance.GetMedal(_whereRunning, _mapName);
 
-		_positionTextAnimation.Value = 0;
-		_alphaTextAnimation.Travel = 0.5f;
+		_positionTextAnimation.Angle = 0;
+		_alphaTextAnimation.Phase = 0.5f;
 	}
 
 	public override void SaveState(ISettingsWriter node)
@@ -101,7 +101,7 @@ class MedalMapLabel : SizedEntity
 
 	public override GameEntity CopyAt(Vector position)
 	{
-		return new MedalMapLabel(World, PositionX + position.X, PositionY + position.Z, Width, Height,
+		return new MedalMapLabel(World, PositionX + position.X, PositionY + position.Y, Width, Height,
 			_whereRunning, _mapName);
 	}
 
@@ -112,8 +112,8 @@ class MedalMapLabel : SizedEntity
 
 	public override void Simulate(float gameTimeElapsed)
 	{
-		_positionTextAnimation.Value += 4;
-		_alphaTextAnimation.Travel += 0.022222223f;
+		_positionTextAnimation.Angle += 4;
+		_alphaTextAnimation.Phase += 0.022222223f;
 	}
 
 	public override bool IsResettable
@@ -133,7 +133,7 @@ class MedalMapLabel : SizedEntity
 		}
 	}
 
-	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
 	{
 		drawer.DrawMedal(stretch,
 						PositionX,
@@ -160,8 +160,8 @@ class MedalMapLabel : SizedEntity
 							Width,
 							Height,
 							u,
-							_positionTextAnimation.Value,
-							_alphaTextAnimation.Transition(0.15f, 0.65f),
+							_positionTextAnimation.Angle,
+							_alphaTextAnimation.Oscillate(0.15f, 0.65f),
 							_medal,
 							true);
 		}

@@ -114,7 +114,7 @@ class VelocityLossSwitch : Segment
 
 	public override GameEntity CopyAt(Vector position)
 	{
-		return new VelocityLossSwitch(World, Start.X + position.X, Start.Z + position.Z, End.X + position.X, End.Z + position.Z, _velocityLoss, _switchState, _sentSwitchState);
+		return new VelocityLossSwitch(World, Start.X + position.X, Start.Y + position.Y, End.X + position.X, End.Y + position.Y, _velocityLoss, _switchState, _sentSwitchState);
 	}
 
 	public override string Description
@@ -135,7 +135,7 @@ class VelocityLossSwitch : Segment
 	public override void Simulate(float gameTimeElapsed)
 	{
 		glow.Value -= 0.03f;
-		_velocity.Travel += 0.015f;
+		_velocity.Phase += 0.015f;
 		//
 		// it's fading if I'm off.
 		//
@@ -177,7 +177,7 @@ class VelocityLossSwitch : Segment
 		get { return true; }
 	}
 
-	public override void DrawEntity(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
 	{
 		float bottomAlpha = _alphaTransition;
 
@@ -193,7 +193,7 @@ class VelocityLossSwitch : Segment
 			}
 		}
 
-		var clampedAlpha = glow.Transition(_velocity.Transition(FixedValues.Setting12, FixedValues.Setting13), _velocity.Transition(FixedValues.Setting14, FixedValues.Setting15));
+		var clampedAlpha = glow.Lerp(_velocity.Oscillate(FixedValues.Setting12, FixedValues.Setting13), _velocity.Oscillate(FixedValues.Setting14, FixedValues.Setting15));
 		clampedAlpha *= 1 - (_velocityLoss * 0.75f);   // reduce alpha up to 75%.
 
 		float bottomColorValue = 1 - (_velocityLoss * 0.5f);  // reduce color up to 50% darker.
@@ -201,11 +201,11 @@ class VelocityLossSwitch : Segment
 		drawer.DrawSprite(stretch,
 							5,
 							Start.X,
-							Start.Z,
+							Start.Y,
 							End.X,
-							End.Z,
+							End.Y,
 							clampedAlpha,
-							new Rgba(bottomColorValue, bottomColorValue, 1, glow.Transition(0.75f * bottomAlpha, 1 * bottomAlpha))
+							new Rgba(bottomColorValue, bottomColorValue, 1, glow.Lerp(0.75f * bottomAlpha, 1 * bottomAlpha))
 							);
 
 		if (glow.Value != 0)
@@ -213,31 +213,31 @@ class VelocityLossSwitch : Segment
 			//
 			// drawing the glow for Start/End.
 			//
-			float blueColorValue = glow.Interpolate(FixedValues.Setting17, FixedValues.Setting19);
-			float valueYColorValue = glow.Interpolate(FixedValues.Setting18, FixedValues.Setting20);
+			float blueColorValue = glow.Lerp(FixedValues.Setting17, FixedValues.Setting19);
+			float valueYColorValue = glow.Lerp(FixedValues.Setting18, FixedValues.Setting20);
 
 			Rgba valveBlueColor = new Rgba(bottomColorValue, bottomColorValue, 1, glow.Value);
 
 			drawer.DrawSprite(stretch,
 								8,
 								Start.X,
-								Start.Z,
+								Start.Y,
 								End.X,
-								End.Z,
+								End.Y,
 								blueColorValue,
 								valveBlueColor);
 
 			drawer.DrawIcon(stretch,
 								6,
 								Start.X,
-								Start.Z,
+								Start.Y,
 								valueYColorValue,
 								valveBlueColor);
 
 			drawer.DrawIcon(stretch,
 								6,
 								End.X,
-								End.Z,
+								End.Y,
 								valueYColorValue,
 								valveBlueColor);
 		}
@@ -260,7 +260,7 @@ class VelocityLossSwitch : Segment
 		if (HitTestEndpoint(sniffProperties.Position, RatController.ImpulseStrength, out position))
 		{
 			glow.Value = 1;
-			_velocity.Travel = 0.5f;
+			_velocity.Phase = 0.5f;
 			sniffProperties.Collide(position, levelData, true, _velocityLoss);
 			PropagateSwitch(_sentSwitchState, 32f, 0u);
 		}

@@ -12,7 +12,7 @@ class EntityGroup : EntityCollection<GameEntity>, IGameSession
     {
         CheckDuplicate(pItem);
         Items.Add(pKey, pItem);
-        World.Changed = true;
+        World.IsModified = true;
     }
 
     public override void Remove(string pKey)
@@ -20,7 +20,7 @@ class EntityGroup : EntityCollection<GameEntity>, IGameSession
         if (Items.Keys.Contains(pKey))
         {
             Items.Remove(pKey);
-            World.Changed = true;
+            World.IsModified = true;
         }
     }
 

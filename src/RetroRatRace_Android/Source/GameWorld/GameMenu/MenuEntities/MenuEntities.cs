@@ -159,7 +159,7 @@ abstract class EntityCollection<T> where T : GameEntity
 
     #region Actions
 
-    public void DuplicateSelected(Vector pOffset, ActionList pRemoveActions, ActionList pAddActions)
+    public void CollectActions(Vector pOffset, ActionList pAddActions, ActionList pRemoveActions)
     {
         foreach (string lKey in mItems.Keys)
         {
@@ -214,17 +214,17 @@ abstract class EntityCollection<T> where T : GameEntity
 
     public virtual void Draw(IRenderContext pContext, IMeshWriter pWriter, bool pSelected)
     {
-        IBounds lView = GameEngine.Instance.Game.ViewBounds;
+        IBounds lView = GameEngine.Instance.Game.Bounds;
         foreach (T lEntity in mItems.Values)
         {
-            if (pContext.IsReady || lEntity.IntersectsRect(lView, pContext.Scale, pContext.Opacity))
+            if (pContext.IsReady || lEntity.IntersectsRect(lView, pContext.OriginX, pContext.OriginY))
             {
                 lEntity.Render(pContext, pWriter, pSelected);
             }
         }
     }
 
-    public virtual void DrawOverlays(IRenderContext pContext, ISpriteBatch pBatch, bool pSelected)
+    public virtual void DrawLabels(IRenderContext pContext, ISpriteBatch pBatch, bool pSelected)
     {
         foreach (T lEntity in mItems.Values)
         {

@@ -16,7 +16,7 @@ class LineSet : EntityCollection<Segment>, IGameSession
             { throw new EntityDefinitionException("The new line has the same start and end points as another."); }
         }
         Items.Add(pKey, pItem);
-        World.Changed = true;
+        World.IsModified = true;
     }
 
     public override void Remove(string pKey)
@@ -24,7 +24,7 @@ class LineSet : EntityCollection<Segment>, IGameSession
         if (Items.Keys.Contains(pKey))
         {
             Items.Remove(pKey);
-            World.Changed = true;
+            World.IsModified = true;
         }
     }
 

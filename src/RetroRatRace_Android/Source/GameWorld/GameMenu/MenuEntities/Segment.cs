@@ -88,7 +88,7 @@ class Segment : GameEntity
                 Segment lCurrent = (Segment)Snapshot();
                 End.X = value;
                 CheckValues();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -105,7 +105,7 @@ class Segment : GameEntity
                 Segment lCurrent = (Segment)Snapshot();
                 End.Y = value;
                 CheckValues();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }

@@ -105,7 +105,7 @@ class LevelNode : SizedEntity
                 LevelNode lCurrent = (LevelNode)Snapshot();
                 mLevelName = value;
                 CheckLevelExists();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -121,7 +121,7 @@ class LevelNode : SizedEntity
                 LevelNode lCurrent = (LevelNode)Snapshot();
                 mLevelNameExt = value;
                 CheckLevelExists();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -137,7 +137,7 @@ class LevelNode : SizedEntity
                 LevelNode lCurrent = (LevelNode)Snapshot();
                 mUnlockedByMapName = value;
                 CheckMedalRequirements();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -151,7 +151,7 @@ class LevelNode : SizedEntity
             {
                 LevelNode lCurrent = (LevelNode)Snapshot();
                 mPreResultsEffect = value;
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -220,7 +220,7 @@ class LevelNode : SizedEntity
     {
         float lX1 = PositionX + Width / 2f - 1000f;
         float lY = PositionY;
-        pContext.TransformPosition(ref lX1, ref lY);
+        pContext.Project(ref lX1, ref lY);
 
         if (!mLevelExists)
         {

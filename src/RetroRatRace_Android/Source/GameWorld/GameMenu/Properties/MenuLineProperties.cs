@@ -20,7 +20,7 @@ class ColorZone : Segment
                 ColorZone lCurrent = (ColorZone)Snapshot();
                 mColour = value;
                 CheckValues();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }
@@ -35,7 +35,7 @@ class ColorZone : Segment
                 ColorZone lCurrent = (ColorZone)Snapshot();
                 mAlphaPercentage = value;
                 CheckValues();
-                World.RecordChange(this, lCurrent);
+                World.OnPropertyChanged(this, lCurrent);
             }
         }
     }

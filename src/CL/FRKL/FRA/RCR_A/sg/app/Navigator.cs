@@ -238,7 +238,7 @@ internal class Navigator : GameScreen {
         }
         if (!queue.TryDequeue()) {
             BuildMarkerMesh();
-            GameEngine.Instance.Game.SetSpawnHandler(new SpawnCallback(DrawMarker));
+            GameEngine.Instance.Game.RegisterSpawn(new SpawnCallback(DrawMarker));
             if (NextScreen != null) {
                 PushScreen(NextScreen, true);
                 return;
@@ -282,7 +282,7 @@ internal class Navigator : GameScreen {
         } else {
             batch.Submit(new Rgba(0f, 0f, 0f));
         }
-        if (GameEngine.Instance.GameInterface.GetValue(0u, 0u) > 0f) {
+        if (GameEngine.Instance.GameInterface.GetSpriteHeight(0u, 0u) > 0f) {
             batch.DrawLabel(0u, 0u, 0f, 0f, 0f, 0.25f, Alignment.TopLeft, new Rgba(0.85f, 1f, 1f, TransitionFraction));
         }
         float width = batch.Bounds.Width;
@@ -332,13 +332,13 @@ internal class Navigator : GameScreen {
         Pose pose;
         pose = default(Pose);
         pose.SetIdentity();
-        pose.RotateZ(-15f);
+        pose.Rotate(-15f);
         pose.Translate(x, y, 0f);
-        markerMesh.Placement = pose;
-        markerMesh.Project(GameSession.Instance.Renderer.Camera, true);
+        markerMesh.Transform = pose;
+        markerMesh.Project(GameSession.Instance.Renderer.ViewDistance, true);
         markerBatch.Begin(7u, Alignment.TopLeft);
-        markerMesh.Render(markerBatch, 0.85f);
-        markerBatch.FlushTo(batch);
+        markerMesh.Draw(markerBatch, 0.85f);
+        markerBatch.End(batch);
     }
     private SpriteBatch markerBatch = new SpriteBatch(StringTable.Get(2875), 6u, true);
     public Navigator() {

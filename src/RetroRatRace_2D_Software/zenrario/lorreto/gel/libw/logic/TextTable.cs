@@ -60,7 +60,7 @@ internal class TextTable : IGridBuffer
     /// <summary>
     /// All content in array form
     /// </summary>
-    public uint[] Ids
+    public uint[] Cells
     {
         get
         {

@@ -94,7 +94,7 @@ internal class TurnQueue : ITextPrinter
     /// </summary>
     /// <param name="screen">gel phase</param>
     /// <returns>true if phase is active</returns>
-    public bool IsCurrent(GameScreen screen)
+    public bool IsActive(GameScreen screen)
     {
         return screen == this.current;
     }
@@ -118,7 +118,7 @@ internal class TurnQueue : ITextPrinter
     /// Fader opacity factor between last phase and current phase in percent.
     /// Always 0 until the delayed part of the fade has passed.
     /// </summary>
-    public float GetOverflow(GameScreen screen)
+    public float GetTransitionPercent(GameScreen screen)
     {
         if ((fadeDelay <= 0) || (fadeDelay > 100))
         {
@@ -221,7 +221,7 @@ internal class TurnQueue : ITextPrinter
 
             using (new ScopedTrace(current.TypeName, StringTable.Get(3714), ""))
             {
-                current.Update();
+                current.OnUpdate();
             }
 
             GameEngine.Instance.RefreshHost();
@@ -264,8 +264,8 @@ internal class TurnQueue : ITextPrinter
             {
                 var game = GameEngine.Instance.Game;
 
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Area.Height * 0.035f), (game.Area.X + (game.Area.Width * 0.0225f)), (game.Area.Y + (game.Area.Height * 0.025f)), game.Area.Width, game.Area.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, (float?)null);
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Area.Height * 0.035f), (game.Area.X + (game.Area.Width * 0.02f)), (game.Area.Y + (game.Area.Height * 0.02f)), game.Area.Width, game.Area.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, (float?)null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.0225f)), (game.Bounds.Top + (game.Bounds.Height * 0.025f)), game.Bounds.Width, game.Bounds.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, (float?)null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.02f)), (game.Bounds.Top + (game.Bounds.Height * 0.02f)), game.Bounds.Width, game.Bounds.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, (float?)null);
             }
 
             if (current.IsBlocking)

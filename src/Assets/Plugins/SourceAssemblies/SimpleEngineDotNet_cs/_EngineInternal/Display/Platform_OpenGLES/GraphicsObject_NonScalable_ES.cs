@@ -37,12 +37,12 @@ internal class GlTexture : TextureBase
 
         if (canvas.Width > MaxTextureSize())
         {
-            throw new EngineException(StringTable.ewp(35187) + canvas.Width.ToString() + StringTable.ewp(35169) + MaxTextureSize().ToString() + StringTable.ewp(6642));
+            throw new EngineException(StringTable.Get(35187) + canvas.Width.ToString() + StringTable.Get(35169) + MaxTextureSize().ToString() + StringTable.Get(6642));
         }
 
         if (canvas.Height > MaxTextureSize())
         {
-            throw new EngineException(StringTable.ewp(35187) + canvas.Height.ToString() + StringTable.ewp(35169) + MaxTextureSize().ToString() + StringTable.ewp(6642));
+            throw new EngineException(StringTable.Get(35187) + canvas.Height.ToString() + StringTable.Get(35169) + MaxTextureSize().ToString() + StringTable.Get(6642));
         }
 
         GL.PixelStore(All.UnpackAlignment, 1);
@@ -50,11 +50,11 @@ internal class GlTexture : TextureBase
 
         GL.GenTextures(1, out m_intTexture);
         GlErrorChecker.CheckErrors();
-        Logger.Instance.LogWarning(StringTable.ewp(35211) + m_intTexture.ToString());
+        Logger.Instance.LogWarning(StringTable.Get(35211) + m_intTexture.ToString());
 
         if (m_intTexture == 0)
         {
-            throw new EngineException(StringTable.ewp(35232));
+            throw new EngineException(StringTable.Get(35232));
         }
 
         GL.BindTexture(All.Texture2D, m_intTexture);
@@ -98,7 +98,7 @@ internal class GlTexture : TextureBase
         {
             GL.BindTexture(All.Texture2D, 0);
             GL.DeleteTextures(1, ref m_intTexture);
-            Logger.Instance.LogWarning(StringTable.ewp(35316) + m_intTexture.ToString());
+            Logger.Instance.LogWarning(StringTable.Get(35316) + m_intTexture.ToString());
         }
 
         m_intTexture = 0;

@@ -226,7 +226,7 @@ internal class PagedTextBox : LabelElement
         {
             if (GameEngine.Instance.GameSurface.HasItem(0))
             {
-                if (HitTest(container, x, y, GameEngine.Instance.GameSurface.Lives, GameEngine.Instance.GameSurface.Coins))
+                if (HitTest(container, x, y, GameEngine.Instance.GameSurface.PointerX, GameEngine.Instance.GameSurface.PointerY))
                 {
                     elapsed = (CycleDuration - fadeTime);
                     return;
@@ -235,7 +235,7 @@ internal class PagedTextBox : LabelElement
 
             if (GameEngine.Instance.GameSurface.IsUnlocked(0))
             {
-                if (HitTest(container, x, y, GameEngine.Instance.GameSurface.GetBestTime(0), GameEngine.Instance.GameSurface.GetBestScore(0)))
+                if (HitTest(container, x, y, GameEngine.Instance.GameSurface.GetBestTime(0), GameEngine.Instance.GameSurface.GetSecondaryY(0)))
                 {
                     elapsed = (CycleDuration - fadeTime);
                     return;

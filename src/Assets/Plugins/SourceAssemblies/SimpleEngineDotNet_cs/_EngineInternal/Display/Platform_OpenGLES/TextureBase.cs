@@ -1,0 +1,169 @@
+using System;
+
+/// <summary>
+/// A texture, or a region of one (a sprite frame), that can draw itself.
+/// </summary>
+internal abstract class TextureBase : IDisposable
+{
+    private SlotGroup group;
+    private TextureBase source;
+    private uint textureWidth;
+    private uint textureHeight;
+    private float regionX;
+    private float regionY;
+    private float regionWidth;
+    private float regionHeight;
+
+    protected TextureBase(SlotGroup group)
+    {
+        this.group = group;
+        this.source = this;
+    }
+
+    /// <summary>
+    /// The sprite sheet this texture belongs to.
+    /// </summary>
+    public SlotGroup Group
+    {
+        get { return group; }
+    }
+
+    /// <summary>
+    /// The texture holding the pixels: this one, or the one this region is cut from.
+    /// </summary>
+    public TextureBase Source
+    {
+        get { return source; }
+    }
+
+    public uint TextureWidth
+    {
+        get { return source.textureWidth; }
+    }
+
+    public uint TextureHeight
+    {
+        get { return source.textureHeight; }
+    }
+
+    public float RegionX
+    {
+        get { return regionX; }
+    }
+
+    public float RegionY
+    {
+        get { return regionY; }
+    }
+
+    /// <summary>
+    /// Width in pixels of the region drawn.
+    /// </summary>
+    public float ActualWidth
+    {
+        get { return regionWidth; }
+    }
+
+    /// <summary>
+    /// Height in pixels of the region drawn.
+    /// </summary>
+    public float ActualHeight
+    {
+        get { return regionHeight; }
+    }
+
+    /// <summary>
+    /// Upload the canvas; the region becomes the whole canvas.
+    /// </summary>
+    public void Load(PixelCanvas canvas, bool repeat, bool nearest)
+    {
+        UploadPixels(canvas, repeat, nearest);
+        source = this;
+        textureWidth = canvas.Width;
+        textureHeight = canvas.Height;
+        SetRegion(0f, 0f, canvas.Width, canvas.Height);
+    }
+
+    /// <summary>
+    /// Make this a region of another texture.
+    /// </summary>
+    public void SetRegion(TextureBase texture, float x, float y, float width, float height)
+    {
+        source = texture;
+        SetRegion(x, y, width, height);
+    }
+
+    private void SetRegion(float x, float y, float width, float height)
+    {
+        regionX = x;
+        regionY = y;
+        regionWidth = width;
+        regionHeight = height;
+    }
+
+    public void Unload()
+    {
+        ReleaseTexture();
+    }
+
+    /// <summary>
+    /// Draw the region stretched over a rectangle.
+    /// </summary>
+    public void DrawStretched(float x, float y, float width, float height)
+    {
+        DrawRegion(source, x, y, width, height);
+    }
+
+    /// <summary>
+    /// Draw the region at (x, y), turned by angle degrees and scaled around the pivot (in pixels of the region).
+    /// </summary>
+    public void DrawAt(float x, float y, float angle, float xscale, float yscale, float pivotx, float pivoty)
+    {
+        DrawTransformed(source, x, y, angle, xscale, yscale, pivotx, pivoty);
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+
+    protected virtual void Dispose(bool disposing)
+    {
+        group = null;
+    }
+
+    protected abstract void UploadPixels(PixelCanvas canvas, bool repeat, bool nearest);
+
+    protected abstract void ReleaseTexture();
+
+    public abstract bool IsLoaded { get; }
+
+    public abstract void Draw(IMeshSource mesh);
+
+    protected abstract void DrawRegion(TextureBase texture, float x, float y, float width, float height);
+
+    protected abstract void DrawTransformed(TextureBase texture, float x, float y, float angle, float xscale, float yscale, float pivotx, float pivoty);
+
+    // Texture coordinates of this region within the given texture (v grows down the image).
+
+    protected float UVLeft(TextureBase texture)
+    {
+        return regionX / texture.TextureWidth;
+    }
+
+    protected float UVRight(TextureBase texture)
+    {
+        return (regionX + regionWidth) / texture.TextureWidth;
+    }
+
+    protected float UVBottom(TextureBase texture)
+    {
+        return regionY / texture.TextureHeight;
+    }
+
+    protected float UVTop(TextureBase texture)
+    {
+        return (regionY + regionHeight) / texture.TextureHeight;
+    }
+}

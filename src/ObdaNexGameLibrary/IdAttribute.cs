@@ -1,0 +1,40 @@
+using System;
+
+/// <summary>
+/// Label id (TextTable) of an enum value
+/// </summary>
+[AttributeUsage(AttributeTargets.Field)]
+internal class IdAttribute : Attribute
+{
+    private uint id;
+
+    public IdAttribute(uint id)
+    {
+        this.id = id;
+    }
+
+    public uint Id
+    {
+        get { return id; }
+    }
+
+    /// <summary>
+    /// The label id given to the enum value, or TextTable.DefaultId if it has none
+    /// </summary>
+    public static uint GetId(Enum value)
+    {
+        System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
+
+        if (field != null)
+        {
+            IdAttribute attribute = (IdAttribute)GetCustomAttribute(field, typeof(IdAttribute));
+
+            if (attribute != null)
+            {
+                return attribute.Id;
+            }
+        }
+
+        return TextTable.DefaultId;
+    }
+}

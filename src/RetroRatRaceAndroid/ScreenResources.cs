@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The player profiles (save slots): one folder each in the app's files folder, each with its own settings store;
+/// plus the app-wide store used when no profile is loaded
+/// </summary>
+internal class ScreenResources : IResourceTable
+{
+    private const string ProfilesFolder = "profiles";
+    private const string ConfigFile = "config.txt";
+
+    private IFileAccess files;
+    private ThemeSet themes;
+    private string currentName;
+
+    public ScreenResources(IFileAccess files)
+    {
+        this.files = files;
+        themes = new ThemeSet(new ConfigStore(files, "", ConfigFile));
+    }
+
+    /// <summary>
+    /// Default: the loaded profile's store (the app-wide one when none is loaded); Fallback: the app-wide store
+    /// </summary>
+    public ThemeSet Themes
+    {
+        get { return themes; }
+    }
+
+    private string[] Names
+    {
+        get { return files.ListFolders(ProfilesFolder); }
+    }
+
+    private static string FolderOf(string name)
+    {
+        return System.IO.Path.Combine(ProfilesFolder, name);
+    }
+
+    public uint Count
+    {
+        get { return (uint)Names.Length; }
+    }
+
+    public string GetNameById(uint id)
+    {
+        return Names[id];
+    }
+
+    private string FindName(string name)
+    {
+        foreach (string existing in Names)
+        {
+            if (string.Compare(existing, name, System.StringComparison.OrdinalIgnoreCase) == 0)
+            {
+                return existing;
+            }
+        }
+
+        return null;
+    }
+
+    public bool CanCreate(string name)
+    {
+        if (name.Trim().Length == 0 || name != name.Trim() || name == "." || name == "..")
+        {
+            return false;
+        }
+
+        if (name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
+        {
+            return false;
+        }
+
+        return FindName(name) == null;
+    }
+
+    /// <summary>
+    /// Creates the profile and loads it
+    /// </summary>
+    public void Create(string name)
+    {
+        if (!CanCreate(name))
+        {
+            throw new EngineException("Cannot create profile: " + name);
+        }
+
+        files.CreateFolder(FolderOf(name));
+        Unload(name);
+    }
+
+    public bool Rename(string name, string newName)
+    {
+        string existing = FindName(name);
+
+        if (existing == null || !CanCreate(newName))
+        {
+            return false;
+        }
+
+        try
+        {
+            files.MoveFolder(FolderOf(existing), FolderOf(newName));
+        }
+        catch (System.IO.IOException)
+        {
+            return false;
+        }
+
+        if (existing == currentName)
+        {
+            Unload(newName);
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Deletes the profile; false if there is none of that name or it could not be deleted
+    /// </summary>
+    public bool Exists(string name)
+    {
+        string existing = FindName(name);
+
+        if (existing == null)
+        {
+            return false;
+        }
+
+        if (existing == currentName)
+        {
+            Reload();
+        }
+
+        try
+        {
+            files.DeleteFolder(FolderOf(existing));
+        }
+        catch (System.IO.IOException)
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Loads the profile: its store becomes Themes.Default
+    /// </summary>
+    public void Unload(string name)
+    {
+        string existing = FindName(name);
+
+        if (existing == null)
+        {
+            throw new EngineException("Profile not found: " + name);
+        }
+
+        currentName = existing;
+        themes.Default = new ConfigStore(files, FolderOf(existing), ConfigFile);
+    }
+
+    public bool IsOpen
+    {
+        get { return currentName != null; }
+    }
+
+    public string CurrentLevelName
+    {
+        get { return (currentName == null) ? "" : currentName; }
+    }
+
+    /// <summary>
+    /// No profile loaded: back to the app-wide store
+    /// </summary>
+    public void Reload()
+    {
+        currentName = null;
+        themes.Default = themes.Fallback;
+    }
+
+    internal class ThemeSet
+    {
+        private IConfigStore fallback;
+        private IConfigStore current;
+
+        public ThemeSet(IConfigStore fallback)
+        {
+            this.fallback = fallback;
+            current = fallback;
+        }
+
+        public IConfigStore Default
+        {
+            get { return current; }
+            set { current = value; }
+        }
+
+        public IConfigStore Fallback
+        {
+            get { return fallback; }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The app's read-only resources (Android assets)
+/// </summary>
+internal interface IInputProvider : IFileSystem
+{
+    System.IO.Stream OpenResource(string path, string[] extensions);
+}

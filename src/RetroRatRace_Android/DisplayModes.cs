@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The display modes the game view can render at (its native size and the standard sizes below it) and the quality setting.
+/// A new mode is tried with SetMode and kept with ConfirmMode or dropped with RevertMode.
+/// </summary>
+internal class DisplayModes : IInventory
+{
+    private static readonly AspectRatio[] StandardModes = new AspectRatio[] {
+        new AspectRatio(1920u, 1080u), new AspectRatio(1280u, 800u), new AspectRatio(1280u, 720u),
+        new AspectRatio(854u, 480u), new AspectRatio(800u, 480u),
+        new AspectRatio(1024u, 768u), new AspectRatio(800u, 600u), new AspectRatio(640u, 480u)
+    };
+
+    private AppHost host;
+    private AspectRatio nativeMode;
+    private AspectRatio currentMode;
+    private AspectRatio confirmedMode;
+    private ResultGrade quality;
+
+    public DisplayModes(AppHost host)
+    {
+        this.host = host;
+    }
+
+    /// <summary>
+    /// The device's own size; called when the game view gets its size.
+    /// </summary>
+    public void SetNative(uint width, uint height)
+    {
+        bool following = currentMode.Width == 0u || (currentMode.Width == nativeMode.Width && currentMode.Height == nativeMode.Height);
+        nativeMode = new AspectRatio(width, height);
+        if (following)
+        {
+            currentMode = nativeMode;
+            confirmedMode = nativeMode;
+        }
+    }
+
+    public AspectRatio NativeMode
+    {
+        get { return nativeMode; }
+    }
+
+    public AspectRatio CurrentMode
+    {
+        get { return currentMode; }
+    }
+
+    /// <summary>
+    /// The modes up to the native size: the widescreen ones, the other ones or all of them, largest first.
+    /// </summary>
+    public List<AspectRatio> GetModes(ResultRank rank)
+    {
+        List<AspectRatio> modes = new List<AspectRatio>();
+        if (nativeMode.Width != 0u && Matches(nativeMode, rank))
+        {
+            modes.Add(nativeMode);
+        }
+        foreach (AspectRatio mode in StandardModes)
+        {
+            if (!Matches(mode, rank) || mode.Width > nativeMode.Width || mode.Height > nativeMode.Height)
+            {
+                continue;
+            }
+            if (mode.Width == nativeMode.Width && mode.Height == nativeMode.Height)
+            {
+                continue;
+            }
+            modes.Add(mode);
+        }
+        modes.Sort(new AspectRatio(0u, 0u));
+        return modes;
+    }
+
+    private static bool Matches(AspectRatio mode, ResultRank rank)
+    {
+        if (rank == ResultRank.Wide)
+        {
+            return mode.IsWidescreen;
+        }
+        if (rank == ResultRank.Other)
+        {
+            return !mode.IsWidescreen;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Try a mode until it is confirmed or reverted.
+    /// </summary>
+    public void SetMode(AspectRatio mode)
+    {
+        currentMode = mode;
+        host.ApplyView();
+    }
+
+    public void RevertMode()
+    {
+        currentMode = confirmedMode;
+        host.ApplyView();
+    }
+
+    public void ConfirmMode()
+    {
+        confirmedMode = currentMode;
+    }
+
+    public ResultGrade Quality
+    {
+        get { return quality; }
+        set { quality = value; }
+    }
+}

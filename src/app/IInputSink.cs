@@ -1,0 +1,130 @@
+using System;
+
+public abstract class IInputSink : GameScreen
+{
+   private Binding dialog;
+
+   public IInputSink()
+   {
+      this.dialog = null;
+   }
+
+   public virtual void ClearFocus() {}
+   public abstract void Show();
+   public abstract void Tick();
+   public abstract void Hide();
+   public virtual void Unload() {}
+   public abstract void Render( ISpriteBatch batch );
+   public abstract bool IsOpened { get; }
+   public virtual void HandleKeyDown( ButtonCode button ) {}
+   public virtual void HandleSelect( ButtonCode button ) {}
+   public virtual void HandleChar( char character ) {}
+   public virtual void HandleMouseMove( uint button, TouchState touch ) {}
+   public virtual void HandleClick( uint button, TouchState touch ) {}
+   public virtual void HandleTouchDown( uint button, TouchState touch ) {}
+   public virtual void HandleTouchUp( uint button, TouchState touch ) {}
+
+   public virtual void OnDialogResult( Binding dialog ) {}
+   public virtual void OnDialogCancelled( Binding dialog ) {}
+
+   public virtual bool IsContainer { get { return false; } }
+   public virtual float PressScale { get { return 0.25f; } }
+
+   public IInputSink BackgroundScreen { get { return this.NextScreen as IInputSink; } }
+   public bool IsShown { get { return this.TransitionPercent > 0.0f; } }
+   public bool IsLeaving { get { return !this.IsActive; } }
+   public bool IsDialogOpen { get { return this.dialog != null; } }
+
+   internal void OpenDialog( Binding binding )
+   {
+      this.dialog = binding;
+   }
+
+   internal void CloseDialog( Binding binding )
+   {
+      if( this.dialog == binding )
+         this.dialog = null;
+   }
+
+   public sealed override void OnEnter()
+   {
+      this.dialog = null;
+      this.Show();
+   }
+
+   public sealed override void OnUpdate()
+   {
+      this.Tick();
+      if( this.dialog != null )
+         this.dialog.Update();
+   }
+
+   public sealed override void OnFocus()
+   {
+      this.Hide();
+   }
+
+   public sealed override void OnPause()
+   {
+      this.ClearFocus();
+   }
+
+   public sealed override void OnInput( ISpriteBatch batch )
+   {
+      this.Render( batch );
+      if( this.dialog != null )
+         this.dialog.Draw( batch );
+   }
+
+   public sealed override bool IsBlocking { get { return this.IsOpened; } }
+
+   public sealed override void OnButtonDown( ButtonCode button )
+   {
+      if( this.dialog != null )
+         this.dialog.HandleKeyDown( button );
+      else
+         this.HandleKeyDown( button );
+   }
+
+   public sealed override void SetButtonHint( ButtonCode button )
+   {
+      if( this.dialog != null )
+         this.dialog.HandleKeyUp( button );
+      else
+         this.HandleSelect( button );
+   }
+
+   public sealed override void WriteChar( char character )
+   {
+      if( this.dialog == null )
+         this.HandleChar( character );
+   }
+
+   public sealed override void PrintAt( uint pointer, TouchState touch )
+   {
+      if( this.dialog != null )
+         this.dialog.HandlePress( touch );
+      else
+         this.HandleMouseMove( pointer, touch );
+   }
+
+   public sealed override void PrintLeft( uint pointer, TouchState touch )
+   {
+      if( this.dialog != null )
+         this.dialog.HandleRelease( touch );
+      else
+         this.HandleClick( pointer, touch );
+   }
+
+   public sealed override void PrintRight( uint pointer, TouchState touch )
+   {
+      if( this.dialog == null )
+         this.HandleTouchDown( pointer, touch );
+   }
+
+   public sealed override void PrintCenter( uint pointer, TouchState touch )
+   {
+      if( this.dialog == null )
+         this.HandleTouchUp( pointer, touch );
+   }
+}

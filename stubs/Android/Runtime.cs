@@ -1,0 +1,66 @@
+// Stands in for Mono.Android's Android.Runtime: JniHandleOwnership, AndroidEnvironment.UnhandledExceptionRaiser, ResourceIdManager.
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0
+    }
+
+    public class RaiseThrowableEventArgs : EventArgs
+    {
+        public RaiseThrowableEventArgs(System.Exception exception)
+        {
+            Exception = exception;
+        }
+
+        public System.Exception Exception { get; private set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public static class AndroidEnvironment
+    {
+        public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
+
+        // What the runtime does with an exception that escapes managed code called from Java:
+        // offer it to the raisers; true when one of them handled it. (Called by the device stand-in.)
+        public static bool RaiseUnhandledException(System.Exception exception)
+        {
+            EventHandler<RaiseThrowableEventArgs> raiser = UnhandledExceptionRaiser;
+            if (raiser == null)
+                return false;
+            RaiseThrowableEventArgs args = new RaiseThrowableEventArgs(exception);
+            raiser(null, args);
+            return args.Handled;
+        }
+    }
+
+    public static class ResourceIdManager
+    {
+        static bool idsUpdated;
+
+        // Once per process: calls the app's generated Resource.UpdateIdValues(), which copies library resource ids into the app's.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateIdValues()
+        {
+            if (idsUpdated)
+                return;
+            idsUpdated = true;
+            foreach (Type type in Assembly.GetCallingAssembly().GetTypes())
+            {
+                if (type.Name != "Resource")
+                    continue;
+                MethodInfo update = type.GetMethod("UpdateIdValues", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+                if (update != null)
+                {
+                    update.Invoke(null, null);
+                    return;
+                }
+            }
+        }
+    }
+}
