@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The player profiles (save slots): one folder each in the app's files folder, each with its own settings store;
-/// plus the app-wide store used when no profile is loaded
+/// The player profiles (save slots): one folder each in the app's files folder, each with its own settings store
+/// and its own progress store; plus the app-wide store used for both when no profile is loaded
 /// </summary>
 internal class ScreenResources : IResourceTable
 {
     private const string ProfilesFolder = "profiles";
     private const string ConfigFile = "config.txt";
+    private const string ProgressFile = "progress.txt";
 
     private IFileAccess files;
     private ThemeSet themes;
@@ -20,7 +21,7 @@ internal class ScreenResources : IResourceTable
     }
 
     /// <summary>
-    /// Default: the loaded profile's store (the app-wide one when none is loaded); Fallback: the app-wide store
+    /// Default: the loaded profile's settings; Fallback: the loaded profile's progress (both the app-wide store when none is loaded)
     /// </summary>
     public ThemeSet Themes
     {
@@ -145,7 +146,7 @@ internal class ScreenResources : IResourceTable
     }
 
     /// <summary>
-    /// Loads the profile: its store becomes Themes.Default
+    /// Loads the profile: its stores become Themes.Default and Themes.Fallback
     /// </summary>
     public void Unload(string name)
     {
@@ -158,6 +159,7 @@ internal class ScreenResources : IResourceTable
 
         currentName = existing;
         themes.Default = new ConfigStore(files, FolderOf(existing), ConfigFile);
+        themes.Fallback = new ConfigStore(files, FolderOf(existing), ProgressFile);
     }
 
     public bool IsOpen
@@ -176,18 +178,25 @@ internal class ScreenResources : IResourceTable
     public void Reload()
     {
         currentName = null;
-        themes.Default = themes.Fallback;
+        themes.Reset();
     }
 
     internal class ThemeSet
     {
+        private IConfigStore shared;
         private IConfigStore fallback;
         private IConfigStore current;
 
-        public ThemeSet(IConfigStore fallback)
+        public ThemeSet(IConfigStore shared)
         {
-            this.fallback = fallback;
-            current = fallback;
+            this.shared = shared;
+            Reset();
+        }
+
+        public void Reset()
+        {
+            current = shared;
+            fallback = shared;
         }
 
         public IConfigStore Default
@@ -199,6 +208,7 @@ internal class ScreenResources : IResourceTable
         public IConfigStore Fallback
         {
             get { return fallback; }
+            set { fallback = value; }
         }
     }
 }

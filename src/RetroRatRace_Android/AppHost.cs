@@ -75,6 +75,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
     {
         this.activity = activity;
         this.adView = view;
+        scalePercent = displayModes.Scale;
         if (primaryOption)
         {
             activity.Window.AddFlags(WindowManagerFlags.Fullscreen);
@@ -191,6 +192,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         set
         {
             scalePercent = Math.Max(1, Math.Min(100, value));
+            displayModes.Scale = scalePercent;
             ApplyView();
         }
     }

@@ -59,7 +59,7 @@ public abstract class ChildWidget
 
     public bool IsEnabled
     {
-        get { return this.isEnabled; }
+        get { return this.isEnabled && this.isVisible; }
         set { this.isEnabled = value; }
     }
 

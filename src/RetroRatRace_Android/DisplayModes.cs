@@ -4,6 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The display modes the game view can render at (its native size and the standard sizes below it) and the quality setting.
 /// A new mode is tried with SetMode and kept with ConfirmMode or dropped with RevertMode.
+/// The kept mode, the scale and the quality are stored in the app's display settings file.
 /// </summary>
 internal class DisplayModes : IInventory
 {
@@ -13,11 +14,16 @@ internal class DisplayModes : IInventory
         new AspectRatio(1024u, 768u), new AspectRatio(800u, 600u), new AspectRatio(640u, 480u)
     };
 
+    private const string SettingsFile = "display.txt";
+    private const string ModeKey = "mode";
+    private const string ScaleKey = "scale";
+    private const string QualityKey = "quality";
+
     private AppHost host;
     private AspectRatio nativeMode;
     private AspectRatio currentMode;
     private AspectRatio confirmedMode;
-    private ResultGrade quality;
+    private ConfigStore store;
 
     public DisplayModes(AppHost host)
     {
@@ -30,12 +36,39 @@ internal class DisplayModes : IInventory
     public void SetNative(uint width, uint height)
     {
         bool following = currentMode.Width == 0u || (currentMode.Width == nativeMode.Width && currentMode.Height == nativeMode.Height);
+        bool first = currentMode.Width == 0u;
         nativeMode = new AspectRatio(width, height);
         if (following)
         {
             currentMode = nativeMode;
             confirmedMode = nativeMode;
         }
+        if (first && Store.ReadString(ModeKey) != "")
+        {
+            currentMode = new AspectRatio(Store.ReadString(ModeKey));
+            confirmedMode = currentMode;
+        }
+    }
+
+    private ConfigStore Store
+    {
+        get
+        {
+            if (store == null)
+            {
+                store = new ConfigStore(Services.FileSystem, "", SettingsFile);
+            }
+            return store;
+        }
+    }
+
+    /// <summary>
+    /// The stored scale (AppHost.ScalePercent), 100 when none is stored.
+    /// </summary>
+    public int Scale
+    {
+        get { return Store.ReadInt(ScaleKey, 100); }
+        set { Store.Write(ScaleKey, value, true); }
     }
 
     public AspectRatio NativeMode
@@ -105,11 +138,12 @@ internal class DisplayModes : IInventory
     public void ConfirmMode()
     {
         confirmedMode = currentMode;
+        Store.Write(ModeKey, confirmedMode.ToString(), true);
     }
 
     public ResultGrade Quality
     {
-        get { return quality; }
-        set { quality = value; }
+        get { return (ResultGrade)Store.ReadInt(QualityKey, (int)ResultGrade.Pass); }
+        set { Store.Write(QualityKey, (int)value, true); }
     }
 }

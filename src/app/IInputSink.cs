@@ -27,11 +27,10 @@ public abstract class IInputSink : GameScreen
    public virtual void OnDialogResult( Binding dialog ) {}
    public virtual void OnDialogCancelled( Binding dialog ) {}
 
-   public virtual bool IsContainer { get { return false; } }
    public virtual float PressScale { get { return 0.25f; } }
 
    public IInputSink BackgroundScreen { get { return this.NextScreen as IInputSink; } }
-   public bool IsShown { get { return this.TransitionPercent > 0.0f; } }
+   public bool IsShown { get { return this.IsActive && this.TransitionPercent > 0.0f; } }
    public bool IsLeaving { get { return !this.IsActive; } }
    public bool IsDialogOpen { get { return this.dialog != null; } }
 

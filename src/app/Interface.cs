@@ -416,7 +416,7 @@ public abstract class WidgetContainer : IInputSink
 
    public virtual void DrawUnderlay( ISpriteBatch batch, float x, float y, float width, float height )
    {
-      if( this.BackgroundScreen != null && !this.BackgroundScreen.IsContainer && this.IsActive && this.TransitionPercent < 100.0f )
+      if( this.BackgroundScreen != null && !this.BackgroundScreen.IsTransparent && this.IsActive && this.TransitionPercent < 100.0f )
       { 
          this.BackgroundScreen.Render( batch );
 
@@ -499,7 +499,7 @@ public abstract class WidgetContainer : IInputSink
 
       this.DrawForeground( batch, this.ResolvedX, this.ResolvedY, this.Width, this.Height );
 
-      if( this.BackgroundScreen != null && this.BackgroundScreen.IsContainer && this.BackgroundScreen.TransitionPercent > 0.0f )
+      if( this.BackgroundScreen != null && this.BackgroundScreen.IsTransparent && this.BackgroundScreen.TransitionPercent > 0.0f )
          this.BackgroundScreen.Render( batch );
 
       if( this.owner != null )

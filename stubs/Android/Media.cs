@@ -16,6 +16,7 @@ namespace Android.Media
     {
         public class PlayingStream
         {
+            public string Name;
             public int SoundId;
             public float LeftVolume;
             public float RightVolume;
@@ -83,6 +84,7 @@ namespace Android.Media
                 }
                 int streamID = nextStreamId++;
                 PlayingStream stream = new PlayingStream();
+                stream.Name = sound.Name;
                 stream.SoundId = soundID;
                 stream.LeftVolume = leftVolume;
                 stream.RightVolume = rightVolume;
@@ -91,7 +93,7 @@ namespace Android.Media
                 stream.StartedAt = clock.ElapsedMilliseconds;
                 streams[streamID] = stream;
                 streamOrder.Add(streamID);
-                Console.WriteLine("[sound] start " + sound.Name + (loop != 0 ? " (looping)" : ""));
+                Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "[sound] start {0}{1} volume {2:0.##}/{3:0.##} rate {4:0.##}", sound.Name, loop != 0 ? " (looping)" : "", leftVolume, rightVolume, rate));
                 return streamID;
             }
         }
@@ -130,6 +132,19 @@ namespace Android.Media
                 PlayingStream stream = GetStream(streamID);
                 if (stream != null)
                     stream.Rate = rate;
+            }
+        }
+
+        // The streams playing now, oldest first.
+        public PlayingStream[] Streams
+        {
+            get
+            {
+                lock (sounds)
+                {
+                    ForgetFinishedStreams();
+                    return streamOrder.ConvertAll(id => streams[id]).ToArray();
+                }
             }
         }
 

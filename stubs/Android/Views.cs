@@ -210,6 +210,16 @@ namespace Android.Views
         {
         }
 
+        public int ChildCount
+        {
+            get { return children.Count; }
+        }
+
+        public View GetChildAt(int index)
+        {
+            return children[index];
+        }
+
         public void AddView(View child)
         {
             children.Add(child);

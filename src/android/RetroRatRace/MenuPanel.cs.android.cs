@@ -25,7 +25,7 @@ class MenuPanel : UiScreen {
     const string                   HelpCommandName = "HELP";
 
 #region Properties
-    public override bool IsContainer {
+    public override bool IsTransparent {
         get { return true; }
     }
 #endregion
@@ -146,7 +146,7 @@ class MenuPanel : UiScreen {
         if( scrollOffset < 0f )
             scrollOffset = 0f;
         batcher.SetClip(panelContentHPos, panelContentVPos, panelContentHeight, barheight);
-        batcher.DrawWrappedText( appearanceCombo, panelContentWidth, panelContentHPos, panelContentVPos + scrollOffset, panelContentHeight, barheight, Logger.Instance.Buffer, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba( 1.0f, 1.0f, 1.0f, TransitionFraction), false, null );
+        batcher.DrawWrappedText( appearanceCombo, panelContentWidth, panelContentHPos, panelContentVPos + scrollOffset, panelContentHeight, barheight, Logger.Instance.Buffer, SpriteFlags.BottomLeft, Alignment.TopLeft, new Rgba( 1.0f, 1.0f, 1.0f, TransitionFraction), false, null );
         batcher.Flush();
     }
     

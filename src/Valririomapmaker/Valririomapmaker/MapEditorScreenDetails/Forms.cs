@@ -474,8 +474,6 @@ class MapEditor : UiScreen
 
     public override void OnMouseDown(uint button, TouchState state)
     {
-        if (button == 0u)
-            PlaceTool(state);
         if (button == 1u && panStart.HasValue)
             panStart = null;
     }

@@ -1,7 +1,7 @@
 internal partial class NullPlatform : IDialogue
 {
     /// <summary>
-    /// Key of the online name in the app-wide store
+    /// Key of the online name in the loaded profile's progress store (the app-wide store when no profile is loaded)
     /// </summary>
     private const string OnlineNameKey = "OnlineName";
 

@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Media;
+using Xunit;
+
+namespace RetroRatRace.Tests
+{
+// Sounds and music through SoundPoolManager (GameEngine.HostView / PlatformHost) as the game joins them:
+// loaded by Navigator's queue, ticked by GameEngine.RefreshHost each frame, played at the volumes of the settings.
+public class AudioTests
+{
+	// Runs the game with the console captured: the stand-ins print a line when a sound or a track starts or stops.
+	static string Printed(Action run)
+	{
+		TextWriter old = System.Console.Out;
+		StringWriter output = new StringWriter();
+		System.Console.SetOut(output);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			System.Console.SetOut(old);
+		}
+		return output.ToString();
+	}
+
+	static SoundPool.PlayingStream LastStream()
+	{
+		return SoundPoolManager.Instance.SoundPool.Streams.Last();
+	}
+
+	[Fact]
+	public void TheMenuMusicStartsOnTheMainMenuAndFollowsTheMusicVolume()
+	{
+		GameHarness game = null;
+		string output = Printed(() => game = GameHarness.Start());
+		IMotionTracker audio = GameEngine.Instance.HostView;
+
+		Assert.Contains("[music] start menu.mp3 (looping)", output);
+		Assert.True(audio.IsMoving(0u));
+		Assert.Equal(80f, audio.DefaultMusicVolume());
+		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
+
+		// the volumes are a profile's settings; without a profile loaded they stay at the defaults
+		audio.MusicVolume = 40f;
+		game.Frames(1);
+		Assert.Equal(80f, audio.PrimaryMusicLevel);
+		GameEngine.Instance.ScreenStack.Create("Rat");
+		audio.MusicVolume = 40f;
+		game.Frames(1);
+		Assert.Equal(40f, audio.PrimaryMusicLevel);
+	}
+
+	[Fact]
+	public void AnEffectReachesThePoolScaledByTheEffectsVolume()
+	{
+		GameHarness game = GameHarness.Start();
+		IMotionTracker audio = GameEngine.Instance.HostView;
+		GameEngine.Instance.ScreenStack.Create("Rat");
+
+		audio.EffectsVolume = 60f;
+		game.Frames(1);
+		string output = Printed(() => audio.PlayEffect(0u, 0u, 50f, 0.5f));
+		SoundPool.PlayingStream stream = LastStream();
+		Assert.Equal("wallhit.wav", stream.Name);
+		Assert.Equal(0.3f, stream.LeftVolume, 3);
+		Assert.Equal(0.3f, stream.RightVolume, 3);
+		Assert.Equal(0.5f, stream.Rate);
+		Assert.Equal(0, stream.Loop);
+		Assert.Contains("[sound] start wallhit.wav volume 0.3/0.3 rate 0.5", output);
+
+		Assert.Equal(100f, audio.DefaultEffectsVolume());
+		game.Frames(1);
+		audio.PlayEffect(0u, 2u, 50f);
+		Assert.Equal("explode.wav", LastStream().Name);
+		Assert.Equal(0.5f, LastStream().LeftVolume, 3);
+	}
+
+	[Fact]
+	public void AMusicChangeCrossFadesOverItsFramesAndStopsTheOldTrack()
+	{
+		GameHarness game = GameHarness.Start();
+		IMotionTracker audio = GameEngine.Instance.HostView;
+		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
+
+		// as GameSession.FocusOnPlayer does for a level's music: fade over 2 (seconds of 60 frames)
+		string output = Printed(() =>
+		{
+			audio.SetTarget(1u, 100f, 2f, false);
+			game.Frames(60);
+		});
+		Assert.Contains("[music] start game1.mp3 (looping)", output);
+		Assert.True(audio.IsMoving(1u));
+		Assert.InRange(audio.PrimaryMusicLevel, 35f, 45f);
+		Assert.InRange(audio.SecondaryMusicLevel, 35f, 45f);
+		Assert.DoesNotContain("menu.mp3", output);
+
+		output = Printed(() => game.Frames(65));
+		Assert.Contains("[music] pause menu.mp3", output);
+		Assert.Equal(0f, audio.PrimaryMusicLevel);
+		Assert.Equal(80f, audio.SecondaryMusicLevel);
+
+		// the same music again doesn't restart it; back to the menu's music resumes its paused player
+		output = Printed(() => audio.SetTarget(1u, 100f, 2f, false));
+		Assert.Equal("", output);
+		output = Printed(() =>
+		{
+			audio.SetTarget(0u, 100f, 2f, false);
+			game.Frames(125);
+		});
+		Assert.Contains("[music] start menu.mp3 (looping)", output);
+		Assert.Contains("[music] pause game1.mp3", output);
+		Assert.Equal(80f, audio.PrimaryMusicLevel);
+	}
+
+	[Fact]
+	public void AMissingSoundOrMusicFileIsLoggedAndPlayGoesOn()
+	{
+		GameHarness game = GameHarness.Start();
+		IMotionTracker audio = GameEngine.Instance.HostView;
+		IEventQueue queue = GameEngine.Instance.KeyInput;
+
+		queue.Post(6u, "nosuch", true);
+		queue.PostNow(5u, "nosuchmusic");
+		queue.Flush();
+		string log = Logger.Instance.Buffer.ToString();
+		Assert.Contains("Could not load a sound: ", log);
+		Assert.Contains("Sound 6 did not load and was dropped.", log);
+
+		int streams = SoundPoolManager.Instance.SoundPool.Streams.Length;
+		audio.PlayEffect(0u, 6u, 50f);
+		Assert.Equal(streams, SoundPoolManager.Instance.SoundPool.Streams.Length);
+
+		string output = Printed(() =>
+		{
+			audio.SetTarget(5u, 100f, 2f, false);
+			game.Frames(10);
+			audio.PlayEffect(0u, 0u, 50f);
+		});
+		Assert.Contains("Could not open music file nosuchmusic.mp3", Logger.Instance.Buffer.ToString());
+		Assert.Contains("[sound] start wallhit.wav", output);
+	}
+
+	[Fact]
+	public void InPlayTheLevelMusicAndEngineLoopRunAndTheRatHittingAWallSounds()
+	{
+		GameHarness game = GameHarness.Start();
+		ResultsScreen menu = (ResultsScreen)game.Current;
+		string output = Printed(() =>
+		{
+			menu.OnSelected((ChildWidget)typeof(ResultsScreen).GetField("startButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu));
+			Assert.True(game.RunUntil(() => GameSession.Instance.State.State is PlayState));
+			// steer up and to the right, into the hub's inner wall
+			game.TouchDown(1000, 0);
+			Assert.True(game.RunUntil(() => SoundPoolManager.Instance.SoundPool.Streams.Any(s => s.Name == "wallhit.wav"), 600));
+			game.TouchUp(1000, 0);
+		});
+		Assert.Contains("[music] start game1.mp3 (looping)", output);
+		Assert.Contains("[music] pause menu.mp3", output);
+		Assert.Contains("[sound] start engine.wav (looping)", output);
+		Assert.Contains("[sound] start wallhit.wav", output);
+	}
+
+	[Fact]
+	public void TheShippedSoundsAreWavesTheGameReads()
+	{
+		string[] files = Directory.GetFiles(Android.Content.Res.AssetManager.RootPath, "*.wav");
+		Assert.Equal(6, files.Length);
+		foreach (string path in files)
+		{
+			using (FileStream file = File.OpenRead(path))
+			{
+				WaveData wave = WaveReader.ReadWave(file);
+				Assert.True(wave.SampleRate > 0);
+			}
+		}
+	}
+}
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace RetroRatRace.Tests
+{
+// Issue 11: messages to the web service (NameEntryScreen → Network.TryConnect → FormPoster), the online name
+// (CreateProfileScreen → InputState.TryCreateProfile) and the toolbar's links. The game's URLs stay
+// http://messaging.example/...; each test points the game's HTTP stack at loopback through WebRequest.DefaultWebProxy
+// (what http_proxy sets for a run), so nothing leaves the machine.
+public class NetworkTests : IDisposable
+{
+	readonly IWebProxy oldProxy = WebRequest.DefaultWebProxy;
+	readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+	public NetworkTests()
+	{
+		listener.Start();
+		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+	}
+
+	public void Dispose()
+	{
+		WebRequest.DefaultWebProxy = oldProxy;
+		listener.Stop();
+	}
+
+	// What ServeOne took in: the request line and the form, decoded (done when Thread has ended).
+	sealed class Served
+	{
+		public Thread Thread;
+		public string RequestLine;
+		public readonly Dictionary<string, string> Form = new Dictionary<string, string>();
+	}
+
+	// Answers the next request with 200, on a thread of its own.
+	Served ServeOne()
+	{
+		Served served = new Served();
+		served.Thread = new Thread(() => {
+			try {
+				using (TcpClient client = listener.AcceptTcpClient())
+				using (NetworkStream stream = client.GetStream()) {
+					client.ReceiveTimeout = 5000;
+					StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+					served.RequestLine = reader.ReadLine();
+					int length = 0;
+					for (string line = reader.ReadLine(); line != ""; line = reader.ReadLine())
+						if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+							length = int.Parse(line.Substring(15).Trim());
+					char[] body = new char[length];
+					for (int read = 0; read < length; )
+						read += reader.Read(body, read, length - read);
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+					stream.Write(answer, 0, answer.Length);
+					foreach (string field in new string(body).Split('&')) {
+						string[] pair = field.Split('=');
+						served.Form[WebUtility.UrlDecode(pair[0])] = WebUtility.UrlDecode(pair[1]);
+					}
+				}
+			} catch (Exception e) when (e is SocketException || e is IOException) {
+				// the listener stopped, or the request was cut short: the test sees what came (or a null RequestLine)
+			}
+		});
+		served.Thread.IsBackground = true;
+		served.Thread.Start();
+		return served;
+	}
+
+	static object Field(object o, string name)
+	{
+		return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+	}
+
+	static void TapWidget(GameHarness game, float x, float y, float width, float height)
+	{
+		IBounds b = GameEngine.Instance.Game.Bounds;
+		game.Tap((x + width / 2 - b.Left) * 720 / b.Height, (y + height / 2 - b.Top) * 720 / b.Height);
+		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
+	}
+
+	static void TapToolbar(GameHarness game, string icon)
+	{
+		Widget w = (Widget)Field(Field(ComponentHub.Instance.BrakeControl, "optionsMenu"), icon);
+		TapWidget(game, w.ScreenX, w.ScreenY, w.Width, w.Height);
+	}
+
+	static void TapChild(GameHarness game, WidgetContainer screen, string child)
+	{
+		ChildWidget c = (ChildWidget)Field(screen, child);
+		TapWidget(game, screen.ResolvedX + c.OffsetX, screen.ResolvedY + c.OffsetY, c.Width, c.Height);
+	}
+
+	// The text of the dialog the screen shows (its Binding field), or null when none is open.
+	static string Shown(WidgetContainer screen, string dialog)
+	{
+		return screen.IsDialogOpen ? Field(Field(screen, dialog), "text").ToString() : null;
+	}
+
+	static string Label(uint id)
+	{
+		return GameEngine.Instance.TouchInput.BuildLabel(id).ToString();
+	}
+
+	static GameHarness StartAtMainMenu()
+	{
+		GameHarness game = GameHarness.Start();
+		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
+		return game;
+	}
+
+	[Fact]
+	public void TypedMessageReachesTheServiceWithItsFieldsDecoded()
+	{
+		GameHarness game = StartAtMainMenu();
+		TapToolbar(game, "gaugeButton");
+		Assert.IsType<NameEntryScreen>(game.Current);
+
+		Served sent = ServeOne();
+		game.Type("Hi rat & co = 100%");
+		game.Key(66);
+		Assert.True(sent.Thread.Join(10000));
+		Assert.Equal("POST http://messaging.example/appmsg/msgsender.php HTTP/1.1", sent.RequestLine);
+		Dictionary<string, string> form = sent.Form;
+		Assert.Equal("Hi rat & co = 100%", form["name"]);
+		Assert.Equal("1", form["ty_pe_id"]);
+		Assert.Equal("RetroRatRace", form["AppName"]);
+		Assert.Equal(typeof(GameEngine).Assembly.GetName().Version.ToString(), form["AppVer"]);
+		Assert.Equal(game.Activity.PackageName, form["AppPn"]);
+		Assert.Equal("320", form["Dpi"]);
+		Assert.True(game.RunUntil(() => game.Current is ResultsScreen));
+
+		// the console's upload goes to the other page, with the device's names in lower case and the text
+		sent = ServeOne();
+		Assert.True(GameEngine.Instance.Network.ValidateProfile("edit\tlevels", "line 1\nline 2"));
+		Assert.True(sent.Thread.Join(10000));
+		Assert.Equal("POST http://messaging.example/appmsg/appdatasender.php HTTP/1.1", sent.RequestLine);
+		Assert.Equal("edit\tlevels", sent.Form["name"]);
+		Assert.Equal("line 1\nline 2", sent.Form["hypertext"]);
+		Assert.Equal("320", sent.Form["dpi"]);
+	}
+
+	[Fact]
+	public void EmptyOrUnsentMessageShowsItsNoteAndStays()
+	{
+		GameHarness game = StartAtMainMenu();
+		TapToolbar(game, "gaugeButton");
+		NameEntryScreen screen = ComponentHub.Instance.SpeedGauge;
+
+		game.Key(66);
+		game.Frames(30);
+		Assert.Equal(Label(26), Shown(screen, "messageDialog"));
+		game.Key(66);
+		game.Frames(30);
+		Assert.Null(Shown(screen, "messageDialog"));
+
+		// nobody listens on the proxy's port: the failure is logged and the note says so
+		listener.Stop();
+		game.Type("hello");
+		game.Key(66);
+		game.Frames(30);
+		Assert.Equal(Label(27), Shown(screen, "messageDialog"));
+		Assert.Contains("Exception caught,\nConnection refused", Logger.Instance.Buffer.ToString());
+		Assert.Same(screen, game.Current);
+	}
+
+	[Fact]
+	public void OnlineNameKeepsAllowedCharactersAndIsSaved()
+	{
+		GameHarness game = StartAtMainMenu();
+		GameEngine.Instance.ScreenStack.Create("Ratty");
+		ComponentHub.Instance.LightRig.Flash();
+		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
+		TapChild(game, ComponentHub.Instance.LightRig, "optionsButton");
+		CreateProfileScreen screen = ComponentHub.Instance.HornControl;
+		Assert.Same(screen, game.Current);
+		TextBox2 box = (TextBox2)Field(screen, "nameBox");
+
+		Assert.False(GameEngine.Instance.InputState.IsConnected);
+		game.Key(66);
+		game.Frames(30);
+		Assert.Equal(Label(73), Shown(screen, "errorDialog"));
+		game.Key(66);
+		game.Frames(30);
+
+		// Paste puts in the suggested name (the loaded profile's); typing keeps only the allowed characters, up to 20
+		TapChild(game, screen, "suggestButton");
+		Assert.Equal("Ratty", box.Text);
+		game.Type("#!_2é and more text");
+		Assert.Equal("Ratty_2 and more tex", box.Text);
+		game.Key(66);
+		game.Frames(30);
+		Assert.Equal(Label(72), Shown(screen, "successDialog"));
+		game.Key(66);
+		Assert.True(game.RunUntil(() => game.Current is ResultsScreen));
+		Assert.True(GameEngine.Instance.InputState.IsConnected);
+		Assert.Equal("Ratty_2 and more tex", GameEngine.Instance.FallbackTheme.ReadString("OnlineName"));
+	}
+
+	[Fact]
+	public void ToolbarIconsOpenTheirLinks()
+	{
+		GameHarness game = StartAtMainMenu();
+		TapToolbar(game, "leaderboardButton");
+		TapToolbar(game, "achievementsButton");
+		TapToolbar(game, "moreGamesButton");
+		Assert.Equal(new[] { "http://www.facebook.com/SampleGames", "http://twitter.com/SampleGames", "http://blog.samplegames.example/" },
+			System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(game.Activity.StartedIntents, i => i.Data.ToString())));
+		Assert.All(game.Activity.StartedIntents, i => Assert.Equal(Android.Content.Intent.ActionView, i.Action));
+	}
+}
+}
