@@ -286,6 +286,16 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         {
             heldButtons.Remove(button);
         }
+        // The view hands on Back, Enter, Delete and typed characters; the other keys reach the screen in front here.
+        bool handedOn = keyCode == Keycode.Back || keyCode == Keycode.Enter || keyCode == Keycode.Del;
+        if (!handedOn && e.Action == KeyEventActions.Down && e.RepeatCount == 0)
+        {
+            GameEngine.Instance.ScreenManager.OnButtonDown(button);
+        }
+        else if (!handedOn && e.Action == KeyEventActions.Up && e.UnicodeChar == 0)
+        {
+            GameEngine.Instance.ScreenManager.SetButtonHint(button);
+        }
         return view.OnKey(v, keyCode, e);
     }
 

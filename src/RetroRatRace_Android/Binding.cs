@@ -213,7 +213,7 @@ public class Binding
             return;
         }
 
-        int released = this.ButtonAt(touch.EndX, touch.EndY);
+        int released = this.ButtonAt(touch.StartX, touch.StartY);
         if (released >= 0 && released == this.pressed)
         {
             this.Choose(released);

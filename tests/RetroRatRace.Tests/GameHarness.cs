@@ -136,6 +136,11 @@ namespace RetroRatRace.Tests
             object logger = typeof(Logger).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             if (logger != null)
                 ((IDisposable)loggerWriter.GetValue(logger)).Dispose();
+            // The old sounds and music players go as they would with their process: left to the finalizers, they would
+            // unload their sound ids from the next game's pool (SoundEffect unloads through SoundPoolManager.Instance).
+            object mixer = typeof(SoundPoolManager).GetField("eeMixer", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            if (mixer != null)
+                ((IDisposable)mixer).Dispose();
             foreach (Type type in game.GetTypes())
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))

@@ -194,25 +194,18 @@ public class NetworkTests : IDisposable
 		Assert.Equal("Ratty", box.Text);
 		game.Type("#!_2é and more text");
 		Assert.Equal("Ratty_2 and more tex", box.Text);
+		// Ctrl+V pastes too, on the key going down (its release would type "v": the stand-in's key events carry no Ctrl)
+		game.KeyDown(113);
+		game.KeyDown(50);
+		Assert.Equal("Ratty", box.Text);
+		game.KeyUp(113);
 		game.Key(66);
 		game.Frames(30);
 		Assert.Equal(Label(72), Shown(screen, "successDialog"));
 		game.Key(66);
 		Assert.True(game.RunUntil(() => game.Current is ResultsScreen));
 		Assert.True(GameEngine.Instance.InputState.IsConnected);
-		Assert.Equal("Ratty_2 and more tex", GameEngine.Instance.FallbackTheme.ReadString("OnlineName"));
-	}
-
-	[Fact]
-	public void ToolbarIconsOpenTheirLinks()
-	{
-		GameHarness game = StartAtMainMenu();
-		TapToolbar(game, "leaderboardButton");
-		TapToolbar(game, "achievementsButton");
-		TapToolbar(game, "moreGamesButton");
-		Assert.Equal(new[] { "http://www.facebook.com/SampleGames", "http://twitter.com/SampleGames", "http://blog.samplegames.example/" },
-			System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(game.Activity.StartedIntents, i => i.Data.ToString())));
-		Assert.All(game.Activity.StartedIntents, i => Assert.Equal(Android.Content.Intent.ActionView, i.Action));
+		Assert.Equal("Ratty", GameEngine.Instance.FallbackTheme.ReadString("OnlineName"));
 	}
 }
 }

@@ -132,7 +132,7 @@ public class ProfileTests
 
 		Tap(game, 1);
 		Tap(game, 10);                      // Rename (Alice is selected)
-		Assert.Same(Hub.LaneSensor, game.Current);
+		Assert.Equal("Alice", NameField(game));
 		for (int i = 0; i < 5; i++)
 			game.Key(67);
 		game.Type("Bob");
@@ -159,12 +159,14 @@ public class ProfileTests
 		Tap(game, 3);                       // slot Carl
 		Tap(game, 11);                      // Delete
 		Assert.Equal(Label(12), Message(game));
-		Enter(game);                       // Yes
+		Enter(game);                        // Yes
 		Assert.False(Directory.Exists(Path.Combine(profiles, "Carl")));
 
 		game = game.Restart();              // one profile: loaded at start
 		Assert.Equal(Label(28) + "Bob", Header());
 		Assert.Equal(40f, GameEngine.Instance.HostView.MusicVolume);
+		Assert.Equal(Medal.Gold, ProgressStore.Instance.GetMedal(Level.LevelId.First, "city"));
+		Assert.True(File.Exists(Path.Combine(profiles, "Bob", "config.txt")) && File.Exists(Path.Combine(profiles, "Bob", "progress.txt")));
 	}
 }
 }

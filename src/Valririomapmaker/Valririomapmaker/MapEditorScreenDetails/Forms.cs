@@ -627,10 +627,11 @@ class MapEditor : UiScreen
 
     public void OpenExistingMap(string name)
     {
+        DocumentHost opened = new DocumentHost(levelId, name, false);
         NewMap();
         fileName.Length = 0;
         fileName.Append(name);
-        document = new DocumentHost(levelId, name, false);
+        document = opened;
     }
 
     public void SaveExistingMap(string name)

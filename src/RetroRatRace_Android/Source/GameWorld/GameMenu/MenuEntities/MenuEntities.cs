@@ -196,8 +196,8 @@ abstract class EntityCollection<T> where T : GameEntity
             if (ReferenceEquals(mItems[lKey], pOld))
             {
                 string lActionKey = lKey;
-                OnAdded(pNew);
-                OnRemoved(pOld);
+                OnAdded(pOld);
+                OnRemoved(pNew);
                 pActions.Add(new ActionPair(() => Remove(lActionKey), () => Remove(lActionKey)));
                 pActions.Add(new ActionPair(
                     () => { Add(lActionKey, (T)lSnapshot); lSnapshot.Selected = true; },

@@ -165,7 +165,9 @@ class LevelNode : SizedEntity
 
     public override GameEntity CopyAt(Vector pOffset)
     {
-        return new LevelNode(World, PositionX + pOffset.X, PositionY + pOffset.Y, Width, Height, mDestinationMenuName, DestinationMapName, ResultsMapName, UnlockedByMapName);
+        LevelNode lCopy = new LevelNode(World, PositionX + pOffset.X, PositionY + pOffset.Y, Width, Height, mDestinationMenuName, DestinationMapName, ResultsMapName, UnlockedByMapName);
+        lCopy.mPreResultsEffect = mPreResultsEffect;
+        return lCopy;
     }
 
     public override string Description

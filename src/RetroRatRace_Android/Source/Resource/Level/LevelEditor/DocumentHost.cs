@@ -142,11 +142,12 @@ class DocumentHost : Level
 
     // A tap selects at a point, a drag selects what the dragged line crosses;
     // a drag that starts on a selected entity moves the selection instead.
+    // (A touch's End is where it went down, its Start where it is now.)
     public void ApplySelection(IRenderContext context, TouchState touch, LevelStatus status)
     {
         TouchState area = context.ToScreen(touch, false);
-        Vector start = new Vector(area.StartX, area.StartY);
-        Vector end = new Vector(area.EndX, area.EndY);
+        Vector start = new Vector(area.EndX, area.EndY);
+        Vector end = new Vector(area.StartX, area.StartY);
         if (start == end)
         {
             foreach (IGameSession session in Sessions)
@@ -157,7 +158,7 @@ class DocumentHost : Level
         else if (Wires.IsSelectedAt(start, SelectRadius) || Lines.IsSelectedAt(start, SelectRadius) || Entities.IsSelectedAt(start, SelectRadius))
         {
             TouchState snapped = context.ToScreen(touch, true);
-            Vector offset = new Vector(snapped.EndX - snapped.StartX, snapped.EndY - snapped.StartY);
+            Vector offset = new Vector(snapped.StartX - snapped.EndX, snapped.StartY - snapped.EndY);
             ActionList removeActions = new ActionList();
             ActionList addActions = new ActionList();
             foreach (IGameSession session in Sessions)
