@@ -97,7 +97,7 @@ internal class RenderLink : IDebugConsole
 
     public bool ShowExtraOptions
     {
-        get { return false; }
+        get { return true; }
     }
 
     public bool HasExitButton
