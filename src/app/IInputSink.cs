@@ -3,6 +3,7 @@ using System;
 public abstract class IInputSink : GameScreen
 {
    private Binding dialog;
+   private uint dialogTouches;
 
    public IInputSink()
    {
@@ -119,11 +120,16 @@ public abstract class IInputSink : GameScreen
    {
       if( this.dialog == null )
          this.HandleTouchDown( pointer, touch );
+      else
+         this.dialogTouches |= 1u << (int) pointer;
    }
 
+   // A touch that went down on a dialog ends there too, even when the dialog closed on its primary release.
    public sealed override void PrintCenter( uint pointer, TouchState touch )
    {
-      if( this.dialog == null )
+      uint bit = 1u << (int) pointer;
+      if( this.dialog == null && ( this.dialogTouches & bit ) == 0 )
          this.HandleTouchUp( pointer, touch );
+      this.dialogTouches &= ~bit;
    }
 }

@@ -42,7 +42,8 @@ public abstract class PropertyEditor : TextBox
 
    protected override void OnTextChanged()
    {
-      if( this.target == null )
+      // Also when the inspector has been rebuilt for another target and this editor is no longer in it (but still has the focus).
+      if( this.target == null || this.Panel == null )
          return;
 
       try

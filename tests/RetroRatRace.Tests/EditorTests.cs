@@ -89,6 +89,15 @@ public class EditorTests
 		game.Key(keycode);
 	}
 
+	// Taps button i of the open message, as a finger does.
+	static void TapMessageButton(GameHarness game, int i)
+	{
+		Binding dialog = (Binding)Field(game.Current, "dialog");
+		Func<string, float> get = name => (float)typeof(Binding).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+		game.Frames(20);
+		game.Tap(Px(get("ContentLeft") + get("ButtonWidth") * (i + 0.5f)), Py(get("ButtonTop") + get("ButtonHeight") / 2));
+	}
+
 	static string Label(uint id) { return GameEngine.Instance.TouchInput.BuildLabel(id).ToString(); }
 
 	static string MapFile(GameHarness game, string name) { return File.ReadAllText(Path.Combine(game.FilesPath, "maps", "First", name + ".xml")); }
@@ -124,7 +133,13 @@ public class EditorTests
 		Tap(game, editor, "undoButton");
 		Assert.Equal(2f, ((RepeatingSwitch)Document(editor).Stats).ResetDelaySeconds);
 		Tap(game, editor, "redoButton");
-		Assert.Equal(2.5f, ((RepeatingSwitch)Document(editor).Stats).ResetDelaySeconds);
+		pad = (RepeatingSwitch)Document(editor).Stats;
+		Assert.Equal(2.5f, pad.ResetDelaySeconds);
+		// A tap on the map clears the selection; what is typed then no longer goes to the pad's field.
+		Tap(game, Inspector(editor, 6));
+		game.Tap(1000, 150);
+		game.Type("9");
+		Assert.Equal(2.5f, pad.ResetDelaySeconds);
 
 		// Save (untitled: asks for a name), then a new map, then open the saved one.
 		Tap(game, editor, "saveButton");
@@ -205,7 +220,10 @@ public class EditorTests
 		Drag(game, 700, 200, 800, 200);
 		Tap(game, editor, "playButton");
 		Assert.Equal(Label(104), Message(game));
-		Answer(game, 66);
+		// The finger that closes a message doesn't reach the map (it would clear the selection).
+		TapMessageButton(game, 0);
+		Assert.Equal("", Message(game));
+		Assert.Equal(1u, Document(editor).ReadoutValue);
 		Tap(game, editor, "exitButton");
 		Assert.Equal(Label(97), Message(game));
 		game.Frames(20);
