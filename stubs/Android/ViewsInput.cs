@@ -39,6 +39,15 @@ namespace Android.Views
             KeyCode = code;
         }
 
+        // A key press or release with the modifier keys held at the time (MetaState).
+        public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat, MetaKeyStates metaState)
+        {
+            Action = action;
+            KeyCode = code;
+            RepeatCount = repeat;
+            MetaState = metaState;
+        }
+
         // A key event repeated repeat times (action Multiple with a key code), as some soft keyboards send.
         public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat)
         {
@@ -63,11 +72,15 @@ namespace Android.Views
 
         public int RepeatCount { get; private set; }
 
+        public MetaKeyStates MetaState { get; private set; }
+
         // The character the key types on a plain (unshifted) keyboard, 0 for none.
         public int UnicodeChar
         {
             get
             {
+                if ((MetaState & MetaKeyStates.CtrlOn) != 0)
+                    return 0;
                 int code = (int)KeyCode;
                 if (code >= (int)Keycode.A && code <= (int)Keycode.Z)
                     return 'a' + (code - (int)Keycode.A);
@@ -85,6 +98,13 @@ namespace Android.Views
                 return 0;
             }
         }
+    }
+
+    [Flags]
+    public enum MetaKeyStates
+    {
+        None = 0,
+        CtrlOn = 0x1000
     }
 
     [Flags]

@@ -31,6 +31,7 @@ static class Program
 
     static RetroRatRace.MainActivity activity;
     static long eventTime;
+    static bool ctrlHeld;
 
     static int Main(string[] args)
     {
@@ -85,10 +86,10 @@ static class Program
                     Touch(MotionEventActions.Up, parts);
                     break;
                 case "keydown":
-                    activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, (Keycode)int.Parse(parts[1], CultureInfo.InvariantCulture)));
+                    Key(KeyEventActions.Down, int.Parse(parts[1], CultureInfo.InvariantCulture));
                     break;
                 case "keyup":
-                    activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, (Keycode)int.Parse(parts[1], CultureInfo.InvariantCulture)));
+                    Key(KeyEventActions.Up, int.Parse(parts[1], CultureInfo.InvariantCulture));
                     break;
                 case "type":
                     activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(eventTime, line.Substring(4).TrimStart(), 0, 0));
@@ -108,6 +109,14 @@ static class Program
         activity.PerformPause();
         activity.PerformDestroy();
         return 0;
+    }
+
+    // A key event carries the Ctrl state of the keyboard (keycodes 113/114 held), as Android's meta state does.
+    static void Key(KeyEventActions action, int code)
+    {
+        if (code == 113 || code == 114)
+            ctrlHeld = action == KeyEventActions.Down;
+        activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(eventTime, eventTime, action, (Keycode)code, 0, ctrlHeld ? MetaKeyStates.CtrlOn : MetaKeyStates.None));
     }
 
     static void Touch(MotionEventActions action, string[] parts)
