@@ -62,7 +62,7 @@ internal class ConfigStore : IConfigStore
         }
     }
 
-    public void Save()
+    private void Save()
     {
         using (System.IO.StreamWriter writer = files.OpenWriteAt(folder, fileName))
         {

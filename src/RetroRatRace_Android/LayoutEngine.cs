@@ -6,13 +6,11 @@ using System.Collections.Generic;
 /// </summary>
 internal class LayoutEngine
 {
-    private GameRenderer renderer;
     private List<SlotGroup> groups = new List<SlotGroup>();
     private static readonly FontMetrics NoFont = new FontMetrics(0u, 0f, 0f, new List<KerningPair>(), 0u);
 
     public LayoutEngine(GameRenderer renderer)
     {
-        this.renderer = renderer;
     }
 
     /// <summary>

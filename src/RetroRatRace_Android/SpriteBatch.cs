@@ -6,7 +6,6 @@ using System.Collections.Generic;
 /// </summary>
 public class SpriteBatch : IMeshWriter, IMeshSource
 {
-    private string name;
     private uint capacity;
     private bool fixedSize;
     private uint sheet;
@@ -24,7 +23,6 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     public SpriteBatch(string name, uint capacity, bool fixedSize)
     {
-        this.name = name;
         this.capacity = Math.Max(capacity, 1u);
         this.fixedSize = fixedSize;
         positions = new float[this.capacity * 8];
@@ -33,33 +31,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         indices = new ushort[this.capacity * 6];
     }
 
-    public string Name
-    {
-        get { return name; }
-    }
-
     /// <summary>
     /// The draw layer (blend) the batch is drawn with.
     /// </summary>
     public Alignment Alignment
     {
         get { return alignment; }
-    }
-
-    /// <summary>
-    /// The sprite sheet the frames are taken from.
-    /// </summary>
-    public uint Sheet
-    {
-        get { return sheet; }
-    }
-
-    /// <summary>
-    /// Number of triangles written since Begin.
-    /// </summary>
-    public uint Count
-    {
-        get { return (uint)triangleCount; }
     }
 
     /// <summary>

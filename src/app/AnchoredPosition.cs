@@ -15,7 +15,6 @@ public abstract class AnchoredPosition : IWidget
    }
 
    private AnchoredPosition.AnchorSide anchor;
-   private AnchoredPosition.Justify2 justify;
    private float width;
    private float height;
 
@@ -27,13 +26,11 @@ public abstract class AnchoredPosition : IWidget
    public AnchoredPosition( AnchoredPosition.AnchorSide side, float width, float height, AnchoredPosition.Justify2 justify )
    {
       this.anchor = side;
-      this.justify = justify;
       this.width = width;
       this.height = height;
    }
 
    public AnchoredPosition.AnchorSide Anchor { get { return this.anchor; } }
-   public AnchoredPosition.Justify2 Justify { get { return this.justify; } }
 
    public override float ComputedX
    {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 public abstract class IWidget
 {
    private List<Widget> items = new List<Widget>();
-   private bool isVisible = true;
 
    public abstract float ComputedX { get; }
    public abstract float ComputedY { get; }
@@ -12,12 +11,6 @@ public abstract class IWidget
    public abstract float Height { get; set; }
 
    protected abstract void DrawPanel( UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height );
-
-   public bool IsVisible
-   {
-      get { return this.isVisible; }
-      set { this.isVisible = value; }
-   }
 
    public uint ChildCount { get { return (uint) this.items.Count; } }
 
@@ -52,17 +45,11 @@ public abstract class IWidget
 
    public bool HitTest( float x, float y )
    {
-      if( !this.isVisible )
-         return false;
-
       return x >= this.ComputedX && x <= this.ComputedX + this.Width && y >= this.ComputedY && y <= this.ComputedY + this.Height;
    }
 
    public Widget FindItem( float x, float y )
    {
-      if( !this.isVisible )
-         return null;
-
       for( int i = this.items.Count - 1; i >= 0; i-- )
          if( this.items[ i ].IsInteractive && this.items[ i ].HitTest( x, y ) )
             return this.items[ i ];
@@ -72,9 +59,6 @@ public abstract class IWidget
 
    internal void Draw( UiScreen screen, SpriteBatch batch )
    {
-      if( !this.isVisible )
-         return;
-
       this.DrawPanel( screen, batch, this.ComputedX, this.ComputedY, this.Width, this.Height );
 
       foreach( Widget item in this.items )
@@ -84,9 +68,6 @@ public abstract class IWidget
 
    internal void DrawOverlay( UiScreen screen, ISpriteBatch batch )
    {
-      if( !this.isVisible )
-         return;
-
       foreach( Widget item in this.items )
          if( item.IsVisible )
             item.DrawWidgetOverlay( screen, batch );

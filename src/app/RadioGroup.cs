@@ -12,8 +12,6 @@ public abstract class RadioGroup : ControlBase
       this.isSelected = false;
    }
 
-   public bool IsSelected { get { return this.isSelected; } }
-
    public abstract void DrawGroup( UiScreen screen, SpriteBatch batch, float x, float y, float highlight, float width, float height, bool selected );
 
    public virtual void DrawGroupOverlay( UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight, float width, float height, bool selected ) {}

@@ -53,14 +53,9 @@ internal abstract class FolderAccess : IFileAccess
         return OpenWriteAt("", fileName);
     }
 
-    public bool FolderExists(string folder)
-    {
-        return Directory.Exists(GetFullPath(folder));
-    }
-
     public string[] ListFolders(string folder)
     {
-        if (!FolderExists(folder))
+        if (!Directory.Exists(GetFullPath(folder)))
         {
             return new string[0];
         }

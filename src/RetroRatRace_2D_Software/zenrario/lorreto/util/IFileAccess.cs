@@ -5,7 +5,6 @@ internal interface IFileAccess : IPathService
 {
     System.IO.StreamWriter OpenWriter(string fileName);
 
-    bool FolderExists(string folder);
     string[] ListFolders(string folder);
     void CreateFolder(string folder);
     void DeleteFolder(string folder);

@@ -47,7 +47,6 @@ internal class Logger2
     public bool IsVisible
     {
         get { return isVisible; }
-        set { isVisible = value; }
     }
 
     /// <summary>

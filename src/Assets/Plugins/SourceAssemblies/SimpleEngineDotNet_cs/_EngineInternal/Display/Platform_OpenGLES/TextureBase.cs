@@ -5,7 +5,6 @@ using System;
 /// </summary>
 internal abstract class TextureBase : IDisposable
 {
-    private SlotGroup group;
     private TextureBase source;
     private uint textureWidth;
     private uint textureHeight;
@@ -16,16 +15,7 @@ internal abstract class TextureBase : IDisposable
 
     protected TextureBase(SlotGroup group)
     {
-        this.group = group;
         this.source = this;
-    }
-
-    /// <summary>
-    /// The sprite sheet this texture belongs to.
-    /// </summary>
-    public SlotGroup Group
-    {
-        get { return group; }
     }
 
     /// <summary>
@@ -107,14 +97,6 @@ internal abstract class TextureBase : IDisposable
     }
 
     /// <summary>
-    /// Draw the region stretched over a rectangle.
-    /// </summary>
-    public void DrawStretched(float x, float y, float width, float height)
-    {
-        DrawRegion(source, x, y, width, height);
-    }
-
-    /// <summary>
     /// Draw the region at (x, y), turned by angle degrees and scaled around the pivot (in pixels of the region).
     /// </summary>
     public void DrawAt(float x, float y, float angle, float xscale, float yscale, float pivotx, float pivoty)
@@ -130,7 +112,6 @@ internal abstract class TextureBase : IDisposable
 
     protected virtual void Dispose(bool disposing)
     {
-        group = null;
     }
 
     protected abstract void UploadPixels(PixelCanvas canvas, bool repeat, bool nearest);
