@@ -1,8 +1,6 @@
 using System;
 
-/// <summary>
-/// Label id (TextTable) of an enum value
-/// </summary>
+// Label id (in TextTable) of an enum value
 [AttributeUsage(AttributeTargets.Field)]
 internal class IdAttribute : Attribute
 {
@@ -18,9 +16,6 @@ internal class IdAttribute : Attribute
         get { return id; }
     }
 
-    /// <summary>
-    /// The label id given to the enum value, or TextTable.DefaultId if it has none
-    /// </summary>
     public static uint GetId(Enum value)
     {
         System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());

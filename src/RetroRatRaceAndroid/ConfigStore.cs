@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-/// <summary>
-/// Key/value settings kept in one file, one "key TAB value" a line
-/// </summary>
+// Key/value settings kept in one file, one "key TAB value" a line
 internal class ConfigStore : IConfigStore
 {
     private IFileAccess files;

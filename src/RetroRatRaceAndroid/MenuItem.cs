@@ -1,8 +1,6 @@
 using System;
 
-/// <summary>
-/// A console command: its keywords, what it does, and the handler run when a typed line matches
-/// </summary>
+// A console command, run when a typed line matches its keywords
 internal class MenuItem
 {
     public delegate void Command();
@@ -31,9 +29,6 @@ internal class MenuItem
         this.acceptsArguments = acceptsArguments;
     }
 
-    /// <summary>
-    /// The keywords as typed
-    /// </summary>
     public string Name
     {
         get { return String.Join(" ", keywords); }
@@ -44,9 +39,6 @@ internal class MenuItem
         get { return description; }
     }
 
-    /// <summary>
-    /// Runs the command if the line starts with its keywords (case ignored); more words only if it accepts arguments
-    /// </summary>
     public bool TryRun(string line)
     {
         string[] tokens = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);

@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Input messages held until the engine's tick hands them to the screens
-/// </summary>
+// Input messages held until the engine's tick hands them to the screens
 internal class MessageQueue
 {
     private delegate void Message(ITextPrinter printer);
 
     private Queue<Message> messages = new Queue<Message>();
 
-    /// <summary>
-    /// Drops the messages not yet handed on
-    /// </summary>
     public void Clear()
     {
         lock (messages)
@@ -20,9 +15,7 @@ internal class MessageQueue
         }
     }
 
-    /// <summary>
-    /// Hands every queued message to printer, oldest first
-    /// </summary>
+    // Hands every queued message to printer, oldest first
     public void Enqueue(ITextPrinter printer)
     {
         while (true)

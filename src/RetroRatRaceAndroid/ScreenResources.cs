@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The player profiles (save slots): one folder each in the app's files folder, each with its own settings store
-/// and its own progress store; plus the app-wide store used for both when no profile is loaded
-/// </summary>
+// Player profiles (save slots), each a folder with its own settings and progress stores
 internal class ScreenResources : IResourceTable
 {
     private const string ProfilesFolder = "profiles";
@@ -20,9 +17,7 @@ internal class ScreenResources : IResourceTable
         themes = new ThemeSet(new ConfigStore(files, "", ConfigFile));
     }
 
-    /// <summary>
-    /// Default: the loaded profile's settings; Fallback: the loaded profile's progress (both the app-wide store when none is loaded)
-    /// </summary>
+    // Default is the loaded profile's settings, Fallback its progress (both the app-wide store when none is loaded)
     public ThemeSet Themes
     {
         get { return themes; }
@@ -76,9 +71,7 @@ internal class ScreenResources : IResourceTable
         return FindName(name) == null;
     }
 
-    /// <summary>
-    /// Creates the profile and loads it
-    /// </summary>
+    // Creates the profile and loads it
     public void Create(string name)
     {
         if (!CanCreate(name))
@@ -116,9 +109,7 @@ internal class ScreenResources : IResourceTable
         return true;
     }
 
-    /// <summary>
-    /// Deletes the profile; false if there is none of that name or it could not be deleted
-    /// </summary>
+    // Deletes the profile; false if there is none of that name or it could not be deleted
     public bool Exists(string name)
     {
         string existing = FindName(name);
@@ -145,9 +136,7 @@ internal class ScreenResources : IResourceTable
         return true;
     }
 
-    /// <summary>
-    /// Loads the profile: its stores become Themes.Default and Themes.Fallback
-    /// </summary>
+    // Loads the profile: its stores become Themes.Default and Themes.Fallback
     public void Unload(string name)
     {
         string existing = FindName(name);
@@ -172,9 +161,7 @@ internal class ScreenResources : IResourceTable
         get { return (currentName == null) ? "" : currentName; }
     }
 
-    /// <summary>
-    /// No profile loaded: back to the app-wide store
-    /// </summary>
+    // Unloads the profile: back to the app-wide store
     public void Reload()
     {
         currentName = null;

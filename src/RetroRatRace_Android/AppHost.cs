@@ -7,11 +7,9 @@ using OpenTK.Graphics.ES11;
 using OpenTK.Platform.Android;
 using SimpleEngineDotNet._EngineInternal.Display.Platform_OpenGLES;
 
-/// <summary>
-/// The renderer on Android: shows the game view, draws with GL ES 1.1 into it, turns its touches and keys
-/// into the engine's input and runs the screens once a frame.
-/// </summary>
-internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListener
+// The renderer on Android: shows the game view, draws with GL ES 1.1 into it, turns its touches and keys
+// into the engine's input and runs the screens once a frame.
+internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListener, View.IOnGenericMotionListener
 {
     private static AppHost instance;
     private Activity activity;
@@ -55,9 +53,6 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         }
     }
 
-    /// <summary>
-    /// The activity the game runs in.
-    /// </summary>
     public Activity Activity
     {
         get { return activity; }
@@ -68,9 +63,6 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         get { return view; }
     }
 
-    /// <summary>
-    /// Create the game view, show it with the ad view in the activity and start its frame loop.
-    /// </summary>
     internal override void Initialize(Activity activity, View view, bool primaryOption, GameScreen screen, bool secondaryOption, string firstText, string secondText)
     {
         this.activity = activity;
@@ -92,6 +84,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         this.view.RenderFrame += OnRenderFrame;
         this.view.SetOnKeyListener(this);
         this.view.SetOnTouchListener(this);
+        this.view.SetOnGenericMotionListener(this);
         layout = new Android.Widget.FrameLayout(activity);
         layout.AddView(this.view);
         if (adView != null)
@@ -109,9 +102,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         get { return attached && view != null && viewWidth > 0 && viewHeight > 0; }
     }
 
-    /// <summary>
-    /// Set while an overlay screen holds the game (see TurnQueue).
-    /// </summary>
+    // Set while an overlay screen holds the game (see TurnQueue).
     internal override bool IsPaused
     {
         set { paused = value; }
@@ -122,18 +113,16 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         get { return attached; }
     }
 
+    // The quit confirms and Back while loading leave the app.
     internal override void Resume()
     {
-        if (view != null)
+        if (activity != null)
         {
-            view.Resume();
+            activity.Finish();
         }
-        UpdateInput(true);
     }
 
-    /// <summary>
-    /// What the device is, sent along with the game's form posts.
-    /// </summary>
+    // What the device is, sent along with the game's form posts.
     internal override GameRenderer.NamePair[] NamePairs
     {
         get
@@ -151,17 +140,12 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         }
     }
 
-    /// <summary>
-    /// Called once a frame: buttons pressed in the frame stop counting as newly pressed.
-    /// </summary>
+    // Called once a frame: buttons pressed in the frame stop counting as newly pressed.
     public override void UpdateInput()
     {
         UpdateInput(false);
     }
 
-    /// <summary>
-    /// With force, also let go of every held button and touch.
-    /// </summary>
     public override void UpdateInput(bool force)
     {
         pressedButtons.Clear();
@@ -183,9 +167,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         get { return displayModes; }
     }
 
-    /// <summary>
-    /// Share of the screen the game is drawn on, in percent, centred.
-    /// </summary>
+    // Share of the screen the game is drawn on, in percent, centred.
     public override int ScalePercent
     {
         get { return scalePercent; }
@@ -202,9 +184,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         ScalePercent = 100;
     }
 
-    /// <summary>
-    /// A new screen starts without the soft keyboard.
-    /// </summary>
+    // A new screen starts without the soft keyboard.
     public override void Clear()
     {
         SetKeyboardVisible(false);
@@ -227,9 +207,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         }
     }
 
-    /// <summary>
-    /// Let go of every sheet and font (their textures go with them).
-    /// </summary>
+    // Let go of every sheet and font (their textures go with them).
     public override void Recycle()
     {
         ResetLayout();
@@ -252,9 +230,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         return heldButtons.ContainsKey(button);
     }
 
-    /// <summary>
-    /// Seconds the button has been held, 0 when it is up.
-    /// </summary>
+    // Seconds the button has been held, 0 when it is up.
     public override float GetButtonTime(ButtonCode button)
     {
         long since;
@@ -297,6 +273,46 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
             GameEngine.Instance.ScreenManager.SetButtonHint(button);
         }
         return view.OnKey(v, keyCode, e);
+    }
+
+    // View.IOnGenericMotionListener: a joystick's axes (X/Y the left stick, Z/RZ the right) hold the stick buttons past the dead zone.
+    public bool OnGenericMotion(View v, MotionEvent e)
+    {
+        if ((e.Source & InputSourceType.Joystick) != InputSourceType.Joystick || e.ActionMasked != MotionEventActions.Move)
+        {
+            return false;
+        }
+        SetStick(e.GetAxisValue(Axis.X), e.GetAxisValue(Axis.Y), ButtonCode.LeftStickLeft, ButtonCode.LeftStickRight, ButtonCode.LeftStickUp, ButtonCode.LeftStickDown);
+        SetStick(e.GetAxisValue(Axis.Z), e.GetAxisValue(Axis.Rz), ButtonCode.RightStickLeft, ButtonCode.RightStickRight, ButtonCode.RightStickUp, ButtonCode.RightStickDown);
+        return true;
+    }
+
+    private void SetStick(float x, float y, ButtonCode left, ButtonCode right, ButtonCode up, ButtonCode down)
+    {
+        SetStickButton(left, ApplyDeadZone(-x) > 0f);
+        SetStickButton(right, ApplyDeadZone(x) > 0f);
+        SetStickButton(up, ApplyDeadZone(-y) > 0f);
+        SetStickButton(down, ApplyDeadZone(y) > 0f);
+    }
+
+    // A stick direction is held and let go as a key is, with the screen in front told.
+    private void SetStickButton(ButtonCode button, bool held)
+    {
+        if (held == heldButtons.ContainsKey(button))
+        {
+            return;
+        }
+        if (held)
+        {
+            heldButtons[button] = GameEngine.Instance.ElapsedMilliseconds;
+            pressedButtons.Add(button);
+            GameEngine.Instance.ScreenManager.OnButtonDown(button);
+        }
+        else
+        {
+            heldButtons.Remove(button);
+            GameEngine.Instance.ScreenManager.SetButtonHint(button);
+        }
     }
 
     // View.IOnTouchListener: every finger is a secondary touch (slot = pointer id); the first finger down is also the primary pointer.
@@ -423,9 +439,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         view.SwapBuffers();
     }
 
-    /// <summary>
-    /// Fit the drawing area to the view: the current display mode's shape, ScalePercent of the screen, centred.
-    /// </summary>
+    // Fit the drawing area to the view: the current display mode's shape, ScalePercent of the screen, centred.
     internal void ApplyView()
     {
         if (view == null || view.Width <= 0 || view.Height <= 0)
@@ -461,9 +475,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         Animator.SetUnits(drawWidth, drawHeight);
     }
 
-    /// <summary>
-    /// The view rectangle changed: the projection follows it (y grows down).
-    /// </summary>
+    // The view rectangle changed: the projection follows it (y grows down).
     internal override void OnValueChanged()
     {
         if (!attached)
@@ -505,9 +517,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         GL.BlendFunc(All.SrcAlpha, All.OneMinusSrcAlpha);
     }
 
-    /// <summary>
-    /// Clear the whole view to a colour.
-    /// </summary>
+    // Clear the whole view to a colour.
     public override void Submit(Rgb colour)
     {
         GL.Disable(All.ScissorTest);
@@ -515,9 +525,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         GL.Clear(ClearBufferMask.ColorBufferBit);
     }
 
-    /// <summary>
-    /// Draw only inside the rectangle until Flush.
-    /// </summary>
+    // Draw only inside the rectangle until Flush.
     public override void SetClip(float x, float y, float width, float height)
     {
         IBounds bounds = Bounds;
@@ -533,9 +541,6 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         GL.Scissor(left, viewHeight - bottom, Math.Max(0, right - left), Math.Max(0, bottom - top));
     }
 
-    /// <summary>
-    /// Finish what was drawn and drop the clip.
-    /// </summary>
     public override void Flush()
     {
         GL.Disable(All.ScissorTest);
@@ -547,18 +552,14 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         DrawGrid(x, y, width, height, alignment, colour, colour, colour, colour);
     }
 
-    /// <summary>
-    /// A filled rectangle shaded between its corner colours.
-    /// </summary>
+    // A filled rectangle shaded between its corner colours.
     public override void DrawGrid(float x, float y, float width, float height, Alignment alignment, Rgba topLeft, Rgba topRight, Rgba bottomLeft, Rgba bottomRight)
     {
         DispatchLayer(alignment);
         DrawQuad(x, y, x + width, y, x, y + height, x + width, y + height, topLeft, topRight, bottomLeft, bottomRight);
     }
 
-    /// <summary>
-    /// A rectangle of one colour, alpha at the top fading out to the bottom.
-    /// </summary>
+    // A rectangle of one colour, alpha at the top fading out to the bottom.
     public override void DrawStrip(float x, float y, float width, float height, Rgb colour, float alpha)
     {
         Rgba solid = new Rgba(colour, alpha);
@@ -567,9 +568,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         DrawQuad(x, y, x + width, y, x, y + height, x + width, y + height, solid, solid, clear, clear);
     }
 
-    /// <summary>
-    /// A line from (x1, y1) to (x2, y2), thickness wide.
-    /// </summary>
+    // A line from (x1, y1) to (x2, y2), thickness wide.
     public override void DrawRing(float x1, float y1, float x2, float y2, float thickness, Alignment alignment, Rgba colour)
     {
         float dx = x2 - x1;

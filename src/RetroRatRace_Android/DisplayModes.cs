@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// The display modes the game view can render at (its native size and the standard sizes below it) and the quality setting.
-/// A new mode is tried with SetMode and kept with ConfirmMode or dropped with RevertMode.
-/// The kept mode, the scale and the quality are stored in the app's display settings file.
-/// </summary>
+// A new mode is tried with SetMode, then kept with ConfirmMode or dropped with RevertMode
 internal class DisplayModes : IInventory
 {
     private static readonly AspectRatio[] StandardModes = new AspectRatio[] {
@@ -30,9 +26,7 @@ internal class DisplayModes : IInventory
         this.host = host;
     }
 
-    /// <summary>
-    /// The device's own size; called when the game view gets its size.
-    /// </summary>
+    // Called with the device's own size when the game view gets its size
     public void SetNative(uint width, uint height)
     {
         bool following = currentMode.Width == 0u || (currentMode.Width == nativeMode.Width && currentMode.Height == nativeMode.Height);
@@ -62,9 +56,7 @@ internal class DisplayModes : IInventory
         }
     }
 
-    /// <summary>
-    /// The stored scale (AppHost.ScalePercent), 100 when none is stored.
-    /// </summary>
+    // Percent of the screen, as AppHost.ScalePercent
     public int Scale
     {
         get { return Store.ReadInt(ScaleKey, 100); }
@@ -81,9 +73,7 @@ internal class DisplayModes : IInventory
         get { return currentMode; }
     }
 
-    /// <summary>
-    /// The modes up to the native size: the widescreen ones, the other ones or all of them, largest first.
-    /// </summary>
+    // Largest first
     public List<AspectRatio> GetModes(ResultRank rank)
     {
         List<AspectRatio> modes = new List<AspectRatio>();
@@ -120,9 +110,6 @@ internal class DisplayModes : IInventory
         return true;
     }
 
-    /// <summary>
-    /// Try a mode until it is confirmed or reverted.
-    /// </summary>
     public void SetMode(AspectRatio mode)
     {
         currentMode = mode;

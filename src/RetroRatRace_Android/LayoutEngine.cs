@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// The renderer's sprite sheets and fonts: loads their frames into textures, answers their sizes and draws them.
-/// </summary>
+// The renderer's sprite sheets and fonts: loads their frames into textures, answers their sizes and draws them
 internal class LayoutEngine
 {
     private List<SlotGroup> groups = new List<SlotGroup>();
@@ -13,9 +11,7 @@ internal class LayoutEngine
     {
     }
 
-    /// <summary>
-    /// Number of sheet ids in use (the highest id + 1).
-    /// </summary>
+    // Number of sheet ids in use (the highest id + 1)
     public uint LayoutVersion
     {
         get { return (uint)groups.Count; }
@@ -54,9 +50,7 @@ internal class LayoutEngine
         return group != null && group.IsLoaded;
     }
 
-    /// <summary>
-    /// A frame with a texture of its own.
-    /// </summary>
+    // A frame with a texture of its own
     public void VisitTile(uint font, uint id, PixelCanvas canvas, float centerX, float centerY, bool repeat, bool nearest)
     {
         SlotGroup group = Prepare(font);
@@ -66,9 +60,7 @@ internal class LayoutEngine
         group.SetSlot(id, CreateSlot(group, texture, canvas, 0u, 0u, canvas.BaseWidth, canvas.BaseHeight, centerX, centerY));
     }
 
-    /// <summary>
-    /// The sheet's texture: frame id is the cell at (x, y), and every frame cut before with VisitCell is on it.
-    /// </summary>
+    // The sheet's texture: frame id is the cell at (x, y), and every frame cut before with VisitCell is on it
     public void VisitRow(uint font, uint id, PixelCanvas canvas, uint x, uint y, float centerX, float centerY, bool repeat, bool nearest)
     {
         SlotGroup group = Prepare(font);
@@ -79,9 +71,7 @@ internal class LayoutEngine
         group.AttachPending(texture);
     }
 
-    /// <summary>
-    /// A frame at (x, y) of the sheet texture that VisitRow brings later.
-    /// </summary>
+    // A frame at (x, y) of the sheet texture that VisitRow brings later
     public void VisitCell(uint font, uint id, PixelCanvas canvas, uint x, uint y, float centerX, float centerY)
     {
         SlotGroup group = Prepare(font);
@@ -98,9 +88,6 @@ internal class LayoutEngine
         Prepare(font).Metrics = metrics;
     }
 
-    /// <summary>
-    /// The font's metrics; a font that is not loaded has size 0.
-    /// </summary>
     public FontMetrics GetFontMetrics(uint font)
     {
         SlotGroup group = GetSlotGroup(font);
@@ -111,36 +98,28 @@ internal class LayoutEngine
         return group.Metrics;
     }
 
-    /// <summary>
-    /// Width of a frame in pixels (0 when not loaded).
-    /// </summary>
+    // Width of a frame in pixels
     public float GetTotal(uint font, uint glyph)
     {
         SlotGroup.Slot slot = GetFrame(font, glyph);
         return slot == null ? 0f : slot.Width;
     }
 
-    /// <summary>
-    /// Vertical origin of a frame in pixels.
-    /// </summary>
+    // Vertical origin of a frame in pixels
     public float GetAverage(uint font, uint glyph)
     {
         SlotGroup.Slot slot = GetFrame(font, glyph);
         return slot == null ? 0f : slot.CenterY;
     }
 
-    /// <summary>
-    /// Horizontal origin of a frame in pixels.
-    /// </summary>
+    // Horizontal origin of a frame in pixels
     public float GetMaximum(uint font, uint glyph)
     {
         SlotGroup.Slot slot = GetFrame(font, glyph);
         return slot == null ? 0f : slot.CenterX;
     }
 
-    /// <summary>
-    /// Height of a frame in pixels (0 when not loaded).
-    /// </summary>
+    // Height of a frame in pixels
     public float GetSpriteHeight(uint font, uint glyph)
     {
         SlotGroup.Slot slot = GetFrame(font, glyph);
@@ -159,9 +138,6 @@ internal class LayoutEngine
         return slot == null ? new Rgb((byte)0, (byte)0, (byte)0) : slot.Snapshot;
     }
 
-    /// <summary>
-    /// Draw a frame centred on (x, y).
-    /// </summary>
     public void DrawSprite(uint font, uint id, float x, float y, float scale)
     {
         SlotGroup.Slot slot = GetFrame(font, id);
@@ -172,9 +148,7 @@ internal class LayoutEngine
         slot.Region.DrawAt(x, y, 0f, scale, scale, slot.Width / 2f, slot.Height / 2f);
     }
 
-    /// <summary>
-    /// Draw a line from (x1, y1) to (x2, y2), thickness wide: the frame stretched along it.
-    /// </summary>
+    // A line from (x1, y1) to (x2, y2), thickness wide: the frame stretched along it
     public void DrawAligned(uint font, uint id, float x1, float y1, float x2, float y2, float thickness)
     {
         SlotGroup.Slot slot = GetFrame(font, id);
@@ -189,9 +163,7 @@ internal class LayoutEngine
         slot.Region.DrawAt(x1, y1, angle, length / slot.Width, thickness / slot.Height, 0f, slot.Height / 2f);
     }
 
-    /// <summary>
-    /// Draw a frame with its origin on (x, y).
-    /// </summary>
+    // The frame with its origin on (x, y)
     public void DrawLabel(uint font, uint id, float x, float y)
     {
         DrawLabel(font, id, x, y, 0f, 1f, 1f);
@@ -212,9 +184,6 @@ internal class LayoutEngine
         slot.Region.DrawAt(x, y, rotation, scaleX, scaleY, slot.CenterX, slot.CenterY);
     }
 
-    /// <summary>
-    /// Draw what a sprite batch holds.
-    /// </summary>
     public void ApplyEffect(SpriteBatch batch)
     {
         batch.DrawRuns();
@@ -254,9 +223,7 @@ internal class LayoutEngine
         return new SlotGroup.Slot(region, centerX, centerY, snapshot, variance);
     }
 
-    /// <summary>
-    /// Average colour of the visible pixels of a rectangle, and the variance of their brightness.
-    /// </summary>
+    // Average colour of the visible pixels of a rectangle, and the variance of their brightness
     private static void Measure(PixelCanvas canvas, uint left, uint top, uint width, uint height, out Rgb average, out float variance)
     {
         float red = 0f;

@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// One sprite sheet or font: its frames (slots), the textures they are cut from and its font metrics.
-/// </summary>
+// One sprite sheet or font: its frames (slots), the textures they are cut from and its font metrics
 internal class SlotGroup
 {
     private List<Slot> slots = new List<Slot>();
     private List<TextureBase> textures = new List<TextureBase>();
     private FontMetrics metrics;
 
-    /// <summary>
-    /// Number of frames (the highest frame id + 1).
-    /// </summary>
     public uint Count
     {
         get { return (uint)slots.Count; }
@@ -23,9 +18,7 @@ internal class SlotGroup
         get { return slots[(int)index]; }
     }
 
-    /// <summary>
-    /// Font size in points, 0 for a sheet that is not a font.
-    /// </summary>
+    // 0 for a sheet that is not a font
     public uint Points
     {
         get { return metrics == null ? 0u : metrics.BaseSize; }
@@ -37,9 +30,6 @@ internal class SlotGroup
         set { metrics = value; }
     }
 
-    /// <summary>
-    /// True once a frame or font metrics were loaded into it.
-    /// </summary>
     public bool IsLoaded
     {
         get { return slots.Count != 0 || metrics != null; }
@@ -68,9 +58,7 @@ internal class SlotGroup
         textures.Add(texture);
     }
 
-    /// <summary>
-    /// Give every frame still waiting for its texture (cut with VisitCell) the sheet's texture.
-    /// </summary>
+    // Frames cut with VisitCell are their own source until the sheet's texture comes
     public void AttachPending(TextureBase texture)
     {
         foreach (Slot slot in slots)
@@ -82,9 +70,6 @@ internal class SlotGroup
         }
     }
 
-    /// <summary>
-    /// Release the textures and forget the frames and metrics.
-    /// </summary>
     public void Clear()
     {
         foreach (TextureBase texture in textures)
@@ -104,9 +89,7 @@ internal class SlotGroup
         metrics = null;
     }
 
-    /// <summary>
-    /// One frame: a rectangle of a texture with its origin.
-    /// </summary>
+    // One frame: a rectangle of a texture with its origin
     public class Slot
     {
         private TextureBase region;
@@ -124,17 +107,12 @@ internal class SlotGroup
             this.variance = variance;
         }
 
-        /// <summary>
-        /// The frame as a region of its texture.
-        /// </summary>
         public TextureBase Region
         {
             get { return region; }
         }
 
-        /// <summary>
-        /// The texture holding the frame's pixels (null until the sheet's texture is loaded).
-        /// </summary>
+        // Null until the sheet's texture is loaded
         public TextureBase Texture
         {
             get { return region.Source == region && !region.IsLoaded ? null : region.Source; }
@@ -160,9 +138,7 @@ internal class SlotGroup
             get { return region.ActualHeight; }
         }
 
-        /// <summary>
-        /// The origin, in pixels from the frame's top left.
-        /// </summary>
+        // The origin, in pixels from the frame's top left
         public float CenterX
         {
             get { return centerX; }
@@ -173,9 +149,7 @@ internal class SlotGroup
             get { return centerY; }
         }
 
-        /// <summary>
-        /// Width in pixels of the texture (turns OffsetX into pixels).
-        /// </summary>
+        // Width of the texture in pixels (turns OffsetX into pixels)
         public float ScaleX
         {
             get { return region.TextureWidth; }
@@ -206,9 +180,7 @@ internal class SlotGroup
             get { return ScaleY == 0f ? 0f : (Y + Height) / ScaleY; }
         }
 
-        /// <summary>
-        /// Horizontal distance from another frame of the texture, in texture widths.
-        /// </summary>
+        // Distance from another frame of the texture, in texture widths
         public float OffsetX(Slot reference)
         {
             return U0 - reference.U0;
@@ -219,17 +191,13 @@ internal class SlotGroup
             return V0 - reference.V0;
         }
 
-        /// <summary>
-        /// Average colour of the frame's visible pixels.
-        /// </summary>
+        // Average colour of the frame's visible pixels
         public Rgb Snapshot
         {
             get { return snapshot; }
         }
 
-        /// <summary>
-        /// Variance of the frame's pixel brightness.
-        /// </summary>
+        // Variance of the frame's pixel brightness
         public float Variance
         {
             get { return variance; }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// A list of sprites, lines, dots and rectangles cut from one sprite sheet, drawn into an ISpriteBatch in one go.
-/// </summary>
+// Sprites, lines, dots and rectangles cut from one sprite sheet, drawn into an ISpriteBatch in one go
 public class SpriteBatch : IMeshWriter, IMeshSource
 {
     private uint capacity;
@@ -31,17 +29,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         indices = new ushort[this.capacity * 6];
     }
 
-    /// <summary>
-    /// The draw layer (blend) the batch is drawn with.
-    /// </summary>
+    // The draw layer (blend) the batch is drawn with
     public Alignment Alignment
     {
         get { return alignment; }
     }
 
-    /// <summary>
-    /// Start a new batch of frames from the given sheet.
-    /// </summary>
     public void Begin(uint sheet, Alignment alignment)
     {
         this.sheet = sheet;
@@ -52,17 +45,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         group = null;
     }
 
-    /// <summary>
-    /// Start a batch that places whole sheets (see Place).
-    /// </summary>
+    // For a batch that places whole sheets (see Place)
     public void BeginSprite(uint sheet, Alignment alignment)
     {
         Begin(sheet, alignment);
     }
 
-    /// <summary>
-    /// Start a batch of glyphs of a font, all in one colour.
-    /// </summary>
     public void BeginText(uint font, Alignment alignment, Rgba colour)
     {
         Begin(font, alignment);
@@ -71,9 +59,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     private Rgba textColour = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 
-    /// <summary>
-    /// Place the whole texture of the sheet, the top left of frame 0 at (x, y).
-    /// </summary>
+    // The whole texture of the sheet, placed so the top left of frame 0 is at (x, y)
     public void Place(float x, float y, float scale)
     {
         SlotGroup.Slot first = GetFrame(0u);
@@ -92,17 +78,11 @@ public class SpriteBatch : IMeshWriter, IMeshSource
             white, white, white, white);
     }
 
-    /// <summary>
-    /// Add one glyph of the font, its origin at (x, y).
-    /// </summary>
     public void AddGlyph(uint character, float x, float y, float rotation, float scale)
     {
         AddFrame(character, x, y, rotation, scale, scale, textColour, true);
     }
 
-    /// <summary>
-    /// Draw what was written into the target and start over.
-    /// </summary>
     public void End(ISpriteBatch target)
     {
         if (triangleCount > 0)
@@ -114,9 +94,6 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         triangleTextures.Clear();
     }
 
-    /// <summary>
-    /// Hand the triangles to each texture they use, one run of equal textures at a time.
-    /// </summary>
     internal void DrawRuns()
     {
         int start = 0;
@@ -186,17 +163,13 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     // IMeshWriter
 
-    /// <summary>
-    /// A dot of frame 0, size z.
-    /// </summary>
+    // A dot of frame 0, size z
     public void WritePosition(float x, float y, float z)
     {
         WriteNormal(0u, x, y, z);
     }
 
-    /// <summary>
-    /// A dot: the frame centred on (x, y), size by size.
-    /// </summary>
+    // A dot: the frame centred on (x, y), z by z
     public void WriteNormal(uint index, float x, float y, float z)
     {
         WriteNormal(index, x, y, z, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
@@ -208,9 +181,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         WriteMaterial(index, x - half, y - half, z, z, color, color, color, color);
     }
 
-    /// <summary>
-    /// A line from (x, y) to (z, u), v thick: the frame stretched along it.
-    /// </summary>
+    // A line from (x, y) to (z, u), v thick: the frame stretched along it
     public void WriteTexCoord(uint index, float x, float y, float z, float u, float v)
     {
         Rgba white = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
@@ -242,9 +213,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         AddQuad(frame, x - nx, y - ny, z - nx, u - ny, x + nx, y + ny, z + nx, u + ny, color, secondColor, color, secondColor);
     }
 
-    /// <summary>
-    /// A sprite: the frame with its origin on (x, y).
-    /// </summary>
+    // A sprite: the frame with its origin on (x, y)
     public void WriteRange(uint index, float x, float y)
     {
         WriteRange(index, x, y, 0f, 1f, 1f, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
@@ -265,25 +234,19 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         WriteRange(index, x, y, 0f, 1f, 1f, color);
     }
 
-    /// <summary>
-    /// A sprite turned by width degrees and scaled by height.
-    /// </summary>
+    // A sprite turned by width degrees and scaled by height
     public void WriteRange(uint index, float x, float y, float width, float height, Rgba color)
     {
         WriteRange(index, x, y, width, height, height, color);
     }
 
-    /// <summary>
-    /// A sprite turned by width degrees, scaled by height across and angle down.
-    /// </summary>
+    // A sprite turned by width degrees, scaled by height across and angle down
     public void WriteRange(uint index, float x, float y, float width, float height, float angle, Rgba color)
     {
         AddFrame(index, x, y, width, height, angle, color, true);
     }
 
-    /// <summary>
-    /// A rectangle: the frame stretched over it.
-    /// </summary>
+    // A rectangle: the frame stretched over it
     public void WriteMaterial(uint index, float x, float y, float width, float height, Rgba color)
     {
         WriteMaterial(index, x, y, width, height, color, color, color, color);
@@ -299,9 +262,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         AddQuad(frame, x, y, x + width, y, x, y + height, x + width, y + height, first, second, third, fourth);
     }
 
-    /// <summary>
-    /// Copy a triangle mesh in, textured with frame 0 (z, w are the texture coordinates across the frame).
-    /// </summary>
+    // A triangle mesh copied in, textured with frame 0; z, w are texture coordinates across the frame
     void IMeshWriter.Bind(IBufferAccessor buffer)
     {
         SlotGroup.Slot frame = GetFrame(0u);

@@ -208,7 +208,7 @@ public abstract class UiScreen : IInputSink
       Widget released = this.pressed;
       this.pressed = null;
 
-      if( released != null && button == 0 && this.TransitionPercent >= 100.0f && released.IsInteractive && released.HitTest( touch.EndX, touch.EndY ) )
+      if( released != null && button == 0 && this.TransitionPercent >= 100.0f && released.IsInteractive && released.HitTest( touch.StartX, touch.StartY ) )
       {
          this.Engage( released );
          return;

@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.App: Activity (lifecycle, window, content view) and the [Activity] attribute.
+// Stands in for Mono.Android's Android.App: Activity (lifecycle, window, content view, finish) and the [Activity] attribute.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -43,6 +43,14 @@ namespace Android.App
         public void SetContentView(View view)
         {
             Window.SetContentView(view);
+        }
+
+        // Android then pauses and destroys the activity; the device stand-in asks this and does so.
+        public bool IsFinishing { get; private set; }
+
+        public void Finish()
+        {
+            IsFinishing = true;
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)

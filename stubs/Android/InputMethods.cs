@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.Views.InputMethods: InputMethodManager (soft keyboard shown or hidden), EditorInfo and their flags.
+// Stands in for Mono.Android's Android.Views.InputMethods: InputMethodManager (no soft keyboard shows), EditorInfo and their flags.
 using System;
 using Android.OS;
 using Android.Text;
@@ -8,7 +8,6 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum HideSoftInputFlags
     {
-        None = 0
     }
 
     [Flags]
@@ -36,29 +35,18 @@ namespace Android.Views.InputMethods
 
     public class InputMethodManager : Java.Lang.Object
     {
-        // Whether the soft keyboard is up (what a person would see).
-        public bool IsSoftInputVisible { get; private set; }
-
-        // What the view last told the keyboard about its text (input type, IME options).
-        public EditorInfo CurrentInputEditorInfo { get; private set; }
-
-        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
+        public void HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
         {
-            bool wasVisible = IsSoftInputVisible;
-            IsSoftInputVisible = false;
-            return wasVisible;
         }
 
         public void RestartInput(View view)
         {
             EditorInfo info = new EditorInfo();
             view.OnCreateInputConnection(info);
-            CurrentInputEditorInfo = info;
         }
 
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags)
         {
-            IsSoftInputVisible = !IsSoftInputVisible;
         }
     }
 }

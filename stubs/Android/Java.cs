@@ -79,19 +79,9 @@ namespace Java.IO
             this.path = path;
         }
 
-        public string Path
-        {
-            get { return path; }
-        }
-
         public string AbsolutePath
         {
             get { return System.IO.Path.GetFullPath(path); }
-        }
-
-        public override string ToString()
-        {
-            return path;
         }
     }
 }

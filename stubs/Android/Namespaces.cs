@@ -4,7 +4,6 @@ namespace Android.Graphics
 {
     public enum Format
     {
-        Rgb565 = 4
     }
 }
 
@@ -12,6 +11,5 @@ namespace Android.Hardware
 {
     public enum SensorType
     {
-        Accelerometer = 1
     }
 }

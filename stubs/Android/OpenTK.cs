@@ -7,13 +7,6 @@ namespace OpenTK
 {
     public class FrameEventArgs : EventArgs
     {
-        public FrameEventArgs(double elapsed)
-        {
-            Time = elapsed;
-        }
-
-        // Seconds since the previous frame.
-        public double Time { get; private set; }
     }
 }
 
@@ -23,44 +16,11 @@ namespace OpenTK.Graphics
     {
         public ColorFormat(int red, int green, int blue, int alpha)
         {
-            Red = red;
-            Green = green;
-            Blue = blue;
-            Alpha = alpha;
         }
-
-        public int Red { get; private set; }
-
-        public int Green { get; private set; }
-
-        public int Blue { get; private set; }
-
-        public int Alpha { get; private set; }
     }
 
     public class GraphicsMode
     {
-        public GraphicsMode(ColorFormat color, int depth, int stencil, int samples, int buffers, bool stereo)
-        {
-            ColorFormat = color;
-            Depth = depth;
-            Stencil = stencil;
-            Samples = samples;
-            Buffers = buffers;
-            Stereo = stereo;
-        }
-
-        public ColorFormat ColorFormat { get; private set; }
-
-        public int Depth { get; private set; }
-
-        public int Stencil { get; private set; }
-
-        public int Samples { get; private set; }
-
-        public int Buffers { get; private set; }
-
-        public bool Stereo { get; private set; }
     }
 }
 
@@ -71,7 +31,6 @@ namespace OpenTK.Platform.Android
     public class AndroidGraphicsMode : GraphicsMode
     {
         public AndroidGraphicsMode(ColorFormat color, int depth, int stencil, int samples, int buffers, bool stereo)
-            : base(color, depth, stencil, samples, buffers, stereo)
         {
         }
     }
@@ -104,11 +63,6 @@ namespace OpenTK.Platform.Android
         public bool IsRunning { get; private set; }
 
         public bool IsPaused { get; private set; }
-
-        public System.Drawing.Size Size
-        {
-            get { return new System.Drawing.Size(Width, Height); }
-        }
 
         protected virtual void CreateFrameBuffer()
         {
@@ -153,7 +107,7 @@ namespace OpenTK.Platform.Android
         {
             if (!IsRunning || IsPaused)
                 return false;
-            FrameEventArgs e = new FrameEventArgs(elapsedSeconds);
+            FrameEventArgs e = new FrameEventArgs();
             OnUpdateFrame(e);
             OnRenderFrame(e);
             return true;

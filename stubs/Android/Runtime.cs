@@ -7,36 +7,16 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0
     }
 
     public class RaiseThrowableEventArgs : EventArgs
     {
-        public RaiseThrowableEventArgs(System.Exception exception)
-        {
-            Exception = exception;
-        }
-
         public System.Exception Exception { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public static class AndroidEnvironment
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
-
-        // What the runtime does with an exception that escapes managed code called from Java:
-        // offer it to the raisers; true when one of them handled it. (Called by the device stand-in.)
-        public static bool RaiseUnhandledException(System.Exception exception)
-        {
-            EventHandler<RaiseThrowableEventArgs> raiser = UnhandledExceptionRaiser;
-            if (raiser == null)
-                return false;
-            RaiseThrowableEventArgs args = new RaiseThrowableEventArgs(exception);
-            raiser(null, args);
-            return args.Handled;
-        }
     }
 
     public static class ResourceIdManager

@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.Views: View (focus, key listener, touch, input connection), ViewGroup, Window and their flags.
+// Stands in for Mono.Android's Android.Views: View (focus, key listener, touch, joystick motion, input connection), ViewGroup, Window and their flags.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -28,8 +28,6 @@ namespace Android.Views
     public class WindowManagerLayoutParams : Java.Lang.Object
     {
         public WindowManagerFlags Flags { get; set; }
-
-        public SoftInput SoftInputMode { get; set; }
     }
 
     public class Window : Java.Lang.Object
@@ -57,7 +55,6 @@ namespace Android.Views
 
         public void SetSoftInputMode(SoftInput mode)
         {
-            attributes.SoftInputMode = mode;
         }
 
         public bool RequestFeature(WindowFeatures featureId)
@@ -98,20 +95,23 @@ namespace Android.Views
             bool OnTouch(View v, MotionEvent e);
         }
 
+        public interface IOnGenericMotionListener
+        {
+            bool OnGenericMotion(View v, MotionEvent e);
+        }
+
         IOnKeyListener keyListener;
         IOnTouchListener touchListener;
+        IOnGenericMotionListener genericMotionListener;
         IBinder windowToken;
 
         public View(Context context)
         {
-            Context = context;
         }
 
         public View(IntPtr javaReference, JniHandleOwnership transfer)
         {
         }
-
-        public Context Context { get; private set; }
 
         public int Width { get; private set; }
 
@@ -171,6 +171,11 @@ namespace Android.Views
             touchListener = listener;
         }
 
+        public void SetOnGenericMotionListener(IOnGenericMotionListener listener)
+        {
+            genericMotionListener = listener;
+        }
+
         public virtual IInputConnection OnCreateInputConnection(EditorInfo outAttrs)
         {
             return null;
@@ -198,6 +203,12 @@ namespace Android.Views
         public virtual bool DispatchKeyEvent(KeyEvent e)
         {
             return keyListener != null && keyListener.OnKey(this, e.KeyCode, e);
+        }
+
+        // A joystick's motion goes, as a key does, to the focused view's listener.
+        public virtual bool DispatchGenericMotionEvent(MotionEvent e)
+        {
+            return genericMotionListener != null && genericMotionListener.OnGenericMotion(this, e);
         }
     }
 
@@ -280,6 +291,17 @@ namespace Android.Views
                         return child.DispatchKeyEvent(e);
             }
             return base.DispatchKeyEvent(e);
+        }
+
+        public override bool DispatchGenericMotionEvent(MotionEvent e)
+        {
+            if (!IsFocused)
+            {
+                foreach (View child in children)
+                    if (child.HasFocus)
+                        return child.DispatchGenericMotionEvent(e);
+            }
+            return base.DispatchGenericMotionEvent(e);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.Views key and touch input: Keycode, KeyEvent, KeyEventActions, MotionEvent, MotionEventActions.
+// Stands in for Mono.Android's Android.Views key and touch input: Keycode, KeyEvent, KeyEventActions, MotionEvent, MotionEventActions, a joystick's source and axes.
 using System;
 
 namespace Android.Views
@@ -46,14 +46,6 @@ namespace Android.Views
             KeyCode = code;
             RepeatCount = repeat;
             MetaState = metaState;
-        }
-
-        // A key event repeated repeat times (action Multiple with a key code), as some soft keyboards send.
-        public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat)
-        {
-            Action = action;
-            KeyCode = code;
-            RepeatCount = repeat;
         }
 
         // Typed text delivered in one go (action Multiple, key code Unknown), as soft keyboards do.
@@ -127,10 +119,8 @@ namespace Android.Views
         readonly float[] xs;
         readonly float[] ys;
 
-        MotionEvent(long downTime, long eventTime, MotionEventActions action, int[] pointerIds, float[] xs, float[] ys)
+        MotionEvent(MotionEventActions action, int[] pointerIds, float[] xs, float[] ys)
         {
-            DownTime = downTime;
-            EventTime = eventTime;
             Action = action;
             this.pointerIds = pointerIds;
             this.xs = xs;
@@ -140,18 +130,14 @@ namespace Android.Views
         // A one-finger event, as Android's MotionEvent.obtain makes it.
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
         {
-            return new MotionEvent(downTime, eventTime, action, new int[] { 0 }, new float[] { x }, new float[] { y });
+            return new MotionEvent(action, new int[] { 0 }, new float[] { x }, new float[] { y });
         }
 
         // An event for several fingers; action may carry the pointer index (PointerDown/PointerUp).
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, int[] pointerIds, float[] xs, float[] ys)
         {
-            return new MotionEvent(downTime, eventTime, action, (int[])pointerIds.Clone(), (float[])xs.Clone(), (float[])ys.Clone());
+            return new MotionEvent(action, (int[])pointerIds.Clone(), (float[])xs.Clone(), (float[])ys.Clone());
         }
-
-        public long DownTime { get; private set; }
-
-        public long EventTime { get; private set; }
 
         public MotionEventActions Action { get; private set; }
 
@@ -175,16 +161,6 @@ namespace Android.Views
             return pointerIds[pointerIndex];
         }
 
-        public float GetX()
-        {
-            return xs[0];
-        }
-
-        public float GetY()
-        {
-            return ys[0];
-        }
-
         public float GetX(int pointerIndex)
         {
             return xs[pointerIndex];
@@ -194,5 +170,32 @@ namespace Android.Views
         {
             return ys[pointerIndex];
         }
+
+        // A joystick's axes X and Y are the event's x and y.
+        public InputSourceType Source { get; set; }
+
+        // Only X and Y are carried here; other axes read 0.
+        public float GetAxisValue(Axis axis)
+        {
+            if (axis == Axis.X)
+                return xs[0];
+            if (axis == Axis.Y)
+                return ys[0];
+            return 0f;
+        }
+    }
+
+    [Flags]
+    public enum InputSourceType
+    {
+        Joystick = 0x01000010
+    }
+
+    public enum Axis
+    {
+        X = 0,
+        Y = 1,
+        Z = 11,
+        Rz = 14
     }
 }

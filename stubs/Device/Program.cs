@@ -1,7 +1,7 @@
 // Stands in for the Android device and its launcher: what Android does for this app and no more. It creates the
 // launcher activity (MainActivity), calls OnCreate/OnResume, runs the game view's frame loop (update + render,
 // 60 frames a second of game time), hands the view the touches, keys, typed text and pause/resume of a SCRIPT,
-// then calls OnPause/OnDestroy. What shows in the terminal is the game's own log (Logger, echoed to the console)
+// then calls OnPause/OnDestroy. When the app finishes itself, the device pauses and destroys it and skips the rest. What shows in the terminal is the game's own log (Logger, echoed to the console)
 // and the stand-ins' device lines.
 //
 //   dotnet run --project stubs/Device -- [--files DIR] SCRIPT
@@ -16,6 +16,7 @@
 //   up X Y          the finger lifts at X,Y
 //   keydown CODE    key down, CODE an Android keycode (4 Back, 66 Enter, 67 Del, 19-22 DPad up/down/left/right)
 //   keyup CODE      key up
+//   stick X Y       a gamepad's left stick at X,Y (-1..1 each, y down; stick 0 0 lets go)
 //   type TEXT       the soft keyboard sends TEXT (the rest of the line)
 //   pause           the app goes to the background (OnPause)
 //   resume          the app comes back (OnResume)
@@ -32,6 +33,7 @@ static class Program
     static RetroRatRace.MainActivity activity;
     static long eventTime;
     static bool ctrlHeld;
+    static int skipped;
 
     static int Main(string[] args)
     {
@@ -70,6 +72,11 @@ static class Program
             string line = raw.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
                 continue;
+            if (activity.IsFinishing)
+            {
+                skipped++;
+                continue;
+            }
             string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             switch (parts[0])
             {
@@ -91,6 +98,11 @@ static class Program
                 case "keyup":
                     Key(KeyEventActions.Up, int.Parse(parts[1], CultureInfo.InvariantCulture));
                     break;
+                case "stick":
+                    MotionEvent stick = MotionEvent.Obtain(0, eventTime, MotionEventActions.Move, float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0);
+                    stick.Source = InputSourceType.Joystick;
+                    activity.Window.DecorView.DispatchGenericMotionEvent(stick);
+                    break;
                 case "type":
                     activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(eventTime, line.Substring(4).TrimStart(), 0, 0));
                     break;
@@ -106,6 +118,8 @@ static class Program
             }
         }
 
+        if (activity.IsFinishing)
+            Console.WriteLine("[device] the app finished; " + skipped + " step(s) of the script skipped");
         activity.PerformPause();
         activity.PerformDestroy();
         return 0;
@@ -130,7 +144,7 @@ static class Program
     // The GL views' render loop: each frame, every running game view in the window gets its update and render.
     static void Frames(int count)
     {
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < count && !activity.IsFinishing; i++)
         {
             eventTime += 16;
             RunFrame(activity.Window.DecorView);

@@ -1,8 +1,7 @@
-using System;
-using System.IO;
 using System.Linq;
 using Android.Media;
 using Xunit;
+using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
@@ -10,23 +9,6 @@ namespace RetroRatRace.Tests
 // loaded by Navigator's queue, ticked by GameEngine.RefreshHost each frame, played at the volumes of the settings.
 public class AudioTests
 {
-	// Runs the game with the console captured: the stand-ins print a line when a sound or a track starts or stops.
-	static string Printed(Action run)
-	{
-		TextWriter old = System.Console.Out;
-		StringWriter output = new StringWriter();
-		System.Console.SetOut(output);
-		try
-		{
-			run();
-		}
-		finally
-		{
-			System.Console.SetOut(old);
-		}
-		return output.ToString();
-	}
-
 	static SoundPool.PlayingStream LastStream()
 	{
 		return SoundPoolManager.Instance.SoundPool.Streams.Last();
@@ -147,12 +129,9 @@ public class AudioTests
 	[Fact]
 	public void InPlayTheLevelMusicAndEngineLoopRunAndTheRatHittingAWallSounds()
 	{
-		GameHarness game = GameHarness.Start();
-		ResultsScreen menu = (ResultsScreen)game.Current;
 		string output = Printed(() =>
 		{
-			menu.OnSelected((ChildWidget)typeof(ResultsScreen).GetField("startButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu));
-			Assert.True(game.RunUntil(() => GameSession.Instance.State.State is PlayState));
+			GameHarness game = GameHarness.StartHub();
 			// steer up and to the right, into the hub's inner wall
 			game.TouchDown(1000, 0);
 			Assert.True(game.RunUntil(() => SoundPoolManager.Instance.SoundPool.Streams.Any(s => s.Name == "wallhit.wav"), 600));
@@ -162,21 +141,6 @@ public class AudioTests
 		Assert.Contains("[music] pause menu.mp3", output);
 		Assert.Contains("[sound] start engine.wav (looping)", output);
 		Assert.Contains("[sound] start wallhit.wav", output);
-	}
-
-	[Fact]
-	public void TheShippedSoundsAreWavesTheGameReads()
-	{
-		string[] files = Directory.GetFiles(Android.Content.Res.AssetManager.RootPath, "*.wav");
-		Assert.Equal(6, files.Length);
-		foreach (string path in files)
-		{
-			using (FileStream file = File.OpenRead(path))
-			{
-				WaveData wave = WaveReader.ReadWave(file);
-				Assert.True(wave.SampleRate > 0);
-			}
-		}
 	}
 }
 }

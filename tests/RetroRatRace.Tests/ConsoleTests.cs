@@ -14,19 +14,6 @@ public class ConsoleTests
 	const float ConsoleButtonX = 12f, ConsoleButtonY = 360f;
 	const float RunButtonX = 1172f, HelpButtonX = 1214f, CancelButtonX = 1256f, BarButtonY = 23f;
 
-	static GameHarness StartAtMainMenu()
-	{
-		GameHarness game = GameHarness.Start();
-		Settle(game);
-		return game;
-	}
-
-	// Until the screen fade is over (the screen queue takes no input while it runs).
-	static void Settle(GameHarness game)
-	{
-		Assert.True(game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-	}
-
 	static void Enter(GameHarness game, string line)
 	{
 		game.Type(line);
@@ -41,12 +28,13 @@ public class ConsoleTests
 	[Fact]
 	public void ConsoleButtonOpensConsoleOverMainMenuRunsTypedCommandsAndBackReturns()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		GameScreen mainMenu = game.Current;
 		Assert.IsType<ResultsScreen>(mainMenu);
 
 		game.Tap(ConsoleButtonX, ConsoleButtonY);
-		Settle(game);
+		game.Settle();
 		Assert.IsType<MenuPanel>(game.Current);
 		Assert.Same(mainMenu, game.Current.NextScreen);
 		Assert.Equal(100f, mainMenu.TransitionPercent);   // the menu stays shown under the overlay
@@ -63,7 +51,7 @@ public class ConsoleTests
 		Assert.Contains("\nMusic\n", Log);
 
 		game.Key(4);
-		Settle(game);
+		game.Settle();
 		Assert.Same(mainMenu, game.Current);
 		Assert.Equal(100f, mainMenu.TransitionPercent);
 	}
@@ -71,11 +59,12 @@ public class ConsoleTests
 	[Fact]
 	public void BackOpensConsoleWhoseButtonsRunTheLineShowHelpAndCancel()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		GameScreen mainMenu = game.Current;
 
 		game.Key(4);
-		Settle(game);
+		game.Settle();
 		Assert.IsType<MenuPanel>(game.Current);
 
 		game.Type("list fonts");
@@ -86,16 +75,17 @@ public class ConsoleTests
 		Assert.Contains("Available Console Commands:", Log);
 
 		game.Tap(CancelButtonX, BarButtonY);
-		Settle(game);
+		game.Settle();
 		Assert.Same(mainMenu, game.Current);
 	}
 
 	[Fact]
 	public void LinesRunOnlyWhenTheirKeywordsMatchWholeIgnoringCase()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		game.Key(4);
-		Settle(game);
+		game.Settle();
 
 		Enter(game, "nosuch thing");
 		Assert.Contains("\nUnrecognised Command: NOSUCH THING\n\nType help or <enter> for a list of commands.\n", Log);
@@ -117,11 +107,11 @@ public class ConsoleTests
 	[Fact]
 	public void LogScrollsByDragAndArrowKeysWithinItsLength()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		game.Key(4);
-		Settle(game);
-		System.Reflection.FieldInfo offset = typeof(MenuPanel).GetField("scrollOffset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		Func<float> scrolled = () => (float)offset.GetValue(game.Current);
+		game.Settle();
+		Func<float> scrolled = () => (float)GameHarness.Field(game.Current, "scrollOffset");
 		Enter(game, "list music");
 
 		game.TouchDown(640f, 500f);
@@ -157,9 +147,10 @@ public class ConsoleTests
 	[Fact]
 	public void EditCommandWithoutTheServiceLogsTheFailure()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		game.Key(4);
-		Settle(game);
+		game.Settle();
 
 		// the game's proxy is a loopback port nobody listens on
 		TcpListener closed = new TcpListener(IPAddress.Loopback, 0);

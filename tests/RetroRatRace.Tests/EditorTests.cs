@@ -4,6 +4,7 @@ using System.Reflection;
 using Android.Views;
 using RetroRatRace.GameWorld.Entities.PreResultsReward;
 using Xunit;
+using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
@@ -11,54 +12,18 @@ namespace RetroRatRace.Tests
 // OnPlayPressed would (ComponentHub.LeftIndicator, fading in over the main menu) and then drives it with touches and keys.
 public class EditorTests
 {
-	static object Field(object o, string name)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-			if (f != null)
-				return f.GetValue(o);
-		}
-		throw new ArgumentException(name);
-	}
-
-	static float Px(float x) { IBounds b = GameEngine.Instance.Game.Bounds; return (x - b.Left) * 720 / b.Height; }
-
-	static float Py(float y) { IBounds b = GameEngine.Instance.Game.Bounds; return (y - b.Top) * 720 / b.Height; }
-
-	static void Settle(GameHarness game)
-	{
-		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
-		game.Frames(20);
-	}
-
 	static GameHarness OpenEditor(out MapEditor editor)
 	{
 		GameHarness game = GameHarness.Start();
-		Settle(game);
+		game.Settle(framesAfter: 20);
 		editor = ComponentHub.Instance.LeftIndicator;
 		GameEngine.Instance.ScreenManager.SwitchTo(editor, ComponentHub.Instance.BrakeControl.DefaultFadeSpeed, 0f, false);
-		Settle(game);
+		game.Settle(framesAfter: 20);
 		return game;
 	}
 
-	// A toolbar button or inspector field of the editor (by field name or widget).
-	static void Tap(GameHarness game, MapEditor editor, string field) { Tap(game, (Widget)Field(editor, field)); }
-
-	static void Tap(GameHarness game, Widget w)
-	{
-		game.Tap(Px(w.ScreenX + w.Width / 2), Py(w.ScreenY + w.Height / 2));
-		game.Frames(2);
-	}
-
-	// A widget of the dialog in front.
-	static void TapChild(GameHarness game, string field)
-	{
-		WidgetContainer screen = (WidgetContainer)game.Current;
-		ChildWidget c = (ChildWidget)Field(screen, field);
-		game.Tap(Px(screen.ResolvedX + c.OffsetX + c.Width / 2), Py(screen.ResolvedY + c.OffsetY + c.Height / 2));
-		game.Frames(20);
-	}
+	// A toolbar button of the editor (by field name).
+	static void TapEditorButton(GameHarness game, MapEditor editor, string field) { game.TapWidget((Widget)Field(editor, field), framesAfter: 2); }
 
 	static void Drag(GameHarness game, float x0, float y0, float x1, float y1)
 	{
@@ -76,29 +41,14 @@ public class EditorTests
 
 	static Widget Inspector(MapEditor editor, uint item) { return ((StatusBarPanel)Field(editor, "statusPanel")).GetItem(item); }
 
-	static string Message(GameHarness game)
-	{
-		Binding dialog = (Binding)Field(game.Current, "dialog");
-		return dialog == null ? "" : Field(dialog, "text").ToString();
-	}
-
-	// Answers the open message once it has opened: Enter = its first button.
-	static void Answer(GameHarness game, int keycode)
-	{
-		game.Frames(20);
-		game.Key(keycode);
-	}
-
 	// Taps button i of the open message, as a finger does.
 	static void TapMessageButton(GameHarness game, int i)
 	{
 		Binding dialog = (Binding)Field(game.Current, "dialog");
 		Func<string, float> get = name => (float)typeof(Binding).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
 		game.Frames(20);
-		game.Tap(Px(get("ContentLeft") + get("ButtonWidth") * (i + 0.5f)), Py(get("ButtonTop") + get("ButtonHeight") / 2));
+		game.Tap(ScreenX(get("ContentLeft") + get("ButtonWidth") * (i + 0.5f)), ScreenY(get("ButtonTop") + get("ButtonHeight") / 2));
 	}
-
-	static string Label(uint id) { return GameEngine.Instance.TouchInput.BuildLabel(id).ToString(); }
 
 	static string MapFile(GameHarness game, string name) { return File.ReadAllText(Path.Combine(game.FilesPath, "maps", "First", name + ".xml")); }
 
@@ -114,40 +64,40 @@ public class EditorTests
 		Assert.Equal(1u, Document(editor).ReadoutValue);
 		Assert.IsType<Segment>(Document(editor).Stats);
 		// The pad (pressure plate) is the second tool of the fourth group.
-		Tap(game, editor, "fourthCategory");
-		Tap(game, editor, "converterTool");
+		TapEditorButton(game, editor, "fourthCategory");
+		TapEditorButton(game, editor, "converterTool");
 		Drag(game, 850, 400, 950, 500);
 		RepeatingSwitch pad = Assert.IsType<RepeatingSwitch>(Document(editor).Stats);
 		Assert.Equal(1u, Document(editor).ReadoutValue);
 
 		// Inspector: 0 title, then label + editor per [Editor] property: switch state (enum), repeatable (enum), reset delay.
-		Tap(game, Inspector(editor, 2));
+		game.TapWidget(Inspector(editor, 2), framesAfter: 2);
 		Assert.Equal(GameEntity.SwitchStates.On, pad.SwitchState);
-		Tap(game, Inspector(editor, 6));
+		game.TapWidget(Inspector(editor, 6), framesAfter: 2);
 		game.Key(67); game.Key(67); game.Key(67);
 		Assert.False(((StatusBarPanel)Field(editor, "statusPanel")).AllValid);
 		game.Type("2.5");
 		Assert.True(((StatusBarPanel)Field(editor, "statusPanel")).AllValid);
 		Assert.Equal(2.5f, ((RepeatingSwitch)Document(editor).Stats).ResetDelaySeconds);
 
-		Tap(game, editor, "undoButton");
+		TapEditorButton(game, editor, "undoButton");
 		Assert.Equal(2f, ((RepeatingSwitch)Document(editor).Stats).ResetDelaySeconds);
-		Tap(game, editor, "redoButton");
+		TapEditorButton(game, editor, "redoButton");
 		pad = (RepeatingSwitch)Document(editor).Stats;
 		Assert.Equal(2.5f, pad.ResetDelaySeconds);
 		// A tap on the map clears the selection; what is typed then no longer goes to the pad's field.
-		Tap(game, Inspector(editor, 6));
+		game.TapWidget(Inspector(editor, 6), framesAfter: 2);
 		game.Tap(1000, 150);
 		game.Type("9");
 		Assert.Equal(2.5f, pad.ResetDelaySeconds);
 
 		// Save (untitled: asks for a name), then a new map, then open the saved one.
-		Tap(game, editor, "saveButton");
-		Settle(game);
+		TapEditorButton(game, editor, "saveButton");
+		game.Settle(framesAfter: 20);
 		Assert.IsType<SaveMapDialog>(game.Current);
 		game.Type("my map");
-		TapChild(game, "okButton");
-		Settle(game);
+		game.TapChild("okButton");
+		game.Settle(framesAfter: 20);
 		Assert.Same(editor, game.Current);
 		Assert.False(Document(editor).IsModified);
 		string saved = MapFile(game, "my map");
@@ -155,20 +105,20 @@ public class EditorTests
 		Assert.Contains("switchstatesent=\"On\" isrepeatable=\"Yes\" resetdelayseconds=\"2.5\"", saved);
 		uint keys = Document(editor).Checksum;
 
-		Tap(game, editor, "newButton");
+		TapEditorButton(game, editor, "newButton");
 		Assert.Equal(0u, Document(editor).Checksum);
-		Tap(game, editor, "openButton");
-		Settle(game);
+		TapEditorButton(game, editor, "openButton");
+		game.Settle(framesAfter: 20);
 		Assert.IsType<LoadMapDialog>(game.Current);
 		game.Type("my map");
-		TapChild(game, "okButton");
-		Settle(game);
+		game.TapChild("okButton");
+		game.Settle(framesAfter: 20);
 		Assert.Same(editor, game.Current);
 		Assert.Equal(keys, Document(editor).Checksum);
 
 		// Saved again unchanged, the file is the same: same entities, keys and properties. The game's own level reads it too.
 		File.Delete(Path.Combine(game.FilesPath, "maps", "First", "my map.xml"));
-		Tap(game, editor, "saveButton");
+		TapEditorButton(game, editor, "saveButton");
 		Assert.Equal(saved, MapFile(game, "my map"));
 		Assert.Equal(keys, new Level2(Level.LevelId.First, "my map", true).Checksum);
 		Assert.Contains("my map", Level.ListMaps(Level.LevelId.First));
@@ -180,33 +130,33 @@ public class EditorTests
 		MapEditor editor;
 		GameHarness game = OpenEditor(out editor);
 		Drag(game, 700, 200, 800, 200);
-		Tap(game, editor, "saveAsButton");
-		Settle(game);
-		TapChild(game, "okButton");
-		Assert.Equal(Label(101), Message(game));
-		Answer(game, 66);
+		TapEditorButton(game, editor, "saveAsButton");
+		game.Settle(framesAfter: 20);
+		game.TapChild("okButton");
+		Assert.Equal(Label(101), game.Message());
+		game.AnswerMessage();
 		game.Type("one");
-		TapChild(game, "okButton");
-		Settle(game);
+		game.TapChild("okButton");
+		game.Settle(framesAfter: 20);
 		Assert.Same(editor, game.Current);
 		string first = MapFile(game, "one");
 
 		// Save as the same name: asks first; "no" keeps the file, "yes" overwrites it.
 		Drag(game, 700, 300, 800, 300);
-		Tap(game, editor, "saveAsButton");
-		Settle(game);
+		TapEditorButton(game, editor, "saveAsButton");
+		game.Settle(framesAfter: 20);
 		game.Type("one");
-		TapChild(game, "okButton");
-		Assert.Equal(Label(103), Message(game));
+		game.TapChild("okButton");
+		Assert.Equal(Label(103), game.Message());
 		game.Frames(20);
 		game.Key(22);
 		game.Key(66);
 		Assert.IsType<SaveMapDialog>(game.Current);
 		Assert.Equal(first, MapFile(game, "one"));
-		TapChild(game, "okButton");
-		Assert.Equal(Label(103), Message(game));
-		Answer(game, 66);
-		Settle(game);
+		game.TapChild("okButton");
+		Assert.Equal(Label(103), game.Message());
+		game.AnswerMessage();
+		game.Settle(framesAfter: 20);
 		Assert.Same(editor, game.Current);
 		Assert.False(Document(editor).IsModified);
 		Assert.Equal(2, MapFile(game, "one").Split("<Segment ").Length - 1);
@@ -218,38 +168,38 @@ public class EditorTests
 		MapEditor editor;
 		GameHarness game = OpenEditor(out editor);
 		Drag(game, 700, 200, 800, 200);
-		Tap(game, editor, "playButton");
-		Assert.Equal(Label(104), Message(game));
+		TapEditorButton(game, editor, "playButton");
+		Assert.Equal(Label(104), game.Message());
 		// The finger that closes a message doesn't reach the map (it would clear the selection).
 		TapMessageButton(game, 0);
-		Assert.Equal("", Message(game));
+		Assert.Equal("", game.Message());
 		Assert.Equal(1u, Document(editor).ReadoutValue);
-		Tap(game, editor, "exitButton");
-		Assert.Equal(Label(97), Message(game));
+		TapEditorButton(game, editor, "exitButton");
+		Assert.Equal(Label(97), game.Message());
 		game.Frames(20);
 		game.Key(22);
 		game.Key(66);
 		Assert.Same(editor, game.Current);
-		Tap(game, editor, "newButton");
-		Assert.Equal(Label(98), Message(game));
-		Answer(game, 66);
+		TapEditorButton(game, editor, "newButton");
+		Assert.Equal(Label(98), game.Message());
+		game.AnswerMessage();
 		Assert.Equal(0u, Document(editor).Checksum);
 
 		// A value the entity refuses (EntityDefinitionException) leaves the field invalid: no saving, no placing until mended.
-		Tap(game, editor, "fourthCategory");
-		Tap(game, editor, "converterTool");
+		TapEditorButton(game, editor, "fourthCategory");
+		TapEditorButton(game, editor, "converterTool");
 		Drag(game, 850, 400, 950, 500);
-		Tap(game, Inspector(editor, 8));
+		game.TapWidget(Inspector(editor, 8), framesAfter: 2);
 		game.Key(67); game.Key(67);
 		game.Type("0");
 		Assert.False(((StatusBarPanel)Field(editor, "statusPanel")).AllValid);
-		Tap(game, editor, "saveButton");
-		Assert.Equal(Label(105), Message(game));
-		Answer(game, 66);
+		TapEditorButton(game, editor, "saveButton");
+		Assert.Equal(Label(105), game.Message());
+		game.AnswerMessage();
 		uint keys = Document(editor).Checksum;
 		Drag(game, 700, 200, 800, 300);
-		Assert.Equal(Label(106), Message(game));
-		Answer(game, 66);
+		Assert.Equal(Label(106), game.Message());
+		game.AnswerMessage();
 		Assert.Equal(keys, Document(editor).Checksum);
 		game.Key(67);
 		game.Type("5");
@@ -260,46 +210,46 @@ public class EditorTests
 		game.Frames(2);
 		Assert.Same(Document(editor), Document(editor).Stats);
 		Assert.Equal(keys, Document(editor).Checksum);
-		Tap(game, Inspector(editor, 2));
+		game.TapWidget(Inspector(editor, 2), framesAfter: 2);
 		game.Type("A very long title for a small custom map");
 		Assert.Equal("A very long title for a small ", Document(editor).Title);
 		// A portal's map name takes only letters, digits, spaces and <>.
-		Tap(game, editor, "thirdCategory");
+		TapEditorButton(game, editor, "thirdCategory");
 		Drag(game, 700, 200, 800, 300);
-		Tap(game, Inspector(editor, 2));
+		game.TapWidget(Inspector(editor, 2), framesAfter: 2);
 		game.Type("a/b.c");
 		Assert.Equal("abc", ((LevelNode)Document(editor).Stats).DestinationMapName);
 		// Its reward effect (an enum: a tap cycles it) survives undoing a later change.
-		Tap(game, Inspector(editor, 8));
+		game.TapWidget(Inspector(editor, 8), framesAfter: 2);
 		game.Type("d");
-		Tap(game, editor, "undoButton");
+		TapEditorButton(game, editor, "undoButton");
 		Assert.Equal("abc", ((LevelNode)Document(editor).Stats).DestinationMapName);
 		Assert.Equal(PreResultsEffects.BronzeFlyover, ((LevelNode)Document(editor).Stats).PreResultsEffect);
 
 		// Open: a name that isn't there, and a map the game can't read.
-		Tap(game, editor, "openButton");
-		Assert.Equal(Label(98), Message(game));
-		Answer(game, 66);
-		Settle(game);
+		TapEditorButton(game, editor, "openButton");
+		Assert.Equal(Label(98), game.Message());
+		game.AnswerMessage();
+		game.Settle(framesAfter: 20);
 		game.Type("nothing");
-		TapChild(game, "okButton");
-		Assert.Equal(Label(102), Message(game));
-		Answer(game, 66);
+		game.TapChild("okButton");
+		Assert.Equal(Label(102), game.Message());
+		game.AnswerMessage();
 		Directory.CreateDirectory(Path.Combine(game.FilesPath, "maps", "First"));
 		File.WriteAllText(Path.Combine(game.FilesPath, "maps", "First", "bad.xml"), "<map><Segment x1=\"1\" y1=\"1\" x2=\"1\" y2=\"1\">k</Segment></map>");
 		for (int i = 0; i < 7; i++)
 			game.Key(67);
 		game.Type("bad");
-		TapChild(game, "okButton");
-		Assert.StartsWith(Label(100) + "\n" + "Map 'bad', Segment 'k': ", Message(game));
-		Answer(game, 66);
-		TapChild(game, "cancelButton");
-		Settle(game);
+		game.TapChild("okButton");
+		Assert.StartsWith(Label(100) + "\n" + "Map 'bad', Segment 'k': ", game.Message());
+		game.AnswerMessage();
+		game.TapChild("cancelButton");
+		game.Settle(framesAfter: 20);
 		Assert.Same(editor, game.Current);
-		Tap(game, editor, "exitButton");
-		Assert.Equal(Label(97), Message(game));
-		Answer(game, 66);
-		Settle(game);
+		TapEditorButton(game, editor, "exitButton");
+		Assert.Equal(Label(97), game.Message());
+		game.AnswerMessage();
+		game.Settle(framesAfter: 20);
 		Assert.IsType<ResultsScreen>(game.Current);
 	}
 
@@ -332,10 +282,10 @@ public class EditorTests
 		uint keys = 0;
 		foreach (string[] tools in groups)
 		{
-			Tap(game, editor, tools[0]);
+			TapEditorButton(game, editor, tools[0]);
 			for (int t = 1; t < tools.Length; t += 2, y += 25)
 			{
-				Tap(game, editor, tools[t]);
+				TapEditorButton(game, editor, tools[t]);
 				game.Tap(1000, y);
 				game.Frames(2);
 				Assert.Equal(keys, map.Checksum);
@@ -348,7 +298,7 @@ public class EditorTests
 		}
 
 		// Selection: a dragged line selects what it crosses; keys 1/2/3 held make a tap toggle / add / remove.
-		Tap(game, editor, "firstCategory");
+		TapEditorButton(game, editor, "firstCategory");
 		Drag(game, 760, 150, 760, 260);
 		Assert.Equal(5u, map.ReadoutValue);
 		game.KeyDown(10); game.Tap(760, 188); game.KeyUp(10); game.Frames(2);
@@ -361,21 +311,21 @@ public class EditorTests
 		game.Frames(2);
 		Assert.Equal(1u, map.ReadoutValue);
 		Assert.IsType<Segment>(map.Stats);
-		Tap(game, editor, "badgeTool");
+		TapEditorButton(game, editor, "badgeTool");
 		Assert.Equal(13u, map.ReadoutValue);
 		// The readout deletes the selection; undo puts it back.
-		Tap(game, editor, "readoutButton");
+		TapEditorButton(game, editor, "readoutButton");
 		Assert.Equal(0u, map.Checksum);
-		Tap(game, editor, "undoButton");
+		TapEditorButton(game, editor, "undoButton");
 		Assert.Equal(keys, map.Checksum);
 		Assert.Equal(13u, map.ReadoutValue);
 
 		// A drag that starts on the selection moves it by the snapped distance; undo moves it back.
 		Segment wall = (Segment)map.Stats;
 		float x = wall.Start.X;
-		Drag(game, Px(wall.Start.X + 10), Py(wall.Start.Y), Px(wall.Start.X + 10) + 36, Py(wall.Start.Y));
+		Drag(game, ScreenX(wall.Start.X + 10), ScreenY(wall.Start.Y), ScreenX(wall.Start.X + 10) + 36, ScreenY(wall.Start.Y));
 		Assert.Equal(x + 10, ((Segment)map.Stats).Start.X);
-		Tap(game, editor, "undoButton");
+		TapEditorButton(game, editor, "undoButton");
 		Assert.Equal(x, ((Segment)map.Stats).Start.X);
 
 		// Panning: arrow keys, and two fingers (which place nothing); help overlay on and off.
@@ -390,9 +340,9 @@ public class EditorTests
 		Assert.Equal(40f, view.OriginX, 3);
 		Assert.Equal(-10f, view.OriginY, 3);
 		Assert.Equal(keys, map.Checksum);
-		Tap(game, editor, "helpButton");
+		TapEditorButton(game, editor, "helpButton");
 		Assert.True((bool)Field(editor, "showHelp"));
-		Tap(game, editor, "helpButton");
+		TapEditorButton(game, editor, "helpButton");
 		Assert.False((bool)Field(editor, "showHelp"));
 	}
 
@@ -400,20 +350,20 @@ public class EditorTests
 	public void MapSlotDialogListsAndPlaysCustomMaps()
 	{
 		GameHarness game = GameHarness.Start();
-		Settle(game);
+		game.Settle(framesAfter: 20);
 		string custom = Path.Combine(game.FilesPath, "maps", "Custom");
 		Directory.CreateDirectory(custom);
 		File.WriteAllText(Path.Combine(custom, "mine.xml"), "<map title=\"MINE\"><Segment x1=\"0\" y1=\"20\" x2=\"10\" y2=\"20\">k</Segment></map>");
 		File.WriteAllText(Path.Combine(custom, "notes.txt"), "");
 		GameEngine.Instance.ScreenManager.SwitchTo(ComponentHub.Instance.SoundBank, 0.25f, 0f, false);
-		Settle(game);
+		game.Settle(framesAfter: 20);
 		ListItem[] slots = (ListItem[])Field(game.Current, "slots");
 		Assert.Equal("mine", slots[0].Text.ToString());
 		Assert.False(slots[1].IsVisible);
 		WidgetContainer dialog = (WidgetContainer)game.Current;
-		game.Tap(Px(dialog.ResolvedX + slots[0].OffsetX + slots[0].Width / 2), Py(dialog.ResolvedY + slots[0].OffsetY + slots[0].Height / 2));
-		TapChild(game, "playButton");
-		Settle(game);
+		game.TapChild(dialog, slots[0]);
+		game.TapChild("playButton");
+		game.Settle(framesAfter: 20);
 		Assert.IsType<StartStopScreen>(game.Current);
 		Assert.Equal(Level.LevelId.Custom, Field(GameSession.Instance, "levelId"));
 	}

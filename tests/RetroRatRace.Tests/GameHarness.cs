@@ -117,11 +117,166 @@ namespace RetroRatRace.Tests
             Frames(1);
         }
 
+        // A gamepad's left stick at (x, y), -1..1 each, y down: a joystick motion event.
+        public void Stick(float x, float y)
+        {
+            MotionEvent motion = MotionEvent.Obtain(0, eventTime, MotionEventActions.Move, x, y, 0);
+            motion.Source = InputSourceType.Joystick;
+            Activity.Window.DecorView.DispatchGenericMotionEvent(motion);
+        }
+
         // Text as a soft keyboard sends it (one Multiple event carrying the characters).
         public void Type(string text)
         {
             Activity.Window.DecorView.DispatchKeyEvent(new KeyEvent(eventTime, text, 0, 0));
             Frames(1);
+        }
+
+        // Until the screen fade is over (the screen queue takes no input while it runs), then framesAfter frames more.
+        public void Settle(int framesAfter = 0)
+        {
+            if (!RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging))
+                throw new InvalidOperationException("the screens kept fading; current: " + Current);
+            Frames(framesAfter);
+        }
+
+        // Holds a touch at (x, y) until done() holds, then lets go; false if it didn't within maxFrames.
+        public bool Hold(float x, float y, Func<bool> done, int maxFrames = 900)
+        {
+            TouchDown(x, y);
+            bool reached = RunUntil(done, maxFrames);
+            TouchUp(x, y);
+            Frames(1);
+            return reached;
+        }
+
+        // The device pixel of a point in the game's view units (drawn centred, ScalePercent of the screen's height).
+        public static float ScreenX(float x)
+        {
+            return GameEngine.Instance.GameView.Width / 2f + (x - GameEngine.Instance.Game.Bounds.CenterX) * PixelsPerUnit;
+        }
+
+        public static float ScreenY(float y)
+        {
+            return GameEngine.Instance.GameView.Height / 2f + (y - GameEngine.Instance.Game.Bounds.CenterY) * PixelsPerUnit;
+        }
+
+        static float PixelsPerUnit
+        {
+            get { return GameEngine.Instance.GameView.Height * GameEngine.Instance.Game.ScalePercent / 100f / GameEngine.Instance.Game.Bounds.Height; }
+        }
+
+        // Taps the middle of a widget, then runs framesAfter frames.
+        public void TapWidget(Widget widget, int framesAfter = 0)
+        {
+            Tap(ScreenX(widget.ScreenX + widget.Width / 2f), ScreenY(widget.ScreenY + widget.Height / 2f));
+            Frames(framesAfter);
+        }
+
+        // Taps the middle of a screen's child, then runs framesAfter frames.
+        public void TapChild(WidgetContainer screen, ChildWidget child, int framesAfter = 0)
+        {
+            Tap(ScreenX(screen.ResolvedX + child.OffsetX + child.Width / 2f), ScreenY(screen.ResolvedY + child.OffsetY + child.Height / 2f));
+            Frames(framesAfter);
+        }
+
+        // Taps a child of the screen in front (by its field, or its index), then lets what it opens fade in.
+        public void TapChild(string childField)
+        {
+            WidgetContainer screen = (WidgetContainer)Current;
+            TapChild(screen, (ChildWidget)Field(screen, childField));
+            Settle(20);
+        }
+
+        public void TapChild(uint index)
+        {
+            WidgetContainer screen = (WidgetContainer)Current;
+            TapChild(screen, screen.GetChild(index));
+            Settle(20);
+        }
+
+        // The text of the message the screen in front shows ("" if none).
+        public string Message()
+        {
+            Binding dialog = (Binding)Field(Current, "dialog");
+            return dialog == null ? "" : Field(dialog, "text").ToString();
+        }
+
+        // Enter on the open message once it has opened: its first button.
+        public void AnswerMessage()
+        {
+            Frames(20);
+            Key(66);
+        }
+
+        // A new start, then the main menu's Start (the button in the screen middle) opens the hub; frames until the rat may move.
+        public static GameHarness StartHub(string filesPath = null)
+        {
+            GameHarness harness = Start(filesPath);
+            harness.Settle();
+            harness.Tap(640f, 360f);
+            if (!harness.RunUntil(() => harness.Current is StartStopScreen && Rat.State is PlayState))
+                throw new InvalidOperationException("the hub not reached; current: " + harness.Current);
+            return harness;
+        }
+
+        // From the hub's start, the door straight up leads to city; frames until the rat may move.
+        public void EnterCity()
+        {
+            if (!Hold(640f, 100f, () => Rat.State is ResultsState) || !RunUntil(() => Rat.State is PlayState))
+                throw new InvalidOperationException("city not reached; level: " + LevelName);
+        }
+
+        public static GameHarness StartCity()
+        {
+            GameHarness harness = StartHub();
+            harness.EnterCity();
+            return harness;
+        }
+
+        public static RatController Rat
+        {
+            get { return GameSession.Instance.State; }
+        }
+
+        public static string LevelName
+        {
+            get { return (string)Field(GameSession.Instance, "levelName"); }
+        }
+
+        // A non-public instance field of owner, declared by its class or a base class.
+        public static object Field(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return field.GetValue(owner);
+            }
+            throw new ArgumentException("no field " + name + " on " + owner.GetType().Name);
+        }
+
+        // The text of one of the game's labels.
+        public static string Label(uint id)
+        {
+            return GameEngine.Instance.TouchInput.BuildLabel(id).ToString();
+        }
+
+        // What run printed to the console (the stand-ins print a line when a sound or a track starts or stops).
+        public static string Printed(Action run)
+        {
+            TextWriter old = System.Console.Out;
+            StringWriter output = new StringWriter();
+            System.Console.SetOut(output);
+            try
+            {
+                run();
+            }
+            finally
+            {
+                System.Console.SetOut(old);
+            }
+            return output.ToString();
         }
 
         public void Pause() { Activity.PerformPause(); }

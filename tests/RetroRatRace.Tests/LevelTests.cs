@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xunit;
+using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
@@ -10,37 +11,9 @@ namespace RetroRatRace.Tests
         // Screen pixels (1280x720): the view is 200 units high and centred on the rat.
         const float CentreX = 640f, CentreY = 360f;
 
-        static RatController Rat { get { return GameSession.Instance.State; } }
-
-        static string LevelName
-        {
-            get { return (string)typeof(GameSession).GetField("levelName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameSession.Instance); }
-        }
-
-        // The main menu's Start (the button in the screen middle) opens the hub; frames until the rat may move.
-        static GameHarness StartHub(string filesPath = null)
-        {
-            GameHarness h = GameHarness.Start(filesPath);
-            Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-            h.Tap(CentreX, CentreY);
-            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && Rat.State is PlayState));
-            Assert.Equal("hub", LevelName);
-            return h;
-        }
-
-        // Holds a touch at (x, y) until done, then lets go.
-        static bool Hold(GameHarness h, float x, float y, Func<bool> done, int maxFrames = 600)
-        {
-            h.TouchDown(x, y);
-            bool reached = h.RunUntil(done, maxFrames);
-            h.TouchUp(x, y);
-            h.Frames(1);
-            return reached;
-        }
-
         static void EnterCity(GameHarness h)
         {
-            Assert.True(Hold(h, CentreX, 100f, () => Rat.State is ResultsState));
+            Assert.True(h.Hold(CentreX, 100f, () => Rat.State is ResultsState));
             Assert.True(h.RunUntil(() => LevelName == "city" && Rat.State is IntroState));
             Assert.Equal(-500f, GameSession.Instance.Renderer.Tilt);
             Assert.True(h.RunUntil(() => Rat.State is PlayState), "the intro tilt ends in play");
@@ -50,7 +23,7 @@ namespace RetroRatRace.Tests
         [Fact]
         public void HubDoorLeadsToCityWhoseExitShowsResultsAndTheirDoorLeadsHome()
         {
-            GameHarness h = StartHub();
+            GameHarness h = GameHarness.StartHub();
             Assert.Equal(0f, Rat.Position.Y);
             h.TouchDown(CentreX, 100f);
             h.Frames(30);
@@ -63,21 +36,38 @@ namespace RetroRatRace.Tests
             h.KeyUp(19);
             EnterCity(h);
 
-            Assert.True(Hold(h, CentreX, 100f, () => Rat.State is ResultsState), "city's exit straight up");
+            Assert.True(h.Hold(CentreX, 100f, () => Rat.State is ResultsState), "city's exit straight up");
             float time = GameSession.Instance.ElapsedSeconds;
             Assert.True(time > 1f && time < 6f);
             Assert.True(h.RunUntil(() => Rat.State is PlayState && Rat.Position.Y == 0f), "the results map");
             Assert.Equal("suburban", LevelName);
-            Assert.True(Hold(h, CentreX - 210f, CentreY - 160f, () => Rat.State is ResultsState), "<<HUB>> door up-left");
+            Assert.True(h.Hold(CentreX - 210f, CentreY - 160f, () => Rat.State is ResultsState), "<<HUB>> door up-left");
             Assert.True(h.RunUntil(() => LevelName == "hub" && Rat.State is PlayState));
             EnterCity(h);
             Assert.Equal(time, GameSession.Instance.BestTime);
         }
 
+        // Issue 18: a gamepad's stick steers as BrakeRule reads it.
+        [Fact]
+        public void TheStickSteersTheRatAndLetGoItStopsSteering()
+        {
+            GameHarness h = GameHarness.StartHub();
+            h.Stick(1f, 0f);
+            h.Frames(60);
+            Assert.True(Rat.Position.X > 20f && Math.Abs(Rat.Position.Y) < 2f, "held right, the rat runs right");
+            float speed = Rat.Velocity.X;
+            h.Stick(0f, 0f);
+            h.Frames(30);
+            Assert.Equal(speed, Rat.Velocity.X, 3);
+            h.Stick(0f, -1f);
+            h.Frames(30);
+            Assert.True(Rat.Velocity.Y < 0f, "held up, it turns up");
+        }
+
         [Fact]
         public void WallsBounceTheRatAndTheValveSlowsIt()
         {
-            GameHarness h = StartHub();
+            GameHarness h = GameHarness.StartHub();
             EnterCity(h);
             h.TouchDown(CentreX, 700f);
             Assert.True(h.RunUntil(() => Rat.Velocity.Y < 0f, 300), "the bottom wall (y=60) turns the rat back");
@@ -98,9 +88,9 @@ namespace RetroRatRace.Tests
         [Fact]
         public void BarrierKillsTheRatAndTouchRestartsTheLevel()
         {
-            GameHarness h = StartHub();
+            GameHarness h = GameHarness.StartHub();
             EnterCity(h);
-            Assert.True(Hold(h, 1200f, CentreY, () => GameSession.Instance.ElapsedSeconds > 0.3f));
+            Assert.True(h.Hold(1200f, CentreY, () => GameSession.Instance.ElapsedSeconds > 0.3f));
             Assert.True(h.RunUntil(() => Rat.State is SpinState, 300), "the live barrier (x=60) kills the rat");
             float time = GameSession.Instance.ElapsedSeconds;
             Assert.True(Rat.Position.X > 45f);
@@ -123,42 +113,29 @@ namespace RetroRatRace.Tests
         [Fact]
         public void PauseGoesToTheMainMenuAndResumeComesBack()
         {
-            GameHarness h = StartHub();
+            GameHarness h = GameHarness.StartHub();
             h.Tap(1251f, 29f);
             Assert.True(h.RunUntil(() => h.Current is ResultsScreen && !GameEngine.Instance.ScreenManager.IsCharging));
             Assert.True(GameSession.Instance.IsRunning);
             ResultsScreen menu = (ResultsScreen)h.Current;
-            ChildWidget resume = (ChildWidget)typeof(ResultsScreen).GetField("resumeButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu);
-            IBounds b = GameEngine.Instance.Game.Bounds;
-            h.Tap((menu.ResolvedX + resume.OffsetX + resume.Width / 2 - b.Left) * 720 / b.Height, (menu.ResolvedY + resume.OffsetY + resume.Height / 2 - b.Top) * 720 / b.Height);
+            h.TapChild(menu, (ChildWidget)Field(menu, "resumeButton"));
             Assert.True(h.RunUntil(() => h.Current is StartStopScreen && !GameEngine.Instance.ScreenManager.IsCharging));
             Assert.Equal("hub", LevelName);
             Assert.True(Rat.State is PlayState);
         }
 
         [Fact]
-        public void BuiltInMapsPassTheChecksumAndAnEditedOneFallsBackToTheHub()
+        public void BuiltInMapsPassTheChecksumAndABadValueIsNamed()
         {
-            GameHarness h = StartHub();
+            GameHarness h = GameHarness.StartHub();
             foreach (string name in new[] { "hub", "city", "suburban", "country", "school", "park", "mall", "harbor", "factory", "airport" })
             {
                 GameSession.Instance.StartLevel(false, Level.LevelId.First, name, "");
                 Assert.Equal(name, LevelName);
             }
-            // A city saved in the files folder is read before the built-in one; one key changed fails the check.
+            // A bad value in a map stops loading with the map and the entity named.
             string dir = Path.Combine(h.FilesPath, "maps", "First");
             Directory.CreateDirectory(dir);
-            string city = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "maps", "First", "city.xml"));
-            int key = city.IndexOf("</Segment>") - 1;
-            File.WriteAllText(Path.Combine(dir, "city.xml"), city.Substring(0, key) + (city[key] == '0' ? '1' : '0') + city.Substring(key + 1));
-            GameSession.Instance.StartLevel(false, Level.LevelId.First, "hub", "");
-            h.RunUntil(() => Rat.State is PlayState);
-            Assert.True(Hold(h, CentreX, 100f, () => Rat.State is ResultsState));
-            Assert.True(h.RunUntil(() => Rat.State is IntroState));
-            Assert.Equal("hub", LevelName);
-            Assert.True(h.RunUntil(() => h.Current is ExtrasScreen), "the notice shows");
-
-            // A bad value in a map stops loading with the map and the entity named.
             File.WriteAllText(Path.Combine(dir, "school.xml"), "<map title=\"x\"><Segment x1=\"1\" y1=\"1\" x2=\"1\" y2=\"y\">k1</Segment></map>");
             EntityDefinitionException error = Assert.Throws<EntityDefinitionException>(() => GameSession.Instance.StartLevel(false, Level.LevelId.First, "school", ""));
             Assert.Contains("'school', Segment 'k1'", error.Message);

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
+using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
@@ -73,28 +73,10 @@ public class NetworkTests : IDisposable
 		return served;
 	}
 
-	static object Field(object o, string name)
-	{
-		return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-	}
-
-	static void TapWidget(GameHarness game, float x, float y, float width, float height)
-	{
-		IBounds b = GameEngine.Instance.Game.Bounds;
-		game.Tap((x + width / 2 - b.Left) * 720 / b.Height, (y + height / 2 - b.Top) * 720 / b.Height);
-		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
-	}
-
 	static void TapToolbar(GameHarness game, string icon)
 	{
-		Widget w = (Widget)Field(Field(ComponentHub.Instance.BrakeControl, "optionsMenu"), icon);
-		TapWidget(game, w.ScreenX, w.ScreenY, w.Width, w.Height);
-	}
-
-	static void TapChild(GameHarness game, WidgetContainer screen, string child)
-	{
-		ChildWidget c = (ChildWidget)Field(screen, child);
-		TapWidget(game, screen.ResolvedX + c.OffsetX, screen.ResolvedY + c.OffsetY, c.Width, c.Height);
+		game.TapWidget((Widget)Field(Field(ComponentHub.Instance.BrakeControl, "optionsMenu"), icon));
+		game.Settle();
 	}
 
 	// The text of the dialog the screen shows (its Binding field), or null when none is open.
@@ -103,22 +85,11 @@ public class NetworkTests : IDisposable
 		return screen.IsDialogOpen ? Field(Field(screen, dialog), "text").ToString() : null;
 	}
 
-	static string Label(uint id)
-	{
-		return GameEngine.Instance.TouchInput.BuildLabel(id).ToString();
-	}
-
-	static GameHarness StartAtMainMenu()
-	{
-		GameHarness game = GameHarness.Start();
-		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
-		return game;
-	}
-
 	[Fact]
 	public void TypedMessageReachesTheServiceWithItsFieldsDecoded()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		TapToolbar(game, "gaugeButton");
 		Assert.IsType<NameEntryScreen>(game.Current);
 
@@ -149,7 +120,8 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void EmptyOrUnsentMessageShowsItsNoteAndStays()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		TapToolbar(game, "gaugeButton");
 		NameEntryScreen screen = ComponentHub.Instance.SpeedGauge;
 
@@ -173,11 +145,12 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void OnlineNameKeepsAllowedCharactersAndIsSaved()
 	{
-		GameHarness game = StartAtMainMenu();
+		GameHarness game = GameHarness.Start();
+		game.Settle();
 		GameEngine.Instance.ScreenStack.Create("Ratty");
 		ComponentHub.Instance.LightRig.Flash();
-		game.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
-		TapChild(game, ComponentHub.Instance.LightRig, "optionsButton");
+		game.Settle();
+		game.TapChild("optionsButton");
 		CreateProfileScreen screen = ComponentHub.Instance.HornControl;
 		Assert.Same(screen, game.Current);
 		TextBox2 box = (TextBox2)Field(screen, "nameBox");
@@ -190,7 +163,7 @@ public class NetworkTests : IDisposable
 		game.Frames(30);
 
 		// Paste puts in the suggested name (the loaded profile's); typing keeps only the allowed characters, up to 20
-		TapChild(game, screen, "suggestButton");
+		game.TapChild("suggestButton");
 		Assert.Equal("Ratty", box.Text);
 		game.Type("#!_2é and more text");
 		Assert.Equal("Ratty_2 and more tex", box.Text);

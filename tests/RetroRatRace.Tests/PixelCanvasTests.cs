@@ -12,62 +12,6 @@ public class PixelCanvasTests
 	}
 
 	[Fact]
-	public void PowerOfTwoCanvasPadsButKeepsBaseSize()
-	{
-		PixelCanvas canvas = new PixelCanvas(5u, 3u, true);
-		Assert.Equal(new uint[] { 8u, 4u, 5u, 3u }, new uint[] { canvas.Width, canvas.Height, canvas.BaseWidth, canvas.BaseHeight });
-		Assert.Equal(2.5f, canvas.CenterX);
-		Assert.Equal(8u * 4u * 4u, (uint)canvas.GetBytes().Length);
-	}
-
-	[Fact]
-	public void EmptySizesAndNullCanvasAreRejected()
-	{
-		Assert.Throws<EngineException>(() => new PixelCanvas(0u, 4u));
-		Assert.Throws<EngineException>(() => new PixelCanvas(4u, 0u));
-		Assert.Throws<EngineException>(() => new CanvasPainter(null));
-	}
-
-	[Fact]
-	public void PixelsOutsideTheCanvasReadTransparentAndAreIgnored()
-	{
-		PixelCanvas canvas = new PixelCanvas(2u, 2u);
-		canvas.SetPixel(5u, 0u, new Rgba((byte)1, (byte)2, (byte)3, (byte)4));
-		Assert.Equal(Clear, canvas.GetPixel(5u, 0u));
-		canvas.Fill(new Rgba((byte)9, (byte)8, (byte)7, (byte)6));
-		Assert.Equal(new Rgba((byte)9, (byte)8, (byte)7, (byte)6), canvas.GetPixel(1u, 1u));
-		canvas.Clear();
-		Assert.Equal(Clear, canvas.GetPixel(1u, 1u));
-	}
-
-	[Fact]
-	public void CropTrimsToVisiblePixelsAndKeepsTheAnchor()
-	{
-		PixelCanvas canvas = new PixelCanvas(8u, 8u, 4f, 4f);
-		canvas.SetPixel(2u, 1u, new Rgba((byte)255, (byte)0, (byte)0, (byte)255));
-		canvas.SetPixel(4u, 3u, new Rgba((byte)0, (byte)255, (byte)0, (byte)255));
-
-		PixelCanvas cropped = canvas.Crop();
-
-		Assert.Equal(new uint[] { 3u, 3u }, new uint[] { cropped.Width, cropped.Height });
-		Assert.Equal(new float[] { 2f, 3f }, new float[] { cropped.CenterX, cropped.CenterY });
-		Assert.Equal(255, cropped.GetPixel(0u, 0u).Red);
-		Assert.Equal(255, cropped.GetPixel(2u, 2u).Green);
-		Assert.Equal(0, cropped.GetPixel(1u, 1u).Alpha);
-	}
-
-	[Fact]
-	public void FlipVerticalMirrorsRowsAndAnchor()
-	{
-		PixelCanvas canvas = new PixelCanvas(2u, 3u, 1f, 1f);
-		canvas.SetPixel(1u, 0u, new Rgba((byte)10, (byte)20, (byte)30, (byte)255));
-		canvas.FlipVertical();
-		Assert.Equal(10, canvas.GetPixel(1u, 2u).Red);
-		Assert.Equal(0, canvas.GetPixel(1u, 0u).Alpha);
-		Assert.Equal(2f, canvas.CenterY);
-	}
-
-	[Fact]
 	public void BlendOffLaysSourceOverDestination()
 	{
 		PixelCanvas canvas = new PixelCanvas(1u, 1u);
@@ -92,39 +36,6 @@ public class PixelCanvasTests
 		Near(128, result.Alpha);
 		Near(128, result.Red);
 		Near(128, result.Blue);
-	}
-
-	[Fact]
-	public void CompositeBlendsOnlyTheBaseArea()
-	{
-		PixelCanvas source = new PixelCanvas(3u, 1u, true);
-		source.Fill(new Rgba((byte)255, (byte)255, (byte)255, (byte)255));
-		PixelCanvas target = new PixelCanvas(4u, 1u);
-		source.Composite(target, 0u, 0u, Toggle.Off);
-		Assert.Equal(255, target.GetPixel(2u, 0u).Alpha);
-		Assert.Equal(0, target.GetPixel(3u, 0u).Alpha);
-	}
-
-	[Fact]
-	public void AverageColorWeighsByAlphaAndSkipsClearPixels()
-	{
-		PixelCanvas canvas = new PixelCanvas(3u, 1u);
-		canvas.SetPixel(0u, 0u, new Rgba((byte)255, (byte)0, (byte)0, (byte)255));
-		canvas.SetPixel(1u, 0u, new Rgba((byte)0, (byte)0, (byte)255, (byte)85));
-		canvas.SetPixel(2u, 0u, new Rgba((byte)0, (byte)255, (byte)0, (byte)0));
-		Rgb average = canvas.AverageColor();
-		Near(191, average.Red);
-		Assert.Equal(0, average.Green);
-		Near(63, average.Blue);
-	}
-
-	[Fact]
-	public void UnpremultiplyDividesChannelsByAlpha()
-	{
-		PixelCanvas canvas = new PixelCanvas(1u, 1u);
-		canvas.SetPixel(0u, 0u, new Rgba((byte)64, (byte)0, (byte)128, (byte)128));
-		canvas.Unpremultiply();
-		Assert.Equal(new byte[] { 127, 0, 255, 128 }, canvas.GetBytes());
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@ using System.Reflection;
 using Xunit;
 using RetroRatRace.GameWorld;
 using RetroRatRace.GameWorld.Entities.ResultsIntermission;
+using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
@@ -12,13 +13,6 @@ namespace RetroRatRace.Tests
     {
         // Screen pixels (1280x720); the view is centred on the rat. City: gold 6 s, silver 9 s, bronze 15 s.
         const float CentreX = 640f, CentreY = 360f;
-
-        static RatController Rat { get { return GameSession.Instance.State; } }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
 
         // The current map's entities (StartLevel adds the results panel, medal sparkles and flyover to them).
         static System.Collections.Generic.IEnumerable<GameEntity> MapEntities()
@@ -39,35 +33,12 @@ namespace RetroRatRace.Tests
             return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<T>(MapEntities()));
         }
 
-        static bool Hold(GameHarness h, float x, float y, Func<bool> done, int maxFrames = 900)
-        {
-            h.TouchDown(x, y);
-            bool reached = h.RunUntil(done, maxFrames);
-            h.TouchUp(x, y);
-            h.Frames(1);
-            return reached;
-        }
-
-        // Main menu Start → hub, the door straight up → city, until the rat may move.
-        static GameHarness StartCity(Action<GameHarness> prepare = null)
-        {
-            GameHarness h = GameHarness.Start();
-            if (prepare != null)
-                prepare(h);
-            Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-            h.Tap(CentreX, CentreY);
-            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && Rat.State is PlayState));
-            Assert.True(Hold(h, CentreX, 100f, () => Rat.State is ResultsState));
-            Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            return h;
-        }
-
         // Runs city to its exit (first down to the bottom wall for detourFrames) and on to the results map.
         static float RunCity(GameHarness h, int detourFrames)
         {
             if (detourFrames > 0)
-                Assert.False(Hold(h, CentreX, 700f, () => false, detourFrames));
-            Assert.True(Hold(h, CentreX, 100f, () => Rat.State is ResultsState));
+                Assert.False(h.Hold(CentreX, 700f, () => false, detourFrames));
+            Assert.True(h.Hold(CentreX, 100f, () => Rat.State is ResultsState));
             float time = GameSession.Instance.ElapsedSeconds;
             Assert.True(h.RunUntil(() => Entity<ResultsPanel>() != null));
             return time;
@@ -82,7 +53,7 @@ namespace RetroRatRace.Tests
         [Fact]
         public void CityRunsKeepTheBestMedalAndTimeAndTheMainMenuCountsThem()
         {
-            GameHarness h = StartCity();
+            GameHarness h = GameHarness.StartCity();
             float slow = RunCity(h, 300);
             ResultsPanel panel = Entity<ResultsPanel>();
             Assert.True(slow > 6f && slow <= 9f, "slow run " + slow);
@@ -94,7 +65,7 @@ namespace RetroRatRace.Tests
 
             // The results map's <<RETRY>> door (up-right) plays city again: faster is gold and the new best time.
             Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            Assert.True(Hold(h, 850f, 200f, () => Rat.State is ResultsState));
+            Assert.True(h.Hold(850f, 200f, () => Rat.State is ResultsState));
             Assert.True(h.RunUntil(() => Rat.State is PlayState && Entity<ResultsPanel>() == null));
             Assert.Equal(Medal.Silver, Field(Entity<MedalMapLabel>(), "_medal"));
             float fast = RunCity(h, 0);
@@ -105,7 +76,7 @@ namespace RetroRatRace.Tests
 
             // Slower again: a lesser medal this run, the gold and the better time are kept.
             Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            Assert.True(Hold(h, 850f, 200f, () => Rat.State is ResultsState));
+            Assert.True(h.Hold(850f, 200f, () => Rat.State is ResultsState));
             Assert.True(h.RunUntil(() => Rat.State is PlayState && Entity<ResultsPanel>() == null));
             RunCity(h, 300);
             Assert.Equal(Medal.Silver, Entity<ResultsPanel>().EarnedMedal);
@@ -116,12 +87,12 @@ namespace RetroRatRace.Tests
             // The pause icon opens the main menu: 1 of 9 maps with each medal = 3 of 27 steps.
             h.Tap(1251f, 29f);
             CompletionStatistics figures = MainMenuFigures(h);
-            Assert.Equal("11% 1/9 1/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
+            Assert.Equal("11 1/9 1/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
 
             // Read back after a restart.
             h = h.Restart();
             figures = MainMenuFigures(h);
-            Assert.Equal("11% 1/9 1/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
+            Assert.Equal("11 1/9 1/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
             Assert.Equal(Medal.Gold, ProgressStore.Instance.GetMedal(Level.LevelId.First, "city"));
             Assert.Equal(fast, ProgressStore.Instance.GetScore(Level.LevelId.First, "city"));
         }
@@ -139,11 +110,8 @@ namespace RetroRatRace.Tests
         [Fact]
         public void MedalsUnlockDoorsAndMakeTheMainMenuFigures()
         {
-            GameHarness h = GameHarness.Start();
-            Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-            h.Tap(CentreX, CentreY);
-            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && Rat.State is PlayState));
-            Assert.True(Hold(h, 1200f, CentreY, () => Rat.State is ResultsState || Rat.Position.X > 280f, 300));
+            GameHarness h = GameHarness.StartHub();
+            Assert.True(h.Hold(1200f, CentreY, () => Rat.State is ResultsState || Rat.Position.X > 280f, 300));
             Assert.True(Rat.State is PlayState, "the hub's suburban door (x 250..270) is locked until city has a medal");
 
             ProgressStore.Instance.SetMedal(Level.LevelId.First, "school", Medal.Bronze);
@@ -152,19 +120,23 @@ namespace RetroRatRace.Tests
             ProgressStore.Instance.SetMedal(Level.LevelId.First, "hub", Medal.Gold);
             GameSession.Instance.StartLevel(false, Level.LevelId.First, "hub", "");
             Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            Assert.True(Hold(h, 1200f, CentreY, () => Rat.State is ResultsState, 300), "now it opens");
+            Assert.True(h.Hold(1200f, CentreY, () => Rat.State is ResultsState, 300), "now it opens");
 
             // Bronze or better on 3 of the 9 timed maps, silver on 2, gold on 1: 6 of 27 steps.
             h.Tap(1251f, 29f);
             CompletionStatistics figures = MainMenuFigures(h);
-            Assert.Equal("22% 3/9 2/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
+            // The menu draws the figure, then label 41 after it.
+            Assert.Equal("22 3/9 2/9 1/9", figures.PercentageCompleteText + " " + figures.BronzeCompleteText + " " + figures.SilverCompleteText + " " + figures.GoldCompleteText);
+            Assert.Equal("% complete", Label(41u));
             Assert.Equal(6f / 27f, figures.PercentageCompleteDecimal, 4);
         }
 
         [Fact]
         public void ARewardDoorPlaysItsFlyoverThenTheIntro()
         {
-            GameHarness h = StartCity(g => EditMap(g, "city", "preresultseffect=\"None\"", "preresultseffect=\"GoldFlyover\""));
+            GameHarness h = GameHarness.StartHub();
+            EditMap(h, "city", "preresultseffect=\"None\"", "preresultseffect=\"GoldFlyover\"");
+            h.EnterCity();
             RunCity(h, 0);
             Assert.Equal(Medal.Gold, Entity<ResultsPanel>().EarnedMedal);
             Assert.Same(NoOpState.Instance, Rat.State);
@@ -182,23 +154,18 @@ namespace RetroRatRace.Tests
         [Fact]
         public void AChangedBuiltInMapFallsBackToTheHubWithANoticeWhoseButtonsWork()
         {
-            GameHarness h = GameHarness.Start();
+            GameHarness h = GameHarness.StartHub();
             EditMap(h, "city", "</Segment>", "0</Segment>");
-            Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-            h.Tap(CentreX, CentreY);
-            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && Rat.State is PlayState));
             // More information opens the web page; Online name the name entry; Main menu the main menu.
             string[] buttons = { "moreButton", "optionsButton", "backButton" };
             GameScreen[] next = { ComponentHub.Instance.LightRig, ComponentHub.Instance.HornControl, ComponentHub.Instance.BrakeControl };
             for (int i = 0; i < buttons.Length; i++)
             {
                 GameSession.Instance.StartLevel(false, Level.LevelId.First, "city", "");
-                Assert.Equal("hub", Field(GameSession.Instance, "levelName"));
+                Assert.Equal("hub", LevelName);
                 Assert.True(h.RunUntil(() => h.Current is ExtrasScreen && !GameEngine.Instance.ScreenManager.IsCharging));
                 GlowButtonBase notice = (GlowButtonBase)h.Current;
-                ChildWidget w = (ChildWidget)Field(notice, buttons[i]);
-                IBounds b = GameEngine.Instance.Game.Bounds;
-                h.Tap((notice.ResolvedX + w.OffsetX + w.Width / 2 - b.Left) * 720 / b.Height, (notice.ResolvedY + w.OffsetY + w.Height / 2 - b.Top) * 720 / b.Height);
+                h.TapChild(notice, (ChildWidget)Field(notice, buttons[i]));
                 h.Frames(30);
                 Assert.Same(next[i], h.Current);
                 Assert.Single(h.Activity.StartedIntents);

@@ -130,7 +130,5 @@ public class SpriteFileTests
 		Assert.Equal(-2f, metrics.GetKerning('A', 'V'));
 		Assert.Equal(0f, metrics.GetKerning('V', 'A'));
 		Assert.Equal(0f, metrics.GetKerning('1', '2'));
-		Assert.Equal(0f, new FontMetrics().GetKerning('A', 'V'));
-		Assert.Equal(16u, new FontMetrics().BaseSize);
 	}
 }

@@ -38,7 +38,7 @@ namespace RetroRatRace.Tests
             Assert.Contains("Loading music game4 into slot 4.", ReadLog(h));
 
             // A tap on Start reaches the main menu, which starts the game.
-            h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging);
+            h.Settle();
             h.Tap(640f, 360f);
             Assert.IsType<StartStopScreen>(h.Current);
 
@@ -101,11 +101,11 @@ namespace RetroRatRace.Tests
             h.Key((int)Keycode.Back);
             Assert.IsType<ResultsScreen>(h.Current);
 
-            h.RunUntil(() => !screens.IsCharging);
+            h.Settle();
             h.Key((int)Keycode.Back); // Back: TurnQueue → GameEngine.Resume2 → the console
             Assert.IsType<MenuPanel>(h.Current);
 
-            h.RunUntil(() => !screens.IsCharging);
+            h.Settle();
             h.Type("help");
             h.Key((int)Keycode.Enter);
             Assert.Contains("Available Console Commands:", Logger.Instance.Buffer.ToString());

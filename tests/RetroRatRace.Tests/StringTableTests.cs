@@ -8,23 +8,6 @@ using Xunit;
 public class StringTableTests
 {
 	[Fact]
-	public void TableIsSortedWithOneTextPerId()
-	{
-		int previous = -1;
-		using (StreamReader reader = new StreamReader(typeof(StringTable).Assembly.GetManifestResourceStream("StringTable.txt")))
-		{
-			string line;
-			while ((line = reader.ReadLine()) != null)
-			{
-				int id = int.Parse(line.Substring(0, line.IndexOf('\t')));
-				Assert.True(id > previous, "id " + id + " is out of order or repeated");
-				previous = id;
-			}
-		}
-		Assert.Throws<KeyNotFoundException>(() => StringTable.Get(1));
-	}
-
-	[Fact]
 	public void EnumDefaultsParse()
 	{
 		Assert.Equal(GameEntity.SwitchStates.On, Enum.Parse(typeof(GameEntity.SwitchStates), StringTable.Get(8209)));

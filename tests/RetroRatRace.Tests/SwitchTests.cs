@@ -1,7 +1,7 @@
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using Xunit;
+using static RetroRatRace.Tests.GameHarness;
 using Medal = RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal;
 using SwitchStates = GameEntity.SwitchStates;
 
@@ -10,8 +10,6 @@ namespace RetroRatRace.Tests
     // Issue 8: switch signals between map pieces, wired by Level2.Initialize and run by its Update/UpdateRat as GameSession.Update does.
     public class SwitchTests
     {
-        static RatController Rat { get { return GameSession.Instance.State; } }
-
         // Writes a custom map (entities' keys are their names here) and loads it as the game does.
         static Level2 Load(GameHarness h, string name, string body)
         {
@@ -28,8 +26,7 @@ namespace RetroRatRace.Tests
         {
             foreach (string set in new[] { "entities", "lines", "wires" })
             {
-                object collection = typeof(Level).GetField(set, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(level);
-                foreach (DictionaryEntry e in (IDictionary)collection.GetType().BaseType.GetField("mItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(collection))
+                foreach (DictionaryEntry e in (IDictionary)Field(Field(level, set), "mItems"))
                     yield return e;
             }
         }
@@ -56,27 +53,14 @@ namespace RetroRatRace.Tests
             }
         }
 
-        // Main menu Start → hub → hold a touch above the rat into the city door; frames until the rat may move.
-        static Level2 EnterCity(GameHarness h)
-        {
-            Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging));
-            h.Tap(640f, 360f);
-            Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            h.TouchDown(640f, 100f);
-            Assert.True(h.RunUntil(() => Rat.State is ResultsState, 600));
-            h.TouchUp(640f, 100f);
-            Assert.True(h.RunUntil(() => Rat.State is PlayState));
-            return (Level2)typeof(GameSession).GetField("currentLevel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSession.Instance);
-        }
-
         // City as a user plays it (main menu Start → hub → the city door → straight up): the pad on the way (y -120..-100)
         // switches off the barrier across the way (y=-225); the rat runs on to the exit
         // (the pad also starts, through a NOT gate and a counter, a 3 s timer that closes the barrier again; the rat is out by then).
         [Fact]
         public void CityPadOpensTheBarrierOnTheWayUp()
         {
-            GameHarness h = GameHarness.Start();
-            Level2 city = EnterCity(h);
+            GameHarness h = GameHarness.StartCity();
+            Level2 city = (Level2)Field(GameSession.Instance, "currentLevel");
             Switch barrier = null;
             DelayedSignalSwitch timer = null;
             foreach (DictionaryEntry e in Items(city))
@@ -98,8 +82,8 @@ namespace RetroRatRace.Tests
         [Fact]
         public void CityValveHitSwitchesTheRightBarrierOff()
         {
-            GameHarness h = GameHarness.Start();
-            Level2 city = EnterCity(h);
+            GameHarness h = GameHarness.StartCity();
+            Level2 city = (Level2)Field(GameSession.Instance, "currentLevel");
             Switch barrier = null;
             foreach (DictionaryEntry e in Items(city))
                 if (e.Value is Switch && ((Switch)e.Value).Start.X == 60f)

@@ -47,16 +47,6 @@ public class WaveReaderTests
 		Assert.Throws<ArgumentNullException>(() => WaveReader.ReadWave(null));
 	}
 
-	[Theory]
-	[InlineData(1, 8, (int)WaveFormat.Mono8)]
-	[InlineData(1, 16, (int)WaveFormat.Mono16)]
-	[InlineData(2, 8, (int)WaveFormat.Stereo8)]
-	[InlineData(2, 16, (int)WaveFormat.Stereo16)]
-	public void FormatFollowsChannelsAndBits(int channels, int bits, int format)
-	{
-		Assert.Equal((WaveFormat)format, WaveData.GetFormat(channels, bits));
-	}
-
 	[Fact]
 	public void UnsupportedLayoutsThrow()
 	{

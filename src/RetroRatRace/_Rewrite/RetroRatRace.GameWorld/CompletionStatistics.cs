@@ -38,7 +38,7 @@ namespace RetroRatRace.GameWorld
 			int total = MapNameIds.Length;
 			percentageComplete = (bronze + silver + gold) / (3f * total);
 			percentageText.Length = 0;
-			percentageText.Append((int)(percentageComplete * 100f)).Append('%');
+			percentageText.Append((int)(percentageComplete * 100f));
 			SetCount(bronzeText, bronze, total);
 			SetCount(silverText, silver, total);
 			SetCount(goldText, gold, total);

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Android.Views;
 
-/// <summary>
-/// Keys that are down, so a key up without its key down can be told apart
-/// </summary>
+// Keys that are down, so a key up without its key down can be told apart
 internal class KeyUpTracker
 {
     private HashSet<Keycode> keysDown = new HashSet<Keycode>();

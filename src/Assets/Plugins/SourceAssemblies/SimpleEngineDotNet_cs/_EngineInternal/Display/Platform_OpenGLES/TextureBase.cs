@@ -1,8 +1,6 @@
 using System;
 
-/// <summary>
-/// A texture, or a region of one (a sprite frame), that can draw itself.
-/// </summary>
+// A texture, or a region of one (a sprite frame), that can draw itself
 internal abstract class TextureBase : IDisposable
 {
     private TextureBase source;
@@ -18,9 +16,6 @@ internal abstract class TextureBase : IDisposable
         this.source = this;
     }
 
-    /// <summary>
-    /// The texture holding the pixels: this one, or the one this region is cut from.
-    /// </summary>
     public TextureBase Source
     {
         get { return source; }
@@ -46,25 +41,18 @@ internal abstract class TextureBase : IDisposable
         get { return regionY; }
     }
 
-    /// <summary>
-    /// Width in pixels of the region drawn.
-    /// </summary>
+    // Width of the region drawn, in pixels
     public float ActualWidth
     {
         get { return regionWidth; }
     }
 
-    /// <summary>
-    /// Height in pixels of the region drawn.
-    /// </summary>
+    // Height of the region drawn, in pixels
     public float ActualHeight
     {
         get { return regionHeight; }
     }
 
-    /// <summary>
-    /// Upload the canvas; the region becomes the whole canvas.
-    /// </summary>
     public void Load(PixelCanvas canvas, bool repeat, bool nearest)
     {
         UploadPixels(canvas, repeat, nearest);
@@ -74,9 +62,6 @@ internal abstract class TextureBase : IDisposable
         SetRegion(0f, 0f, canvas.Width, canvas.Height);
     }
 
-    /// <summary>
-    /// Make this a region of another texture.
-    /// </summary>
     public void SetRegion(TextureBase texture, float x, float y, float width, float height)
     {
         source = texture;
@@ -96,9 +81,7 @@ internal abstract class TextureBase : IDisposable
         ReleaseTexture();
     }
 
-    /// <summary>
-    /// Draw the region at (x, y), turned by angle degrees and scaled around the pivot (in pixels of the region).
-    /// </summary>
+    // Angle in degrees; pivot in pixels of the region
     public void DrawAt(float x, float y, float angle, float xscale, float yscale, float pivotx, float pivoty)
     {
         DrawTransformed(source, x, y, angle, xscale, yscale, pivotx, pivoty);
