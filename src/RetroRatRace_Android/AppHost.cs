@@ -252,11 +252,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         ButtonCode button = (ButtonCode)(int)keyCode;
         if (e.Action == KeyEventActions.Down)
         {
-            if (!heldButtons.ContainsKey(button))
-            {
-                heldButtons[button] = GameEngine.Instance.ElapsedMilliseconds;
-                pressedButtons.Add(button);
-            }
+            HoldButton(button);
         }
         else if (e.Action == KeyEventActions.Up)
         {
@@ -273,6 +269,16 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
             GameEngine.Instance.ScreenManager.SetButtonHint(button);
         }
         return view.OnKey(v, keyCode, e);
+    }
+
+    // A button held from now on (GetButtonTime counts from here), newly pressed this frame.
+    private void HoldButton(ButtonCode button)
+    {
+        if (!heldButtons.ContainsKey(button))
+        {
+            heldButtons[button] = GameEngine.Instance.ElapsedMilliseconds;
+            pressedButtons.Add(button);
+        }
     }
 
     // View.IOnGenericMotionListener: a joystick's axes (X/Y the left stick, Z/RZ the right) hold the stick buttons past the dead zone.
@@ -304,8 +310,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         }
         if (held)
         {
-            heldButtons[button] = GameEngine.Instance.ElapsedMilliseconds;
-            pressedButtons.Add(button);
+            HoldButton(button);
             GameEngine.Instance.ScreenManager.OnButtonDown(button);
         }
         else

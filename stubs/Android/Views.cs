@@ -281,27 +281,32 @@ namespace Android.Views
             return handled;
         }
 
-        // Keys go to the child holding the focus.
+        // The child holding the focus, when the group itself does not.
+        View FocusedChild
+        {
+            get
+            {
+                if (!IsFocused)
+                {
+                    foreach (View child in children)
+                        if (child.HasFocus)
+                            return child;
+                }
+                return null;
+            }
+        }
+
+        // Keys and joystick motion go to the child holding the focus.
         public override bool DispatchKeyEvent(KeyEvent e)
         {
-            if (!IsFocused)
-            {
-                foreach (View child in children)
-                    if (child.HasFocus)
-                        return child.DispatchKeyEvent(e);
-            }
-            return base.DispatchKeyEvent(e);
+            View child = FocusedChild;
+            return child != null ? child.DispatchKeyEvent(e) : base.DispatchKeyEvent(e);
         }
 
         public override bool DispatchGenericMotionEvent(MotionEvent e)
         {
-            if (!IsFocused)
-            {
-                foreach (View child in children)
-                    if (child.HasFocus)
-                        return child.DispatchGenericMotionEvent(e);
-            }
-            return base.DispatchGenericMotionEvent(e);
+            View child = FocusedChild;
+            return child != null ? child.DispatchGenericMotionEvent(e) : base.DispatchGenericMotionEvent(e);
         }
     }
 }
