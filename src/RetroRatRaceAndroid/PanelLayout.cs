@@ -663,10 +663,8 @@ internal class GameEngine : IGameContext
 
             try
             {
-                Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += (object sender, Android.Runtime.RaiseThrowableEventArgs a) =>
-                {
-                    Services.Sound.ReportException(a.Exception);
-                };
+                Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser -= OnUnhandledException;
+                Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += OnUnhandledException;
             }
             catch (Exception)
             {
@@ -699,6 +697,11 @@ internal class GameEngine : IGameContext
         }
     }
 
+    private void OnUnhandledException(object sender, Android.Runtime.RaiseThrowableEventArgs a)
+    {
+        Services.Sound.ReportException(a.Exception);
+    }
+
     public OpenTK.Platform.Android.AndroidGameView GameView
     {
         get { return AppHost.Instance.GameView; }
@@ -719,6 +722,8 @@ internal class GameEngine : IGameContext
         }
 
         Logger2.Instance.Close();
+
+        isStarted = false;
     }
 
     internal uint Width

@@ -110,7 +110,7 @@ protected void EndPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
 return;
 }
-GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), GameEngine.Instance.ElapsedMilliseconds, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY)));
+GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY)));
 primarySlots[(int)slot].Reset();
 }
 protected void CancelPrimaryTouches() {

@@ -65,6 +65,24 @@ namespace RetroRatRace.Tests
         }
 
         [Fact]
+        public void AStartAfterStopMakesTheGameViewAndLoadsAgain()
+        {
+            GameHarness h = GameHarness.Start();
+            GameEngine.Instance.Stop();
+            MainActivity activity = new MainActivity();
+            activity.PerformCreate(null);
+            activity.PerformResume();
+            Assert.Same(h.View, ((ViewGroup)activity.Window.DecorView).GetChildAt(0));
+            Assert.True(h.RunUntil(() => h.Current is ResultsScreen));
+        }
+
+        [Fact]
+        public void TheIconIdIsTheAppsDrawable()
+        {
+            Assert.Equal(Inertia.Resource.Drawable.Icon, AppResources.Drawable.IconId);
+        }
+
+        [Fact]
         public void AFileThatFailsToLoadIsLoggedAndDropped()
         {
             string assets = Android.Content.Res.AssetManager.RootPath;
@@ -109,6 +127,30 @@ namespace RetroRatRace.Tests
             h.Type("help");
             h.Key((int)Keycode.Enter);
             Assert.Contains("Available Console Commands:", Logger.Instance.Buffer.ToString());
+        }
+
+        class TouchRecorder : GameScreen
+        {
+            public TouchState Primary, Secondary;
+            public override void OnEnter() { }
+            public override void OnUpdate() { }
+            public override void OnPause() { }
+            public override void OnInput(ISpriteBatch batch) { }
+            public override bool IsBlocking { get { return false; } }
+            public override void PrintLeft(uint pointer, TouchState touch) { Primary = touch; }
+            public override void PrintCenter(uint pointer, TouchState touch) { Secondary = touch; }
+        }
+
+        [Fact]
+        public void AReleasedTouchCarriesHowLongItWasHeld()
+        {
+            GameHarness h = GameHarness.Start();
+            TouchRecorder screen = new TouchRecorder();
+            GameEngine.Instance.ScreenManager.SwitchTo(screen, 0f, 0f);
+            h.TouchDown(640f, 360f);
+            h.Frames(10);
+            h.TouchUp(640f, 360f);
+            Assert.InRange(screen.Primary.Timestamp, 0L, screen.Secondary.Timestamp);
         }
     }
 }

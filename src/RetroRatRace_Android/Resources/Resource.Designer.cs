@@ -13,7 +13,7 @@ namespace Inertia {
 		}
 		
 		public static void UpdateIdValues() {
-			global::AppResources.Drawable.IconId = global::Inertia.Resource.String.library_name;
+			global::AppResources.Drawable.IconId = global::Inertia.Resource.Drawable.Icon;
 		}
 		
 		public partial class Attribute {

@@ -76,6 +76,11 @@ internal class TurnQueue : ITextPrinter
                 this.opacity = 100;
             }
         }
+
+        if (this.opacity >= 100)
+        {
+            GameEngine.Instance.GameLoop.IsPaused = screen.IsOverlay;
+        }
     }
 
     /// <summary>
