@@ -251,7 +251,7 @@ class SkinLayout : PanelLayout2
         Rgba edgeDim = new Rgba(0x00, 0x04, 0x04, 0x00).ScaleAlphaPercent(alpha);
         Rgba edgeBright = new Rgba(0x20, 0x80, 0x80, 0xd0).ScaleAlphaPercent(alpha);
         Rgba edgeMid = new Rgba(0x0c, 0x30, 0x30, 0xd0).ScaleAlphaPercent(alpha);
-        batch.Submit(fill.ScaleAlphaPercent(alpha));
+        batch.Submit(fill);
         batch.DrawGrid(bounds.Left, y, bounds.Width, height, Alignment.None, body);
         float edgeHeight = height * 0.15f;
         batch.DrawGrid(bounds.Left, y, bounds.Width, edgeHeight, Alignment.Center, edgeMid, edgeBright, edgeDim, edgeClear);

@@ -78,10 +78,10 @@ public class MenuTests
 
 		string device = Printed(() =>
 		{
-			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel), 25f, 130);
-			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel, 1), 60f);
+			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel), 25f);
+			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel, 1), 60f, 130);
 		});
-		// A preview sound every 60 frames while the music slider is held, none for the effects slider.
+		// A preview sound every 60 frames while the effects slider is held, none for the music slider.
 		Assert.InRange(System.Text.RegularExpressions.Regex.Matches(device, @"\[sound\] start click\.wav").Count, 2, 3);
 		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
 		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);

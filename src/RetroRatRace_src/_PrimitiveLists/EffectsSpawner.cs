@@ -281,7 +281,7 @@ internal class EffectsSpawner
     {
       float size = 0.325f + 0.175f * (float)rand.NextDouble();
       size *= livelyNess;
-      gib.SetGib(pos1, pos2, gravity, gravity, size * livelyNess, 1f / 180f, FixedValues.Setting02, 1f, 1u);
+      gib.SetGib(pos1, pos2, gravity, gravity, size, 1f / 180f, FixedValues.Setting02, 1f, 1u);
     }
   }
 
@@ -292,7 +292,7 @@ internal class EffectsSpawner
     {
       float size = 0.3f + 0.45000002f * (float)rand.NextDouble();
       size *= livelyNess;
-      gib.SetGib(pos1, pos2, gravity, gravity, size * livelyNess, 1f / 320f, FixedValues.Setting06, 0.99f, 6u);
+      gib.SetGib(pos1, pos2, gravity, gravity, size, 1f / 320f, FixedValues.Setting06, 0.99f, 6u);
     }
   }
 

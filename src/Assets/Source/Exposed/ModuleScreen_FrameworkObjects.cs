@@ -1269,13 +1269,13 @@ internal class ToolbarIcons {
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight, float width, float height, bool enabled, bool selected)
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
-			ToolbarIcons.GetBrightness(screen, highlight, 0.7f, 0.3f);
+			float brightness = ToolbarIcons.GetBrightness(screen, highlight, 0.7f, 0.3f);
 			float left = x + 0.2f * width;
 			float top = y + 0.2f * height;
 			float right = x + 0.8f * width;
 			float bottom = y + 0.8f * height;
 			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
-			renderer.DrawActorPair(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 0f, false);
+			renderer.DrawActorPair(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, brightness, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 0f, false);
 			ToolbarIcons.sharedBatch.End(sprites);
 		}
 
@@ -1335,13 +1335,13 @@ internal class ToolbarIcons {
 		public override void DrawOverlay(UiScreen screen, ISpriteBatch sprites, float x, float y, float highlight, float width, float height, bool enabled, bool selected)
 		{
 			ResultsOverlay renderer = GameSession.Instance.Renderer;
-			ToolbarIcons.GetBrightness(screen, highlight, 0.7f, 0.3f);
+			float brightness = ToolbarIcons.GetBrightness(screen, highlight, 0.7f, 0.3f);
 			float left = x + 0.2f * width;
 			float top = y + 0.2f * height;
 			float right = x + 0.8f * width;
 			float bottom = y + 0.8f * height;
 			ToolbarIcons.sharedBatch.Begin(6u, Alignment.Center);
-			renderer.DrawActorGrid(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, 0.5f, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 5, 2, true, false);
+			renderer.DrawActorGrid(ToolbarIcons.sharedBatch, left, top, right, bottom, FixedValues.Setting17, FixedValues.Setting18, brightness, SwitchablePart.PrimaryTint, SwitchablePart.SecondaryTint, 5, 2, true, false);
 			ToolbarIcons.sharedBatch.End(sprites);
 		}
 

@@ -227,7 +227,7 @@ internal class ResultsOverlay : IRenderContext
         bool clip = depth > 0f;
         if (clip)
         {
-            this.ProjectFaded(0f, ref minX, ref minY, ref alpha);
+            this.Project(0f, ref minX, ref minY);
             this.Project(0f, ref maxX, ref maxY);
         }
         this.ProjectFaded(depth, ref x1, ref y1, ref alpha);

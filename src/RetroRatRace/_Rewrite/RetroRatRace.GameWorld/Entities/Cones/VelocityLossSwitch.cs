@@ -185,11 +185,11 @@ class VelocityLossSwitch : Segment
 		{
 			if (_switchState == SwitchStates.On)
 			{
-				_alphaTransition = 1;
+				bottomAlpha = 1;
 			}
 			else
 			{
-				_alphaTransition = 0.35f;
+				bottomAlpha = 0.35f;
 			}
 		}
 

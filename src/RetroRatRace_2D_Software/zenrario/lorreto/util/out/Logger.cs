@@ -68,6 +68,7 @@ internal class Logger : ILogSink
     public void DisableConsole()
     {
         Services.Debugger.Detach();
+        this.consoleEnabled = false;
     }
 
     /// <summary>

@@ -92,8 +92,10 @@ internal class PagedTextBox : LabelElement
             {
                 holdTime = 0.01f;
             }
-
-            holdTime = value;
+            else
+            {
+                holdTime = value;
+            }
         }
     }
 
