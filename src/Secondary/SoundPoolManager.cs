@@ -46,6 +46,7 @@ internal class SoundPoolManager : SoundManagerBase<SoundPoolVoice, SoundEffect, 
 
 	protected override void ReleasePool ()
 	{
+		this.keMixer.Release ();
 		this.keMixer.Dispose ();
 
 		this.keMixer = null;

@@ -60,7 +60,7 @@ internal class WaveReader
 				throw new NotSupportedException ("Specified wave file is not supported.");
 			}
 
-			// Bytes of format chunk We don't need it
+			// Bytes of format chunk
 			Int32 fmtid = keReader.ReadInt32 ();
 
 			// PCM data type 2
@@ -81,9 +81,18 @@ internal class WaveReader
 			// Bits / Sample 2
 			Int16 tgBitPsample = keReader.ReadInt16 ();
 
+			// Skip format bytes past the PCM fields
+			keReader.ReadBytes (fmtid - 16);
+
 			// ==================================== data ===================================
 
 			string datastr = new string (keReader.ReadChars (4));
+
+			// Skip chunks before the data (LIST, fact), padded to even size
+			while (datastr != "data" && datastr.Length == 4) {
+				keReader.ReadBytes ((keReader.ReadInt32 () + 1) & ~1);
+				datastr = new string (keReader.ReadChars (4));
+			}
 
 			if (datastr != "data") {
 				throw new NotSupportedException ("Specified wave file is not supported.");
@@ -98,7 +107,7 @@ internal class WaveReader
 
 			tgSampleRate = tgRate;
 
-			return (keReader.ReadBytes ((int) keReader.BaseStream.Length));
+			return (keReader.ReadBytes (tgDsize));
 		}
 	}
 

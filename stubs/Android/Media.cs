@@ -209,6 +209,11 @@ namespace Android.Media
             }
         }
 
+        public void Release()
+        {
+            Dispose(true);
+        }
+
         protected override void Dispose(bool disposing)
         {
             streams.Clear();

@@ -127,6 +127,23 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void AMusicThatFailsToOpenOnAPlayerThatHadPlayedLeavesItSilent()
+	{
+		GameHarness game = GameHarness.Start();
+		IMotionTracker audio = GameEngine.Instance.HostView;
+		GameEngine.Instance.KeyInput.PostNow(5u, "nosuchmusic");
+		GameEngine.Instance.KeyInput.Flush();
+		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
+
+		// the menu's player, still fading out, is the one the missing track goes to
+		audio.SetTarget(1u, 100f, 2f, false);
+		game.Frames(30);
+		string output = Printed(() => audio.SetTarget(5u, 100f, 2f, false));
+		Assert.Contains("[music] stop menu.mp3", output);
+		Assert.Equal(0f, audio.PrimaryMusicLevel);
+	}
+
+	[Fact]
 	public void InPlayTheLevelMusicAndEngineLoopRunAndTheRatHittingAWallSounds()
 	{
 		string output = Printed(() =>

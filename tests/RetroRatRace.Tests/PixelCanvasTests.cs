@@ -39,6 +39,16 @@ public class PixelCanvasTests
 	}
 
 	[Fact]
+	public void CroppingACanvasWithNoVisiblePixelLeavesOneClearPixel()
+	{
+		PixelCanvas cropped = new PixelCanvas(4u, 4u).Crop();
+
+		Assert.Equal(new uint[] { 1u, 1u }, new uint[] { cropped.Width, cropped.Height });
+		Assert.Equal(Clear, cropped.GetPixel(0u, 0u));
+		Assert.Equal(2f, cropped.CenterX);
+	}
+
+	[Fact]
 	public void GradientStopsInterpolateAndAreClearOutside()
 	{
 		SortedList<float, FloatColor> stops = new SortedList<float, FloatColor>();

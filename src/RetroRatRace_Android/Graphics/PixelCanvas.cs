@@ -240,6 +240,11 @@ internal class PixelCanvas
             }
         }
 
+        if (totalAlpha == 0f)
+        {
+            return new Rgb((byte)0, (byte)0, (byte)0);
+        }
+
         red = ClampChannel(red / totalAlpha * 255f);
         green = ClampChannel(green / totalAlpha * 255f);
         blue = ClampChannel(blue / totalAlpha * 255f);
@@ -317,6 +322,13 @@ internal class PixelCanvas
     {
         uint left, top, right, bottom;
         GetBounds(out left, out top, out right, out bottom);
+
+        // No visible pixel: keep a single clear one.
+        if (right < left)
+        {
+            left = right;
+            top = bottom;
+        }
 
         PixelCanvas cropped = new PixelCanvas(right - left + 1, bottom - top + 1, CenterX - left, CenterY - top, false);
         CopyRegion(left, top, cropped.Width, cropped.Height, cropped, 0, 0);

@@ -141,6 +141,8 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 	{
 		this.keMusic.Reset ();
 
+		this.opValid = false;
+
 		AudioSource keObject = (AudioSource) keSource;
 
 		if (!keObject.HasSource)
@@ -195,10 +197,9 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 
 	private void ibReleaseMusic ()
 	{
-		if (!this.opValid)
-			return;
+		if (this.opValid)
+			this.keMusic.Stop ();
 
-		this.keMusic.Stop ();
 		this.keMusic.Release ();
 
 		this.opValid = false;
