@@ -253,6 +253,23 @@ public class EditorTests
 		Assert.IsType<ResultsScreen>(game.Current);
 	}
 
+	// A value a wall or light line refuses (as the inspector sets it) leaves it as it was.
+	[Fact]
+	public void RefusedValueLeavesTheLineAsItWas()
+	{
+		MapEditor editor;
+		GameHarness game = OpenEditor(out editor);
+		TapEditorButton(game, editor, "secondCategory");
+		TapEditorButton(game, editor, "lightTool");
+		Drag(game, 700, 200, 800, 200);
+		ColorZone zone = (ColorZone)Document(editor).Stats;
+		float alpha = zone.AlphaPercentage, span = zone.SpanX;
+		Assert.Throws<EntityDefinitionException>(() => zone.AlphaPercentage = 0f);
+		Assert.Throws<EntityDefinitionException>(() => zone.SpanX = 0f);
+		Assert.Equal(alpha, zone.AlphaPercentage);
+		Assert.Equal(span, zone.SpanX);
+	}
+
 	static void Fingers(GameHarness game, MotionEventActions action, int index, params float[] xy)
 	{
 		int n = xy.Length / 2;
@@ -299,7 +316,7 @@ public class EditorTests
 
 		// Selection: a dragged line selects what it crosses; keys 1/2/3 held make a tap toggle / add / remove.
 		TapEditorButton(game, editor, "firstCategory");
-		Drag(game, 760, 150, 760, 260);
+		Drag(game, 760, 150, 760, 265);
 		Assert.Equal(5u, map.ReadoutValue);
 		game.KeyDown(10); game.Tap(760, 188); game.KeyUp(10); game.Frames(2);
 		Assert.Equal(4u, map.ReadoutValue);

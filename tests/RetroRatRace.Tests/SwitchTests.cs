@@ -95,6 +95,19 @@ namespace RetroRatRace.Tests
             Assert.False(barrier.IsSolid);
         }
 
+        // A valve that slows the rat (loss 0.5) touched by the rat at rest leaves it at rest, and passes its signal on
+        // at its start too: here to a barrier that ends there.
+        [Fact]
+        public void ValveTouchedAtRestSwitchesABarrierAtItsStart()
+        {
+            GameHarness h = GameHarness.Start();
+            Level2 level = Load(h, "valve", "<Valve x1=\"-20\" y1=\"-10\" x2=\"-20\" y2=\"10\" velocitylossdecimal=\"0.5\" switchstatesent=\"Off\">v</Valve>" +
+                "<Switch x1=\"-60\" y1=\"-10\" x2=\"-20\" y2=\"-10\" switchstate=\"On\">b</Switch>");
+            Tick(level, -14f, 0f);
+            Assert.Equal(0f, Rat.Velocity.Length);
+            Assert.False(Get<Switch>(level, "b").IsSolid);
+        }
+
         // pad → lamp → counter (3) → lamp → NOT gate → lamp → barrier; the counter also starts a timer (0.5 s) wired to the barrier.
         const string PadMap =
             "<Switch x1=\"150\" y1=\"0\" x2=\"150\" y2=\"50\" switchstate=\"On\">b</Switch>" +
@@ -123,12 +136,15 @@ namespace RetroRatRace.Tests
             Assert.Equal(SwitchStates.Off, barrier.SwitchState);
             Assert.False(barrier.IsSolid);
 
-            // The timer the counter started counts only while the rat is away from the start (HasVelocity).
-            Tick(level, 0f, 0f, 60);
+            // The timer the counter started counts only while the rat moves (HasVelocity), not while it stands off the start.
+            Tick(level, 0f, 20f, 60);
             Assert.False(barrier.IsSolid);
-            Tick(level, 0f, 20f, 25);
-            Assert.False(barrier.IsSolid);
-            Tick(level, 0f, 20f, 10);
+            Rat.Nudge(new Vector(0f, 1f), 1f);
+            for (int i = 0; i < 30; i++)
+            {
+                Assert.False(barrier.IsSolid);
+                level.Update(1f / 60f);
+            }
             Assert.True(barrier.IsSolid, "the timer sends On after its 0.5 s");
 
             // Past its count every On passes; an Off resets the count.

@@ -116,7 +116,8 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     {
       if (s.IsTriggerable && s != segment)
       {
-        if (Segment.AreEndpointsClose(s.Start, segment.End, 0.5f) || Segment.AreEndpointsClose(s.End, segment.End, 0.5f))
+        if (Segment.AreEndpointsClose(s.Start, segment.End, 0.5f) || Segment.AreEndpointsClose(s.End, segment.End, 0.5f)
+          || !(segment is Lamp) && (Segment.AreEndpointsClose(s.Start, segment.Start, 0.5f) || Segment.AreEndpointsClose(s.End, segment.Start, 0.5f)))
         {
           segment.AddChild(s);
         }

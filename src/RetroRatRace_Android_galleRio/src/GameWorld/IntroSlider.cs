@@ -230,7 +230,7 @@ class RatController
 	{
 		get
 		{
-			return Position.X != 0f || Position.Y != 0f;
+			return Velocity.X != 0f || Velocity.Y != 0f;
 		}
 	}
 	
@@ -636,7 +636,7 @@ class RatController
 			
 			this.lunge = 0f;
 			
-			if(factor > 0f)
+			if(factor > 0f && bandWoRobotPos.Length > 0f)
 			{
 				Vector newOldRatPos = Vector.Scaled(this.oldRatPos, relativeDif * factor);
 				this.oldRatPos.Subtract(newOldRatPos);

@@ -83,6 +83,7 @@ class Segment : GameEntity
         set
         {
             value += Start.X;
+            if (value == Start.X && End.Y == Start.Y) { throw new EntityDefinitionException(StringTable.Get(12191)); }
             if (End.X != value)
             {
                 Segment lCurrent = (Segment)Snapshot();
@@ -100,6 +101,7 @@ class Segment : GameEntity
         set
         {
             value += Start.Y;
+            if (End.X == Start.X && value == Start.Y) { throw new EntityDefinitionException(StringTable.Get(12191)); }
             if (End.Y != value)
             {
                 Segment lCurrent = (Segment)Snapshot();
@@ -196,10 +198,6 @@ class Segment : GameEntity
 
     public override bool IntersectsSegment(Vector pFrom, Vector pTo)
     {
-        float lX = Math.Min(Start.X, End.X);
-        float lY = Math.Min(Start.Y, End.Y);
-        float lWidth = Math.Abs(Start.X - End.X);
-        float lHeight = Math.Abs(Start.Y - End.Y);
-        return Collision.RectSegment(new Vector(lX, lY), new Vector(lWidth, lHeight), pFrom, pTo);
+        return Collision.SegmentsIntersect(Start, End, pFrom, pTo);
     }
 }

@@ -30,7 +30,8 @@ class ColorZone : Segment
     {
         get { return mAlphaPercentage; }
         set
-        { if (mAlphaPercentage != value)
+        { if (value <= 0f) { throw new EntityDefinitionException("A Menu Line's alpha percentage cannot be less than or equal to zero."); }
+          if (mAlphaPercentage != value)
             {
                 ColorZone lCurrent = (ColorZone)Snapshot();
                 mAlphaPercentage = value;
