@@ -130,6 +130,10 @@ class ColorBand : SizedEntity
 		}
 		set
 		{
+			if (value <= 0)
+			{
+				throw new EntityDefinitionException("bottomZ/alpha bad!");
+			}
 			if (_bottomAlphaPercent != value)
 			{
 				ColorBand holder = (ColorBand)Snapshot();
@@ -151,6 +155,10 @@ class ColorBand : SizedEntity
 		}
 		set
 		{
+			if (value <= 0)
+			{
+				throw new EntityDefinitionException("heightZ/alpha bad!");
+			}
 			if (_topAlphaPercent != value)
 			{
 				ColorBand holder = (ColorBand)Snapshot();
