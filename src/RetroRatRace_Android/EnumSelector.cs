@@ -23,6 +23,11 @@ internal class EnumSelector : ScalableWidget
     internal override void Activate()
     {
         base.Activate();
+        if (this.currentValue == null)
+        {
+            return;
+        }
+
         System.Array values = System.Enum.GetValues(this.currentValue.GetType());
         for (int i = 0; i < values.Length; i++)
         {

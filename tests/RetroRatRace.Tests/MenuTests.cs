@@ -184,6 +184,15 @@ public class MenuTests
 		game.Stop();
 	}
 	[Fact]
+	public void SelectorWithNoValueYetIsActivatedAndKeepsNone()
+	{
+		GameHarness game = GameHarness.Start();
+		EnumSelector selector = new EnumSelector(SkinLayout.Instance, 64u);
+		selector.Activate();
+		Assert.Null(selector.CurrentValue);
+		game.Stop();
+	}
+	[Fact]
 	public void MainMenuPlaysResumesEndsTheGameAndOpensLinksAndConsole()
 	{
 		GameHarness game = GameHarness.Start();
