@@ -46,6 +46,7 @@ public class PixelCanvasTests
 		Assert.Equal(new uint[] { 1u, 1u }, new uint[] { cropped.Width, cropped.Height });
 		Assert.Equal(Clear, cropped.GetPixel(0u, 0u));
 		Assert.Equal(2f, cropped.CenterX);
+		Assert.Equal(1u, new PixelCanvas(1u, 4u).Crop().Height);
 	}
 
 	[Fact]

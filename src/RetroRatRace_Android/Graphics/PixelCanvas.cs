@@ -324,7 +324,7 @@ internal class PixelCanvas
         GetBounds(out left, out top, out right, out bottom);
 
         // No visible pixel: keep a single clear one.
-        if (right < left)
+        if (right < left || bottom < top)
         {
             left = right;
             top = bottom;
