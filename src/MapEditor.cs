@@ -16,10 +16,10 @@ class MapEditor : UiScreen
     AnchoredPosition toolPanel;
 
     ToolbarIcons.SwitchingControl firstCategory;
-    ToolbarIcons.ScoreControlBase signalLabelTool0;
-    ToolbarIcons.ScoreControlBase signalLabelTool1;
-    ToolbarIcons.ScoreControlBase signalLabelTool2;
-    ToolbarIcons.ScoreControlBase signalLabelTool3;
+    ToolbarIcons.ScoreControlBase selectTool;
+    ToolbarIcons.ScoreControlBase toggleSelectTool;
+    ToolbarIcons.ScoreControlBase addSelectTool;
+    ToolbarIcons.ScoreControlBase removeSelectTool;
     ControlBase badgeTool;
 
     ToolbarIcons.SwitchingControl secondCategory;
@@ -117,22 +117,22 @@ class MapEditor : UiScreen
 
         float firstY = firstCategory.Y;
         toolPanel.AddItem(new Spacer());
-        signalLabelTool0 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Single);
+        selectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Single);
         firstY += 24f;
-        toolPanel.AddItem(signalLabelTool0);
-        firstCategory.AddChild(signalLabelTool0);
-        signalLabelTool1 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Toggle);
+        toolPanel.AddItem(selectTool);
+        firstCategory.AddChild(selectTool);
+        toggleSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Toggle);
         firstY += 24f;
-        toolPanel.AddItem(signalLabelTool1);
-        firstCategory.AddChild(signalLabelTool1);
-        signalLabelTool2 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.On);
+        toolPanel.AddItem(toggleSelectTool);
+        firstCategory.AddChild(toggleSelectTool);
+        addSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.On);
         firstY += 24f;
-        toolPanel.AddItem(signalLabelTool2);
-        firstCategory.AddChild(signalLabelTool2);
-        signalLabelTool3 = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Off);
+        toolPanel.AddItem(addSelectTool);
+        firstCategory.AddChild(addSelectTool);
+        removeSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Off);
         firstY += 24f;
-        toolPanel.AddItem(signalLabelTool3);
-        firstCategory.AddChild(signalLabelTool3);
+        toolPanel.AddItem(removeSelectTool);
+        firstCategory.AddChild(removeSelectTool);
         badgeTool = new ToolbarIcons.BadgeControl(24f, firstY);
         toolPanel.AddItem(badgeTool);
         firstCategory.AddChild(badgeTool);
@@ -197,9 +197,9 @@ class MapEditor : UiScreen
 
         secondCategory.Select();
         if (GameEngine.Instance.Settings.TouchControls)
-            signalLabelTool0.Select();
+            selectTool.Select();
         else
-            signalLabelTool1.Select();
+            toggleSelectTool.Select();
         switchTool.Select();
         zigzagTool.Select();
         amplifierTool.Select();
