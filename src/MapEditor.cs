@@ -117,19 +117,19 @@ class MapEditor : UiScreen
 
         float firstY = firstCategory.Y;
         toolPanel.AddItem(new Spacer());
-        selectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Single);
+        selectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Single);
         firstY += 24f;
         toolPanel.AddItem(selectTool);
         firstCategory.AddChild(selectTool);
-        toggleSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Toggle);
+        toggleSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Toggle);
         firstY += 24f;
         toolPanel.AddItem(toggleSelectTool);
         firstCategory.AddChild(toggleSelectTool);
-        addSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.On);
+        addSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.On);
         firstY += 24f;
         toolPanel.AddItem(addSelectTool);
         firstCategory.AddChild(addSelectTool);
-        removeSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Off);
+        removeSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Off);
         firstY += 24f;
         toolPanel.AddItem(removeSelectTool);
         firstCategory.AddChild(removeSelectTool);

@@ -170,12 +170,12 @@ internal class ToolbarIcons {
 			sprites.DrawWrappedText(2u, 5f, x + 1.5f, y - 5.5f, 1000f, 1000f, valueText, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba((byte)255, (byte)255, (byte)255, (byte)255), false, default(float?));
 		}
 	}
-	public class SignalLabelControl : ToolbarIcons.ScoreControlBase
+	public class SelectionControl : ToolbarIcons.ScoreControlBase
 	{
 		private LevelStatus status;
 		private System.Text.StringBuilder statusText = new System.Text.StringBuilder(3);
 
-		public SignalLabelControl(float x, float y, LevelStatus initialStatus) : base(x, y, GetSpriteId(initialStatus))
+		public SelectionControl(float x, float y, LevelStatus initialStatus) : base(x, y, GetSpriteId(initialStatus))
 		{
 			status = initialStatus;
 		}
