@@ -133,7 +133,7 @@ class MapEditor : UiScreen
         firstY += 24f;
         toolPanel.AddItem(removeSelectTool);
         firstCategory.AddChild(removeSelectTool);
-        badgeTool = new ToolbarIcons.BadgeControl(24f, firstY);
+        badgeTool = new ToolbarIcons.SelectAllControl(24f, firstY);
         toolPanel.AddItem(badgeTool);
         firstCategory.AddChild(badgeTool);
 

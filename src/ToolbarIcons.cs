@@ -275,11 +275,11 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class BadgeControl : ControlBase
+	public class SelectAllControl : ControlBase
 	{
 		private System.Text.StringBuilder badgeText = new System.Text.StringBuilder(3);
 
-		public BadgeControl(float x, float y) : base(x, y, 24f, 24f, 113u)
+		public SelectAllControl(float x, float y) : base(x, y, 24f, 24f, 113u)
 		{
 			badgeText.Append(GameEngine.Instance.TouchInput.BuildLabel(108u));
 		}
