@@ -436,7 +436,7 @@ class MapEditor : UiScreen
         if (sender == redoButton)
             document.Redo();
         if (sender == badgeTool)
-            document.ApplyBadgeTool();
+            document.SelectAll();
         if (sender == readoutButton)
             document.ResetReadout();
         if (sender == helpButton)

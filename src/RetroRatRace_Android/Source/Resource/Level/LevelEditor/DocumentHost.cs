@@ -177,7 +177,7 @@ class DocumentHost : Level
         }
     }
 
-    public void ApplyBadgeTool()
+    public void SelectAll()
     {
         foreach (IGameSession session in Sessions)
         {
