@@ -438,7 +438,7 @@ class MapEditor : UiScreen
         if (sender == badgeTool)
             document.SelectAll();
         if (sender == readoutButton)
-            document.ResetReadout();
+            document.DeleteSelected();
         if (sender == helpButton)
             showHelp = !showHelp;
     }

@@ -191,7 +191,7 @@ class DocumentHost : Level
     }
 
     // Deletes the selected entities.
-    public void ResetReadout()
+    public void DeleteSelected()
     {
         ActionList actions = new ActionList();
         foreach (IGameSession session in Sessions)
