@@ -139,7 +139,7 @@ class MapEditor : UiScreen
 
         float secondY = secondCategory.Y;
         toolPanel.AddItem(new Spacer());
-        switchTool = new ToolbarIcons.SwitchControl(24f, secondY);
+        switchTool = new ToolbarIcons.WallControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(switchTool);
         secondCategory.AddChild(switchTool);

@@ -428,9 +428,9 @@ internal class ToolbarIcons {
 			get;
 		}
 	}
-	public class SwitchControl : ToolbarIcons.PortControlBase
+	public class WallControl : ToolbarIcons.PortControlBase
 	{
-		public SwitchControl(float x, float y) : base(x, y, 114u)
+		public WallControl(float x, float y) : base(x, y, 114u)
 		{
 		}
 
@@ -476,7 +476,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.SwitchControl.PendingPlacement placement = new ToolbarIcons.SwitchControl.PendingPlacement();
+			ToolbarIcons.WallControl.PendingPlacement placement = new ToolbarIcons.WallControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
