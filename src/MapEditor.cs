@@ -147,7 +147,7 @@ class MapEditor : UiScreen
         secondY += 24f;
         toolPanel.AddItem(counterTool);
         secondCategory.AddChild(counterTool);
-        timerTool = new ToolbarIcons.TimerControl(24f, secondY);
+        timerTool = new ToolbarIcons.LaserControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(timerTool);
         secondCategory.AddChild(timerTool);
@@ -187,7 +187,7 @@ class MapEditor : UiScreen
         fourthY += 24f;
         toolPanel.AddItem(signalConverterTool);
         fourthCategory.AddChild(signalConverterTool);
-        switchOutputTool = new ToolbarIcons.SwitchOutputControl(24f, fourthY);
+        switchOutputTool = new ToolbarIcons.TimerControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(switchOutputTool);
         fourthCategory.AddChild(switchOutputTool);

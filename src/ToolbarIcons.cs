@@ -506,9 +506,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class TimerControl : ToolbarIcons.PortControlBase
+	public class LaserControl : ToolbarIcons.PortControlBase
 	{
-		public TimerControl(float x, float y) : base(x, y, 116u)
+		public LaserControl(float x, float y) : base(x, y, 116u)
 		{
 		}
 
@@ -554,7 +554,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.TimerControl.PendingPlacement placement = new ToolbarIcons.TimerControl.PendingPlacement();
+			ToolbarIcons.LaserControl.PendingPlacement placement = new ToolbarIcons.LaserControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1254,9 +1254,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class SwitchOutputControl : ToolbarIcons.ScoreControlBase
+	public class TimerControl : ToolbarIcons.ScoreControlBase
 	{
-		public SwitchOutputControl(float x, float y) : base(x, y, 125u)
+		public TimerControl(float x, float y) : base(x, y, 125u)
 		{
 		}
 
@@ -1290,7 +1290,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.SwitchOutputControl.PendingPlacement placement = new ToolbarIcons.SwitchOutputControl.PendingPlacement();
+			ToolbarIcons.TimerControl.PendingPlacement placement = new ToolbarIcons.TimerControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
