@@ -143,7 +143,7 @@ class MapEditor : UiScreen
         secondY += 24f;
         toolPanel.AddItem(switchTool);
         secondCategory.AddChild(switchTool);
-        counterTool = new ToolbarIcons.CounterControl(24f, secondY);
+        counterTool = new ToolbarIcons.BumperControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(counterTool);
         secondCategory.AddChild(counterTool);
@@ -191,7 +191,7 @@ class MapEditor : UiScreen
         fourthY += 24f;
         toolPanel.AddItem(switchOutputTool);
         fourthCategory.AddChild(switchOutputTool);
-        delayTool = new ToolbarIcons.DelayControl(24f, fourthY);
+        delayTool = new ToolbarIcons.CounterControl(24f, fourthY);
         toolPanel.AddItem(delayTool);
         fourthCategory.AddChild(delayTool);
 

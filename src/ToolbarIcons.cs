@@ -584,9 +584,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class CounterControl : ToolbarIcons.PortControlBase
+	public class BumperControl : ToolbarIcons.PortControlBase
 	{
-		public CounterControl(float x, float y) : base(x, y, 115u)
+		public BumperControl(float x, float y) : base(x, y, 115u)
 		{
 		}
 
@@ -632,7 +632,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.CounterControl.PendingPlacement placement = new ToolbarIcons.CounterControl.PendingPlacement();
+			ToolbarIcons.BumperControl.PendingPlacement placement = new ToolbarIcons.BumperControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1320,9 +1320,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class DelayControl : ToolbarIcons.ScoreControlBase
+	public class CounterControl : ToolbarIcons.ScoreControlBase
 	{
-		public DelayControl(float x, float y) : base(x, y, 126u)
+		public CounterControl(float x, float y) : base(x, y, 126u)
 		{
 		}
 
@@ -1356,7 +1356,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.DelayControl.PendingPlacement placement = new ToolbarIcons.DelayControl.PendingPlacement();
+			ToolbarIcons.CounterControl.PendingPlacement placement = new ToolbarIcons.CounterControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
