@@ -157,7 +157,7 @@ class MapEditor : UiScreen
 
         float thirdY = thirdCategory.Y;
         toolPanel.AddItem(new Spacer());
-        zigzagTool = new ToolbarIcons.ZigzagControl(24f, thirdY, levelId);
+        zigzagTool = new ToolbarIcons.LevelDoorControl(24f, thirdY, levelId);
         thirdY += 24f;
         toolPanel.AddItem(zigzagTool);
         thirdCategory.AddChild(zigzagTool);

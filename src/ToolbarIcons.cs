@@ -740,11 +740,11 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class ZigzagControl : ToolbarIcons.ScoreControlBase
+	public class LevelDoorControl : ToolbarIcons.ScoreControlBase
 	{
 		private Level.LevelId levelId;
 
-		public ZigzagControl(float x, float y, Level.LevelId level) : base(x, y, 118u)
+		public LevelDoorControl(float x, float y, Level.LevelId level) : base(x, y, 118u)
 		{
 			levelId = level;
 		}
@@ -791,7 +791,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.ZigzagControl.PendingPlacement placement = new ToolbarIcons.ZigzagControl.PendingPlacement();
+			ToolbarIcons.LevelDoorControl.PendingPlacement placement = new ToolbarIcons.LevelDoorControl.PendingPlacement();
 			placement.owner = this;
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
@@ -803,7 +803,7 @@ internal class ToolbarIcons {
 			public DocumentHost host;
 			public TouchState area;
 			public string key;
-			public ToolbarIcons.ZigzagControl owner;
+			public ToolbarIcons.LevelDoorControl owner;
 
 			public PendingPlacement()
 			{
