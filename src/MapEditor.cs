@@ -169,7 +169,7 @@ class MapEditor : UiScreen
         thirdY += 24f;
         toolPanel.AddItem(textLabelTool);
         thirdCategory.AddChild(textLabelTool);
-        pulseTool = new ToolbarIcons.PulseControl(24f, thirdY);
+        pulseTool = new ToolbarIcons.BannerControl(24f, thirdY);
         toolPanel.AddItem(pulseTool);
         thirdCategory.AddChild(pulseTool);
 

@@ -959,9 +959,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class PulseControl : ToolbarIcons.ScoreControlBase
+	public class BannerControl : ToolbarIcons.ScoreControlBase
 	{
-		public PulseControl(float x, float y) : base(x, y, 121u)
+		public BannerControl(float x, float y) : base(x, y, 121u)
 		{
 		}
 
@@ -1002,7 +1002,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.PulseControl.PendingPlacement placement = new ToolbarIcons.PulseControl.PendingPlacement();
+			ToolbarIcons.BannerControl.PendingPlacement placement = new ToolbarIcons.BannerControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
