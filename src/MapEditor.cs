@@ -175,7 +175,7 @@ class MapEditor : UiScreen
 
         float fourthY = fourthCategory.Y;
         toolPanel.AddItem(new Spacer());
-        amplifierTool = new ToolbarIcons.AmplifierControl(24f, fourthY);
+        amplifierTool = new ToolbarIcons.WireControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(amplifierTool);
         fourthCategory.AddChild(amplifierTool);

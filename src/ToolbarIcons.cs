@@ -1032,9 +1032,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class AmplifierControl : ToolbarIcons.PortControlBase
+	public class WireControl : ToolbarIcons.PortControlBase
 	{
-		public AmplifierControl(float x, float y) : base(x, y, 122u)
+		public WireControl(float x, float y) : base(x, y, 122u)
 		{
 		}
 
@@ -1080,7 +1080,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.AmplifierControl.PendingPlacement placement = new ToolbarIcons.AmplifierControl.PendingPlacement();
+			ToolbarIcons.WireControl.PendingPlacement placement = new ToolbarIcons.WireControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
