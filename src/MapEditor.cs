@@ -179,7 +179,7 @@ class MapEditor : UiScreen
         fourthY += 24f;
         toolPanel.AddItem(amplifierTool);
         fourthCategory.AddChild(amplifierTool);
-        converterTool = new ToolbarIcons.ConverterControl(24f, fourthY);
+        converterTool = new ToolbarIcons.PressurePadControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(converterTool);
         fourthCategory.AddChild(converterTool);

@@ -1110,9 +1110,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class ConverterControl : ToolbarIcons.ScoreControlBase
+	public class PressurePadControl : ToolbarIcons.ScoreControlBase
 	{
-		public ConverterControl(float x, float y) : base(x, y, 123u)
+		public PressurePadControl(float x, float y) : base(x, y, 123u)
 		{
 		}
 
@@ -1158,7 +1158,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.ConverterControl.PendingPlacement placement = new ToolbarIcons.ConverterControl.PendingPlacement();
+			ToolbarIcons.PressurePadControl.PendingPlacement placement = new ToolbarIcons.PressurePadControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
