@@ -24,7 +24,7 @@ abstract class TextPromptBase : WidgetContainer
 
     protected abstract void ApplyInput();
 
-    protected MapEditor Map2
+    protected MapEditor Editor
     {
         get { return screen; }
     }
@@ -97,7 +97,7 @@ abstract class TextPromptBase : WidgetContainer
     public override void OnShowing()
     {
         filenameBox.SetText("");
-        pager.SetEntries(Level.ListMaps(Map2.Map));
+        pager.SetEntries(Level.ListMaps(Editor.Map));
         ComponentHub.Instance.PauseMenu.SetVisible(true);
     }
 
@@ -109,7 +109,7 @@ abstract class TextPromptBase : WidgetContainer
     public override void DrawBackground(ISpriteBatch batch)
     {
         if (IsShown)
-            Map2.Render(batch);
+            Editor.Render(batch);
         else
             batch.Submit(new Rgb(0, 0, 0));
 
@@ -156,7 +156,7 @@ abstract class TextPromptBase : WidgetContainer
 
     public override void Activate()
     {
-        TransitionTo(Map2, Map2.PressScale, 100f, true);
+        TransitionTo(Editor, Editor.PressScale, 100f, true);
     }
 }
 
@@ -178,14 +178,14 @@ class LoadMapDialog : TextPromptBase
     {
         try
         {
-            if (!Level.MapExists(Map2.Map, EnteredText))
+            if (!Level.MapExists(Editor.Map, EnteredText))
             {
                 ShowError(102u);
                 return;
             }
 
-            Map2.OpenExistingMap(EnteredText);
-            TransitionTo(Map2, Map2.PressScale, 100f, true);
+            Editor.OpenExistingMap(EnteredText);
+            TransitionTo(Editor, Editor.PressScale, 100f, true);
         }
         catch (Exception ex)
         {
@@ -215,7 +215,7 @@ class SaveMapDialog : TextPromptBase
     {
         try
         {
-            if (Level.MapExists(Map2.Map, EnteredText))
+            if (Level.MapExists(Editor.Map, EnteredText))
             {
                 overwritePrompt.ShowConfirm(this, 103u, 0u, 1u);
                 return;
@@ -239,7 +239,7 @@ class SaveMapDialog : TextPromptBase
 
     void SaveAndClose()
     {
-        Map2.SaveExistingMap(EnteredText);
-        TransitionTo(Map2, Map2.PressScale, 100f, true);
+        Editor.SaveExistingMap(EnteredText);
+        TransitionTo(Editor, Editor.PressScale, 100f, true);
     }
 }
