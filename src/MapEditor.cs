@@ -112,7 +112,7 @@ class MapEditor : UiScreen
         toolPanel.AddItem(readoutButton);
 
         y += 2.5f;
-        helpButton = new ToolbarIcons.CrossIcon(y);
+        helpButton = new ToolbarIcons.InfoIcon(y);
         toolPanel.AddItem(helpButton);
 
         float firstY = firstCategory.Y;

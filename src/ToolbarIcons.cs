@@ -1467,9 +1467,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class CrossIcon : ControlBase
+	public class InfoIcon : ControlBase
 	{
-		public CrossIcon(float y) : base(0f, y, 24f, 24f, 128u)
+		public InfoIcon(float y) : base(0f, y, 24f, 24f, 128u)
 		{
 		}
 
