@@ -213,7 +213,7 @@ class MapEditor : UiScreen
         actionPanel.AddItem(exitButton);
 
         x += 2.5f;
-        newButton = new ToolbarIcons.CheckIcon(x);
+        newButton = new ToolbarIcons.PageIcon(x);
         x += 24f;
         actionPanel.AddItem(newButton);
 

@@ -1557,9 +1557,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class CheckIcon : ControlBase
+	public class PageIcon : ControlBase
 	{
-		public CheckIcon(float y) : base(0f, y, 24f, 24f, 130u)
+		public PageIcon(float y) : base(0f, y, 24f, 24f, 130u)
 		{
 		}
 
