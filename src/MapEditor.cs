@@ -217,7 +217,7 @@ class MapEditor : UiScreen
         x += 24f;
         actionPanel.AddItem(newButton);
 
-        openButton = new ToolbarIcons.BoltIcon(x);
+        openButton = new ToolbarIcons.FolderIcon(x);
         x += 24f;
         actionPanel.AddItem(openButton);
 

@@ -1589,9 +1589,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class BoltIcon : ControlBase
+	public class FolderIcon : ControlBase
 	{
-		public BoltIcon(float y) : base(0f, y, 24f, 24f, 131u)
+		public FolderIcon(float y) : base(0f, y, 24f, 24f, 131u)
 		{
 		}
 
