@@ -107,7 +107,7 @@ class MapEditor : UiScreen
         toolPanel.AddItem(fourthCategory);
 
         y += 2.5f;
-        readoutButton = new ToolbarIcons.ReadoutIcon(y, GetReadoutValue);
+        readoutButton = new ToolbarIcons.TrashIcon(y, GetReadoutValue);
         y += 24f;
         toolPanel.AddItem(readoutButton);
 

@@ -1386,13 +1386,13 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class ReadoutIcon : ControlBase
+	public class TrashIcon : ControlBase
 	{
 		public delegate uint CountProvider();
 
-		private ToolbarIcons.ReadoutIcon.CountProvider countProvider;
+		private ToolbarIcons.TrashIcon.CountProvider countProvider;
 		private System.Text.StringBuilder countText = new System.Text.StringBuilder(3);
-		public ReadoutIcon(float y, ToolbarIcons.ReadoutIcon.CountProvider provider) : base(0f, y, 24f, 24f, 127u)
+		public TrashIcon(float y, ToolbarIcons.TrashIcon.CountProvider provider) : base(0f, y, 24f, 24f, 127u)
 		{
 			countProvider = provider;
 		}
