@@ -235,11 +235,11 @@ class MapEditor : UiScreen
         actionPanel.AddItem(playButton);
 
         x += 2.5f;
-        undoButton = new ToolbarIcons.FlagLeftIcon(x);
+        undoButton = new ToolbarIcons.CurvedArrowLeftIcon(x);
         x += 24f;
         actionPanel.AddItem(undoButton);
 
-        redoButton = new ToolbarIcons.FlagRightIcon(x);
+        redoButton = new ToolbarIcons.CurvedArrowRightIcon(x);
         actionPanel.AddItem(redoButton);
 
         errorPrompt = new Binding(SkinLayout.Instance);

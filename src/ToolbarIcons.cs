@@ -1817,9 +1817,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class FlagLeftIcon : ControlBase
+	public class CurvedArrowLeftIcon : ControlBase
 	{
-		public FlagLeftIcon(float y) : base(0f, y, 24f, 24f, 135u)
+		public CurvedArrowLeftIcon(float y) : base(0f, y, 24f, 24f, 135u)
 		{
 		}
 
@@ -1862,9 +1862,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class FlagRightIcon : ControlBase
+	public class CurvedArrowRightIcon : ControlBase
 	{
-		public FlagRightIcon(float y) : base(0f, y, 24f, 24f, 136u)
+		public CurvedArrowRightIcon(float y) : base(0f, y, 24f, 24f, 136u)
 		{
 		}
 
