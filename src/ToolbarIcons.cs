@@ -357,9 +357,9 @@ internal class ToolbarIcons {
 		{
 		}
 	}
-	public abstract class PortControlBase : ToolbarIcons.ScoreControlBase
+	public abstract class SegmentControlBase : ToolbarIcons.ScoreControlBase
 	{
-		public PortControlBase(float x, float y, uint tooltipId) : base(x, y, tooltipId)
+		public SegmentControlBase(float x, float y, uint tooltipId) : base(x, y, tooltipId)
 		{
 		}
 
@@ -428,7 +428,7 @@ internal class ToolbarIcons {
 			get;
 		}
 	}
-	public class WallControl : ToolbarIcons.PortControlBase
+	public class WallControl : ToolbarIcons.SegmentControlBase
 	{
 		public WallControl(float x, float y) : base(x, y, 114u)
 		{
@@ -506,7 +506,7 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class LaserControl : ToolbarIcons.PortControlBase
+	public class LaserControl : ToolbarIcons.SegmentControlBase
 	{
 		public LaserControl(float x, float y) : base(x, y, 116u)
 		{
@@ -584,7 +584,7 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class BumperControl : ToolbarIcons.PortControlBase
+	public class BumperControl : ToolbarIcons.SegmentControlBase
 	{
 		public BumperControl(float x, float y) : base(x, y, 115u)
 		{
@@ -662,7 +662,7 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class LightControl : ToolbarIcons.PortControlBase
+	public class LightControl : ToolbarIcons.SegmentControlBase
 	{
 		public LightControl(float x, float y) : base(x, y, 117u)
 		{
@@ -1032,7 +1032,7 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class WireControl : ToolbarIcons.PortControlBase
+	public class WireControl : ToolbarIcons.SegmentControlBase
 	{
 		public WireControl(float x, float y) : base(x, y, 122u)
 		{
