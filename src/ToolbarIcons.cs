@@ -164,7 +164,7 @@ internal class ToolbarIcons {
 		public abstract void CreateAction(IRenderContext context, DocumentHost host, TouchState touch);
 		protected void DrawValueText(ISpriteBatch sprites, float x, float y, float width, float height)
 		{
-			float length = (float)System.Math.Sqrt((double)(width * width + height * height));
+			float length = (float)System.Math.Sqrt(width * width + height * height);
 			valueText.Length = 0;
 			valueText.AppendFormat(StringTable.Get(3198), width, height, length);
 			sprites.DrawWrappedText(2u, 5f, x + 1.5f, y - 5.5f, 1000f, 1000f, valueText, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba((byte)255, (byte)255, (byte)255, (byte)255), false, default(float?));
