@@ -120,7 +120,7 @@ public class EditorTests
 		File.Delete(Path.Combine(game.FilesPath, "maps", "First", "my map.xml"));
 		TapEditorButton(game, editor, "saveButton");
 		Assert.Equal(saved, MapFile(game, "my map"));
-		Assert.Equal(keys, new Level2(Level.LevelId.First, "my map", true).Checksum);
+		Assert.Equal(keys, new PlayableLevel(Level.LevelId.First, "my map", true).Checksum);
 		Assert.Contains("my map", Level.ListMaps(Level.LevelId.First));
 	}
 

@@ -7,16 +7,16 @@ using SwitchStates = GameEntity.SwitchStates;
 
 namespace RetroRatRace.Tests
 {
-    // Issue 8: switch signals between map pieces, wired by Level2.Initialize and run by its Update/UpdateRat as GameSession.Update does.
+    // Issue 8: switch signals between map pieces, wired by PlayableLevel.Initialize and run by its Update/UpdateRat as GameSession.Update does.
     public class SwitchTests
     {
         // Writes a custom map (entities' keys are their names here) and loads it as the game does.
-        static Level2 Load(GameHarness h, string name, string body)
+        static PlayableLevel Load(GameHarness h, string name, string body)
         {
             string dir = Path.Combine(h.FilesPath, "maps", "Custom");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, name + ".xml"), "<map title=\"t\" cameratarget=\"1\" leveltime=\"0\" goldtime=\"0\" silvertime=\"0\" bronzetime=\"0\">" + body + "</map>");
-            Level2 level = new Level2(Level.LevelId.Custom, name, true);
+            PlayableLevel level = new PlayableLevel(Level.LevelId.Custom, name, true);
             level.Initialize();
             Rat.Reset(0f);
             return level;
@@ -40,7 +40,7 @@ namespace RetroRatRace.Tests
         }
 
         // One game tick of the level with the rat at (x, y): GameSession.Update's currentLevel.Update then UpdateRat.
-        static void Tick(Level2 level, float x, float y, int ticks = 1)
+        static void Tick(PlayableLevel level, float x, float y, int ticks = 1)
         {
             Rat.Damp(1f);
             Rat.Nudge(new Vector(x - Rat.Position.X, y - Rat.Position.Y), 25f);
@@ -60,7 +60,7 @@ namespace RetroRatRace.Tests
         public void CityPadOpensTheBarrierOnTheWayUp()
         {
             GameHarness h = GameHarness.StartCity();
-            Level2 city = (Level2)Field(GameSession.Instance, "currentLevel");
+            PlayableLevel city = (PlayableLevel)Field(GameSession.Instance, "currentLevel");
             Switch barrier = null;
             DelayedSignalSwitch timer = null;
             foreach (DictionaryEntry e in Items(city))
@@ -83,7 +83,7 @@ namespace RetroRatRace.Tests
         public void CityValveHitSwitchesTheRightBarrierOff()
         {
             GameHarness h = GameHarness.StartCity();
-            Level2 city = (Level2)Field(GameSession.Instance, "currentLevel");
+            PlayableLevel city = (PlayableLevel)Field(GameSession.Instance, "currentLevel");
             Switch barrier = null;
             foreach (DictionaryEntry e in Items(city))
                 if (e.Value is Switch && ((Switch)e.Value).Start.X == 60f)
@@ -101,7 +101,7 @@ namespace RetroRatRace.Tests
         public void ValveTouchedAtRestSwitchesABarrierAtItsStart()
         {
             GameHarness h = GameHarness.Start();
-            Level2 level = Load(h, "valve", "<Valve x1=\"-20\" y1=\"-10\" x2=\"-20\" y2=\"10\" velocitylossdecimal=\"0.5\" switchstatesent=\"Off\">v</Valve>" +
+            PlayableLevel level = Load(h, "valve", "<Valve x1=\"-20\" y1=\"-10\" x2=\"-20\" y2=\"10\" velocitylossdecimal=\"0.5\" switchstatesent=\"Off\">v</Valve>" +
                 "<Switch x1=\"-60\" y1=\"-10\" x2=\"-20\" y2=\"-10\" switchstate=\"On\">b</Switch>");
             Tick(level, -14f, 0f);
             Assert.Equal(0f, Rat.Velocity.Length);
@@ -123,7 +123,7 @@ namespace RetroRatRace.Tests
         public void PadCountedThroughANotGateOpensTheBarrierAndTheTimerClosesItAgain()
         {
             GameHarness h = GameHarness.Start();
-            Level2 level = Load(h, "pads", PadMap);
+            PlayableLevel level = Load(h, "pads", PadMap);
             Switch barrier = Get<Switch>(level, "b");
             for (int press = 1; press <= 3; press++)
             {
@@ -161,14 +161,14 @@ namespace RetroRatRace.Tests
 
             // The counter's threshold saved by the editor reads back.
             new DocumentHost(Level.LevelId.Custom, "pads", true).SaveTo(Level.LevelId.Custom, "pads2");
-            Assert.Equal(3, Get<SignalCounter>(new Level2(Level.LevelId.Custom, "pads2", true), "c").SignalsRequired);
+            Assert.Equal(3, Get<SignalCounter>(new PlayableLevel(Level.LevelId.Custom, "pads2", true), "c").SignalsRequired);
         }
 
         [Fact]
         public void GateModesAndPadTakingSignals()
         {
             GameHarness h = GameHarness.Start();
-            Level2 level = Load(h, "gate",
+            PlayableLevel level = Load(h, "gate",
                 "<Switch x1=\"150\" y1=\"0\" x2=\"150\" y2=\"50\" switchstate=\"Off\">b</Switch>" +
                 "<Lamp x1=\"10\" y1=\"-40\" x2=\"90\" y2=\"-40\">l1</Lamp><Lamp x1=\"110\" y1=\"-40\" x2=\"150\" y2=\"0\">l2</Lamp>" +
                 "<RepeatingSwitch x=\"-10\" y=\"-50\" width=\"20\" height=\"20\" switchstatesent=\"On\" isrepeatable=\"Yes\" resetdelayseconds=\"0\">pad</RepeatingSwitch>" +
@@ -212,7 +212,7 @@ namespace RetroRatRace.Tests
         public void ASignalLoopStopsAtDepthHundred()
         {
             GameHarness h = GameHarness.Start();
-            Level2 level = Load(h, "loop",
+            PlayableLevel level = Load(h, "loop",
                 "<Lamp x1=\"10\" y1=\"-40\" x2=\"40\" y2=\"-40\">l0</Lamp><Lamp x1=\"60\" y1=\"-40\" x2=\"90\" y2=\"-40\">la</Lamp><Lamp x1=\"100\" y1=\"-30\" x2=\"50\" y2=\"-30\">lb</Lamp>" +
                 "<RepeatingSwitch x=\"-10\" y=\"-50\" width=\"20\" height=\"20\" switchstatesent=\"On\" isrepeatable=\"Yes\" resetdelayseconds=\"0\">pad</RepeatingSwitch>" +
                 "<SignalCounter x=\"40\" y=\"-50\" width=\"20\" height=\"20\" signalsrequired=\"1\" switchstatesent=\"On\">c</SignalCounter>" +
@@ -223,7 +223,7 @@ namespace RetroRatRace.Tests
         }
 
         // A door locked by "city" lets the rat through and sends nothing; once city has a medal it is solid and its Reset
-        // (Level2.Complete, at the end of the intro) sends Off; so does a medal label of a map with a medal.
+        // (PlayableLevel.Complete, at the end of the intro) sends Off; so does a medal label of a map with a medal.
         [Fact]
         public void DoorLockedUntilItsMapHasAMedalAndResetsSendOff()
         {
@@ -233,7 +233,7 @@ namespace RetroRatRace.Tests
                 "<Lamp x1=\"0\" y1=\"-80\" x2=\"0\" y2=\"-50\">ld</Lamp><Lamp x1=\"65\" y1=\"-80\" x2=\"65\" y2=\"-50\">lm</Lamp>" +
                 "<MenuButton x=\"-15\" y=\"-100\" width=\"30\" height=\"20\" destinationmapname=\"city\" unlockedbymapname=\"city\">door</MenuButton>" +
                 "<VisibleLevelCounter x=\"50\" y=\"-100\" width=\"30\" height=\"20\" mapname=\"city\">medal</VisibleLevelCounter>";
-            Level2 level = Load(h, "lock", map);
+            PlayableLevel level = Load(h, "lock", map);
             level.Complete();
             Assert.False(Get<LevelNode>(level, "door").IsSolid);
             Assert.True(Get<Switch>(level, "bd").IsSolid && Get<Switch>(level, "bm").IsSolid);

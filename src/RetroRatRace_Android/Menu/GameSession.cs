@@ -30,7 +30,7 @@ class GameSession
   private SpriteBatch hudBatch = new SpriteBatch(StringTable.Get(10409), 16u, true);
   private string returnLevelName = StringTable.Get(10451);
   private string levelName = "";
-  private Level2 currentLevel = new Level2();
+  private PlayableLevel currentLevel = new PlayableLevel();
   private RatController rat = new RatController();
   private StringBuilder timeText = new StringBuilder(10);
 
@@ -86,7 +86,7 @@ class GameSession
     if (rewardLevelName != "")
     {
       Level previousLevel = currentLevel;
-      currentLevel = new Level2(id, rewardLevelName, false);
+      currentLevel = new PlayableLevel(id, rewardLevelName, false);
       ResultsPanel results = new ResultsPanel(currentLevel, previousLevel);
       currentLevel.AddEntity(Guid.NewGuid().ToString(), results);
       currentLevel.SetVariable(StringTable.Get(10463), returnLevelName, "");
@@ -114,11 +114,11 @@ class GameSession
     }
     else
     {
-      currentLevel = new Level2(id, name, false);
+      currentLevel = new PlayableLevel(id, name, false);
       if (!VerifyLevel(name, currentLevel.Checksum) && !GameEngine.Instance.InputState.DebugMode)
       {
         name = StringTable.Get(10451);
-        currentLevel = new Level2(id, name, false);
+        currentLevel = new PlayableLevel(id, name, false);
         fellBack = true;
       }
       currentLevel.SetVariable(StringTable.Get(10480), Level.GetDisplayName(name), "");
@@ -200,7 +200,7 @@ class GameSession
   public void StartHubSession()
   {
     effects.ResetAll();
-    currentLevel = new Level2();
+    currentLevel = new PlayableLevel();
     for (int i = 0; i < 1000; i++)
     {
       effects.SpawnBurst();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-class Level2 : Level
+class PlayableLevel : Level
 {
     private LevelId levelId;
     private string mapName;
@@ -9,11 +9,11 @@ class Level2 : Level
     private Dictionary<string, string> variables = new Dictionary<string, string>();
     private Dictionary<string, GameEntity> addedEntities = new Dictionary<string, GameEntity>();
 
-    public Level2()
+    public PlayableLevel()
     {
     }
 
-    public Level2(LevelId id, string name, bool mustExist)
+    public PlayableLevel(LevelId id, string name, bool mustExist)
     {
         levelId = id;
         mapName = name;
