@@ -89,7 +89,7 @@ internal class EffectsSpawner
       Particle drop = drops[i];
       if (drop.IsActive && drop.Intersects(start, end))
       {
-        if (segment.IsSolid2)
+        if (segment.BlocksParticles)
         {
           if (segment.IsHazard)
           {
@@ -137,7 +137,7 @@ internal class EffectsSpawner
       }
     }
 
-    if (segment.IsSolid2)
+    if (segment.BlocksParticles)
     {
       for (int i = 0; i < flakes.Count; i++)
       {

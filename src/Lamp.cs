@@ -68,5 +68,5 @@ class Lamp : Segment
   }
 
   public override bool IsSolid { get { return false; } }
-  public override bool IsSolid2 { get { return false; } }
+  public override bool BlocksParticles { get { return false; } }
 }

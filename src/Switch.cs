@@ -127,5 +127,5 @@ class Switch : Segment
     }
   }
 
-  public override bool IsSolid2 { get { return false; } }
+  public override bool BlocksParticles { get { return false; } }
 }

@@ -266,7 +266,7 @@ class VelocityLossSwitch : Segment
 		}
 	}
 
-	public override bool IsSolid2
+	public override bool BlocksParticles
 	{
 		get { return true; }
 	}

@@ -146,7 +146,7 @@ class Segment : GameEntity
         get { return true; }
     }
 
-    public virtual bool IsSolid2
+    public virtual bool BlocksParticles
     {
         get { return true; }
     }

@@ -97,7 +97,7 @@ class ColorZone : Segment
         get { return false; }
     }
 
-    public override bool IsSolid2
+    public override bool BlocksParticles
     {
         get { return false; }
     }
