@@ -96,15 +96,15 @@ abstract class SwitchablePart : SizedEntity
 		this.counter.Value -= 1f / this.dimTotalTime;
 	}
 	
-	public virtual void Activate(SwitchStates switchStates, uint ticks)
+	public virtual void Activate(SwitchStates switchStates, uint depth)
 	{
 
 	}
 	
-	public override void OnSwitchChanged(SwitchStates switchStates, float swTotalTime, uint ticks)
+	public override void OnSwitchChanged(SwitchStates switchStates, float swTotalTime, uint depth)
 	{
 		this.dimTotalTime = swTotalTime;
-		this.Activate(switchStates, ticks);
+		this.Activate(switchStates, depth);
 	}
 	
 	public override bool IsSolid

@@ -16,7 +16,7 @@ internal abstract class GameEntity
 
     public abstract bool IntersectsRect(IBounds viewPort, float marginX, float marginY);
 
-    public abstract void Render(IRenderContext renderContext, IMeshWriter matrix, bool highlighted);
+    public abstract void Render(IRenderContext renderContext, IMeshWriter mesh, bool highlighted);
 
     public abstract bool IsSolid
     {
@@ -29,7 +29,7 @@ internal abstract class GameEntity
     }
 
 
-    public abstract void HandleEvent(RatController controller, IMotionTracker context);
+    public abstract void HandleEvent(RatController controller, IMotionTracker tracker);
 
     public abstract bool IntersectsCircle(Vector center, float radius);
     public abstract bool IntersectsSegment(Vector start, Vector end);
@@ -63,7 +63,7 @@ internal abstract class GameEntity
         return CopyAt(new Vector(0, 0));
     }
 
-    public virtual void OnSwitchChanged(SwitchStates ss, float posX, uint depth)
+    public virtual void OnSwitchChanged(SwitchStates ss, float duration, uint depth)
     {
     }
 
@@ -88,14 +88,14 @@ internal abstract class GameEntity
         this.children.Add(actor);
     }
 
-    protected void PropagateSwitch(SwitchStates ss, float posX, uint depth)
+    protected void PropagateSwitch(SwitchStates ss, float duration, uint depth)
     {
         depth++;
         if (depth < 100)
         {
             foreach (var actor in children)
             {
-                actor.OnSwitchChanged(ss, posX + 8, depth);
+                actor.OnSwitchChanged(ss, duration + 8, depth);
             }
         }
     }
