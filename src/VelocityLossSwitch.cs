@@ -13,15 +13,15 @@ class VelocityLossSwitch : Segment
 
 	Glimmer _velocity = new Glimmer();
 
-	public VelocityLossSwitch(Level map, float x, float z, float width, float height, float velocityLoss, SwitchStates state, SwitchStates switchState)
-		: base(map, x, z, width, height)
+	public VelocityLossSwitch(Level map, float x1, float y1, float x2, float y2, float velocityLoss, SwitchStates switchState, SwitchStates sentSwitchState)
+		: base(map, x1, y1, x2, y2)
 	{
 		//
 		// fields
 		//
 		_velocityLoss = velocityLoss;
-		_switchState = state;
-		_sentSwitchState = switchState;
+		_switchState = switchState;
+		_sentSwitchState = sentSwitchState;
 	}
 
 	public VelocityLossSwitch(Level map, ISettingsReader node)
