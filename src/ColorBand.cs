@@ -14,8 +14,8 @@ class ColorBand : SizedEntity
 	protected const string BottomAlphaPercentKey = "alphapercentagebottom";
 	protected const string TopAlphaPercentKey = "alphapercentagetop";
 
-	public ColorBand(Level map, float x, float z, float width, float height, float bottomZ, float heightZ, SimpleEngineDotNet.Colors color, float bottomAlphaPercent, float topAlphaPercent)
-		: base(map, x, z, width, height)
+	public ColorBand(Level map, float x, float y, float width, float height, float bottomZ, float heightZ, SimpleEngineDotNet.Colors color, float bottomAlphaPercent, float topAlphaPercent)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields

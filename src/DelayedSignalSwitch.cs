@@ -14,8 +14,8 @@ class DelayedSignalSwitch : SwitchablePart
 
 	System.Text.StringBuilder _textBuilder = new System.Text.StringBuilder(6);
 
-	public DelayedSignalSwitch(Level map, float x, float z, float width, float height, YesNo isRunning, float delayToTrigger, float delayCounter, SwitchStates signalSwitchState)
-		: base(map, x, z, width, height)
+	public DelayedSignalSwitch(Level map, float x, float y, float width, float height, YesNo isRunning, float delayToTrigger, float delayCounter, SwitchStates signalSwitchState)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields

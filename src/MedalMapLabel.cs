@@ -13,8 +13,8 @@ class MedalMapLabel : SizedEntity
 	Accumulator _positionTextAnimation = new Accumulator(0f);
 	Glimmer _alphaTextAnimation = new Glimmer();
 
-	public MedalMapLabel(Level map, float x, float z, float width, float height, Level.LevelId whereRunning, string mapName)
-		: base(map, x, z, width, height)
+	public MedalMapLabel(Level map, float x, float y, float width, float height, Level.LevelId whereRunning, string mapName)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields

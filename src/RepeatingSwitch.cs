@@ -13,8 +13,8 @@ class RepeatingSwitch : SwitchablePart
 	BonusMeter _pressDownAnimation = new BonusMeter(0f);
 	System.Text.StringBuilder _textBuilder = new System.Text.StringBuilder(6);
 
-	public RepeatingSwitch(Level map, float x, float z, float width, float height, SwitchStates switchState, YesNo isRepeatable, float resetDelayTime)
-		: base(map, x, z, width, height)
+	public RepeatingSwitch(Level map, float x, float y, float width, float height, SwitchStates switchState, YesNo isRepeatable, float resetDelayTime)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields
