@@ -70,7 +70,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     }
   }
 
-  public void DrawWires(EffectsSpawner spawner, IMotionTracker tracker)
+  public void UpdateEffectCollisions(EffectsSpawner spawner, IMotionTracker tracker)
   {
     foreach (Segment s in Items.Values)
     {

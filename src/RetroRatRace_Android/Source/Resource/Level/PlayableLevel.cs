@@ -86,6 +86,6 @@ class PlayableLevel : Level
 
     public void UpdateEffects(EffectsSpawner spawner, IMotionTracker tracker)
     {
-        Wires.DrawWires(spawner, tracker);
+        Wires.UpdateEffectCollisions(spawner, tracker);
     }
 }
