@@ -81,7 +81,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     }
   }
 
-  public void ForEachOverlap(IGameSession session)
+  public void ReportSensors(IGameSession session)
   {
     foreach (Segment s in Items.Values)
     {

@@ -59,9 +59,9 @@ class PlayableLevel : Level
         Lines.ReportSensors(Entities);
         Lines.ReportSensors(Lines);
         Lines.ReportSensors(Wires);
-        Wires.ForEachOverlap(Entities);
-        Wires.ForEachOverlap(Lines);
-        Wires.ForEachOverlap(Wires);
+        Wires.ReportSensors(Entities);
+        Wires.ReportSensors(Lines);
+        Wires.ReportSensors(Wires);
         IsModified = false;
     }
 
