@@ -42,10 +42,8 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
   protected override void OnRemoved(GameEntity entity)
   {
     Segment segment = (Segment)entity;
-    Vector start = segment.Start;
-    Vector end = segment.End;
-    RemoveJunction(start, segment.Category);
-    RemoveJunction(end, segment.Category);
+    RemoveJunction(segment.Start, segment.Category);
+    RemoveJunction(segment.End, segment.Category);
   }
 
   public override void ScaleAll(float factor)
