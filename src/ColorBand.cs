@@ -220,7 +220,7 @@ class ColorBand : SizedEntity
 		get { return false; }
 	}
 
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
 	}
 }

@@ -192,7 +192,7 @@ class MedalMapLabel : SizedEntity
 		get { return false; }
 	}
 
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
 	}
 }

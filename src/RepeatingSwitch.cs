@@ -310,11 +310,11 @@ class RepeatingSwitch : SwitchablePart
 	//
 	// player logic.
 	//
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
-		if (_pressDownAnimation.Value < 1 && IntersectsCircle(sniffProperties.Position, RatController.ImpulseStrength))
+		if (_pressDownAnimation.Value < 1 && IntersectsCircle(rat.Position, RatController.ImpulseStrength))
 		{
-			levelData.PlayEffect(1u, 4u, 35f, 1f);
+			tracker.PlayEffect(1u, 4u, 35f, 1f);
 
 			PropagateSwitch(_switchState, 32f, 0u);
 

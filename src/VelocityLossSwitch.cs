@@ -253,15 +253,15 @@ class VelocityLossSwitch : Segment
 		get { return _switchState == SwitchStates.On; }
 	}
 
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
 		Vector position;
 
-		if (HitTestEndpoint(sniffProperties.Position, RatController.ImpulseStrength, out position))
+		if (HitTestEndpoint(rat.Position, RatController.ImpulseStrength, out position))
 		{
 			glow.Value = 1;
 			_velocity.Phase = 0.5f;
-			sniffProperties.Collide(position, levelData, true, _velocityLoss);
+			rat.Collide(position, tracker, true, _velocityLoss);
 			PropagateSwitch(_sentSwitchState, 32f, 0u);
 		}
 	}
