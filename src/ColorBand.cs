@@ -205,9 +205,9 @@ class ColorBand : SizedEntity
 	{
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
-		drawer.DrawBanner(stretch, PositionX, PositionY, PositionX + Width, PositionY + Height, _bottomZ, _heightZ, new Rgba(_color, _bottomAlphaPercent / 100), new Rgba(_color, _topAlphaPercent / 100));
+		drawer.DrawBanner(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, _bottomZ, _heightZ, new Rgba(_color, _bottomAlphaPercent / 100), new Rgba(_color, _topAlphaPercent / 100));
 	}
 
 	public override bool IsSolid

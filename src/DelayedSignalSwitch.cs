@@ -209,7 +209,7 @@ class DelayedSignalSwitch : SwitchablePart
 		get { return true; }
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
 		float imageColorA;
 		if (_isRunning == YesNo.Yes)
@@ -233,7 +233,7 @@ class DelayedSignalSwitch : SwitchablePart
 			percentageSignalled = _delayCounter / _delayToTrigger;
 		}
 		//
-		drawer.DrawActorPair(stretch,
+		drawer.DrawActorPair(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -255,7 +255,7 @@ class DelayedSignalSwitch : SwitchablePart
 			float u = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting21);
 			float v = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting22);
 
-			drawer.DrawActorPair(stretch,
+			drawer.DrawActorPair(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -270,9 +270,9 @@ class DelayedSignalSwitch : SwitchablePart
 		}
 	}
 
-	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch data, bool activeKeyExists)
+	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch batch, bool editing)
 	{
-		if (activeKeyExists)
+		if (editing)
 		{
 			//
 			// drawing "delaySeconds" / "delayCounter".
@@ -282,7 +282,7 @@ class DelayedSignalSwitch : SwitchablePart
 			_textBuilder.Append(" - ");
 			_textBuilder.Append(_delayCounter);
 			//
-			DrawText(drawer, data, _textBuilder, new Rgba(255, 192, 255, 192));
+			DrawText(drawer, batch, _textBuilder, new Rgba(255, 192, 255, 192));
 		}
 	}
 	//

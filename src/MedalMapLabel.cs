@@ -133,9 +133,9 @@ class MedalMapLabel : SizedEntity
 		}
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
-		drawer.DrawMedal(stretch,
+		drawer.DrawMedal(mesh,
 						PositionX,
 						PositionY,
 						Width,
@@ -154,7 +154,7 @@ class MedalMapLabel : SizedEntity
 			//
 			// animating that text back and forth.
 			//
-			drawer.DrawMedal(stretch,
+			drawer.DrawMedal(mesh,
 							PositionX,
 							PositionY,
 							Width,
@@ -166,12 +166,12 @@ class MedalMapLabel : SizedEntity
 							true);
 		}
 
-		if (isActiveKey)
+		if (editing)
 		{
 			//
 			// Mouse grabbability.
 			//
-			drawer.DrawSpriteAlpha(stretch,
+			drawer.DrawSpriteAlpha(mesh,
 							7,
 							PositionX,
 							PositionY,

@@ -222,7 +222,7 @@ class RepeatingSwitch : SwitchablePart
 		}
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
 		float imageColorA = Timer.Lerp(0.5f, 1);
 		//
@@ -235,7 +235,7 @@ class RepeatingSwitch : SwitchablePart
 		vSpring = _pressDownAnimation.Lerp(vSpring, vSpring * 1.66f);
 		hSpring = _pressDownAnimation.Lerp(hSpring, hSpring * 1.66f);
 
-		drawer.DrawCornerBox(stretch,
+		drawer.DrawCornerBox(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -258,7 +258,7 @@ class RepeatingSwitch : SwitchablePart
 
 		imageColorA *= _pressDownAnimation.Lerp(1.5f, 0.25f);
 
-		drawer.DrawCornerBox(stretch,
+		drawer.DrawCornerBox(mesh,
 				PositionX + hSpring,
 				PositionY + vSpring,
 				PositionX + Width - hSpring,
@@ -276,7 +276,7 @@ class RepeatingSwitch : SwitchablePart
 			float u = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting19);
 			float v = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting20);
 
-			drawer.DrawCornerBox(stretch,
+			drawer.DrawCornerBox(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -289,9 +289,9 @@ class RepeatingSwitch : SwitchablePart
 		}
 	}
 
-	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch data, bool activeKeyExists)
+	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch batch, bool editing)
 	{
-		if (activeKeyExists)
+		if (editing)
 		{
 			_textBuilder.Length = 0;
 			if (_isRepeatable == YesNo.Yes)
@@ -299,7 +299,7 @@ class RepeatingSwitch : SwitchablePart
 				_textBuilder.Append("Re");
 			}
 			//
-			DrawText(drawer, data, _textBuilder, new Rgba(255, 192, 255, 192));
+			DrawText(drawer, batch, _textBuilder, new Rgba(255, 192, 255, 192));
 		}
 	}
 

@@ -177,11 +177,11 @@ class VelocityLossSwitch : Segment
 		get { return true; }
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
 		float bottomAlpha = _alphaTransition;
 
-		if (isActiveKey)
+		if (editing)
 		{
 			if (_switchState == SwitchStates.On)
 			{
@@ -198,7 +198,7 @@ class VelocityLossSwitch : Segment
 
 		float bottomColorValue = 1 - (_velocityLoss * 0.5f);  // reduce color up to 50% darker.
 
-		drawer.DrawSprite(stretch,
+		drawer.DrawSprite(mesh,
 							5,
 							Start.X,
 							Start.Y,
@@ -218,7 +218,7 @@ class VelocityLossSwitch : Segment
 
 			Rgba valveBlueColor = new Rgba(bottomColorValue, bottomColorValue, 1, glow.Value);
 
-			drawer.DrawSprite(stretch,
+			drawer.DrawSprite(mesh,
 								8,
 								Start.X,
 								Start.Y,
@@ -227,14 +227,14 @@ class VelocityLossSwitch : Segment
 								blueColorValue,
 								valveBlueColor);
 
-			drawer.DrawIcon(stretch,
+			drawer.DrawIcon(mesh,
 								6,
 								Start.X,
 								Start.Y,
 								valueYColorValue,
 								valveBlueColor);
 
-			drawer.DrawIcon(stretch,
+			drawer.DrawIcon(mesh,
 								6,
 								End.X,
 								End.Y,
