@@ -7,7 +7,7 @@ class Switch : Segment
   protected const string SwitchStateKey = "switchstate";
 
   SwitchStates ssSwitchState = SwitchStates.On;
-  Glimmer pValuesPerception = new Glimmer();
+  Glimmer shimmer = new Glimmer();
 
   public Switch(Level level, float x1, float y1, float x2, float y2, SwitchStates ssSwitchState) :
     base(level, x1, y1, x2, y2) { this.ssSwitchState = ssSwitchState; }
@@ -50,7 +50,7 @@ class Switch : Segment
   public override void Simulate(float gameTime)
   {
     glow.Value -= 0.01f;
-    pValuesPerception.Phase += 0.02f;
+    shimmer.Phase += 0.02f;
 
     if (ssSwitchState == SwitchStates.On)
     {
@@ -71,7 +71,7 @@ class Switch : Segment
       {
         fClosest = testClosestNext;
       }
-      fCurve = glow.Lerp(pValuesPerception.Oscillate(15f, 35f), pValuesPerception.Oscillate(55f, 75f));
+      fCurve = glow.Lerp(shimmer.Oscillate(15f, 35f), shimmer.Oscillate(55f, 75f));
       GameEngine.Instance.HostView.SetEaseCurve(2u, 3u, fCurve, 75f, fClosest, 1f);
       return;
     }
@@ -101,7 +101,7 @@ class Switch : Segment
       }
     }
 
-    float fThickness = glow.Lerp(pValuesPerception.Oscillate(FixedValues.Setting07, FixedValues.Setting08), pValuesPerception.Oscillate(FixedValues.Setting09, FixedValues.Setting10));
+    float fThickness = glow.Lerp(shimmer.Oscillate(FixedValues.Setting07, FixedValues.Setting08), shimmer.Oscillate(FixedValues.Setting09, FixedValues.Setting10));
     context.DrawSprite(mesh, 3u, Start.X, Start.Y, End.X, End.Y, fThickness, new Rgba(rAlphaPercentage));
   }
 

@@ -11,7 +11,7 @@ class VelocityLossSwitch : Segment
 	float _alphaTransition;
 	SwitchStates _switchState = SwitchStates.On;
 
-	Glimmer _velocity = new Glimmer();
+	Glimmer _shimmer = new Glimmer();
 
 	public VelocityLossSwitch(Level map, float x1, float y1, float x2, float y2, float velocityLoss, SwitchStates switchState, SwitchStates sentSwitchState)
 		: base(map, x1, y1, x2, y2)
@@ -135,7 +135,7 @@ class VelocityLossSwitch : Segment
 	public override void Simulate(float gameTimeElapsed)
 	{
 		glow.Value -= 0.03f;
-		_velocity.Phase += 0.015f;
+		_shimmer.Phase += 0.015f;
 		//
 		// it's fading if I'm off.
 		//
@@ -193,7 +193,7 @@ class VelocityLossSwitch : Segment
 			}
 		}
 
-		var clampedAlpha = glow.Lerp(_velocity.Oscillate(FixedValues.Setting12, FixedValues.Setting13), _velocity.Oscillate(FixedValues.Setting14, FixedValues.Setting15));
+		var clampedAlpha = glow.Lerp(_shimmer.Oscillate(FixedValues.Setting12, FixedValues.Setting13), _shimmer.Oscillate(FixedValues.Setting14, FixedValues.Setting15));
 		clampedAlpha *= 1 - (_velocityLoss * 0.75f);   // reduce alpha up to 75%.
 
 		float bottomColorValue = 1 - (_velocityLoss * 0.5f);  // reduce color up to 50% darker.
@@ -260,7 +260,7 @@ class VelocityLossSwitch : Segment
 		if (HitTestEndpoint(rat.Position, RatController.ImpulseStrength, out position))
 		{
 			glow.Value = 1;
-			_velocity.Phase = 0.5f;
+			_shimmer.Phase = 0.5f;
 			rat.Collide(position, tracker, true, _velocityLoss);
 			PropagateSwitch(_sentSwitchState, 32f, 0u);
 		}
