@@ -3,7 +3,7 @@ using RetroRatRace.GameWorld.Entities.ResultsIntermission;
 
 class MedalMapLabel : SizedEntity
 {
-	Level.LevelId _whereRunning;
+	Level.LevelId _levelId;
 	string _mapName;
 	// Previous run medal.
 	Medal _medal;
@@ -13,13 +13,13 @@ class MedalMapLabel : SizedEntity
 	Accumulator _positionTextAnimation = new Accumulator(0f);
 	Glimmer _alphaTextAnimation = new Glimmer();
 
-	public MedalMapLabel(Level map, float x, float y, float width, float height, Level.LevelId whereRunning, string mapName)
+	public MedalMapLabel(Level map, float x, float y, float width, float height, Level.LevelId levelId, string mapName)
 		: base(map, x, y, width, height)
 	{
 		//
 		// fields
 		//
-		_whereRunning = whereRunning;
+		_levelId = levelId;
 		_mapName = mapName;
 		//
 		// extra
@@ -31,13 +31,13 @@ class MedalMapLabel : SizedEntity
 		testPropSize();
 	}
 
-	public MedalMapLabel(Level map, ISettingsReader node, Level.LevelId whereRunning)
+	public MedalMapLabel(Level map, ISettingsReader node, Level.LevelId levelId)
 		: base(map, node)
 	{
 		//
 		// fields
 		//
-		_whereRunning = whereRunning;
+		_levelId = levelId;
 		_mapName = node.ReadString(MapNameKey, "").Trim();
 		//
 		// extra
@@ -56,7 +56,7 @@ class MedalMapLabel : SizedEntity
 		//
 		// load that information about that level !
 		//
-		_medal = ProgressStore.Instance.GetMedal(_whereRunning, _mapName);
+		_medal = ProgressStore.Instance.GetMedal(_levelId, _mapName);
 
 		_positionTextAnimation.Angle = 0;
 		_alphaTextAnimation.Phase = 0.5f;
@@ -102,7 +102,7 @@ class MedalMapLabel : SizedEntity
 	public override GameEntity CopyAt(Vector position)
 	{
 		return new MedalMapLabel(World, PositionX + position.X, PositionY + position.Y, Width, Height,
-			_whereRunning, _mapName);
+			_levelId, _mapName);
 	}
 
 	public override string Description

@@ -4,7 +4,7 @@ using RetroRatRace.GameWorld.Entities.PreResultsReward;
 
 class LevelNode : SizedEntity
 {
-    private Level.LevelId mDestinationMenuName;
+    private Level.LevelId mLevelId;
     private string mLevelName;
     private string mLevelNameExt;
     private string mUnlockedByMapName;
@@ -25,9 +25,9 @@ class LevelNode : SizedEntity
 
     #region Ctors
 
-    public LevelNode(Level pWorld, float pX1, float pY1, float pWidth, float pHeight, Level.LevelId pDestinationMenuName, string pLevelName, string pLevelNameExt, string pUnlockedByMapName) : base(pWorld, pX1, pY1, pWidth, pHeight)
+    public LevelNode(Level pWorld, float pX1, float pY1, float pWidth, float pHeight, Level.LevelId pLevelId, string pLevelName, string pLevelNameExt, string pUnlockedByMapName) : base(pWorld, pX1, pY1, pWidth, pHeight)
     {
-        mDestinationMenuName = pDestinationMenuName;
+        mLevelId = pLevelId;
         mLevelName = pLevelName.Trim();
         mLevelNameExt = pLevelNameExt.Trim();
         mUnlockedByMapName = pUnlockedByMapName.Trim();
@@ -39,9 +39,9 @@ class LevelNode : SizedEntity
         CheckValues();
     }
 
-    public LevelNode(Level pWorld, ISettingsReader pReader, Level.LevelId pDestinationMenuName) : base(pWorld, pReader)
+    public LevelNode(Level pWorld, ISettingsReader pReader, Level.LevelId pLevelId) : base(pWorld, pReader)
     {
-        mDestinationMenuName = pDestinationMenuName;
+        mLevelId = pLevelId;
         mLevelName = pReader.ReadString(DestinationMapNameKey, "").Trim();
         mLevelNameExt = pReader.ReadString(ResultsMapNameKey, "").Trim();
         mUnlockedByMapName = pReader.ReadString(UnlockedByMapNameKey, "").Trim();
@@ -57,7 +57,7 @@ class LevelNode : SizedEntity
 
     private void CheckLevelExists()
     {
-        mLevelExists = GameSession.Instance.IsLevelUnlocked(mDestinationMenuName, mLevelName);
+        mLevelExists = GameSession.Instance.IsLevelUnlocked(mLevelId, mLevelName);
 
         if (mLevelNameExt == "")
         {
@@ -65,14 +65,14 @@ class LevelNode : SizedEntity
         }
         else
         {
-            mLevelExtExists = GameSession.Instance.IsLevelUnlocked(mDestinationMenuName, mLevelNameExt);
+            mLevelExtExists = GameSession.Instance.IsLevelUnlocked(mLevelId, mLevelNameExt);
         }
     }
 
     private void CheckMedalRequirements()
     {
         if (mUnlockedByMapName != "")
-        { mIsLocked = ProgressStore.Instance.GetMedal(mDestinationMenuName, mUnlockedByMapName) == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None; }
+        { mIsLocked = ProgressStore.Instance.GetMedal(mLevelId, mUnlockedByMapName) == RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal.None; }
         else
         {
             mIsLocked = false;
@@ -165,7 +165,7 @@ class LevelNode : SizedEntity
 
     public override GameEntity CopyAt(Vector pOffset)
     {
-        LevelNode lCopy = new LevelNode(World, PositionX + pOffset.X, PositionY + pOffset.Y, Width, Height, mDestinationMenuName, DestinationMapName, ResultsMapName, UnlockedByMapName);
+        LevelNode lCopy = new LevelNode(World, PositionX + pOffset.X, PositionY + pOffset.Y, Width, Height, mLevelId, DestinationMapName, ResultsMapName, UnlockedByMapName);
         lCopy.mPreResultsEffect = mPreResultsEffect;
         return lCopy;
     }
@@ -262,7 +262,7 @@ class LevelNode : SizedEntity
     {
         if (IntersectsCircle(pRat.Position, RatController.ImpulseStrength) && mLevelExists && mLevelExtExists)
         {
-            pRat.Begin(this, mDestinationMenuName, mLevelName, mLevelNameExt, mPreResultsEffect);
+            pRat.Begin(this, mLevelId, mLevelName, mLevelNameExt, mPreResultsEffect);
         }
     }
 }
