@@ -181,7 +181,7 @@ class DelayedSignalSwitch : SwitchablePart
 		}
 	}
 
-	public override void Activate(SwitchStates switchState, uint switchId)
+	public override void Activate(SwitchStates switchState, uint depth)
 	{
 		if (switchState == SwitchStates.On)
 		{

@@ -22,12 +22,12 @@ class Lamp : Segment
   public override string Description { get { return StringTable.Get(11579); } }
   public override bool IsTriggerable { get { return true; } }
 
-  public override void OnSwitchChanged(SwitchStates state, float duration, uint source)
+  public override void OnSwitchChanged(SwitchStates state, float duration, uint depth)
   {
     ssLastState = state;
     fDuration = duration;
     glow.Value = 1f;
-    PropagateSwitch(state, duration, source);
+    PropagateSwitch(state, duration, depth);
   }
 
   public override bool IsResettable { get { return true; } }

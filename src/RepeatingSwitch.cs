@@ -166,7 +166,7 @@ class RepeatingSwitch : SwitchablePart
 		get { return true; }
 	}
 
-	public override void Activate(SwitchStates switchState, uint switchId)
+	public override void Activate(SwitchStates switchState, uint depth)
 	{
 		if (switchState == SwitchStates.On)
 		{

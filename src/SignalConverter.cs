@@ -50,7 +50,7 @@ class SignalConverter : SwitchablePart
     }
   }
 
-  public override void Activate(SwitchStates state, uint source)
+  public override void Activate(SwitchStates state, uint depth)
   {
     Timer.Value = 1f;
     switch (ctConverterType)
@@ -76,7 +76,7 @@ class SignalConverter : SwitchablePart
         ssLastSent = state;
         break;
     }
-    PropagateSwitch(ssLastSent, Duration, source);
+    PropagateSwitch(ssLastSent, Duration, depth);
   }
 
   public override bool IsTriggerable { get { return true; } }

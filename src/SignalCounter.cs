@@ -77,14 +77,14 @@ class SignalCounter : SwitchablePart
     }
   }
 
-  public override void Activate(SwitchStates state, uint source)
+  public override void Activate(SwitchStates state, uint depth)
   {
     if (state == SwitchStates.On)
     {
       iSignalsReceived++;
       if (iSignalsReceived >= iSignalsRequired)
       {
-        PropagateSwitch(ssSwitchStateSent, Duration, source);
+        PropagateSwitch(ssSwitchStateSent, Duration, depth);
         Timer.Value = 1f;
         GameEngine.Instance.HostView.PlayEffect(1u, 5u, 60f, 1f);
         return;

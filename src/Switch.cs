@@ -82,7 +82,7 @@ class Switch : Segment
 
   public override bool IsTriggerable { get { return true; } }
 
-  public override void OnSwitchChanged(SwitchStates state, float duration, uint source)
+  public override void OnSwitchChanged(SwitchStates state, float duration, uint depth)
   {
     ssSwitchState = state;
   }

@@ -164,7 +164,7 @@ class VelocityLossSwitch : Segment
 		get { return true; }
 	}
 
-	public override void OnSwitchChanged(SwitchStates switchState, float delaySeconds, uint switchId)
+	public override void OnSwitchChanged(SwitchStates switchState, float duration, uint depth)
 	{
 		//
 		// Turning me on/off.
