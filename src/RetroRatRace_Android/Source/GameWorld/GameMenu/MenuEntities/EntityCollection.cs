@@ -212,23 +212,23 @@ abstract class EntityCollection<T> where T : GameEntity
 
     #region Draw
 
-    public virtual void Draw(IRenderContext pContext, IMeshWriter pWriter, bool pSelected)
+    public virtual void Draw(IRenderContext pContext, IMeshWriter pWriter, bool pEditing)
     {
         IBounds lView = GameEngine.Instance.Game.Bounds;
         foreach (T lEntity in mItems.Values)
         {
             if (pContext.IsReady || lEntity.IntersectsRect(lView, pContext.OriginX, pContext.OriginY))
             {
-                lEntity.Render(pContext, pWriter, pSelected);
+                lEntity.Render(pContext, pWriter, pEditing);
             }
         }
     }
 
-    public virtual void DrawLabels(IRenderContext pContext, ISpriteBatch pBatch, bool pSelected)
+    public virtual void DrawLabels(IRenderContext pContext, ISpriteBatch pBatch, bool pEditing)
     {
         foreach (T lEntity in mItems.Values)
         {
-            lEntity.DrawOverlay(pContext, pBatch, pSelected);
+            lEntity.DrawOverlay(pContext, pBatch, pEditing);
         }
     }
 
