@@ -16,7 +16,7 @@ internal abstract class GameEntity
 
     public abstract bool IntersectsRect(IBounds viewPort, float marginX, float marginY);
 
-    public abstract void Render(IRenderContext renderContext, IMeshWriter mesh, bool highlighted);
+    public abstract void Render(IRenderContext renderContext, IMeshWriter mesh, bool editing);
 
     public abstract bool IsSolid
     {
@@ -104,7 +104,7 @@ internal abstract class GameEntity
     {
     }
 
-    public virtual void DrawOverlay(IRenderContext renderContext, ISpriteBatch spriteBatch, bool highlighted)
+    public virtual void DrawOverlay(IRenderContext renderContext, ISpriteBatch spriteBatch, bool editing)
     {
     }
 
