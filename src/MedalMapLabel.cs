@@ -150,7 +150,6 @@ class MedalMapLabel : SizedEntity
 		//
 		if (_medal != Medal.None)
 		{
-			float u = -10;
 			//
 			// animating that text back and forth.
 			//
@@ -159,7 +158,7 @@ class MedalMapLabel : SizedEntity
 							PositionY,
 							Width,
 							Height,
-							u,
+							-10,
 							_positionTextAnimation.Angle,
 							_alphaTextAnimation.Oscillate(0.15f, 0.65f),
 							_medal,
