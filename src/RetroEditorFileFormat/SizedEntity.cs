@@ -56,9 +56,9 @@ internal abstract class SizedEntity : PositionedPart
             }
             if ((width != value))
             {
-                SizedEntity delta = (SizedEntity)Snapshot();
+                SizedEntity previous = (SizedEntity)Snapshot();
                 width = value;
-                World.OnPropertyChanged(this, delta);
+                World.OnPropertyChanged(this, previous);
             }
         }
     }
@@ -78,9 +78,9 @@ internal abstract class SizedEntity : PositionedPart
             }
             if ((height != value))
             {
-                SizedEntity delta = (SizedEntity)Snapshot();
+                SizedEntity previous = (SizedEntity)Snapshot();
                 height = value;
-                World.OnPropertyChanged(this, delta);
+                World.OnPropertyChanged(this, previous);
             }
         }
     }
