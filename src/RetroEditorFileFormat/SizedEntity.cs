@@ -127,15 +127,15 @@ internal abstract class SizedEntity : PositionedPart
         renderContext.Project(ref maxWorldX, ref maxWorldY);
         float screenWidth = maxWorldX - minWorldX;
         float screenHeight = maxWorldY - minWorldY;
-        float h2;
+        float size;
         if (screenWidth < screenHeight)
         {
-            h2 = screenWidth * .5f;
+            size = screenWidth * .5f;
         }
         else
         {
-            h2 = screenHeight * .5f;
+            size = screenHeight * .5f;
         }
-        spriteBatch.DrawWrappedText(2, h2, minWorldX, minWorldY, screenWidth, screenHeight, text, (SpriteFlags)5, (Alignment)0, color, false, null);
+        spriteBatch.DrawWrappedText(2, size, minWorldX, minWorldY, screenWidth, screenHeight, text, (SpriteFlags)5, (Alignment)0, color, false, null);
     }
 }
