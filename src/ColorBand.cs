@@ -14,8 +14,8 @@ class ColorBand : SizedEntity
 	protected const string BottomAlphaPercentKey = "alphapercentagebottom";
 	protected const string TopAlphaPercentKey = "alphapercentagetop";
 
-	public ColorBand(Level map, float x, float z, float width, float height, float bottomZ, float heightZ, SimpleEngineDotNet.Colors color, float bottomAlphaPercent, float topAlphaPercent)
-		: base(map, x, z, width, height)
+	public ColorBand(Level map, float x, float y, float width, float height, float bottomZ, float heightZ, SimpleEngineDotNet.Colors color, float bottomAlphaPercent, float topAlphaPercent)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields
@@ -205,9 +205,9 @@ class ColorBand : SizedEntity
 	{
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
-		drawer.DrawBanner(stretch, PositionX, PositionY, PositionX + Width, PositionY + Height, _bottomZ, _heightZ, new Rgba(_color, _bottomAlphaPercent / 100), new Rgba(_color, _topAlphaPercent / 100));
+		drawer.DrawBanner(mesh, PositionX, PositionY, PositionX + Width, PositionY + Height, _bottomZ, _heightZ, new Rgba(_color, _bottomAlphaPercent / 100), new Rgba(_color, _topAlphaPercent / 100));
 	}
 
 	public override bool IsSolid
@@ -220,7 +220,7 @@ class ColorBand : SizedEntity
 		get { return false; }
 	}
 
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
 	}
 }

@@ -13,8 +13,8 @@ class RepeatingSwitch : SwitchablePart
 	BonusMeter _pressDownAnimation = new BonusMeter(0f);
 	System.Text.StringBuilder _textBuilder = new System.Text.StringBuilder(6);
 
-	public RepeatingSwitch(Level map, float x, float z, float width, float height, SwitchStates switchState, YesNo isRepeatable, float resetDelayTime)
-		: base(map, x, z, width, height)
+	public RepeatingSwitch(Level map, float x, float y, float width, float height, SwitchStates switchState, YesNo isRepeatable, float resetDelayTime)
+		: base(map, x, y, width, height)
 	{
 		//
 		// fields
@@ -166,7 +166,7 @@ class RepeatingSwitch : SwitchablePart
 		get { return true; }
 	}
 
-	public override void Activate(SwitchStates switchState, uint switchId)
+	public override void Activate(SwitchStates switchState, uint depth)
 	{
 		if (switchState == SwitchStates.On)
 		{
@@ -222,7 +222,7 @@ class RepeatingSwitch : SwitchablePart
 		}
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
 		float imageColorA = Timer.Lerp(0.5f, 1);
 		//
@@ -235,7 +235,7 @@ class RepeatingSwitch : SwitchablePart
 		vSpring = _pressDownAnimation.Lerp(vSpring, vSpring * 1.66f);
 		hSpring = _pressDownAnimation.Lerp(hSpring, hSpring * 1.66f);
 
-		drawer.DrawCornerBox(stretch,
+		drawer.DrawCornerBox(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -258,7 +258,7 @@ class RepeatingSwitch : SwitchablePart
 
 		imageColorA *= _pressDownAnimation.Lerp(1.5f, 0.25f);
 
-		drawer.DrawCornerBox(stretch,
+		drawer.DrawCornerBox(mesh,
 				PositionX + hSpring,
 				PositionY + vSpring,
 				PositionX + Width - hSpring,
@@ -276,7 +276,7 @@ class RepeatingSwitch : SwitchablePart
 			float u = Timer.Lerp(FixedValues.Setting17, FixedValues.Setting19);
 			float v = Timer.Lerp(FixedValues.Setting18, FixedValues.Setting20);
 
-			drawer.DrawCornerBox(stretch,
+			drawer.DrawCornerBox(mesh,
 					PositionX,
 					PositionY,
 					PositionX + Width,
@@ -289,9 +289,9 @@ class RepeatingSwitch : SwitchablePart
 		}
 	}
 
-	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch data, bool activeKeyExists)
+	public override void DrawOverlay(IRenderContext drawer, ISpriteBatch batch, bool editing)
 	{
-		if (activeKeyExists)
+		if (editing)
 		{
 			_textBuilder.Length = 0;
 			if (_isRepeatable == YesNo.Yes)
@@ -299,7 +299,7 @@ class RepeatingSwitch : SwitchablePart
 				_textBuilder.Append("Re");
 			}
 			//
-			DrawText(drawer, data, _textBuilder, new Rgba(255, 192, 255, 192));
+			DrawText(drawer, batch, _textBuilder, new Rgba(255, 192, 255, 192));
 		}
 	}
 
@@ -310,11 +310,11 @@ class RepeatingSwitch : SwitchablePart
 	//
 	// player logic.
 	//
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
-		if (_pressDownAnimation.Value < 1 && IntersectsCircle(sniffProperties.Position, RatController.ImpulseStrength))
+		if (_pressDownAnimation.Value < 1 && IntersectsCircle(rat.Position, RatController.ImpulseStrength))
 		{
-			levelData.PlayEffect(1u, 4u, 35f, 1f);
+			tracker.PlayEffect(1u, 4u, 35f, 1f);
 
 			PropagateSwitch(_switchState, 32f, 0u);
 

@@ -11,17 +11,17 @@ class VelocityLossSwitch : Segment
 	float _alphaTransition;
 	SwitchStates _switchState = SwitchStates.On;
 
-	Glimmer _velocity = new Glimmer();
+	Glimmer _shimmer = new Glimmer();
 
-	public VelocityLossSwitch(Level map, float x, float z, float width, float height, float velocityLoss, SwitchStates state, SwitchStates switchState)
-		: base(map, x, z, width, height)
+	public VelocityLossSwitch(Level map, float x1, float y1, float x2, float y2, float velocityLoss, SwitchStates switchState, SwitchStates sentSwitchState)
+		: base(map, x1, y1, x2, y2)
 	{
 		//
 		// fields
 		//
 		_velocityLoss = velocityLoss;
-		_switchState = state;
-		_sentSwitchState = switchState;
+		_switchState = switchState;
+		_sentSwitchState = sentSwitchState;
 	}
 
 	public VelocityLossSwitch(Level map, ISettingsReader node)
@@ -135,7 +135,7 @@ class VelocityLossSwitch : Segment
 	public override void Simulate(float gameTimeElapsed)
 	{
 		glow.Value -= 0.03f;
-		_velocity.Phase += 0.015f;
+		_shimmer.Phase += 0.015f;
 		//
 		// it's fading if I'm off.
 		//
@@ -164,7 +164,7 @@ class VelocityLossSwitch : Segment
 		get { return true; }
 	}
 
-	public override void OnSwitchChanged(SwitchStates switchState, float delaySeconds, uint switchId)
+	public override void OnSwitchChanged(SwitchStates switchState, float duration, uint depth)
 	{
 		//
 		// Turning me on/off.
@@ -177,11 +177,11 @@ class VelocityLossSwitch : Segment
 		get { return true; }
 	}
 
-	public override void Render(IRenderContext drawer, IMeshWriter stretch, bool isActiveKey)
+	public override void Render(IRenderContext drawer, IMeshWriter mesh, bool editing)
 	{
 		float bottomAlpha = _alphaTransition;
 
-		if (isActiveKey)
+		if (editing)
 		{
 			if (_switchState == SwitchStates.On)
 			{
@@ -193,12 +193,12 @@ class VelocityLossSwitch : Segment
 			}
 		}
 
-		var clampedAlpha = glow.Lerp(_velocity.Oscillate(FixedValues.Setting12, FixedValues.Setting13), _velocity.Oscillate(FixedValues.Setting14, FixedValues.Setting15));
+		var clampedAlpha = glow.Lerp(_shimmer.Oscillate(FixedValues.Setting12, FixedValues.Setting13), _shimmer.Oscillate(FixedValues.Setting14, FixedValues.Setting15));
 		clampedAlpha *= 1 - (_velocityLoss * 0.75f);   // reduce alpha up to 75%.
 
 		float bottomColorValue = 1 - (_velocityLoss * 0.5f);  // reduce color up to 50% darker.
 
-		drawer.DrawSprite(stretch,
+		drawer.DrawSprite(mesh,
 							5,
 							Start.X,
 							Start.Y,
@@ -218,7 +218,7 @@ class VelocityLossSwitch : Segment
 
 			Rgba valveBlueColor = new Rgba(bottomColorValue, bottomColorValue, 1, glow.Value);
 
-			drawer.DrawSprite(stretch,
+			drawer.DrawSprite(mesh,
 								8,
 								Start.X,
 								Start.Y,
@@ -227,14 +227,14 @@ class VelocityLossSwitch : Segment
 								blueColorValue,
 								valveBlueColor);
 
-			drawer.DrawIcon(stretch,
+			drawer.DrawIcon(mesh,
 								6,
 								Start.X,
 								Start.Y,
 								valueYColorValue,
 								valveBlueColor);
 
-			drawer.DrawIcon(stretch,
+			drawer.DrawIcon(mesh,
 								6,
 								End.X,
 								End.Y,
@@ -253,20 +253,20 @@ class VelocityLossSwitch : Segment
 		get { return _switchState == SwitchStates.On; }
 	}
 
-	public override void HandleEvent(RatController sniffProperties, IMotionTracker levelData)
+	public override void HandleEvent(RatController rat, IMotionTracker tracker)
 	{
 		Vector position;
 
-		if (HitTestEndpoint(sniffProperties.Position, RatController.ImpulseStrength, out position))
+		if (HitTestEndpoint(rat.Position, RatController.ImpulseStrength, out position))
 		{
 			glow.Value = 1;
-			_velocity.Phase = 0.5f;
-			sniffProperties.Collide(position, levelData, true, _velocityLoss);
+			_shimmer.Phase = 0.5f;
+			rat.Collide(position, tracker, true, _velocityLoss);
 			PropagateSwitch(_sentSwitchState, 32f, 0u);
 		}
 	}
 
-	public override bool IsSolid2
+	public override bool BlocksParticles
 	{
 		get { return true; }
 	}

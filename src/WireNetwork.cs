@@ -42,10 +42,8 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
   protected override void OnRemoved(GameEntity entity)
   {
     Segment segment = (Segment)entity;
-    Vector start = segment.Start;
-    Vector end = segment.End;
-    RemoveJunction(start, segment.Category);
-    RemoveJunction(end, segment.Category);
+    RemoveJunction(segment.Start, segment.Category);
+    RemoveJunction(segment.End, segment.Category);
   }
 
   public override void ScaleAll(float factor)
@@ -70,7 +68,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     }
   }
 
-  public void DrawWires(EffectsSpawner spawner, IMotionTracker tracker)
+  public void UpdateEffectCollisions(EffectsSpawner spawner, IMotionTracker tracker)
   {
     foreach (Segment s in Items.Values)
     {
@@ -81,7 +79,7 @@ class WireNetwork : EntityCollection<Segment>, IGameSession
     }
   }
 
-  public void ForEachOverlap(IGameSession session)
+  public void ReportSensors(IGameSession session)
   {
     foreach (Segment s in Items.Values)
     {

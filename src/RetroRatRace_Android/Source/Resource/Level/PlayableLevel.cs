@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-class Level2 : Level
+class PlayableLevel : Level
 {
     private LevelId levelId;
     private string mapName;
@@ -9,11 +9,11 @@ class Level2 : Level
     private Dictionary<string, string> variables = new Dictionary<string, string>();
     private Dictionary<string, GameEntity> addedEntities = new Dictionary<string, GameEntity>();
 
-    public Level2()
+    public PlayableLevel()
     {
     }
 
-    public Level2(LevelId id, string name, bool mustExist)
+    public PlayableLevel(LevelId id, string name, bool mustExist)
     {
         levelId = id;
         mapName = name;
@@ -59,9 +59,9 @@ class Level2 : Level
         Lines.ReportSensors(Entities);
         Lines.ReportSensors(Lines);
         Lines.ReportSensors(Wires);
-        Wires.ForEachOverlap(Entities);
-        Wires.ForEachOverlap(Lines);
-        Wires.ForEachOverlap(Wires);
+        Wires.ReportSensors(Entities);
+        Wires.ReportSensors(Lines);
+        Wires.ReportSensors(Wires);
         IsModified = false;
     }
 
@@ -86,6 +86,6 @@ class Level2 : Level
 
     public void UpdateEffects(EffectsSpawner spawner, IMotionTracker tracker)
     {
-        Wires.DrawWires(spawner, tracker);
+        Wires.UpdateEffectCollisions(spawner, tracker);
     }
 }
