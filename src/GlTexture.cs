@@ -135,22 +135,22 @@ internal class GlTexture : TextureBase
         GL.EnableClientState(All.VertexArray);
 
         // texture coordinates
-        GL.TexCoordPointer(2, All.Float, 0, mesh.Normals);
+        GL.TexCoordPointer(2, All.Float, 0, mesh.TexCoords);
         GL.EnableClientState(All.TextureCoordArray);
 
-        if (mesh.IsReady)
+        if (mesh.HasSingleColor)
         {
-            Rgba colour = mesh.Material;
+            Rgba colour = mesh.SingleColor;
             GL.DisableClientState(All.ColorArray);
             GL.Color4(colour.Red, colour.Green, colour.Blue, colour.Alpha);
         }
         else
         {
-            GL.ColorPointer(4, All.UnsignedByte, 0, mesh.Pixels);
+            GL.ColorPointer(4, All.UnsignedByte, 0, mesh.VertexColors);
             GL.EnableClientState(All.ColorArray);
         }
 
-        GL.DrawElements(All.Triangles, (int)mesh.Id * 3, All.UnsignedShort, mesh.Indices);
+        GL.DrawElements(All.Triangles, (int)mesh.TriangleCount * 3, All.UnsignedShort, mesh.Indices);
         GL.DisableClientState(All.TextureCoordArray);
         GL.Disable(All.Texture2D);
         GL.DisableClientState(All.ColorArray);

@@ -126,12 +126,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     // IMeshSource: the triangles of the run being drawn.
 
-    public bool IsReady
+    public bool HasSingleColor
     {
         get { return false; }
     }
 
-    public Rgba Material
+    public Rgba SingleColor
     {
         get { return textColour; }
     }
@@ -141,12 +141,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         get { return positions; }
     }
 
-    public float[] Normals
+    public float[] TexCoords
     {
         get { return texCoords; }
     }
 
-    public byte[] Pixels
+    public byte[] VertexColors
     {
         get { return colours; }
     }
@@ -156,7 +156,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         get { return runIndices; }
     }
 
-    public uint Id
+    public uint TriangleCount
     {
         get { return runTriangles; }
     }

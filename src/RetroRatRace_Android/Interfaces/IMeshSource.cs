@@ -1,16 +1,16 @@
 internal interface IMeshSource
 {
-    bool IsReady { get; }
+    bool HasSingleColor { get; }
 
-    Rgba Material { get; }
+    Rgba SingleColor { get; }
 
     float[] Positions { get; }
 
-    float[] Normals { get; }
+    float[] TexCoords { get; }
 
-    byte[] Pixels { get; }
+    byte[] VertexColors { get; }
 
     ushort[] Indices { get; }
 
-    uint Id { get; }
+    uint TriangleCount { get; }
 }
