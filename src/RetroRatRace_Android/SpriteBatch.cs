@@ -262,7 +262,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         AddQuad(frame, x, y, x + width, y, x, y + height, x + width, y + height, first, second, third, fourth);
     }
 
-    // A triangle mesh copied in, textured with frame 0; z, w are texture coordinates across the frame
+    // A triangle mesh copied in, textured with frame 0; u, v are texture coordinates across the frame
     void IMeshWriter.Bind(IBufferAccessor buffer)
     {
         SlotGroup.Slot frame = GetFrame(0u);
@@ -277,9 +277,9 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         int firstVertex = vertexCount;
         for (uint i = 0; i < buffer.VertexCount; i++)
         {
-            float u = frame.U0 + (frame.U1 - frame.U0) * buffer.GetZ(i);
-            float v = frame.V0 + (frame.V1 - frame.V0) * buffer.GetW(i);
-            AddVertex(buffer.GetX(i), buffer.GetY(i), u, v, buffer.GetMaterial(i));
+            float u = frame.U0 + (frame.U1 - frame.U0) * buffer.GetU(i);
+            float v = frame.V0 + (frame.V1 - frame.V0) * buffer.GetV(i);
+            AddVertex(buffer.GetX(i), buffer.GetY(i), u, v, buffer.GetColor(i));
         }
         for (uint f = 0; f < buffer.FaceCount; f++)
         {

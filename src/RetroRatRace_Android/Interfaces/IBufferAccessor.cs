@@ -8,11 +8,11 @@ public interface IBufferAccessor
 
     float GetY(uint index);
 
-    float GetZ(uint index);
+    float GetU(uint index);
 
-    float GetW(uint index);
+    float GetV(uint index);
 
-    Rgba GetMaterial(uint index);
+    Rgba GetColor(uint index);
 
     uint FaceCount { get; }
 
