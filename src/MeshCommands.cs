@@ -18,23 +18,23 @@ internal class Edge : CommandBase
 internal class Vertex : FloatCommandBase
 {
 	public uint ColorId;
-	public float Opacity;
+	public float Size;
 
-	public Vertex(float x, float y, float z, uint colorId, float opacity) : base(x, y, z)
+	public Vertex(float x, float y, float z, uint colorId, float size) : base(x, y, z)
 	{
 		ColorId = colorId;
-		Opacity = opacity;
+		Size = size;
 	}
 
-	public Vertex(float x, float y, uint colorId, float opacity) : base(x, y)
+	public Vertex(float x, float y, uint colorId, float size) : base(x, y)
 	{
 		ColorId = colorId;
-		Opacity = opacity;
+		Size = size;
 	}
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Opacity, new Rgba(alpha));
+		writer.WriteNormal(ColorId, x, y, Size, new Rgba(alpha));
 	}
 }
 
@@ -57,18 +57,18 @@ internal class TransformedVertex : Vertex
 {
 	public Rgba Transform;
 
-	public TransformedVertex(float x, float y, float z, uint colorId, float opacity, Rgba transform) : base(x, y, z, colorId, opacity)
+	public TransformedVertex(float x, float y, float z, uint colorId, float size, Rgba transform) : base(x, y, z, colorId, size)
 	{
 		Transform = transform;
 	}
 
-	public TransformedVertex(float x, float y, uint colorId, float opacity, Rgba transform) : base(x, y, colorId, opacity)
+	public TransformedVertex(float x, float y, uint colorId, float size, Rgba transform) : base(x, y, colorId, size)
 	{
 		Transform = transform;
 	}
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Opacity, Transform.ScaleAlpha(alpha));
+		writer.WriteNormal(ColorId, x, y, Size, Transform.ScaleAlpha(alpha));
 	}
 }
