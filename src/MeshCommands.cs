@@ -40,35 +40,35 @@ internal class Vertex : FloatCommandBase
 
 internal class ColoredLink : Edge
 {
-	public Rgba ExtraTransform;
+	public Rgba Color;
 
-	public ColoredLink(uint first, uint second, uint shapeId, float weight, Rgba extraTransform) : base(first, second, shapeId, weight)
+	public ColoredLink(uint first, uint second, uint shapeId, float weight, Rgba color) : base(first, second, shapeId, weight)
 	{
-		ExtraTransform = extraTransform;
+		Color = color;
 	}
 
 	public override void Draw(IMeshWriter writer, float x0, float y0, float x1, float y1, float alpha)
 	{
-		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, ExtraTransform.ScaleAlpha(alpha));
+		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, Color.ScaleAlpha(alpha));
 	}
 }
 
-internal class TransformedVertex : Vertex
+internal class ColoredVertex : Vertex
 {
-	public Rgba Transform;
+	public Rgba Color;
 
-	public TransformedVertex(float x, float y, float z, uint colorId, float size, Rgba transform) : base(x, y, z, colorId, size)
+	public ColoredVertex(float x, float y, float z, uint colorId, float size, Rgba color) : base(x, y, z, colorId, size)
 	{
-		Transform = transform;
+		Color = color;
 	}
 
-	public TransformedVertex(float x, float y, uint colorId, float size, Rgba transform) : base(x, y, colorId, size)
+	public ColoredVertex(float x, float y, uint colorId, float size, Rgba color) : base(x, y, colorId, size)
 	{
-		Transform = transform;
+		Color = color;
 	}
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Size, Transform.ScaleAlpha(alpha));
+		writer.WriteNormal(ColorId, x, y, Size, Color.ScaleAlpha(alpha));
 	}
 }
