@@ -2,13 +2,13 @@ using System;
 
 internal sealed class SpriteLoader {
     private string path;
-    private bool firstFlag;
-    private bool secondFlag;
+    private bool repeat;
+    private bool nearest;
 
-    public SpriteLoader(string path, bool firstFlag, bool secondFlag) {
+    public SpriteLoader(string path, bool repeat, bool nearest) {
         this.path = path;
-        this.firstFlag = firstFlag;
-        this.secondFlag = secondFlag;
+        this.repeat = repeat;
+        this.nearest = nearest;
     }
 
     public void LoadInto(uint id, IRoomVisitor visitor) {
@@ -34,13 +34,13 @@ internal sealed class SpriteLoader {
                         visitor.VisitCell(id, i, frame, offsetX, offsetY);
                         frame.CopyRegion(0, 0, frame.BaseWidth, frame.BaseHeight, sheet, offsetX, offsetY);
                     }
-                    visitor.VisitRow(id, sheet, 1, 1, this.firstFlag, this.secondFlag);
+                    visitor.VisitRow(id, sheet, 1, 1, this.repeat, this.nearest);
                 } else {
                     for (uint j = 0; j < file.FrameCount; j++) {
                         uint tileX;
                         uint tileY;
                         PixelCanvas tile = file.ReadFrame(out tileX, out tileY);
-                        visitor.VisitTile(id, j, tile, this.firstFlag, this.secondFlag);
+                        visitor.VisitTile(id, j, tile, this.repeat, this.nearest);
                     }
                 }
                 if (file.HasFontData) {
