@@ -34,7 +34,7 @@ internal class Vertex : FloatCommandBase
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Size, new Rgba(alpha));
+		writer.WriteDot(ColorId, x, y, Size, new Rgba(alpha));
 	}
 }
 
@@ -69,6 +69,6 @@ internal class ColoredVertex : Vertex
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Size, Color.ScaleAlpha(alpha));
+		writer.WriteDot(ColorId, x, y, Size, Color.ScaleAlpha(alpha));
 	}
 }

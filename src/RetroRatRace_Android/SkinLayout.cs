@@ -351,10 +351,10 @@ class SkinLayout : PanelLayout2
         sliderBatch.WriteTexCoord(3, left, bottom, right, bottom, FixedValues.Setting37, lineColor);
         sliderBatch.WriteTexCoord(3, left, top, left, bottom, FixedValues.Setting37, lineColor);
         sliderBatch.WriteTexCoord(3, right, top, right, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.WriteNormal(2, left, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteNormal(2, right, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteNormal(2, left, bottom, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteNormal(2, right, bottom, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteDot(2, left, top, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteDot(2, right, top, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteDot(2, left, bottom, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteDot(2, right, bottom, FixedValues.Setting38, cornerColor);
         float inset = slider.ThumbSize + slider.TrackPadding;
         sliderBatch.WriteMaterial(8, x + inset, y + inset, (slider.Width - inset * 2f) * slider.Percent / 100f, slider.Height - inset * 2f, fillColor);
 

@@ -163,22 +163,22 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     // IMeshWriter
 
-    // A dot of frame 0, size z
-    public void WritePosition(float x, float y, float z)
+    // A dot of frame 0
+    public void WriteDot(float x, float y, float size)
     {
-        WriteNormal(0u, x, y, z);
+        WriteDot(0u, x, y, size);
     }
 
-    // A dot: the frame centred on (x, y), z by z
-    public void WriteNormal(uint index, float x, float y, float z)
+    // A dot: the frame centred on (x, y), size by size
+    public void WriteDot(uint index, float x, float y, float size)
     {
-        WriteNormal(index, x, y, z, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteDot(index, x, y, size, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteNormal(uint index, float x, float y, float z, Rgba color)
+    public void WriteDot(uint index, float x, float y, float size, Rgba color)
     {
-        float half = z / 2f;
-        WriteMaterial(index, x - half, y - half, z, z, color, color, color, color);
+        float half = size / 2f;
+        WriteMaterial(index, x - half, y - half, size, size, color, color, color, color);
     }
 
     // A line from (x, y) to (z, u), v thick: the frame stretched along it

@@ -1,9 +1,9 @@
 internal interface IMeshWriter
 {
-    void WritePosition(float x, float y, float z);
-    void WriteNormal(uint index, float x, float y, float z);
+    void WriteDot(float x, float y, float size);
+    void WriteDot(uint index, float x, float y, float size);
     void WriteTexCoord(uint index, float x, float y, float z, float u, float v);
-    void WriteNormal(uint index, float x, float y, float z, Rgba color);
+    void WriteDot(uint index, float x, float y, float size, Rgba color);
     void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color);
     void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color, Rgba secondColor);
     void WriteRange(uint index, float x, float y);

@@ -143,6 +143,6 @@ internal class Particle : IPoolItem
         {
             return;
         }
-        writer.WriteNormal(frame, x - originX, y - originY, radius, new Rgba(Math.Min(1f, size) * alpha));
+        writer.WriteDot(frame, x - originX, y - originY, radius, new Rgba(Math.Min(1f, size) * alpha));
     }
 }

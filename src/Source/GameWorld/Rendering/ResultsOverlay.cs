@@ -158,7 +158,7 @@ internal class ResultsOverlay : IRenderContext
     {
         float alpha = 0.1f;
         this.ProjectFaded(ref x, ref y, ref alpha);
-        writer.WriteNormal(4u, x, y, size * 2.75f, new Rgba(1f, 1f, 1f, alpha));
+        writer.WriteDot(4u, x, y, size * 2.75f, new Rgba(1f, 1f, 1f, alpha));
     }
     public void DrawRect(IMeshWriter writer, float x, float y, float size, float intensity, float peak)
     {
@@ -168,10 +168,10 @@ internal class ResultsOverlay : IRenderContext
         float outerAlpha = intensity * 0.075f;
         float spread = peak - intensity;
         this.ProjectFaded(ref x, ref y, ref coreAlpha);
-        writer.WriteNormal(2u, x, y, size * 2.5f * (1f + intensity * 0.15f), new Rgba(1f, 1f, 1f, coreAlpha));
-        writer.WriteNormal(3u, x, y, size * 3.5f * (1f + intensity * 0.5f), new Rgba(0f, 1f, 1f, haloAlpha));
-        writer.WriteNormal(4u, x, y, size * (2f + 2f * spread), new Rgba(0.5f, 1f, 1f, innerAlpha));
-        writer.WriteNormal(4u, x, y, size * (3f + 6f * spread), new Rgba(1f, 1f, 1f, outerAlpha));
+        writer.WriteDot(2u, x, y, size * 2.5f * (1f + intensity * 0.15f), new Rgba(1f, 1f, 1f, coreAlpha));
+        writer.WriteDot(3u, x, y, size * 3.5f * (1f + intensity * 0.5f), new Rgba(0f, 1f, 1f, haloAlpha));
+        writer.WriteDot(4u, x, y, size * (2f + 2f * spread), new Rgba(0.5f, 1f, 1f, innerAlpha));
+        writer.WriteDot(4u, x, y, size * (3f + 6f * spread), new Rgba(1f, 1f, 1f, outerAlpha));
     }
     public void DrawSprite(IMeshWriter writer, uint sprite, float x1, float y1, float x2, float y2, float width)
     {
@@ -184,7 +184,7 @@ internal class ResultsOverlay : IRenderContext
     {
         float alpha = 1f;
         this.ProjectFaded(ref x, ref y, ref alpha);
-        writer.WriteNormal(sprite, x, y, size, new Rgba(alpha));
+        writer.WriteDot(sprite, x, y, size, new Rgba(alpha));
     }
     public void DrawSprite(IMeshWriter writer, uint sprite, float x1, float y1, float x2, float y2, float width, Rgba color)
     {
@@ -209,7 +209,7 @@ internal class ResultsOverlay : IRenderContext
         float alpha = color.AlphaFraction;
         this.ProjectFaded(ref x, ref y, ref alpha);
         color = new Rgba(color.RedFraction, color.GreenFraction, color.BlueFraction, alpha);
-        writer.WriteNormal(sprite, x, y, size, color);
+        writer.WriteDot(sprite, x, y, size, color);
     }
     public void DrawSpriteAlpha(IMeshWriter writer, uint sprite, float x, float y, float width, float height, float lineWidth, Rgba color)
     {
@@ -269,10 +269,10 @@ internal class ResultsOverlay : IRenderContext
         }
         else
         {
-            writer.WriteNormal(10u, x1, y1, FixedValues.Setting28, new Rgba(alpha));
-            writer.WriteNormal(10u, x2, y1, FixedValues.Setting28, new Rgba(alpha));
-            writer.WriteNormal(10u, x1, y2, FixedValues.Setting28, new Rgba(alpha));
-            writer.WriteNormal(10u, x2, y2, FixedValues.Setting28, new Rgba(alpha));
+            writer.WriteDot(10u, x1, y1, FixedValues.Setting28, new Rgba(alpha));
+            writer.WriteDot(10u, x2, y1, FixedValues.Setting28, new Rgba(alpha));
+            writer.WriteDot(10u, x1, y2, FixedValues.Setting28, new Rgba(alpha));
+            writer.WriteDot(10u, x2, y2, FixedValues.Setting28, new Rgba(alpha));
         }
         if (y1 > minY || !clip)
         {
@@ -366,10 +366,10 @@ internal class ResultsOverlay : IRenderContext
         writer.WriteTexCoord(7u, x1, y2, x2, y2, lineWidth, lineColor);
         writer.WriteTexCoord(7u, x1, y1, x1, y2, lineWidth, lineColor);
         writer.WriteTexCoord(7u, x2, y1, x2, y2, lineWidth, lineColor);
-        writer.WriteNormal(6u, x1, y1, ringSize, lineColor);
-        writer.WriteNormal(6u, x2, y1, ringSize, lineColor);
-        writer.WriteNormal(6u, x1, y2, ringSize, lineColor);
-        writer.WriteNormal(6u, x2, y2, ringSize, lineColor);
+        writer.WriteDot(6u, x1, y1, ringSize, lineColor);
+        writer.WriteDot(6u, x2, y1, ringSize, lineColor);
+        writer.WriteDot(6u, x1, y2, ringSize, lineColor);
+        writer.WriteDot(6u, x2, y2, ringSize, lineColor);
     }
     public void DrawActorFlipped(IMeshWriter writer, float x1, float y1, float x2, float y2, float lineWidth, float ringSize, float alpha, Rgb color, bool showAxis, bool projected)
     {
@@ -389,10 +389,10 @@ internal class ResultsOverlay : IRenderContext
         {
             writer.WriteTexCoord(7u, centerX, y1, centerX, y2, FixedValues.Setting27, lineColor);
         }
-        writer.WriteNormal(6u, centerX, y1, ringSize, lineColor);
-        writer.WriteNormal(6u, x2, centerY, ringSize, lineColor);
-        writer.WriteNormal(6u, centerX, y2, ringSize, lineColor);
-        writer.WriteNormal(6u, x1, centerY, ringSize, lineColor);
+        writer.WriteDot(6u, centerX, y1, ringSize, lineColor);
+        writer.WriteDot(6u, x2, centerY, ringSize, lineColor);
+        writer.WriteDot(6u, centerX, y2, ringSize, lineColor);
+        writer.WriteDot(6u, x1, centerY, ringSize, lineColor);
     }
     public void DrawActorPair(IMeshWriter writer, float x1, float y1, float x2, float y2, float lineWidth, float ringSize, float alpha, Rgb color, Rgb dotColor, float turn, bool projected)
     {
@@ -411,14 +411,14 @@ internal class ResultsOverlay : IRenderContext
         foreach (Vector corner in this.hexagonCorners)
         {
             writer.WriteTexCoord(7u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), centerX + (corner.X * radiusX), centerY + (corner.Y * radiusY), lineWidth, lineColor);
-            writer.WriteNormal(6u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), ringSize, lineColor);
+            writer.WriteDot(6u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), ringSize, lineColor);
             previous = corner;
         }
         Vector dot = new Vector();
         dot.SetPolar(-360f * turn, 1f);
         dot.X *= (radiusX * 0.5f);
         dot.Y *= (radiusY * 0.5f);
-        writer.WriteNormal(6u, centerX + dot.X, centerY + dot.Y, ringSize * 1.5f, pointColor);
+        writer.WriteDot(6u, centerX + dot.X, centerY + dot.Y, ringSize * 1.5f, pointColor);
     }
     public void DrawActorGrid(IMeshWriter writer, float x1, float y1, float x2, float y2, float lineWidth, float ringSize, float alpha, Rgb frameColor, Rgb barColor, int barCount, int filledCount, bool highlight, bool projected)
     {
@@ -434,10 +434,10 @@ internal class ResultsOverlay : IRenderContext
         writer.WriteTexCoord(7u, x1, y2, x2, y2, lineWidth, frame);    // Bottom line
         writer.WriteTexCoord(7u, x1, y1, x1, y2, lineWidth, frame);    // Left line
         writer.WriteTexCoord(7u, x2, y1, x2, y2, lineWidth, frame);    // Right line
-        writer.WriteNormal(6u, x1, y1, ringSize, frame);
-        writer.WriteNormal(6u, x2, y1, ringSize, frame);
-        writer.WriteNormal(6u, x1, y2, ringSize, frame);
-        writer.WriteNormal(6u, x2, y2, ringSize, frame);
+        writer.WriteDot(6u, x1, y1, ringSize, frame);
+        writer.WriteDot(6u, x2, y1, ringSize, frame);
+        writer.WriteDot(6u, x1, y2, ringSize, frame);
+        writer.WriteDot(6u, x2, y2, ringSize, frame);
         Rgba emptyBar = new Rgba(barColor, alpha * 0.65f);
         Rgba highlightBar = new Rgba(barColor, alpha);
         for (int bar = 0; bar < barCount; ++bar)
@@ -447,13 +447,13 @@ internal class ResultsOverlay : IRenderContext
             float barY = y2 - (bar + 1) * rowHeight;
             Rgba barLine = (filledCount > bar) ? frame : emptyBar;
             writer.WriteTexCoord(7u, left, barY, right, barY, lineWidth, barLine);
-            writer.WriteNormal(6u, left, barY, ringSize, barLine);
-            writer.WriteNormal(6u, right, barY, ringSize, barLine);
+            writer.WriteDot(6u, left, barY, ringSize, barLine);
+            writer.WriteDot(6u, right, barY, ringSize, barLine);
             if ((filledCount > bar) && highlight)
             {
                 writer.WriteTexCoord(8u, left, barY, right, barY, lineWidth * 2f, highlightBar);
-                writer.WriteNormal(6u, left, barY, ringSize * 1.5f, highlightBar);
-                writer.WriteNormal(6u, right, barY, ringSize * 1.5f, highlightBar);
+                writer.WriteDot(6u, left, barY, ringSize * 1.5f, highlightBar);
+                writer.WriteDot(6u, right, barY, ringSize * 1.5f, highlightBar);
             }
         }
     }
@@ -569,7 +569,7 @@ internal class ResultsOverlay : IRenderContext
     }
     public void DrawDot(IMeshWriter writer, float x, float y, float alpha)
     {
-        writer.WriteNormal(2u, x, y, FixedValues.Setting30, new Rgba(alpha));
+        writer.WriteDot(2u, x, y, FixedValues.Setting30, new Rgba(alpha));
     }
     public void DrawEdge(IMeshWriter writer, float x1, float y1, float x2, float y2, float startAlpha, float endAlpha)
     {
@@ -717,7 +717,7 @@ internal class ResultsOverlay : IRenderContext
     }
     private void DrawPointerHead(IMeshWriter writer, float x, float y, bool enabled, bool pressed)
     {
-        writer.WriteNormal(0u, x, y, this.GetHeadSize(enabled, pressed), this.GetPointerColor(enabled, pressed));
+        writer.WriteDot(0u, x, y, this.GetHeadSize(enabled, pressed), this.GetPointerColor(enabled, pressed));
     }
     private float GetHeadSize(bool enabled, bool pressed)
     {
