@@ -71,7 +71,7 @@ internal class ToolbarIcons {
 			float scale = Height / spriteHeight;
 			Rgba color = new Rgba(ToolbarIcons.GetBrightness(parentPanelForm, pointerOverHighlightPercentage, 0.75f, 0.25f));
 			scale *= 1f + pointerOverHighlightPercentage / 100f * 0.1f;
-			batcher.WriteRange(spriteId, controlAbsoluteX + Width / 2f, controlAbsoluteY + Height / 2f, 0f, scale, color);
+			batcher.WriteSprite(spriteId, controlAbsoluteX + Width / 2f, controlAbsoluteY + Height / 2f, 0f, scale, color);
 		}
 	}
 	public class CountedIconButton : ControlBase

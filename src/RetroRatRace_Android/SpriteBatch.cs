@@ -214,36 +214,36 @@ public class SpriteBatch : IMeshWriter, IMeshSource
     }
 
     // A sprite: the frame with its origin on (x, y)
-    public void WriteRange(uint index, float x, float y)
+    public void WriteSprite(uint index, float x, float y)
     {
-        WriteRange(index, x, y, 0f, 1f, 1f, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, 0f, 1f, 1f, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, float width, float height)
+    public void WriteSprite(uint index, float x, float y, float rotation, float scale)
     {
-        WriteRange(index, x, y, width, height, height, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, rotation, scale, scale, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, float width, float height, float angle)
+    public void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY)
     {
-        WriteRange(index, x, y, width, height, angle, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, rotation, scaleX, scaleY, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, Rgba color)
+    public void WriteSprite(uint index, float x, float y, Rgba color)
     {
-        WriteRange(index, x, y, 0f, 1f, 1f, color);
+        WriteSprite(index, x, y, 0f, 1f, 1f, color);
     }
 
-    // A sprite turned by width degrees and scaled by height
-    public void WriteRange(uint index, float x, float y, float width, float height, Rgba color)
+    // A sprite turned by rotation degrees and scaled by scale
+    public void WriteSprite(uint index, float x, float y, float rotation, float scale, Rgba color)
     {
-        WriteRange(index, x, y, width, height, height, color);
+        WriteSprite(index, x, y, rotation, scale, scale, color);
     }
 
-    // A sprite turned by width degrees, scaled by height across and angle down
-    public void WriteRange(uint index, float x, float y, float width, float height, float angle, Rgba color)
+    // A sprite turned by rotation degrees, scaled by scaleX across and scaleY down
+    public void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY, Rgba color)
     {
-        AddFrame(index, x, y, width, height, angle, color, true);
+        AddFrame(index, x, y, rotation, scaleX, scaleY, color, true);
     }
 
     // A rectangle: the frame stretched over it

@@ -37,7 +37,7 @@ namespace SimpleEngineDotNet.Forms.GameForms
         }
         scale = Height / scale;
         Rgba color = new Rgba(parentPanelForm.TransitionFraction * 1f);
-        batcher.WriteRange(_SpriteFrame, controlAbsoluteX + Width / 2f,
+        batcher.WriteSprite(_SpriteFrame, controlAbsoluteX + Width / 2f,
           controlAbsoluteY + Height / 2f, 0, scale, color);
       }
     }
