@@ -37,11 +37,11 @@ internal class ToolbarIcons {
 		renderer.DrawDot(batch, right, bottom, brightness);
 		if (highlight > 0f)
 		{
-			batch.WriteMaterial(7u, left, top, right - left, bottom - top, new Rgba(0.5f, 1f, 1f, highlight / 100f * 0.1f));
+			batch.WriteRect(7u, left, top, right - left, bottom - top, new Rgba(0.5f, 1f, 1f, highlight / 100f * 0.1f));
 		}
 		if (selected)
 		{
-			batch.WriteMaterial(7u, left, top, right - left, bottom - top, new Rgba(1f, 1f, 1f, selectedAlpha));
+			batch.WriteRect(7u, left, top, right - left, bottom - top, new Rgba(1f, 1f, 1f, selectedAlpha));
 		}
 	}
 	public interface IDrawableElement

@@ -356,7 +356,7 @@ class SkinLayout : PanelLayout2
         sliderBatch.WriteDot(2, left, bottom, FixedValues.Setting38, cornerColor);
         sliderBatch.WriteDot(2, right, bottom, FixedValues.Setting38, cornerColor);
         float inset = slider.ThumbSize + slider.TrackPadding;
-        sliderBatch.WriteMaterial(8, x + inset, y + inset, (slider.Width - inset * 2f) * slider.Percent / 100f, slider.Height - inset * 2f, fillColor);
+        sliderBatch.WriteRect(8, x + inset, y + inset, (slider.Width - inset * 2f) * slider.Percent / 100f, slider.Height - inset * 2f, fillColor);
 
         sliderBatch.End(batch);
     }

@@ -178,7 +178,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
     public void WriteDot(uint index, float x, float y, float size, Rgba color)
     {
         float half = size / 2f;
-        WriteMaterial(index, x - half, y - half, size, size, color, color, color, color);
+        WriteRect(index, x - half, y - half, size, size, color, color, color, color);
     }
 
     // A line from (x, y) to (z, u), v thick: the frame stretched along it
@@ -247,12 +247,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
     }
 
     // A rectangle: the frame stretched over it
-    public void WriteMaterial(uint index, float x, float y, float width, float height, Rgba color)
+    public void WriteRect(uint index, float x, float y, float width, float height, Rgba color)
     {
-        WriteMaterial(index, x, y, width, height, color, color, color, color);
+        WriteRect(index, x, y, width, height, color, color, color, color);
     }
 
-    public void WriteMaterial(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth)
+    public void WriteRect(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth)
     {
         SlotGroup.Slot frame = GetFrame(index);
         if (frame == null)

@@ -12,7 +12,7 @@ internal interface IMeshWriter
     void WriteSprite(uint index, float x, float y, Rgba color);
     void WriteSprite(uint index, float x, float y, float rotation, float scale, Rgba color);
     void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY, Rgba color);
-    void WriteMaterial(uint index, float x, float y, float width, float height, Rgba color);
-    void WriteMaterial(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth);
+    void WriteRect(uint index, float x, float y, float width, float height, Rgba color);
+    void WriteRect(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth);
     void Bind(IBufferAccessor buffer);
 }

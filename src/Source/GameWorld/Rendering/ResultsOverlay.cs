@@ -579,31 +579,31 @@ internal class ResultsOverlay : IRenderContext
     {
         Rgba bright = FadeBright(alpha);
         Rgba dim = FadeDim(alpha);
-        writer.WriteMaterial(7u, x1, y1, x2, y2, bright, dim, dim, dim);
+        writer.WriteRect(7u, x1, y1, x2, y2, bright, dim, dim, dim);
     }
     public void DrawFadeHighlighted(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = FadeBright(alpha);
         Rgba dim = FadeDim(alpha);
-        writer.WriteMaterial(7u, x1, y1, x2, y2, dim, bright, dim, dim);
+        writer.WriteRect(7u, x1, y1, x2, y2, dim, bright, dim, dim);
     }
     public void DrawFrame(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
-        writer.WriteMaterial(7u, x1, y1, x2, y2, bright, dim, bright, dim);
+        writer.WriteRect(7u, x1, y1, x2, y2, bright, dim, bright, dim);
     }
     public void DrawFrameHighlighted(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
-        writer.WriteMaterial(7u, x1, y1, x2, y2, dim, bright, dim, bright);
+        writer.WriteRect(7u, x1, y1, x2, y2, dim, bright, dim, bright);
     }
     public void DrawStatusBar(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
         Rgba bright = CheckerBright(alpha);
         Rgba dim = CheckerDim(alpha);
-        writer.WriteMaterial(7u, x1, y1, x2, y2, bright, dim, dim, dim);
+        writer.WriteRect(7u, x1, y1, x2, y2, bright, dim, dim, dim);
     }
     public void DrawBox(ISpriteBatch batch, float x1, float y1, float x2, float y2, bool projected)
     {
