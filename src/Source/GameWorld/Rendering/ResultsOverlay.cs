@@ -115,24 +115,24 @@ internal class ResultsOverlay : IRenderContext
         {
             if (this.tilt < 0f)
             {
-                if (this.tilt <= -500f)
+                if (this.tilt <= MinimumDepth)
                 {
                     value = 0f;
                 }
                 else
                 {
-                    value = value * (-500f - this.tilt) / -500f;
+                    value = value * (MinimumDepth - this.tilt) / MinimumDepth;
                 }
             }
             else if (this.tilt > 0f)
             {
-                if (this.tilt >= 90f)
+                if (this.tilt >= MaximumDepth)
                 {
                     value = 0f;
                 }
                 else
                 {
-                    value = value * (90f - this.tilt) / 90f;
+                    value = value * (MaximumDepth - this.tilt) / MaximumDepth;
                 }
             }
         }
@@ -656,29 +656,29 @@ internal class ResultsOverlay : IRenderContext
         IEntityPool game = GameEngine.Instance.Game;
         float alpha = 0.1f;
         float lineY = -this.originY;
-        for (; lineY > game.Bounds.Top; lineY -= 5f)
+        for (; lineY > game.Bounds.Top; lineY -= GridSpacing)
         {
             this.DrawSegment(writer, game.Bounds.Left, lineY, game.Bounds.Right, lineY, alpha);
         }
-        lineY = -this.originY + 5f;
-        for (; lineY < game.Bounds.Bottom; lineY += 5f)
+        lineY = -this.originY + GridSpacing;
+        for (; lineY < game.Bounds.Bottom; lineY += GridSpacing)
         {
             this.DrawSegment(writer, game.Bounds.Left, lineY, game.Bounds.Right, lineY, alpha);
         }
         float lineX = -this.originX;
-        for (; lineX > game.Bounds.Left; lineX -= 5f)
+        for (; lineX > game.Bounds.Left; lineX -= GridSpacing)
         {
             this.DrawSegment(writer, lineX, game.Bounds.Top, lineX, game.Bounds.Bottom, alpha);
         }
-        lineX = -this.originX + 5f;
-        for (; lineX < game.Bounds.Right; lineX += 5f)
+        lineX = -this.originX + GridSpacing;
+        for (; lineX < game.Bounds.Right; lineX += GridSpacing)
         {
             this.DrawSegment(writer, lineX, game.Bounds.Top, lineX, game.Bounds.Bottom, alpha);
         }
     }
     private float SnapToGrid(float value)
     {
-        return ((float)System.Math.Round(value / 5f)) * 5f;
+        return ((float)System.Math.Round(value / GridSpacing)) * GridSpacing;
     }
     private static Rgba FadeBright(float alpha)
     {
@@ -704,7 +704,7 @@ internal class ResultsOverlay : IRenderContext
         {
             return 0f;
         }
-        float factor = (distance - this.FadeStartDistance) / (30f - this.FadeStartDistance);
+        float factor = (distance - this.FadeStartDistance) / (FullFadeDistance - this.FadeStartDistance);
         if (factor > 1f)
         {
             factor = 1f;
