@@ -42,13 +42,13 @@ internal class SpriteFileWriter {
         this.writer.Write((byte) 0x4e);
         this.writer.Write((byte) 0x54);
         this.writer.Write(fontSize);
-        this.writer.Write((float) ascent);
-        this.writer.Write((float) descent);
+        this.writer.Write(ascent);
+        this.writer.Write(descent);
         this.writer.Write((uint) glyphs.Count);
         foreach (KerningPair pair in glyphs) {
             this.writer.Write(pair.Left);
             this.writer.Write(pair.Right);
-            this.writer.Write((float) pair.Spacing);
+            this.writer.Write(pair.Spacing);
         }
         this.writer.Write(tail);
     }
@@ -68,8 +68,8 @@ internal class SpriteFileWriter {
         this.writer.Write(canvas.Height);
         this.writer.Write(offsetX);
         this.writer.Write(offsetY);
-        this.writer.Write((float) canvas.CenterX);
-        this.writer.Write((float) canvas.CenterY);
+        this.writer.Write(canvas.CenterX);
+        this.writer.Write(canvas.CenterY);
         uint count = 0;
         uint start = 0;
         RunState state = RunState.Clear;
