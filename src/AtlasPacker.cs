@@ -23,7 +23,7 @@ internal class AtlasPacker {
     public bool FindBestSize(out uint width, out uint height) {
         List<uint> widths = new List<uint>();
         List<uint> heights = new List<uint>();
-        for (uint i = 1; i <= 0x400; i *= 2) {
+        for (uint i = 1; i <= MaxSize; i *= 2) {
             if (i >= this.maxWidth) {
                 widths.Add(i);
             }
