@@ -106,7 +106,7 @@ class ResultsState : RatState
 		slider.Progress.Value += 0.025f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ONE_TO_ZERO;
 		
-		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(0f, 90f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.LerpEased(0f, 90f);
 
 		if(slider.Progress.Value == 1f)
 		{
@@ -170,7 +170,7 @@ class IntroState : RatState
 		slider.Progress.Value += 0.0125f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ZERO_TO_ONE;
 		
-		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(-500f, 0f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.LerpEased(-500f, 0f);
 		
 		if(slider.Progress.Value == 1f)
 		{
@@ -297,7 +297,7 @@ class DefeatState : RatState
 		slider.Progress.Value += 0.025f;
 		slider.Progress.CycleType = BonusMeter.TweenMode.ONE_TO_ZERO;
 		
-		GameSession.Instance.Renderer.Tilt = slider.Progress.GetTimeTan(0f, -500f);
+		GameSession.Instance.Renderer.Tilt = slider.Progress.LerpEased(0f, -500f);
 		
 		if(slider.Progress.Value == 1f)
 		{

@@ -34,7 +34,7 @@ internal class BonusMeter
         return from + (to - from) * value;
     }
 
-    public float GetTimeTan(float from, float to)
+    public float LerpEased(float from, float to)
     {
         return from + (to - from) * Current;
     }
