@@ -18,57 +18,57 @@ internal class Edge : CommandBase
 internal class Vertex : FloatCommandBase
 {
 	public uint ColorId;
-	public float Opacity;
+	public float Size;
 
-	public Vertex(float x, float y, float z, uint colorId, float opacity) : base(x, y, z)
+	public Vertex(float x, float y, float z, uint colorId, float size) : base(x, y, z)
 	{
 		ColorId = colorId;
-		Opacity = opacity;
+		Size = size;
 	}
 
-	public Vertex(float x, float y, uint colorId, float opacity) : base(x, y)
+	public Vertex(float x, float y, uint colorId, float size) : base(x, y)
 	{
 		ColorId = colorId;
-		Opacity = opacity;
+		Size = size;
 	}
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Opacity, new Rgba(alpha));
+		writer.WriteDot(ColorId, x, y, Size, new Rgba(alpha));
 	}
 }
 
 internal class ColoredLink : Edge
 {
-	public Rgba ExtraTransform;
+	public Rgba Color;
 
-	public ColoredLink(uint first, uint second, uint shapeId, float weight, Rgba extraTransform) : base(first, second, shapeId, weight)
+	public ColoredLink(uint first, uint second, uint shapeId, float weight, Rgba color) : base(first, second, shapeId, weight)
 	{
-		ExtraTransform = extraTransform;
+		Color = color;
 	}
 
 	public override void Draw(IMeshWriter writer, float x0, float y0, float x1, float y1, float alpha)
 	{
-		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, ExtraTransform.ScaleAlpha(alpha));
+		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, Color.ScaleAlpha(alpha));
 	}
 }
 
-internal class TransformedVertex : Vertex
+internal class ColoredVertex : Vertex
 {
-	public Rgba Transform;
+	public Rgba Color;
 
-	public TransformedVertex(float x, float y, float z, uint colorId, float opacity, Rgba transform) : base(x, y, z, colorId, opacity)
+	public ColoredVertex(float x, float y, float z, uint colorId, float size, Rgba color) : base(x, y, z, colorId, size)
 	{
-		Transform = transform;
+		Color = color;
 	}
 
-	public TransformedVertex(float x, float y, uint colorId, float opacity, Rgba transform) : base(x, y, colorId, opacity)
+	public ColoredVertex(float x, float y, uint colorId, float size, Rgba color) : base(x, y, colorId, size)
 	{
-		Transform = transform;
+		Color = color;
 	}
 
 	public override void DrawAt(IMeshWriter writer, float x, float y, float alpha)
 	{
-		writer.WriteNormal(ColorId, x, y, Opacity, Transform.ScaleAlpha(alpha));
+		writer.WriteDot(ColorId, x, y, Size, Color.ScaleAlpha(alpha));
 	}
 }

@@ -37,11 +37,11 @@ internal class ToolbarIcons {
 		renderer.DrawDot(batch, right, bottom, brightness);
 		if (highlight > 0f)
 		{
-			batch.WriteMaterial(7u, left, top, right - left, bottom - top, new Rgba(0.5f, 1f, 1f, highlight / 100f * 0.1f));
+			batch.WriteRect(7u, left, top, right - left, bottom - top, new Rgba(0.5f, 1f, 1f, highlight / 100f * 0.1f));
 		}
 		if (selected)
 		{
-			batch.WriteMaterial(7u, left, top, right - left, bottom - top, new Rgba(1f, 1f, 1f, selectedAlpha));
+			batch.WriteRect(7u, left, top, right - left, bottom - top, new Rgba(1f, 1f, 1f, selectedAlpha));
 		}
 	}
 	public interface IDrawableElement
@@ -71,7 +71,7 @@ internal class ToolbarIcons {
 			float scale = Height / spriteHeight;
 			Rgba color = new Rgba(ToolbarIcons.GetBrightness(parentPanelForm, pointerOverHighlightPercentage, 0.75f, 0.25f));
 			scale *= 1f + pointerOverHighlightPercentage / 100f * 0.1f;
-			batcher.WriteRange(spriteId, controlAbsoluteX + Width / 2f, controlAbsoluteY + Height / 2f, 0f, scale, color);
+			batcher.WriteSprite(spriteId, controlAbsoluteX + Width / 2f, controlAbsoluteY + Height / 2f, 0f, scale, color);
 		}
 	}
 	public class CountedIconButton : ControlBase

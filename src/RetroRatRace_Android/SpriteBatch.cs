@@ -126,12 +126,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
 
     // IMeshSource: the triangles of the run being drawn.
 
-    public bool IsReady
+    public bool HasSingleColor
     {
         get { return false; }
     }
 
-    public Rgba Material
+    public Rgba SingleColor
     {
         get { return textColour; }
     }
@@ -141,12 +141,12 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         get { return positions; }
     }
 
-    public float[] Normals
+    public float[] TexCoords
     {
         get { return texCoords; }
     }
 
-    public byte[] Pixels
+    public byte[] VertexColors
     {
         get { return colours; }
     }
@@ -156,29 +156,29 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         get { return runIndices; }
     }
 
-    public uint Id
+    public uint TriangleCount
     {
         get { return runTriangles; }
     }
 
     // IMeshWriter
 
-    // A dot of frame 0, size z
-    public void WritePosition(float x, float y, float z)
+    // A dot of frame 0
+    public void WriteDot(float x, float y, float size)
     {
-        WriteNormal(0u, x, y, z);
+        WriteDot(0u, x, y, size);
     }
 
-    // A dot: the frame centred on (x, y), z by z
-    public void WriteNormal(uint index, float x, float y, float z)
+    // A dot: the frame centred on (x, y), size by size
+    public void WriteDot(uint index, float x, float y, float size)
     {
-        WriteNormal(index, x, y, z, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteDot(index, x, y, size, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteNormal(uint index, float x, float y, float z, Rgba color)
+    public void WriteDot(uint index, float x, float y, float size, Rgba color)
     {
-        float half = z / 2f;
-        WriteMaterial(index, x - half, y - half, z, z, color, color, color, color);
+        float half = size / 2f;
+        WriteRect(index, x - half, y - half, size, size, color, color, color, color);
     }
 
     // A line from (x, y) to (z, u), v thick: the frame stretched along it
@@ -214,45 +214,45 @@ public class SpriteBatch : IMeshWriter, IMeshSource
     }
 
     // A sprite: the frame with its origin on (x, y)
-    public void WriteRange(uint index, float x, float y)
+    public void WriteSprite(uint index, float x, float y)
     {
-        WriteRange(index, x, y, 0f, 1f, 1f, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, 0f, 1f, 1f, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, float width, float height)
+    public void WriteSprite(uint index, float x, float y, float rotation, float scale)
     {
-        WriteRange(index, x, y, width, height, height, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, rotation, scale, scale, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, float width, float height, float angle)
+    public void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY)
     {
-        WriteRange(index, x, y, width, height, angle, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+        WriteSprite(index, x, y, rotation, scaleX, scaleY, new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
     }
 
-    public void WriteRange(uint index, float x, float y, Rgba color)
+    public void WriteSprite(uint index, float x, float y, Rgba color)
     {
-        WriteRange(index, x, y, 0f, 1f, 1f, color);
+        WriteSprite(index, x, y, 0f, 1f, 1f, color);
     }
 
-    // A sprite turned by width degrees and scaled by height
-    public void WriteRange(uint index, float x, float y, float width, float height, Rgba color)
+    // A sprite turned by rotation degrees and scaled by scale
+    public void WriteSprite(uint index, float x, float y, float rotation, float scale, Rgba color)
     {
-        WriteRange(index, x, y, width, height, height, color);
+        WriteSprite(index, x, y, rotation, scale, scale, color);
     }
 
-    // A sprite turned by width degrees, scaled by height across and angle down
-    public void WriteRange(uint index, float x, float y, float width, float height, float angle, Rgba color)
+    // A sprite turned by rotation degrees, scaled by scaleX across and scaleY down
+    public void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY, Rgba color)
     {
-        AddFrame(index, x, y, width, height, angle, color, true);
+        AddFrame(index, x, y, rotation, scaleX, scaleY, color, true);
     }
 
     // A rectangle: the frame stretched over it
-    public void WriteMaterial(uint index, float x, float y, float width, float height, Rgba color)
+    public void WriteRect(uint index, float x, float y, float width, float height, Rgba color)
     {
-        WriteMaterial(index, x, y, width, height, color, color, color, color);
+        WriteRect(index, x, y, width, height, color, color, color, color);
     }
 
-    public void WriteMaterial(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth)
+    public void WriteRect(uint index, float x, float y, float width, float height, Rgba first, Rgba second, Rgba third, Rgba fourth)
     {
         SlotGroup.Slot frame = GetFrame(index);
         if (frame == null)
@@ -262,7 +262,7 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         AddQuad(frame, x, y, x + width, y, x, y + height, x + width, y + height, first, second, third, fourth);
     }
 
-    // A triangle mesh copied in, textured with frame 0; z, w are texture coordinates across the frame
+    // A triangle mesh copied in, textured with frame 0; u, v are texture coordinates across the frame
     void IMeshWriter.Bind(IBufferAccessor buffer)
     {
         SlotGroup.Slot frame = GetFrame(0u);
@@ -277,9 +277,9 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         int firstVertex = vertexCount;
         for (uint i = 0; i < buffer.VertexCount; i++)
         {
-            float u = frame.U0 + (frame.U1 - frame.U0) * buffer.GetZ(i);
-            float v = frame.V0 + (frame.V1 - frame.V0) * buffer.GetW(i);
-            AddVertex(buffer.GetX(i), buffer.GetY(i), u, v, buffer.GetMaterial(i));
+            float u = frame.U0 + (frame.U1 - frame.U0) * buffer.GetU(i);
+            float v = frame.V0 + (frame.V1 - frame.V0) * buffer.GetV(i);
+            AddVertex(buffer.GetX(i), buffer.GetY(i), u, v, buffer.GetColor(i));
         }
         for (uint f = 0; f < buffer.FaceCount; f++)
         {
