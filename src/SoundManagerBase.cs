@@ -2,21 +2,21 @@ using System;
 using System.Collections.Generic;
 
 // Abstract base class for a sound pool mixer with effect players and two music players
-internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IMotionTracker, IDisposable
-	where T0 : VoiceBase<T1>, new ()
-	where T1 : EffectBase, new ()
-	where T2 : ValueRamp<T3>, new ()
-	where T3 : AudioSourceBase, new ()
+internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSource> : IResourceRegistry, IMotionTracker, IDisposable
+	where TVoice : VoiceBase<TEffect>, new ()
+	where TEffect : EffectBase, new ()
+	where TMusicPlayer : ValueRamp<TMusicSource>, new ()
+	where TMusicSource : AudioSourceBase, new ()
 {
-	private List<T1> keAudios;
-	private List<T3> keStreams;
+	private List<TEffect> keAudios;
+	private List<TMusicSource> keStreams;
 
 	private const int tgMaxStereo = 16;
 	private const int tgMaxResource = 16;
 
-	private T2 keMusicPrimary;
-	private T2 keMusicSecondary;
-	private T2 keMusicActive;
+	private TMusicPlayer keMusicPrimary;
+	private TMusicPlayer keMusicSecondary;
+	private TMusicPlayer keMusicActive;
 
 	private bool opDisposing;
 
@@ -29,12 +29,12 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 	private float rgVolumeFactor = 1f;
 	private float rgMusicVolumeLast = 100f;
 
-	private T0[] keStereoPlayersA = new T0[tgMaxStereo];
-	private T0[] keStereoPlayersB = new T0[tgMaxStereo];
+	private TVoice[] keStereoPlayersA = new TVoice[tgMaxStereo];
+	private TVoice[] keStereoPlayersB = new TVoice[tgMaxStereo];
 	private bool[] opStereoToggle = new bool[tgMaxStereo];
 
-	private T0[] keResourcePlayers = new T0[tgMaxResource];
-	private VoiceGroup<T0, T1>[] keResourceGroups = new VoiceGroup<T0, T1>[tgMaxResource];
+	private TVoice[] keResourcePlayers = new TVoice[tgMaxResource];
+	private VoiceGroup<TVoice, TEffect>[] keResourceGroups = new VoiceGroup<TVoice, TEffect>[tgMaxResource];
 
 	// Constructor, init native system and allocate players
 	public SoundManagerBase (bool opInit)
@@ -44,19 +44,19 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 
 		if (this.CreatePool (32)) {
 			for (UInt32 tgI=0; tgI<tgMaxStereo; tgI++) {
-				this.keStereoPlayersA[tgI] = new T0 ();
-				this.keStereoPlayersB[tgI] = new T0 ();
+				this.keStereoPlayersA[tgI] = new TVoice ();
+				this.keStereoPlayersB[tgI] = new TVoice ();
 			}
 
 			for (UInt32 tgI=0; tgI<tgMaxResource; tgI++) {
-				this.keResourcePlayers[tgI] = new T0 ();
-				this.keResourceGroups[tgI] = new VoiceGroup<T0, T1> ();
+				this.keResourcePlayers[tgI] = new TVoice ();
+				this.keResourceGroups[tgI] = new VoiceGroup<TVoice, TEffect> ();
 			}
 
-			this.keMusicPrimary = new T2 ();
-			this.keMusicSecondary = new T2 ();
-			this.keAudios = new List<T1> ();
-			this.keStreams = new List<T3> ();
+			this.keMusicPrimary = new TMusicPlayer ();
+			this.keMusicSecondary = new TMusicPlayer ();
+			this.keAudios = new List<TEffect> ();
+			this.keStreams = new List<TMusicSource> ();
 		}
 	}
 
@@ -81,25 +81,25 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 
 		if (disposing) {
 			if (this.keStereoPlayersA != null)
-				foreach (T0 keObject in this.keStereoPlayersA) {
+				foreach (TVoice keObject in this.keStereoPlayersA) {
 					if (keObject != null)
 						keObject.Dispose ();
 				}
 
 			if (this.keStereoPlayersB != null)
-				foreach (T0 keObject in this.keStereoPlayersB) {
+				foreach (TVoice keObject in this.keStereoPlayersB) {
 					if (keObject != null)
 						keObject.Dispose ();
 				}
 
 			if (this.keResourcePlayers != null)
-				foreach (T0 keObject in this.keResourcePlayers) {
+				foreach (TVoice keObject in this.keResourcePlayers) {
 					if (keObject != null)
 						keObject.Dispose ();
 				}
 
 			if (this.keAudios != null)
-				foreach (T1 keObject in this.keAudios) {
+				foreach (TEffect keObject in this.keAudios) {
 					if (keObject != null)
 						keObject.Dispose ();
 				}
@@ -111,7 +111,7 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 				this.keMusicSecondary.Dispose ();
 
 			if (this.keStreams != null)
-				foreach (T3 keObject in this.keStreams) {
+				foreach (TMusicSource keObject in this.keStreams) {
 					if (keObject != null)
 						keObject.ReleaseNow ();
 				}
@@ -228,9 +228,9 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 			return;
 
 		while (this.keAudios.Count < tgAudioIndex + 1)
-			this.keAudios.Add (new T1 ());
+			this.keAudios.Add (new TEffect ());
 
-		T1 keItem = this.keAudios[ (int) tgAudioIndex];
+		TEffect keItem = this.keAudios[ (int) tgAudioIndex];
 
 		Logger.Instance.LogWarning (StringTable.Get (46488) + tgShortName + StringTable.Get (46472) + tgAudioIndex + StringTable.Get (6642));
 
@@ -278,9 +278,9 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 			return;
 
 		while (this.keStreams.Count < tgMusicIndex + 1)
-			this.keStreams.Add (new T3 ());
+			this.keStreams.Add (new TMusicSource ());
 
-		T3 keItem = this.keStreams[ (int) tgMusicIndex];
+		TMusicSource keItem = this.keStreams[ (int) tgMusicIndex];
 
 		Logger.Instance.LogWarning (StringTable.Get (46513) + tgShortName + StringTable.Get (46472) + tgMusicIndex + StringTable.Get (6642));
 
@@ -312,7 +312,7 @@ internal abstract class SoundManagerBase<T0, T1, T2, T3> : IResourceRegistry, IM
 	// Play audio on alternating stereo players
 	public void PlayEffect (UInt32 tgStereoIndex, UInt32 tgAudioIndex, float rgVolume, float rgRate = 1f)
 	{
-		T0 keObject;
+		TVoice keObject;
 
 		if (!this.ibStereoIndexValid (tgStereoIndex))
 			return;

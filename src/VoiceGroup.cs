@@ -1,9 +1,9 @@
 using System;
 
 // A looping sound kept alive by scheduling it every frame; its player follows the loudest request and stops when none came
-internal class VoiceGroup<T0, T1>
-	where T0 : VoiceBase<T1>
-	where T1 : EffectBase
+internal class VoiceGroup<TVoice, TEffect>
+	where TVoice : VoiceBase<TEffect>
+	where TEffect : EffectBase
 {
 	private bool opScheduled;
 	private UInt32 tgAudio;
@@ -37,7 +37,7 @@ internal class VoiceGroup<T0, T1>
 	}
 
 	// Called once a frame: start, follow or stop the looping player of this group
-	public void Update (T0 keVoice, float rgVolumeFactor, IResourceRegistry keOwner, UInt32 tgSlot)
+	public void Update (TVoice keVoice, float rgVolumeFactor, IResourceRegistry keOwner, UInt32 tgSlot)
 	{
 		float rgLevel = this.rgVolume * rgVolumeFactor;
 
