@@ -61,7 +61,7 @@ internal class WaveReader
 			}
 
 			// Bytes of format chunk
-			Int32 fmtid = keReader.ReadInt32 ();
+			Int32 tgFmtSize = keReader.ReadInt32 ();
 
 			// PCM data type 2
 			Int16 tgFmt = keReader.ReadInt16 ();
@@ -82,7 +82,7 @@ internal class WaveReader
 			Int16 tgBitPsample = keReader.ReadInt16 ();
 
 			// Skip format bytes past the PCM fields
-			keReader.ReadBytes (fmtid - 16);
+			keReader.ReadBytes (tgFmtSize - 16);
 
 			// ==================================== data ===================================
 
