@@ -49,7 +49,7 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 			if (!this.opValid)
 				return (0.0f);
 
-			return ( (float) this.keMusic.Duration / 1000f);
+			return (this.keMusic.Duration / 1000f);
 		}
 	}
 
@@ -62,7 +62,7 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 			if (!this.opValid)
 				return (0.0f);
 
-			return ( (float) this.keMusic.CurrentPosition / 1000f);
+			return (this.keMusic.CurrentPosition / 1000f);
 		}
 	}
 
