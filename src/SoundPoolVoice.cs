@@ -1,7 +1,7 @@
 // Container for a Sound Pool sound playback
 internal class SoundPoolVoice : VoiceBase<SoundEffect>
 {
-	private int? keIndex;
+	private int? keStreamId;
 
 	private bool opDisposing;
 
@@ -51,10 +51,10 @@ internal class SoundPoolVoice : VoiceBase<SoundEffect>
 
 		rgVolumeScaled = rgVolume / 100f;
 
-		this.keIndex = SoundPoolManager.Instance.SoundPool.Play ( (int) keAudio.SoundId, rgVolumeScaled, rgVolumeScaled, 0, tgLoop, rgRate);
+		this.keStreamId = SoundPoolManager.Instance.SoundPool.Play ( (int) keAudio.SoundId, rgVolumeScaled, rgVolumeScaled, 0, tgLoop, rgRate);
 
-		if (this.keIndex == 0)
-			this.keIndex = null;
+		if (this.keStreamId == 0)
+			this.keStreamId = null;
 	}
 
 	// <summ>
@@ -62,10 +62,10 @@ internal class SoundPoolVoice : VoiceBase<SoundEffect>
 	// </summ>
 	public override void Stop ()
 	{
-		if (this.keIndex != null)
-			SoundPoolManager.Instance.SoundPool.Stop ( (int) this.keIndex);
+		if (this.keStreamId != null)
+			SoundPoolManager.Instance.SoundPool.Stop ( (int) this.keStreamId);
 
-		this.keIndex = null;
+		this.keStreamId = null;
 	}
 
 	// <summ>
@@ -73,12 +73,12 @@ internal class SoundPoolVoice : VoiceBase<SoundEffect>
 	// </summ>
 	public override float Volume {
 		set {
-			if (this.keIndex != null) {
+			if (this.keStreamId != null) {
 				float rgLevel;
 
 				rgLevel = (value / 100f);
 
-				SoundPoolManager.Instance.SoundPool.SetVolume ( (int) this.keIndex, rgLevel, rgLevel);
+				SoundPoolManager.Instance.SoundPool.SetVolume ( (int) this.keStreamId, rgLevel, rgLevel);
 			}
 		}
 	}
@@ -88,8 +88,8 @@ internal class SoundPoolVoice : VoiceBase<SoundEffect>
 	// </summ>
 	public override float PlaybackRate {
 		set {
-			if (this.keIndex != null) {
-				SoundPoolManager.Instance.SoundPool.SetRate ( (int) this.keIndex, value);
+			if (this.keStreamId != null) {
+				SoundPoolManager.Instance.SoundPool.SetRate ( (int) this.keStreamId, value);
 			}
 		}
 	}
