@@ -3,7 +3,7 @@ using System;
 // Container for a SoundPool audio
 internal class SoundEffect : EffectBase
 {
-	private int? keIndex;
+	private int? keSoundId;
 
 	private bool opDisposing;
 
@@ -38,14 +38,14 @@ internal class SoundEffect : EffectBase
 	// Sound id in the pool, null if not loaded.
 	// </summ>
 	public int? SoundId {
-		get { return (this.keIndex); }
+		get { return (this.keSoundId); }
 	}
 
 	// <summ>
 	// Audio status accessor.
 	// </summ>
 	public override bool IsLoaded {
-		get { return (this.keIndex != null); }
+		get { return (this.keSoundId != null); }
 	}
 
 	// <summ>
@@ -53,10 +53,10 @@ internal class SoundEffect : EffectBase
 	// </summ>
 	public override void Unload ()
 	{
-		if (this.keIndex != null) {
-			SoundPoolManager.Instance.SoundPool.Unload ( (int) this.keIndex);
+		if (this.keSoundId != null) {
+			SoundPoolManager.Instance.SoundPool.Unload ( (int) this.keSoundId);
 
-			this.keIndex = null;
+			this.keSoundId = null;
 		}
 	}
 
@@ -69,7 +69,7 @@ internal class SoundEffect : EffectBase
 
 		try {
 			using (Android.Content.Res.AssetFileDescriptor keCopy = AppHost.Instance.Activity.Assets.OpenFd (tcName + ".wav")) {
-				this.keIndex = SoundPoolManager.Instance.SoundPool.Load (keCopy, 1);
+				this.keSoundId = SoundPoolManager.Instance.SoundPool.Load (keCopy, 1);
 			}
 		} catch (Exception fcError) {
 			Logger.Instance.LogWarning (StringTable.Get (46686) + fcError.Message);
