@@ -154,8 +154,8 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 		string tcName = keObject.Path + ".mp3";
 
 		try {
-			using (Android.Content.Res.AssetFileDescriptor keCopy = AppHost.Instance.Activity.Assets.OpenFd (tcName)) {
-				this.keMusic.SetDataSource (keCopy.FileDescriptor, keCopy.StartOffset, keCopy.Length);
+			using (Android.Content.Res.AssetFileDescriptor keDescriptor = AppHost.Instance.Activity.Assets.OpenFd (tcName)) {
+				this.keMusic.SetDataSource (keDescriptor.FileDescriptor, keDescriptor.StartOffset, keDescriptor.Length);
 			}
 		} catch (Exception fcError) {
 			Logger.Instance.LogWarning (StringTable.Get (46668) + tcName);

@@ -68,8 +68,8 @@ internal class SoundEffect : EffectBase
 		this.Unload ();
 
 		try {
-			using (Android.Content.Res.AssetFileDescriptor keCopy = AppHost.Instance.Activity.Assets.OpenFd (tcName + ".wav")) {
-				this.keSoundId = SoundPoolManager.Instance.SoundPool.Load (keCopy, 1);
+			using (Android.Content.Res.AssetFileDescriptor keDescriptor = AppHost.Instance.Activity.Assets.OpenFd (tcName + ".wav")) {
+				this.keSoundId = SoundPoolManager.Instance.SoundPool.Load (keDescriptor, 1);
 			}
 		} catch (Exception fcError) {
 			Logger.Instance.LogWarning (StringTable.Get (46686) + fcError.Message);
