@@ -53,6 +53,6 @@ internal class AudioOptionsScreen : GlowButtonBase {
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+        PushScreen(ComponentHub.Instance.ExtraMenu, false);
     }
 }

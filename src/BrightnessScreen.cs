@@ -37,6 +37,6 @@ internal class BrightnessScreen : GlowButtonBase {
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+        PushScreen(ComponentHub.Instance.ExtraMenu, false);
     }
 }

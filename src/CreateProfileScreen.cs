@@ -60,11 +60,11 @@ internal class CreateProfileScreen : GlowButtonBase {
     }
     public override void OnDialogResult(Binding dialog) {
         if (dialog == successDialog) {
-            PushScreen(ComponentHub.Instance.BrakeControl, false);
+            PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
     private void UseSuggestedName() {
         nameBox.SetText(GameEngine.Instance.Settings.SuggestedName);

@@ -26,6 +26,6 @@ internal class DifficultyScreen : GlowButtonBase {
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+        PushScreen(ComponentHub.Instance.ExtraMenu, false);
     }
 }

@@ -44,19 +44,19 @@ internal class ExtraMenu : GlowButtonBase
     {
         if (selected == steeringButton)
         {
-            PushScreen(ComponentHub.Instance.SteeringWheel, false);
+            PushScreen(ComponentHub.Instance.AudioOptionsScreen, false);
         }
         if (selected == gearButton)
         {
-            PushScreen(ComponentHub.Instance.GearLever, false);
+            PushScreen(ComponentHub.Instance.ItemPickerScreen, false);
         }
         if (selected == fuelButton)
         {
-            PushScreen(ComponentHub.Instance.FuelTank, false);
+            PushScreen(ComponentHub.Instance.BrightnessScreen, false);
         }
         if (selected == heatButton)
         {
-            PushScreen(ComponentHub.Instance.EngineHeat, false);
+            PushScreen(ComponentHub.Instance.DifficultyScreen, false);
         }
         if (selected == backButton)
         {
@@ -66,7 +66,7 @@ internal class ExtraMenu : GlowButtonBase
 
     public override void Activate()
     {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 
     public ExtraMenu()

@@ -39,13 +39,13 @@ internal class ExtrasScreen : GlowButtonBase {
             GameEngine.Instance.InputState.ShowMore();
         }
         if (button == optionsButton) {
-            PushScreen(ComponentHub.Instance.HornControl, false);
+            PushScreen(ComponentHub.Instance.CreateProfileScreen, false);
         }
         if (button == backButton) {
             Activate();
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }

@@ -98,9 +98,9 @@ internal class ItemPickerScreen : GlowButtonBase {
         } else if (button == applyButton) {
             ListItem selected = modeItems[0].NextSelected;
             if (selected == null) {
-                PushScreen(ComponentHub.Instance.ThrottleControl, false);
+                PushScreen(ComponentHub.Instance.ExtraMenu, false);
             } else if (selected.Text.ToString() == GameEngine.Instance.Game.Display.CurrentMode.ToString()) {
-                PushScreen(ComponentHub.Instance.ThrottleControl, false);
+                PushScreen(ComponentHub.Instance.ExtraMenu, false);
             } else {
                 GameEngine.Instance.Game.Display.SetMode(new AspectRatio(selected.Text.ToString()));
                 confirmDialog.ShowConfirm(this, 63u, 2u, 3u);
@@ -112,7 +112,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     public override void Activate() {
         GameEngine.Instance.Game.ScalePercent = savedScale;
         GameEngine.Instance.Game.Display.Quality = savedQuality;
-        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+        PushScreen(ComponentHub.Instance.ExtraMenu, false);
     }
     public override void OnFocusGained(ChildWidget widget) {
         if (widget == scaleSlider) {
@@ -127,7 +127,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     public override void OnDialogResult(Binding dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.ConfirmMode();
-            PushScreen(ComponentHub.Instance.ThrottleControl, false);
+            PushScreen(ComponentHub.Instance.ExtraMenu, false);
         }
     }
     public override void OnDialogCancelled(Binding dialog) {

@@ -510,7 +510,7 @@ class MapEditor : UiScreen
 
     void Exit()
     {
-        TransitionTo(ComponentHub.Instance.BrakeControl, DefaultFadeSpeed, 100f, false);
+        TransitionTo(ComponentHub.Instance.ResultsScreen, DefaultFadeSpeed, 100f, false);
     }
 
     void DrawToolPreview(ISpriteBatch batch, TouchState state)

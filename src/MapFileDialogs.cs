@@ -98,12 +98,12 @@ abstract class TextPromptBase : WidgetContainer
     {
         filenameBox.SetText("");
         pager.SetEntries(Level.ListMaps(Map2.Map));
-        ComponentHub.Instance.PauseMenu.SetVisible(true);
+        ComponentHub.Instance.ParticleEmitter.SetVisible(true);
     }
 
     public override void OnLateUpdate()
     {
-        ComponentHub.Instance.PauseMenu.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.ResetParticles();
     }
 
     public override void DrawBackground(ISpriteBatch batch)
@@ -113,7 +113,7 @@ abstract class TextPromptBase : WidgetContainer
         else
             batch.Submit(new Rgb(0, 0, 0));
 
-        ComponentHub.Instance.PauseMenu.EmitRing(batch, TransitionPercent / 100f);
+        ComponentHub.Instance.ParticleEmitter.EmitRing(batch, TransitionPercent / 100f);
     }
 
     public override void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height)

@@ -67,7 +67,7 @@ class MapSlotDialog : GlowButtonBase
 
     public override void Activate()
     {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }
 
@@ -145,7 +145,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
         if (sender == cancelEntryButton)
         {
             GameEngine.Instance.ScreenStack.Reload();
-            PushScreen(ComponentHub.Instance.BrakeControl, false);
+            PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }
     }
 
@@ -180,7 +180,7 @@ class CreateFolderPanel : TextEntryPanelBase
     public override void Activate()
     {
         if (GameEngine.Instance.ScreenStack.Count != 0u)
-            PushScreen(ComponentHub.Instance.BonusTimer, false);
+            PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
     }
 
     protected override void CreateFolder()
@@ -192,7 +192,7 @@ class CreateFolderPanel : TextEntryPanelBase
         }
 
         GameEngine.Instance.ScreenStack.Create(EnteredName());
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }
 
@@ -217,7 +217,7 @@ class RenameFolderPanel : TextEntryPanelBase
 
     public override void Activate()
     {
-        PushScreen(ComponentHub.Instance.BonusTimer, false);
+        PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
     }
 
     protected override void CreateFolder()
@@ -228,7 +228,7 @@ class RenameFolderPanel : TextEntryPanelBase
             return;
         }
 
-        PushScreen(ComponentHub.Instance.BonusTimer, false);
-        ComponentHub.Instance.BonusTimer.RefreshSlots(EnteredName());
+        PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
+        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(EnteredName());
     }
 }

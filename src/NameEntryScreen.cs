@@ -35,13 +35,13 @@ internal class NameEntryScreen : GlowButtonBase {
             } else if (!GameEngine.Instance.Network.TryConnect(nameBox.Text)) {
                 messageDialog.ShowMessage(this, 27u, 0u);
             } else {
-                PushScreen(ComponentHub.Instance.BrakeControl, false);
+                PushScreen(ComponentHub.Instance.ResultsScreen, false);
             }
         } else if (button == backButton) {
             Activate();
         }
     }
     public override void Activate() {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }

@@ -246,18 +246,18 @@ internal class Navigator : GameScreen {
             IResourceTable table = GameEngine.Instance.ScreenStack;
             if (table.Count == 0u) {
                 GameEngine.Instance.ScreenStack.Reload();
-                PushScreen(ComponentHub.Instance.BrakeControl, false);
+                PushScreen(ComponentHub.Instance.ResultsScreen, false);
                 return;
             }
             if (table.Count == 1u) {
                 try {
                     table.Unload(table.GetNameById(0u));
-                    PushScreen(ComponentHub.Instance.BrakeControl, false);
+                    PushScreen(ComponentHub.Instance.ResultsScreen, false);
                     return;
                 } catch (System.Exception) {
                 }
             }
-            PushScreen(ComponentHub.Instance.BonusTimer, false);
+            PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
             return;
         }
         if (queue.PendingCount != 0u) {

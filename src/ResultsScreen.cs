@@ -81,7 +81,7 @@ internal class ResultsScreen : GlowButtonBase
     public override void OnShowing()
     {
         ((ChildWidget)resumeButton).IsEnabled = GameSession.Instance.IsRunning;
-        ComponentHub.Instance.PauseMenu.SetVisible(!(CurrentScreen is WidgetContainer));
+        ComponentHub.Instance.ParticleEmitter.SetVisible(!(CurrentScreen is WidgetContainer));
         statistics.Refresh();
         if (connectButton != null) {
             ((ChildWidget)connectButton).IsVisible = !GameEngine.Instance.InputState.IsConnected;
@@ -196,7 +196,7 @@ internal class ResultsScreen : GlowButtonBase
         }
         if (selected == hornButton)
         {
-            PushScreen(ComponentHub.Instance.HornControl, false);
+            PushScreen(ComponentHub.Instance.CreateProfileScreen, false);
         }
         if (selected == startButton)
         {
@@ -209,7 +209,7 @@ internal class ResultsScreen : GlowButtonBase
         }
         if (selected == throttleButton)
         {
-            PushScreen(ComponentHub.Instance.ThrottleControl, false);
+            PushScreen(ComponentHub.Instance.ExtraMenu, false);
         }
         if (selected == restoreButton)
         {
@@ -242,15 +242,15 @@ internal class ResultsScreen : GlowButtonBase
     {
         ((ChildWidget)resumeButton).IsEnabled = false;
         GameSession.Instance.Stop();
-        PushScreen(ComponentHub.Instance.BonusTimer, false);
-        ComponentHub.Instance.BonusTimer.RefreshSlots(GameEngine.Instance.ScreenStack.CurrentLevelName);
+        PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
+        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.ScreenStack.CurrentLevelName);
     }
 
     public void OnPlayPressed()
     {
         if (TryAdvance())
         {
-            TransitionTo(ComponentHub.Instance.LeftIndicator, DefaultFadeSpeed, 0f, false);
+            TransitionTo(ComponentHub.Instance.FirstMapEditor, DefaultFadeSpeed, 0f, false);
         }
     }
 
@@ -258,7 +258,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         if (TryAdvance())
         {
-            TransitionTo(ComponentHub.Instance.RightIndicator, DefaultFadeSpeed, 0f, false);
+            TransitionTo(ComponentHub.Instance.SecondMapEditor, DefaultFadeSpeed, 0f, false);
         }
     }
 
@@ -373,7 +373,7 @@ internal class ResultsScreen : GlowButtonBase
             }
             if (engaged == gaugeButton)
             {
-                PushScreen(ComponentHub.Instance.SpeedGauge, false);
+                PushScreen(ComponentHub.Instance.NameEntryScreen, false);
                 return;
             }
             if (engaged == moreGamesButton)

@@ -75,15 +75,15 @@ internal class SaveSlotMenu : GlowButtonBase {
             if (GameEngine.Instance.ScreenStack.Count >= SlotCount) {
                 messageDialog.ShowMessage(this, 17u, 0u);
             } else {
-                PushScreen(ComponentHub.Instance.ScoreBoard, false);
-                ComponentHub.Instance.ScoreBoard.SetPrefill("");
+                PushScreen(ComponentHub.Instance.CreateFolderPanel, false);
+                ComponentHub.Instance.CreateFolderPanel.SetPrefill("");
             }
         } else if (button == editButton) {
             if (GetSelectedName() == "") {
                 messageDialog.ShowMessage(this, 11u, 0u);
             } else {
-                PushScreen(ComponentHub.Instance.LaneSensor, false);
-                ComponentHub.Instance.LaneSensor.SetPrefill(GetSelectedName());
+                PushScreen(ComponentHub.Instance.RenameFolderPanel, false);
+                ComponentHub.Instance.RenameFolderPanel.SetPrefill(GetSelectedName());
             }
         } else if (button == deleteButton) {
             if (GetSelectedName() == "") {
@@ -133,6 +133,6 @@ internal class SaveSlotMenu : GlowButtonBase {
             messageDialog.ShowMessage(this, 20u, 0u);
             return;
         }
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }

@@ -233,12 +233,12 @@ class SkinLayout : PanelLayout2
 
     public static void ShowHud()
     {
-        ComponentHub.Instance.PauseMenu.SetVisible(true);
+        ComponentHub.Instance.ParticleEmitter.SetVisible(true);
     }
 
     public static void HideHud()
     {
-        ComponentHub.Instance.PauseMenu.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.ResetParticles();
     }
 
     public static void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
@@ -261,7 +261,7 @@ class SkinLayout : PanelLayout2
         {
             alpha = 100;
         }
-        ComponentHub.Instance.PauseMenu.EmitRing(batch, alpha / 100f);
+        ComponentHub.Instance.ParticleEmitter.EmitRing(batch, alpha / 100f);
     }
 
     public static void DrawHighlight(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget)
@@ -394,7 +394,7 @@ class SkinLayout : PanelLayout2
         {
             width = widget.Width;
         }
-        ComponentHub.Instance.PauseMenu.SpawnDebris(x, y, width, widget.Height, scale);
+        ComponentHub.Instance.ParticleEmitter.SpawnDebris(x, y, width, widget.Height, scale);
     }
 
     private static SpriteBatch sliderBatch = new SpriteBatch(StringTable.Get(3157), 0x09, true);

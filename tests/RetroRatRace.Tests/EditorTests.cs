@@ -9,15 +9,15 @@ using static RetroRatRace.Tests.GameHarness;
 namespace RetroRatRace.Tests
 {
 // The map editor (issue 13). ResultsScreen.TryAdvance() keeps it closed in this build, so each test opens it the way
-// OnPlayPressed would (ComponentHub.LeftIndicator, fading in over the main menu) and then drives it with touches and keys.
+// OnPlayPressed would (ComponentHub.FirstMapEditor, fading in over the main menu) and then drives it with touches and keys.
 public class EditorTests
 {
 	static GameHarness OpenEditor(out MapEditor editor)
 	{
 		GameHarness game = GameHarness.Start();
 		game.Settle(framesAfter: 20);
-		editor = ComponentHub.Instance.LeftIndicator;
-		GameEngine.Instance.ScreenManager.SwitchTo(editor, ComponentHub.Instance.BrakeControl.DefaultFadeSpeed, 0f, false);
+		editor = ComponentHub.Instance.FirstMapEditor;
+		GameEngine.Instance.ScreenManager.SwitchTo(editor, ComponentHub.Instance.ResultsScreen.DefaultFadeSpeed, 0f, false);
 		game.Settle(framesAfter: 20);
 		return game;
 	}
@@ -372,7 +372,7 @@ public class EditorTests
 		Directory.CreateDirectory(custom);
 		File.WriteAllText(Path.Combine(custom, "mine.xml"), "<map title=\"MINE\"><Segment x1=\"0\" y1=\"20\" x2=\"10\" y2=\"20\">k</Segment></map>");
 		File.WriteAllText(Path.Combine(custom, "notes.txt"), "");
-		GameEngine.Instance.ScreenManager.SwitchTo(ComponentHub.Instance.SoundBank, 0.25f, 0f, false);
+		GameEngine.Instance.ScreenManager.SwitchTo(ComponentHub.Instance.MapSlotDialog, 0.25f, 0f, false);
 		game.Settle(framesAfter: 20);
 		ListItem[] slots = (ListItem[])Field(game.Current, "slots");
 		Assert.Equal("mine", slots[0].Text.ToString());

@@ -71,33 +71,33 @@ public class MenuTests
 		GameEngine.Instance.ScreenStack.Create("Ann");
 		game.Frames(60);
 		ComponentHub hub = ComponentHub.Instance;
-		game.TapChild(hub.BrakeControl, Child(hub.BrakeControl, 35u), framesAfter: 60);
-		Assert.Same(hub.ThrottleControl, game.Current);
-		game.TapChild(hub.ThrottleControl, Child(hub.ThrottleControl, 48u), framesAfter: 60);
-		Assert.Same(hub.SteeringWheel, game.Current);
+		game.TapChild(hub.ResultsScreen, Child(hub.ResultsScreen, 35u), framesAfter: 60);
+		Assert.Same(hub.ExtraMenu, game.Current);
+		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 48u), framesAfter: 60);
+		Assert.Same(hub.AudioOptionsScreen, game.Current);
 
 		string device = Printed(() =>
 		{
-			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel), 25f);
-			Drag(game, hub.SteeringWheel, ChildOf<Slider>(hub.SteeringWheel, 1), 60f, 130);
+			Drag(game, hub.AudioOptionsScreen, ChildOf<Slider>(hub.AudioOptionsScreen), 25f);
+			Drag(game, hub.AudioOptionsScreen, ChildOf<Slider>(hub.AudioOptionsScreen, 1), 60f, 130);
 		});
 		// A preview sound every 60 frames while the effects slider is held, none for the music slider.
 		Assert.InRange(System.Text.RegularExpressions.Regex.Matches(device, @"\[sound\] start click\.wav").Count, 2, 3);
 		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
 		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
-		game.TapChild(hub.SteeringWheel, Child(hub.SteeringWheel, 5u), framesAfter: 60);
-		Assert.Same(hub.ThrottleControl, game.Current);
+		game.TapChild(hub.AudioOptionsScreen, Child(hub.AudioOptionsScreen, 5u), framesAfter: 60);
+		Assert.Same(hub.ExtraMenu, game.Current);
 
 		// The dead-zone screen (its button shows only with Settings.ShowExtraOptions): slider and defaults.
-		GameEngine.Instance.ScreenManager.SwitchTo(hub.FuelTank, hub.FuelTank.DefaultFadeSpeed, hub.FuelTank.DefaultPercent);
+		GameEngine.Instance.ScreenManager.SwitchTo(hub.BrightnessScreen, hub.BrightnessScreen.DefaultFadeSpeed, hub.BrightnessScreen.DefaultPercent);
 		game.Frames(60);
-		Drag(game, hub.FuelTank, ChildOf<Slider>(hub.FuelTank), 40f);
+		Drag(game, hub.BrightnessScreen, ChildOf<Slider>(hub.BrightnessScreen), 40f);
 		Assert.Equal(40f, GameEngine.Instance.GameSurface.Health);
-		game.TapChild(hub.FuelTank, Child(hub.FuelTank, 55u), framesAfter: 60);
+		game.TapChild(hub.BrightnessScreen, Child(hub.BrightnessScreen, 55u), framesAfter: 60);
 		Assert.Equal((float)GameEngine.Instance.MinUpdateInterval, GameEngine.Instance.GameSurface.Health);
-		Drag(game, hub.FuelTank, ChildOf<Slider>(hub.FuelTank), 30f);
-		game.TapChild(hub.FuelTank, Child(hub.FuelTank, 5u), framesAfter: 60);
-		Assert.Same(hub.ThrottleControl, game.Current);
+		Drag(game, hub.BrightnessScreen, ChildOf<Slider>(hub.BrightnessScreen), 30f);
+		game.TapChild(hub.BrightnessScreen, Child(hub.BrightnessScreen, 5u), framesAfter: 60);
+		Assert.Same(hub.ExtraMenu, game.Current);
 
 		game = game.Restart();
 		Assert.Equal("Ann", GameEngine.Instance.ScreenStack.CurrentLevelName);
@@ -106,12 +106,12 @@ public class MenuTests
 		Assert.Equal(30f, GameEngine.Instance.GameSurface.Health);
 		game.Frames(60);
 		hub = ComponentHub.Instance;
-		game.TapChild(hub.BrakeControl, Child(hub.BrakeControl, 35u), framesAfter: 60);
-		game.TapChild(hub.ThrottleControl, Child(hub.ThrottleControl, 48u), framesAfter: 60);
-		Assert.Equal(25f, ChildOf<Slider>(hub.SteeringWheel).Percent);
-		game.TapChild(hub.SteeringWheel, Child(hub.SteeringWheel, 55u), framesAfter: 60);
+		game.TapChild(hub.ResultsScreen, Child(hub.ResultsScreen, 35u), framesAfter: 60);
+		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 48u), framesAfter: 60);
+		Assert.Equal(25f, ChildOf<Slider>(hub.AudioOptionsScreen).Percent);
+		game.TapChild(hub.AudioOptionsScreen, Child(hub.AudioOptionsScreen, 55u), framesAfter: 60);
 		Assert.Equal(GameEngine.Instance.HostView.DefaultMusicVolume(), GameEngine.Instance.HostView.MusicVolume);
-		Assert.Equal(GameEngine.Instance.HostView.DefaultMusicVolume(), ChildOf<Slider>(hub.SteeringWheel).Percent);
+		Assert.Equal(GameEngine.Instance.HostView.DefaultMusicVolume(), ChildOf<Slider>(hub.AudioOptionsScreen).Percent);
 		game.Stop();
 	}
 	static string[] Modes(WidgetContainer screen)
@@ -130,9 +130,9 @@ public class MenuTests
 		ComponentHub hub = ComponentHub.Instance;
 		IInventory display = GameEngine.Instance.Game.Display;
 		// Reached from Options' display button, which shows only with Settings.ShowExtraOptions.
-		GameEngine.Instance.ScreenManager.SwitchTo(hub.GearLever, hub.GearLever.DefaultFadeSpeed, hub.GearLever.DefaultPercent);
+		GameEngine.Instance.ScreenManager.SwitchTo(hub.ItemPickerScreen, hub.ItemPickerScreen.DefaultFadeSpeed, hub.ItemPickerScreen.DefaultPercent);
 		game.Frames(60);
-		ItemPickerScreen screen = hub.GearLever;
+		ItemPickerScreen screen = hub.ItemPickerScreen;
 		Assert.Equal(new[] { "1280 x 720", "854 x 480", "800 x 480" }, Modes(screen));
 		Assert.True(ChildOf<ListItem>(screen).IsSelected);
 		EnumSelector filter = ChildOf<EnumSelector>(screen);
@@ -161,7 +161,7 @@ public class MenuTests
 		game.TapChild(screen, Child(screen, 65u), framesAfter: 60);
 		TapDialog(game, 0);
 		Assert.Equal("800 x 480", display.CurrentMode.ToString());
-		Assert.Same(hub.ThrottleControl, game.Current);
+		Assert.Same(hub.ExtraMenu, game.Current);
 
 		GameEngine.Instance.ScreenManager.SwitchTo(screen, screen.DefaultFadeSpeed, screen.DefaultPercent);
 		game.Frames(60);
@@ -175,7 +175,7 @@ public class MenuTests
 		game.TapChild(screen, Child(screen, 1u), framesAfter: 60);
 		Assert.Equal(80, GameEngine.Instance.Game.ScalePercent);
 		Assert.Equal(ResultGrade.Fail, display.Quality);
-		Assert.Same(hub.ThrottleControl, game.Current);
+		Assert.Same(hub.ExtraMenu, game.Current);
 
 		game = game.Restart();
 		Assert.Equal(80, GameEngine.Instance.Game.ScalePercent);
@@ -199,9 +199,9 @@ public class MenuTests
 		GameEngine.Instance.ScreenStack.Create("Ann");
 		game.Frames(60);
 		ComponentHub hub = ComponentHub.Instance;
-		ResultsScreen menu = hub.BrakeControl;
-		GameEngine.Instance.ScreenManager.SwitchTo(hub.ThrottleControl, 0f, 0f);
-		game.TapChild(hub.ThrottleControl, Child(hub.ThrottleControl, 5u), framesAfter: 60);
+		ResultsScreen menu = hub.ResultsScreen;
+		GameEngine.Instance.ScreenManager.SwitchTo(hub.ExtraMenu, 0f, 0f);
+		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 5u), framesAfter: 60);
 		Assert.Same(menu, game.Current);
 		Assert.Equal("Profile: Ann", ChildOf<LabelElement>(menu).Text.ToString());
 		Assert.False(ChildOf<ScalableWidget>(menu, 2).IsEnabled);
@@ -223,7 +223,7 @@ public class MenuTests
 		game.TapChild(menu, Child(menu, 29u), framesAfter: 60);
 		TapDialog(game, 0);
 		Assert.False(GameSession.Instance.IsRunning);
-		Assert.Same(hub.BonusTimer, game.Current);
+		Assert.Same(hub.SaveSlotMenu, game.Current);
 
 		GameEngine.Instance.ScreenManager.SwitchTo(menu, 0f, 0f);
 		game.Frames(2);
@@ -248,7 +248,7 @@ public class MenuTests
 		Assert.Equal(new[] { "http://www.facebook.com/SampleGames", "http://twitter.com/SampleGames", "http://blog.samplegames.example/" },
 			System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(game.Activity.StartedIntents, i => i.Data.ToString())));
 		game.TapWidget((Widget)Field(toolbar, "gaugeButton"), framesAfter: 60);
-		Assert.Same(hub.SpeedGauge, game.Current);
+		Assert.Same(hub.NameEntryScreen, game.Current);
 		GameEngine.Instance.ScreenManager.SwitchTo(menu, 0f, 0f);
 		game.Frames(2);
 		game.TapWidget(((SimpleEngineDotNet.Forms.GameForms.ConsoleButtonPanel)Field(toolbar, "consolePanel")).ConsoleButton, framesAfter: 60);
@@ -260,7 +260,7 @@ public class MenuTests
 	{
 		GameHarness game = GameHarness.Start();
 		game.View.Layout(1920, 1080);
-		ItemPickerScreen screen = ComponentHub.Instance.GearLever;
+		ItemPickerScreen screen = ComponentHub.Instance.ItemPickerScreen;
 		GameEngine.Instance.ScreenManager.SwitchTo(screen, screen.DefaultFadeSpeed, screen.DefaultPercent);
 		game.Frames(60);
 		Assert.Equal(5, Modes(screen).Length);
@@ -297,7 +297,7 @@ public class MenuTests
 	{
 		GameHarness game = GameHarness.Start();
 		game.Frames(60);
-		ResultsScreen menu = ComponentHub.Instance.BrakeControl;
+		ResultsScreen menu = ComponentHub.Instance.ResultsScreen;
 		ChildWidget exit = Child(menu, 36u);
 		game.TapChild(menu, exit);
 		float[] yes = DialogButton(0), no = DialogButton(1);
@@ -328,18 +328,18 @@ public class MenuTests
 		GameHarness game = GameHarness.Start();
 		game.Frames(60);
 		ComponentHub hub = ComponentHub.Instance;
-		game.TapChild(hub.BrakeControl, Child(hub.BrakeControl, 35u), framesAfter: 60);
-		game.TapChild(hub.ThrottleControl, Child(hub.ThrottleControl, 51u), framesAfter: 60);
-		Assert.Same(hub.EngineHeat, game.Current);
-		PagedTextBox text = ChildOf<PagedTextBox>(hub.EngineHeat);
+		game.TapChild(hub.ResultsScreen, Child(hub.ResultsScreen, 35u), framesAfter: 60);
+		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 51u), framesAfter: 60);
+		Assert.Same(hub.DifficultyScreen, game.Current);
+		PagedTextBox text = ChildOf<PagedTextBox>(hub.DifficultyScreen);
 		Assert.StartsWith("Retro Rat Race, version " + GameEngine.Instance.Settings.VersionMajor, text.Text.ToString());
 		game.Frames(9 * 60);
 		Assert.Equal(Label(68u), text.Text.ToString());
 		game.Frames(9 * 60);
 		Assert.Equal(GameEngine.Instance.Settings.GetTextLines(100u, 75u)[0], text.Text.ToString());
-		game.TapChild(hub.EngineHeat, Child(hub.EngineHeat, 5u), framesAfter: 60);
-		Assert.Same(hub.ThrottleControl, game.Current);
-		game.TapChild(hub.ThrottleControl, Child(hub.ThrottleControl, 51u), framesAfter: 60);
+		game.TapChild(hub.DifficultyScreen, Child(hub.DifficultyScreen, 5u), framesAfter: 60);
+		Assert.Same(hub.ExtraMenu, game.Current);
+		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 51u), framesAfter: 60);
 		Assert.StartsWith("Retro Rat Race, version ", text.Text.ToString());
 		game.Stop();
 	}

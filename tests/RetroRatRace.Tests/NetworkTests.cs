@@ -75,7 +75,7 @@ public class NetworkTests : IDisposable
 
 	static void TapToolbar(GameHarness game, string icon)
 	{
-		game.TapWidget((Widget)Field(Field(ComponentHub.Instance.BrakeControl, "optionsMenu"), icon));
+		game.TapWidget((Widget)Field(Field(ComponentHub.Instance.ResultsScreen, "optionsMenu"), icon));
 		game.Settle();
 	}
 
@@ -123,7 +123,7 @@ public class NetworkTests : IDisposable
 		GameHarness game = GameHarness.Start();
 		game.Settle();
 		TapToolbar(game, "gaugeButton");
-		NameEntryScreen screen = ComponentHub.Instance.SpeedGauge;
+		NameEntryScreen screen = ComponentHub.Instance.NameEntryScreen;
 
 		game.Key(66);
 		game.Frames(30);
@@ -148,10 +148,10 @@ public class NetworkTests : IDisposable
 		GameHarness game = GameHarness.Start();
 		game.Settle();
 		GameEngine.Instance.ScreenStack.Create("Ratty");
-		ComponentHub.Instance.LightRig.Flash();
+		ComponentHub.Instance.ExtrasScreen.Flash();
 		game.Settle();
 		game.TapChild("optionsButton");
-		CreateProfileScreen screen = ComponentHub.Instance.HornControl;
+		CreateProfileScreen screen = ComponentHub.Instance.CreateProfileScreen;
 		Assert.Same(screen, game.Current);
 		TextBox2 box = (TextBox2)Field(screen, "nameBox");
 

@@ -15,7 +15,7 @@ public class ProfileTests
 
 	static string Header()
 	{
-		return ((LabelElement)Hub.BrakeControl.GetChild(0)).Text.ToString();
+		return ((LabelElement)Hub.ResultsScreen.GetChild(0)).Text.ToString();
 	}
 
 	static string NameField(GameHarness game)
@@ -30,7 +30,7 @@ public class ProfileTests
 		foreach (string name in new[] { "A1", "B2", "C3", "D4", "E5" })
 			Directory.CreateDirectory(Path.Combine(files, "profiles", name));
 		GameHarness game = GameHarness.Start(files, false);
-		Assert.True(game.RunUntil(() => game.Current == Hub.BonusTimer && !GameEngine.Instance.ScreenManager.IsCharging));
+		Assert.True(game.RunUntil(() => game.Current == Hub.SaveSlotMenu && !GameEngine.Instance.ScreenManager.IsCharging));
 		Assert.False(GameEngine.Instance.ScreenStack.IsOpen);
 
 		game.TapChild(9);                   // New with five profiles
@@ -58,7 +58,7 @@ public class ProfileTests
 		Assert.Equal(Label(16), game.Message());
 		game.AnswerMessage();
 		game.TapChild(5);                   // Cancel
-		Assert.Same(Hub.BonusTimer, game.Current);
+		Assert.Same(Hub.SaveSlotMenu, game.Current);
 
 		game.TapChild(9);
 		game.TapChild(4);                   // empty name
@@ -84,16 +84,16 @@ public class ProfileTests
 		Assert.Equal(Label(28), Header());
 
 		game.TapChild(1);                   // main menu: Change profile
-		Assert.Same(Hub.BonusTimer, game.Current);
+		Assert.Same(Hub.SaveSlotMenu, game.Current);
 		game.TapChild(9);                   // New
 		game.TapChild(6);                   // Skip (no profiles yet)
-		Assert.Same(Hub.BrakeControl, game.Current);
+		Assert.Same(Hub.ResultsScreen, game.Current);
 		game.TapChild(1);
 		game.TapChild(9);
-		Assert.Same(Hub.ScoreBoard, game.Current);
+		Assert.Same(Hub.CreateFolderPanel, game.Current);
 		game.Type("Alice");
 		game.TapChild(4);                   // OK: made and loaded
-		Assert.Same(Hub.BrakeControl, game.Current);
+		Assert.Same(Hub.ResultsScreen, game.Current);
 		Assert.Equal(Label(28) + "Alice", Header());
 		Assert.True(Directory.Exists(Path.Combine(profiles, "Alice")));
 		GameEngine.Instance.HostView.MusicVolume = 40f;
@@ -106,7 +106,7 @@ public class ProfileTests
 			game.Key(67);
 		game.Type("Bob");
 		game.TapChild(4);
-		Assert.Same(Hub.BonusTimer, game.Current);
+		Assert.Same(Hub.SaveSlotMenu, game.Current);
 		Assert.Equal(new[] { "Bob" }, Directory.GetDirectories(profiles).Select(Path.GetFileName));
 		Assert.Equal("Bob", GameEngine.Instance.ScreenStack.CurrentLevelName);
 

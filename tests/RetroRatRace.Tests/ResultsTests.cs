@@ -158,7 +158,7 @@ namespace RetroRatRace.Tests
             EditMap(h, "city", "</Segment>", "0</Segment>");
             // More information opens the web page; Online name the name entry; Main menu the main menu.
             string[] buttons = { "moreButton", "optionsButton", "backButton" };
-            GameScreen[] next = { ComponentHub.Instance.LightRig, ComponentHub.Instance.HornControl, ComponentHub.Instance.BrakeControl };
+            GameScreen[] next = { ComponentHub.Instance.ExtrasScreen, ComponentHub.Instance.CreateProfileScreen, ComponentHub.Instance.ResultsScreen };
             for (int i = 0; i < buttons.Length; i++)
             {
                 GameSession.Instance.StartLevel(false, Level.LevelId.First, "city", "");

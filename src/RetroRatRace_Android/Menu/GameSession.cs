@@ -139,7 +139,7 @@ class GameSession
       rat.Reset(currentLevel.LevelTime);
       if (fellBack)
       {
-        ComponentHub.Instance.LightRig.Flash();
+        ComponentHub.Instance.ExtrasScreen.Flash();
       }
     }
     levelId = id;

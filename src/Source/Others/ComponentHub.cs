@@ -35,72 +35,72 @@ internal class ComponentHub
         }
     }
 
-    public ParticleEmitter PauseMenu
+    public ParticleEmitter ParticleEmitter
     {
         get { return particleEmitter; }
     }
 
-    public SaveSlotMenu BonusTimer
+    public SaveSlotMenu SaveSlotMenu
     {
         get { return saveSlotMenu; }
     }
 
-    public CreateFolderPanel ScoreBoard
+    public CreateFolderPanel CreateFolderPanel
     {
         get { return createFolderPanel; }
     }
 
-    public RenameFolderPanel LaneSensor
+    public RenameFolderPanel RenameFolderPanel
     {
         get { return renameFolderPanel; }
     }
 
-    public NameEntryScreen SpeedGauge
+    public NameEntryScreen NameEntryScreen
     {
         get { return nameEntryScreen; }
     }
 
-    public ResultsScreen BrakeControl
+    public ResultsScreen ResultsScreen
     {
         get { return resultsScreen; }
     }
 
-    public ExtraMenu ThrottleControl
+    public ExtraMenu ExtraMenu
     {
         get { return extraMenu; }
     }
 
-    public AudioOptionsScreen SteeringWheel
+    public AudioOptionsScreen AudioOptionsScreen
     {
         get { return audioOptionsScreen; }
     }
 
-    public ItemPickerScreen GearLever
+    public ItemPickerScreen ItemPickerScreen
     {
         get { return itemPickerScreen; }
     }
 
-    public BrightnessScreen FuelTank
+    public BrightnessScreen BrightnessScreen
     {
         get { return brightnessScreen; }
     }
 
-    public DifficultyScreen EngineHeat
+    public DifficultyScreen DifficultyScreen
     {
         get { return difficultyScreen; }
     }
 
-    public MapSlotDialog SoundBank
+    public MapSlotDialog MapSlotDialog
     {
         get { return mapSlotDialog; }
     }
 
-    public ExtrasScreen LightRig
+    public ExtrasScreen ExtrasScreen
     {
         get { return extrasScreen; }
     }
 
-    public CreateProfileScreen HornControl
+    public CreateProfileScreen CreateProfileScreen
     {
         get { return createProfileScreen; }
     }
@@ -115,12 +115,12 @@ internal class ComponentHub
         get { return navigator; }
     }
 
-    public MapEditor LeftIndicator
+    public MapEditor FirstMapEditor
     {
         get { return firstMapEditor; }
     }
 
-    public MapEditor RightIndicator
+    public MapEditor SecondMapEditor
     {
         get { return secondMapEditor; }
     }

@@ -119,7 +119,7 @@ internal class StartStopScreen : UiScreen
 
     public override void OnRelease()
     {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 
     public override void DrawContent(ISpriteBatch batch)
@@ -164,7 +164,7 @@ internal class StartStopScreen : UiScreen
 
     private void ShowResults()
     {
-        TransitionTo(ComponentHub.Instance.BrakeControl, DefaultFadeSpeed, 100f, false);
+        TransitionTo(ComponentHub.Instance.ResultsScreen, DefaultFadeSpeed, 100f, false);
     }
 
     private void SkipIntro()
