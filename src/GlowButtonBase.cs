@@ -22,7 +22,7 @@ internal abstract class GlowButtonBase : WidgetContainer {
         glimmer.Phase += 1f;
     }
     public override void OnLateUpdate() {
-        ComponentHub.Instance.ParticleEmitter.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.UpdateParticles();
         IBounds viewport = GameEngine.Instance.Game.Bounds;
         if (IsActive) {
             ComponentHub.Instance.ParticleEmitter.SpawnDust(viewport.Left, viewport.Top + MarginTop * 0.375f, viewport.Width, MarginTop * 0.25f);
@@ -57,9 +57,9 @@ internal abstract class GlowButtonBase : WidgetContainer {
         cam.DrawGrid(bounds.Left, bounds.Bottom - bandHeight, bounds.Width, bandHeight, Alignment.BlendSrc1Src, edgeClear, edgeDim, glowBright, glowDim);
         cam.DrawGrid(bounds.Left, bounds.Top, bounds.Width, bandHeight, Alignment.BlendSrc1Src, glowDim, glowBright, edgeDim, edgeClear);
         if (drawStars) {
-            ComponentHub.Instance.ParticleEmitter.EmitRing(cam, augment / 100f);
+            ComponentHub.Instance.ParticleEmitter.DrawSparks(cam, augment / 100f);
         }
-        ComponentHub.Instance.ParticleEmitter.EmitBurst(cam, augment / 100f);
+        ComponentHub.Instance.ParticleEmitter.DrawDust(cam, augment / 100f);
         float fade = augment * 0.01f;
         float pulseX = 1f + 0.004f * glimmer.Oscillate(0f, 1f) * fade;
         float pulseY = 1f + 0.002f * glimmer.Oscillate(0f, 1f) * fade;

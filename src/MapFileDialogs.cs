@@ -98,12 +98,12 @@ abstract class TextPromptBase : WidgetContainer
     {
         filenameBox.SetText("");
         pager.SetEntries(Level.ListMaps(Map2.Map));
-        ComponentHub.Instance.ParticleEmitter.SetVisible(true);
+        ComponentHub.Instance.ParticleEmitter.ClearParticles(true);
     }
 
     public override void OnLateUpdate()
     {
-        ComponentHub.Instance.ParticleEmitter.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.UpdateParticles();
     }
 
     public override void DrawBackground(ISpriteBatch batch)
@@ -113,7 +113,7 @@ abstract class TextPromptBase : WidgetContainer
         else
             batch.Submit(new Rgb(0, 0, 0));
 
-        ComponentHub.Instance.ParticleEmitter.EmitRing(batch, TransitionPercent / 100f);
+        ComponentHub.Instance.ParticleEmitter.DrawSparks(batch, TransitionPercent / 100f);
     }
 
     public override void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height)

@@ -7,40 +7,40 @@ internal class ParticleEmitter {
     private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), 350);
     private Random random = new Random();
     private SpriteBatch batch = new SpriteBatch(StringTable.Get(3111), (uint)Math.Max(250, 350), true);
-    public void SetVisible(bool clear) {
-        if (clear) {
+    public void ClearParticles(bool clearDust) {
+        if (clearDust) {
             dust.Reset();
         }
         sparks.Reset();
     }
-    public void ResetParticles() {
+    public void UpdateParticles() {
         dust.Update();
         sparks.Update();
     }
-    public void EmitBurst(ISpriteBatch cam, float per) {
-        dust.Draw(batch, cam, 0f, 0f, 7u, Alignment.BlendSrc1Src, per);
+    public void DrawDust(ISpriteBatch target, float alpha) {
+        dust.Draw(batch, target, 0f, 0f, 7u, Alignment.BlendSrc1Src, alpha);
     }
-    public void EmitRing(ISpriteBatch cam, float per) {
-        sparks.Draw(batch, cam, 0f, 0f, 7u, Alignment.BlendSrc1Src, per);
+    public void DrawSparks(ISpriteBatch target, float alpha) {
+        sparks.Draw(batch, target, 0f, 0f, 7u, Alignment.BlendSrc1Src, alpha);
     }
-    public void SpawnDust(float y, float barY, float barW, float barH) {
+    public void SpawnDust(float x, float y, float width, float height) {
         Particle particle = dust.GetNextResource();
         if (particle != null) {
-            y += barW * 0.5f;
-            barY = barY + barH * (float)random.NextDouble();
+            x += width * 0.5f;
+            y = y + height * (float)random.NextDouble();
             float speed = GameEngine.Instance.Game.Bounds.Width * 0.006f * (0.125f + 0.375f * (float)random.NextDouble());
             float scale = 0.65f + 0.25f * (float)random.NextDouble();
             if (random.Next() % 2 == 0) {
-                y -= 12f;
+                x -= 12f;
                 speed *= -1f;
             } else {
-                y += 1f;
+                x += 1f;
             }
             float alpha = 0.5f;
             float size = (0.3f + 0.2f * (float)random.NextDouble()) * scale;
             float irPerMs = alpha / 500f;
             float life = 6f + 8f * (float)random.NextDouble();
-            particle.Spawn(y, barY, speed, 0f, size, irPerMs, life, 1.0015f, 4u);
+            particle.Spawn(x, y, speed, 0f, size, irPerMs, life, 1.0015f, 4u);
         }
     }
     public void SpawnDebris(float ax, float ay, float rw, float rh, float power) {

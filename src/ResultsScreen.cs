@@ -81,7 +81,7 @@ internal class ResultsScreen : GlowButtonBase
     public override void OnShowing()
     {
         ((ChildWidget)resumeButton).IsEnabled = GameSession.Instance.IsRunning;
-        ComponentHub.Instance.ParticleEmitter.SetVisible(!(CurrentScreen is WidgetContainer));
+        ComponentHub.Instance.ParticleEmitter.ClearParticles(!(CurrentScreen is WidgetContainer));
         statistics.Refresh();
         if (connectButton != null) {
             ((ChildWidget)connectButton).IsVisible = !GameEngine.Instance.InputState.IsConnected;

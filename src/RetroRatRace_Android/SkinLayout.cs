@@ -233,12 +233,12 @@ class SkinLayout : PanelLayout2
 
     public static void ShowHud()
     {
-        ComponentHub.Instance.ParticleEmitter.SetVisible(true);
+        ComponentHub.Instance.ParticleEmitter.ClearParticles(true);
     }
 
     public static void HideHud()
     {
-        ComponentHub.Instance.ParticleEmitter.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.UpdateParticles();
     }
 
     public static void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
@@ -261,7 +261,7 @@ class SkinLayout : PanelLayout2
         {
             alpha = 100;
         }
-        ComponentHub.Instance.ParticleEmitter.EmitRing(batch, alpha / 100f);
+        ComponentHub.Instance.ParticleEmitter.DrawSparks(batch, alpha / 100f);
     }
 
     public static void DrawHighlight(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget)
