@@ -20,22 +20,22 @@ internal class ExtraMenu : GlowButtonBase
         base.OnEnter();
         headerLabel = new LabelElement(SkinLayout.Instance.LargeBoxStyle, 47u);
         AddChild(headerLabel, true);
-        AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 2f), true);
-        steeringButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance, 48u);
+        AddChild(new Divider(SkinLayout.Instance, 2f), true);
+        steeringButton = new ScalableWidget(SkinLayout.Instance, 48u);
         AddChild(steeringButton, true);
         if (GameEngine.Instance.Settings.ShowExtraOptions)
         {
-            AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 0.25f), true);
-            gearButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance, 49u);
+            AddChild(new Divider(SkinLayout.Instance, 0.25f), true);
+            gearButton = new ScalableWidget(SkinLayout.Instance, 49u);
             AddChild(gearButton, true);
-            AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 0.25f), true);
-            fuelButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance, 50u);
+            AddChild(new Divider(SkinLayout.Instance, 0.25f), true);
+            fuelButton = new ScalableWidget(SkinLayout.Instance, 50u);
             AddChild(fuelButton, true);
         }
-        AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 2f), true);
+        AddChild(new Divider(SkinLayout.Instance, 2f), true);
         heatButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 51u);
         AddChild(heatButton, true);
-        AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 1f), true);
+        AddChild(new Divider(SkinLayout.Instance, 1f), true);
         backButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 5u);
         AddChild(backButton, true);
     }

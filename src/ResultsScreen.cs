@@ -34,41 +34,41 @@ internal class ResultsScreen : GlowButtonBase
         base.OnEnter();
         optionsMenu = new ResultsScreen.OptionsMenu(this);
         SetOwner(optionsMenu);
-        headerLabel = new LabelElement((PanelLayout2)SkinLayout.Instance);
+        headerLabel = new LabelElement(SkinLayout.Instance);
         AddChild(headerLabel, true);
         endButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle);
         AddChild(endButton, true);
-        AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 3f), true);
-        startButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance);
+        AddChild(new Divider(SkinLayout.Instance, 3f), true);
+        startButton = new ScalableWidget(SkinLayout.Instance);
         startButton.SetTextId(33u);
         AddChild(startButton, true);
-        resumeButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance);
+        resumeButton = new ScalableWidget(SkinLayout.Instance);
         resumeButton.SetTextId(34u);
         AddChild(resumeButton, true);
-        AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 1.5f), true);
-        throttleButton = new ScalableWidget((PanelLayout2)SkinLayout.Instance);
+        AddChild(new Divider(SkinLayout.Instance, 1.5f), true);
+        throttleButton = new ScalableWidget(SkinLayout.Instance);
         throttleButton.SetTextId(35u);
         AddChild(throttleButton, true);
         if (GameEngine.Instance.Settings.HasExitButton)
         {
-            AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 1.5f), true);
+            AddChild(new Divider(SkinLayout.Instance, 1.5f), true);
             restoreButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle);
             restoreButton.SetTextId(36u);
             AddChild(restoreButton, true);
         }
         if (GameEngine.Instance.Settings.ShowExtraOptions)
         {
-            AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 1.5f), true);
+            AddChild(new Divider(SkinLayout.Instance, 1.5f), true);
             connectButton = new ScalableWidget(SkinLayout.Instance.WidePanelStyle);
             connectButton.SetTextId(31u);
             AddChild(connectButton, true);
-            AddChild(new Divider((PanelLayout2)SkinLayout.Instance, 0.5f), true);
+            AddChild(new Divider(SkinLayout.Instance, 0.5f), true);
             hornButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle);
             hornButton.SetTextId(32u);
             AddChild(hornButton, true);
         }
-        restoreDialog = new Binding((PanelLayout2)SkinLayout.Instance);
-        quitDialog = new Binding((PanelLayout2)SkinLayout.Instance);
+        restoreDialog = new Binding(SkinLayout.Instance);
+        quitDialog = new Binding(SkinLayout.Instance);
         if (progressGradient.Count == 0)
         {
             progressGradient.Add(0f, new FloatColor((byte)128, (byte)128, (byte)128, (byte)128));
@@ -80,14 +80,14 @@ internal class ResultsScreen : GlowButtonBase
 
     public override void OnShowing()
     {
-        ((ChildWidget)resumeButton).IsEnabled = GameSession.Instance.IsRunning;
+        resumeButton.IsEnabled = GameSession.Instance.IsRunning;
         ComponentHub.Instance.ParticleEmitter.ClearParticles(!(CurrentScreen is WidgetContainer));
         statistics.Refresh();
         if (connectButton != null) {
-            ((ChildWidget)connectButton).IsVisible = !GameEngine.Instance.InputState.IsConnected;
+            connectButton.IsVisible = !GameEngine.Instance.InputState.IsConnected;
         }
         if (hornButton != null) {
-            ((ChildWidget)hornButton).IsVisible = ((ChildWidget)connectButton).IsVisible;
+            hornButton.IsVisible = connectButton.IsVisible;
         }
     }
 
@@ -97,7 +97,7 @@ internal class ResultsScreen : GlowButtonBase
         headerLabel.SetTextId(28u);
         headerLabel.AppendText(GameEngine.Instance.ScreenStack.CurrentLevelName);
         endButton.SetTextId(29u);
-        if (((ChildWidget)resumeButton).IsEnabled)
+        if (resumeButton.IsEnabled)
         {
             SetFocus(resumeButton, false);
             return;
@@ -149,7 +149,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         get
         {
-            return ResolvedY + ((ChildWidget)headerLabel).OffsetY + ((ChildWidget)headerLabel).Height * 1.5f;
+            return ResolvedY + headerLabel.OffsetY + headerLabel.Height * 1.5f;
         }
     }
 
@@ -240,7 +240,7 @@ internal class ResultsScreen : GlowButtonBase
 
     private void EndSession()
     {
-        ((ChildWidget)resumeButton).IsEnabled = false;
+        resumeButton.IsEnabled = false;
         GameSession.Instance.Stop();
         PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
         ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.ScreenStack.CurrentLevelName);
