@@ -5,7 +5,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     private ScalableWidget resetScaleButton;
     private EnumSelector modeFilter;
     private const int PageSize = 5;
-    private ListItem[] modeItems = new ListItem[5];
+    private ListItem[] modeItems = new ListItem[PageSize];
     private ListPager modePager;
     private ArrowButton previousButton;
     private ArrowButton nextButton;
@@ -39,7 +39,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         if (GameEngine.Instance.Game.Display.NativeMode.IsWidescreen) {
             AddChild(modeFilter, true);
         }
-        for (int i = 0; i < 5; i++) {
+        for (int i = 0; i < PageSize; i++) {
             modeItems[i] = new ListItem(SkinLayout.Instance);
             modeItems[i].Width *= 0.65f;
             modeItems[i].OffsetX = (Width - modeItems[i].Width) / 2f;

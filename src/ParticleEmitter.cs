@@ -3,10 +3,10 @@ using System;
 internal class ParticleEmitter {
     private const int SparkCapacity = 250;
     private const int DustCapacity = 350;
-    private ObjectPool<Particle> sparks = new ObjectPool<Particle>(StringTable.Get(3099), 250);
-    private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), 350);
+    private ObjectPool<Particle> sparks = new ObjectPool<Particle>(StringTable.Get(3099), SparkCapacity);
+    private ObjectPool<Particle> dust = new ObjectPool<Particle>(StringTable.Get(3080), DustCapacity);
     private Random random = new Random();
-    private SpriteBatch batch = new SpriteBatch(StringTable.Get(3111), (uint)Math.Max(250, 350), true);
+    private SpriteBatch batch = new SpriteBatch(StringTable.Get(3111), (uint)Math.Max(SparkCapacity, DustCapacity), true);
     public void ClearParticles(bool clearDust) {
         if (clearDust) {
             dust.Reset();

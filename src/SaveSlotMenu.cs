@@ -16,7 +16,7 @@ internal class SaveSlotMenu : GlowButtonBase {
         titleLabel = new LabelElement(SkinLayout.Instance.SmallBoxStyle, 6u);
         AddChild(titleLabel, true);
         AddChild(new Divider(SkinLayout.Instance), true);
-        slotItems = new ListItem[5];
+        slotItems = new ListItem[SlotCount];
         for (uint index = 0u; index < SlotCount; index++) {
             slotItems[index] = new ListItem(SkinLayout.Instance);
             AddChild(slotItems[index], true);
