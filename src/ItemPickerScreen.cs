@@ -82,8 +82,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     }
     private void SelectCurrentMode() {
         string current = GameEngine.Instance.Game.Display.CurrentMode.ToString();
-        ListItem[] array = modeItems;
-        foreach (ListItem item in array) {
+        foreach (ListItem item in modeItems) {
             if (item.Text.ToString() == current) {
                 item.Select();
             }
