@@ -13,7 +13,7 @@ class FormPoster {
     }
 
     public string PostForm(string url) {
-        string k = "";
+        string responseText = "";
 
         // form data
         byte[] data = System.Text.Encoding.UTF8.GetBytes(formData);
@@ -48,7 +48,7 @@ class FormPoster {
             try 
             {
                 resStream = response.GetResponseStream();
-                k = new System.IO.StreamReader(resStream).ReadToEnd();
+                responseText = new System.IO.StreamReader(resStream).ReadToEnd();
             } 
             finally 
             {
@@ -61,6 +61,6 @@ class FormPoster {
                 response.Close();
         }
         
-        return k;
+        return responseText;
     }
 }
