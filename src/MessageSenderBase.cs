@@ -21,7 +21,7 @@ abstract class MessageSenderBase : IProfileStore {
             {
                 post.AddField(item.Key, item.Value);
             }
-            post.PostForm("http://messaging.example/appmsg/msgsender.php");
+            post.PostForm(MessageSenderUrl);
             return true;
         }
         catch (System.Exception ex)
@@ -47,7 +47,7 @@ abstract class MessageSenderBase : IProfileStore {
                 post.AddField(item.Key.ToLower(), item.Value); // server side db table col names will be in lowercase - but keep this all the same to ease the passing of data
             }
             post.AddField("hypertext", hypertext);
-            post.PostForm("http://messaging.example/appmsg/appdatasender.php");
+            post.PostForm(DataSenderUrl);
             return true;
         } catch (System.Exception ex) {
             Logger.Instance.LogWarning("Exception caught,");
