@@ -87,7 +87,7 @@ internal abstract class SizedEntity : PositionedPart
 
     public override bool IntersectsRect(IBounds viewPort, float marginX, float marginY)
     {
-        return viewPort.OverlapsWithMargin(this.PositionX - marginX, this.PositionY - marginY, this.Width, this.Height, FixedValues.Setting01);
+        return viewPort.OverlapsWithMargin(this.PositionX - marginX, this.PositionY - marginY, this.Width, this.Height, FixedValues.ViewMargin);
     }
 
     public override bool IntersectsCircle(Vector center, float radius)

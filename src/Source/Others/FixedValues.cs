@@ -17,7 +17,7 @@ internal class FixedValues
         }
     }
 
-    public static float Setting01
+    public static float ViewMargin
     {
         get { return 50f; }
     }

@@ -121,7 +121,7 @@ class Segment : GameEntity
 
     public override bool IntersectsRect(IBounds pBounds, float pOffsetX, float pOffsetY)
     {
-        return pBounds.Intersects(Start.X - pOffsetX, Start.Y - pOffsetY, End.X - pOffsetX, End.Y - pOffsetY, FixedValues.Setting01);
+        return pBounds.Intersects(Start.X - pOffsetX, Start.Y - pOffsetY, End.X - pOffsetX, End.Y - pOffsetY, FixedValues.ViewMargin);
     }
 
     public override void Render(IRenderContext pContext, IMeshWriter pWriter, bool pSelected)
