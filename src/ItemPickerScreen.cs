@@ -5,7 +5,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     private ScalableWidget resetScaleButton;
     private EnumSelector modeFilter;
     private const int PageSize = 5;
-    private ListItem[] modeItems = new ListItem[5];
+    private ListItem[] modeItems = new ListItem[PageSize];
     private ListPager modePager;
     private ArrowButton previousButton;
     private ArrowButton nextButton;
@@ -39,7 +39,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         if (GameEngine.Instance.Game.Display.NativeMode.IsWidescreen) {
             AddChild(modeFilter, true);
         }
-        for (int i = 0; i < 5; i++) {
+        for (int i = 0; i < PageSize; i++) {
             modeItems[i] = new ListItem(SkinLayout.Instance);
             modeItems[i].Width *= 0.65f;
             modeItems[i].OffsetX = (Width - modeItems[i].Width) / 2f;
@@ -82,8 +82,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     }
     private void SelectCurrentMode() {
         string current = GameEngine.Instance.Game.Display.CurrentMode.ToString();
-        ListItem[] array = modeItems;
-        foreach (ListItem item in array) {
+        foreach (ListItem item in modeItems) {
             if (item.Text.ToString() == current) {
                 item.Select();
             }
@@ -98,9 +97,9 @@ internal class ItemPickerScreen : GlowButtonBase {
         } else if (button == applyButton) {
             ListItem selected = modeItems[0].NextSelected;
             if (selected == null) {
-                PushScreen(ComponentHub.Instance.ThrottleControl, false);
+                PushScreen(ComponentHub.Instance.ExtraMenu, false);
             } else if (selected.Text.ToString() == GameEngine.Instance.Game.Display.CurrentMode.ToString()) {
-                PushScreen(ComponentHub.Instance.ThrottleControl, false);
+                PushScreen(ComponentHub.Instance.ExtraMenu, false);
             } else {
                 GameEngine.Instance.Game.Display.SetMode(new AspectRatio(selected.Text.ToString()));
                 confirmDialog.ShowConfirm(this, 63u, 2u, 3u);
@@ -112,7 +111,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     public override void Activate() {
         GameEngine.Instance.Game.ScalePercent = savedScale;
         GameEngine.Instance.Game.Display.Quality = savedQuality;
-        PushScreen(ComponentHub.Instance.ThrottleControl, false);
+        PushScreen(ComponentHub.Instance.ExtraMenu, false);
     }
     public override void OnFocusGained(ChildWidget widget) {
         if (widget == scaleSlider) {
@@ -127,7 +126,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     public override void OnDialogResult(Binding dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.ConfirmMode();
-            PushScreen(ComponentHub.Instance.ThrottleControl, false);
+            PushScreen(ComponentHub.Instance.ExtraMenu, false);
         }
     }
     public override void OnDialogCancelled(Binding dialog) {

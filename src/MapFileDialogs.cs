@@ -98,12 +98,12 @@ abstract class TextPromptBase : WidgetContainer
     {
         filenameBox.SetText("");
         pager.SetEntries(Level.ListMaps(Editor.Map));
-        ComponentHub.Instance.PauseMenu.SetVisible(true);
+        ComponentHub.Instance.ParticleEmitter.ClearParticles(true);
     }
 
     public override void OnLateUpdate()
     {
-        ComponentHub.Instance.PauseMenu.ResetParticles();
+        ComponentHub.Instance.ParticleEmitter.UpdateParticles();
     }
 
     public override void DrawBackground(ISpriteBatch batch)
@@ -113,7 +113,7 @@ abstract class TextPromptBase : WidgetContainer
         else
             batch.Submit(new Rgb(0, 0, 0));
 
-        ComponentHub.Instance.PauseMenu.EmitRing(batch, TransitionPercent / 100f);
+        ComponentHub.Instance.ParticleEmitter.DrawSparks(batch, TransitionPercent / 100f);
     }
 
     public override void DrawFrame(ISpriteBatch batch, float x, float y, float width, float height)

@@ -97,11 +97,11 @@ internal class StartStopScreen : UiScreen
 
     public override void Initialize()
     {
-        leftAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value0));
+        leftAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)EnumTypes.Direction.Value0);
         AddListener(leftAnchor);
         backButton = new ToolbarIcons.ChevronLeftButton(0f);
         leftAnchor.AddItem(backButton);
-        rightAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value1));
+        rightAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)EnumTypes.Direction.Value1);
         AddListener(rightAnchor);
         pauseButton = new ToolbarIcons.PauseButton(0f);
         rightAnchor.AddItem(pauseButton);
@@ -119,7 +119,7 @@ internal class StartStopScreen : UiScreen
 
     public override void OnRelease()
     {
-        PushScreen(ComponentHub.Instance.BrakeControl, false);
+        PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 
     public override void DrawContent(ISpriteBatch batch)
@@ -164,7 +164,7 @@ internal class StartStopScreen : UiScreen
 
     private void ShowResults()
     {
-        TransitionTo(ComponentHub.Instance.BrakeControl, DefaultFadeSpeed, 100f, false);
+        TransitionTo(ComponentHub.Instance.ResultsScreen, DefaultFadeSpeed, 100f, false);
     }
 
     private void SkipIntro()
