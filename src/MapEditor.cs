@@ -107,47 +107,47 @@ class MapEditor : UiScreen
         toolPanel.AddItem(fourthCategory);
 
         y += 2.5f;
-        readoutButton = new ToolbarIcons.TrashIcon(y, GetReadoutValue);
+        readoutButton = new ToolbarIcons.ReadoutIcon(y, GetReadoutValue);
         y += 24f;
         toolPanel.AddItem(readoutButton);
 
         y += 2.5f;
-        helpButton = new ToolbarIcons.InfoIcon(y);
+        helpButton = new ToolbarIcons.CrossIcon(y);
         toolPanel.AddItem(helpButton);
 
         float firstY = firstCategory.Y;
         toolPanel.AddItem(new Spacer());
-        selectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Single);
+        selectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Single);
         firstY += 24f;
         toolPanel.AddItem(selectTool);
         firstCategory.AddChild(selectTool);
-        toggleSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Toggle);
+        toggleSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Toggle);
         firstY += 24f;
         toolPanel.AddItem(toggleSelectTool);
         firstCategory.AddChild(toggleSelectTool);
-        addSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.On);
+        addSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.On);
         firstY += 24f;
         toolPanel.AddItem(addSelectTool);
         firstCategory.AddChild(addSelectTool);
-        removeSelectTool = new ToolbarIcons.SelectionControl(24f, firstY, LevelStatus.Off);
+        removeSelectTool = new ToolbarIcons.SignalLabelControl(24f, firstY, LevelStatus.Off);
         firstY += 24f;
         toolPanel.AddItem(removeSelectTool);
         firstCategory.AddChild(removeSelectTool);
-        badgeTool = new ToolbarIcons.SelectAllControl(24f, firstY);
+        badgeTool = new ToolbarIcons.BadgeControl(24f, firstY);
         toolPanel.AddItem(badgeTool);
         firstCategory.AddChild(badgeTool);
 
         float secondY = secondCategory.Y;
         toolPanel.AddItem(new Spacer());
-        switchTool = new ToolbarIcons.WallControl(24f, secondY);
+        switchTool = new ToolbarIcons.SwitchControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(switchTool);
         secondCategory.AddChild(switchTool);
-        counterTool = new ToolbarIcons.BumperControl(24f, secondY);
+        counterTool = new ToolbarIcons.CounterControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(counterTool);
         secondCategory.AddChild(counterTool);
-        timerTool = new ToolbarIcons.LaserControl(24f, secondY);
+        timerTool = new ToolbarIcons.TimerControl(24f, secondY);
         secondY += 24f;
         toolPanel.AddItem(timerTool);
         secondCategory.AddChild(timerTool);
@@ -157,7 +157,7 @@ class MapEditor : UiScreen
 
         float thirdY = thirdCategory.Y;
         toolPanel.AddItem(new Spacer());
-        zigzagTool = new ToolbarIcons.LevelDoorControl(24f, thirdY, levelId);
+        zigzagTool = new ToolbarIcons.ZigzagControl(24f, thirdY, levelId);
         thirdY += 24f;
         toolPanel.AddItem(zigzagTool);
         thirdCategory.AddChild(zigzagTool);
@@ -169,17 +169,17 @@ class MapEditor : UiScreen
         thirdY += 24f;
         toolPanel.AddItem(textLabelTool);
         thirdCategory.AddChild(textLabelTool);
-        pulseTool = new ToolbarIcons.BannerControl(24f, thirdY);
+        pulseTool = new ToolbarIcons.PulseControl(24f, thirdY);
         toolPanel.AddItem(pulseTool);
         thirdCategory.AddChild(pulseTool);
 
         float fourthY = fourthCategory.Y;
         toolPanel.AddItem(new Spacer());
-        amplifierTool = new ToolbarIcons.WireControl(24f, fourthY);
+        amplifierTool = new ToolbarIcons.AmplifierControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(amplifierTool);
         fourthCategory.AddChild(amplifierTool);
-        converterTool = new ToolbarIcons.PressurePadControl(24f, fourthY);
+        converterTool = new ToolbarIcons.ConverterControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(converterTool);
         fourthCategory.AddChild(converterTool);
@@ -187,11 +187,11 @@ class MapEditor : UiScreen
         fourthY += 24f;
         toolPanel.AddItem(signalConverterTool);
         fourthCategory.AddChild(signalConverterTool);
-        switchOutputTool = new ToolbarIcons.TimerControl(24f, fourthY);
+        switchOutputTool = new ToolbarIcons.SwitchOutputControl(24f, fourthY);
         fourthY += 24f;
         toolPanel.AddItem(switchOutputTool);
         fourthCategory.AddChild(switchOutputTool);
-        delayTool = new ToolbarIcons.CounterControl(24f, fourthY);
+        delayTool = new ToolbarIcons.DelayControl(24f, fourthY);
         toolPanel.AddItem(delayTool);
         fourthCategory.AddChild(delayTool);
 
@@ -213,11 +213,11 @@ class MapEditor : UiScreen
         actionPanel.AddItem(exitButton);
 
         x += 2.5f;
-        newButton = new ToolbarIcons.PageIcon(x);
+        newButton = new ToolbarIcons.CheckIcon(x);
         x += 24f;
         actionPanel.AddItem(newButton);
 
-        openButton = new ToolbarIcons.FolderIcon(x);
+        openButton = new ToolbarIcons.BoltIcon(x);
         x += 24f;
         actionPanel.AddItem(openButton);
 
@@ -235,11 +235,11 @@ class MapEditor : UiScreen
         actionPanel.AddItem(playButton);
 
         x += 2.5f;
-        undoButton = new ToolbarIcons.CurvedArrowLeftIcon(x);
+        undoButton = new ToolbarIcons.FlagLeftIcon(x);
         x += 24f;
         actionPanel.AddItem(undoButton);
 
-        redoButton = new ToolbarIcons.CurvedArrowRightIcon(x);
+        redoButton = new ToolbarIcons.FlagRightIcon(x);
         actionPanel.AddItem(redoButton);
 
         errorPrompt = new Binding(SkinLayout.Instance);

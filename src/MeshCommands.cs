@@ -53,16 +53,16 @@ internal class ColoredLink : Edge
 	}
 }
 
-internal class ColoredVertex : Vertex
+internal class TransformedVertex : Vertex
 {
 	public Rgba Color;
 
-	public ColoredVertex(float x, float y, float z, uint colorId, float size, Rgba color) : base(x, y, z, colorId, size)
+	public TransformedVertex(float x, float y, float z, uint colorId, float size, Rgba color) : base(x, y, z, colorId, size)
 	{
 		Color = color;
 	}
 
-	public ColoredVertex(float x, float y, uint colorId, float size, Rgba color) : base(x, y, colorId, size)
+	public TransformedVertex(float x, float y, uint colorId, float size, Rgba color) : base(x, y, colorId, size)
 	{
 		Color = color;
 	}

@@ -170,12 +170,12 @@ internal class ToolbarIcons {
 			sprites.DrawWrappedText(2u, 5f, x + 1.5f, y - 5.5f, 1000f, 1000f, valueText, SpriteFlags.TopLeft, Alignment.TopLeft, new Rgba((byte)255, (byte)255, (byte)255, (byte)255), false, default(float?));
 		}
 	}
-	public class SelectionControl : ToolbarIcons.ScoreControlBase
+	public class SignalLabelControl : ToolbarIcons.ScoreControlBase
 	{
 		private LevelStatus status;
 		private System.Text.StringBuilder statusText = new System.Text.StringBuilder(3);
 
-		public SelectionControl(float x, float y, LevelStatus initialStatus) : base(x, y, GetSpriteId(initialStatus))
+		public SignalLabelControl(float x, float y, LevelStatus initialStatus) : base(x, y, GetSpriteId(initialStatus))
 		{
 			status = initialStatus;
 		}
@@ -275,11 +275,11 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class SelectAllControl : ControlBase
+	public class BadgeControl : ControlBase
 	{
 		private System.Text.StringBuilder badgeText = new System.Text.StringBuilder(3);
 
-		public SelectAllControl(float x, float y) : base(x, y, 24f, 24f, 113u)
+		public BadgeControl(float x, float y) : base(x, y, 24f, 24f, 113u)
 		{
 			badgeText.Append(GameEngine.Instance.TouchInput.BuildLabel(108u));
 		}
@@ -357,9 +357,9 @@ internal class ToolbarIcons {
 		{
 		}
 	}
-	public abstract class SegmentControlBase : ToolbarIcons.ScoreControlBase
+	public abstract class PortControlBase : ToolbarIcons.ScoreControlBase
 	{
-		public SegmentControlBase(float x, float y, uint tooltipId) : base(x, y, tooltipId)
+		public PortControlBase(float x, float y, uint tooltipId) : base(x, y, tooltipId)
 		{
 		}
 
@@ -428,9 +428,9 @@ internal class ToolbarIcons {
 			get;
 		}
 	}
-	public class WallControl : ToolbarIcons.SegmentControlBase
+	public class SwitchControl : ToolbarIcons.PortControlBase
 	{
-		public WallControl(float x, float y) : base(x, y, 114u)
+		public SwitchControl(float x, float y) : base(x, y, 114u)
 		{
 		}
 
@@ -476,7 +476,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.WallControl.PendingPlacement placement = new ToolbarIcons.WallControl.PendingPlacement();
+			ToolbarIcons.SwitchControl.PendingPlacement placement = new ToolbarIcons.SwitchControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -506,9 +506,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class LaserControl : ToolbarIcons.SegmentControlBase
+	public class TimerControl : ToolbarIcons.PortControlBase
 	{
-		public LaserControl(float x, float y) : base(x, y, 116u)
+		public TimerControl(float x, float y) : base(x, y, 116u)
 		{
 		}
 
@@ -554,7 +554,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.LaserControl.PendingPlacement placement = new ToolbarIcons.LaserControl.PendingPlacement();
+			ToolbarIcons.TimerControl.PendingPlacement placement = new ToolbarIcons.TimerControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -584,9 +584,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class BumperControl : ToolbarIcons.SegmentControlBase
+	public class CounterControl : ToolbarIcons.PortControlBase
 	{
-		public BumperControl(float x, float y) : base(x, y, 115u)
+		public CounterControl(float x, float y) : base(x, y, 115u)
 		{
 		}
 
@@ -632,7 +632,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.BumperControl.PendingPlacement placement = new ToolbarIcons.BumperControl.PendingPlacement();
+			ToolbarIcons.CounterControl.PendingPlacement placement = new ToolbarIcons.CounterControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -662,7 +662,7 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class LightControl : ToolbarIcons.SegmentControlBase
+	public class LightControl : ToolbarIcons.PortControlBase
 	{
 		public LightControl(float x, float y) : base(x, y, 117u)
 		{
@@ -740,11 +740,11 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class LevelDoorControl : ToolbarIcons.ScoreControlBase
+	public class ZigzagControl : ToolbarIcons.ScoreControlBase
 	{
 		private Level.LevelId levelId;
 
-		public LevelDoorControl(float x, float y, Level.LevelId level) : base(x, y, 118u)
+		public ZigzagControl(float x, float y, Level.LevelId level) : base(x, y, 118u)
 		{
 			levelId = level;
 		}
@@ -791,7 +791,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.LevelDoorControl.PendingPlacement placement = new ToolbarIcons.LevelDoorControl.PendingPlacement();
+			ToolbarIcons.ZigzagControl.PendingPlacement placement = new ToolbarIcons.ZigzagControl.PendingPlacement();
 			placement.owner = this;
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
@@ -803,7 +803,7 @@ internal class ToolbarIcons {
 			public DocumentHost host;
 			public TouchState area;
 			public string key;
-			public ToolbarIcons.LevelDoorControl owner;
+			public ToolbarIcons.ZigzagControl owner;
 
 			public PendingPlacement()
 			{
@@ -959,9 +959,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class BannerControl : ToolbarIcons.ScoreControlBase
+	public class PulseControl : ToolbarIcons.ScoreControlBase
 	{
-		public BannerControl(float x, float y) : base(x, y, 121u)
+		public PulseControl(float x, float y) : base(x, y, 121u)
 		{
 		}
 
@@ -1002,7 +1002,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.BannerControl.PendingPlacement placement = new ToolbarIcons.BannerControl.PendingPlacement();
+			ToolbarIcons.PulseControl.PendingPlacement placement = new ToolbarIcons.PulseControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1032,9 +1032,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class WireControl : ToolbarIcons.SegmentControlBase
+	public class AmplifierControl : ToolbarIcons.PortControlBase
 	{
-		public WireControl(float x, float y) : base(x, y, 122u)
+		public AmplifierControl(float x, float y) : base(x, y, 122u)
 		{
 		}
 
@@ -1080,7 +1080,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.WireControl.PendingPlacement placement = new ToolbarIcons.WireControl.PendingPlacement();
+			ToolbarIcons.AmplifierControl.PendingPlacement placement = new ToolbarIcons.AmplifierControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1110,9 +1110,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class PressurePadControl : ToolbarIcons.ScoreControlBase
+	public class ConverterControl : ToolbarIcons.ScoreControlBase
 	{
-		public PressurePadControl(float x, float y) : base(x, y, 123u)
+		public ConverterControl(float x, float y) : base(x, y, 123u)
 		{
 		}
 
@@ -1158,7 +1158,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.PressurePadControl.PendingPlacement placement = new ToolbarIcons.PressurePadControl.PendingPlacement();
+			ToolbarIcons.ConverterControl.PendingPlacement placement = new ToolbarIcons.ConverterControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1254,9 +1254,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class TimerControl : ToolbarIcons.ScoreControlBase
+	public class SwitchOutputControl : ToolbarIcons.ScoreControlBase
 	{
-		public TimerControl(float x, float y) : base(x, y, 125u)
+		public SwitchOutputControl(float x, float y) : base(x, y, 125u)
 		{
 		}
 
@@ -1290,7 +1290,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.TimerControl.PendingPlacement placement = new ToolbarIcons.TimerControl.PendingPlacement();
+			ToolbarIcons.SwitchOutputControl.PendingPlacement placement = new ToolbarIcons.SwitchOutputControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1320,9 +1320,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class CounterControl : ToolbarIcons.ScoreControlBase
+	public class DelayControl : ToolbarIcons.ScoreControlBase
 	{
-		public CounterControl(float x, float y) : base(x, y, 126u)
+		public DelayControl(float x, float y) : base(x, y, 126u)
 		{
 		}
 
@@ -1356,7 +1356,7 @@ internal class ToolbarIcons {
 
 		public override void CreateAction(IRenderContext context, DocumentHost host, TouchState touch)
 		{
-			ToolbarIcons.CounterControl.PendingPlacement placement = new ToolbarIcons.CounterControl.PendingPlacement();
+			ToolbarIcons.DelayControl.PendingPlacement placement = new ToolbarIcons.DelayControl.PendingPlacement();
 			placement.host = host;
 			placement.area = context.ToScreen(touch, true);
 			placement.key = System.Guid.NewGuid().ToString();
@@ -1386,13 +1386,13 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class TrashIcon : ControlBase
+	public class ReadoutIcon : ControlBase
 	{
 		public delegate uint CountProvider();
 
-		private ToolbarIcons.TrashIcon.CountProvider countProvider;
+		private ToolbarIcons.ReadoutIcon.CountProvider countProvider;
 		private System.Text.StringBuilder countText = new System.Text.StringBuilder(3);
-		public TrashIcon(float y, ToolbarIcons.TrashIcon.CountProvider provider) : base(0f, y, 24f, 24f, 127u)
+		public ReadoutIcon(float y, ToolbarIcons.ReadoutIcon.CountProvider provider) : base(0f, y, 24f, 24f, 127u)
 		{
 			countProvider = provider;
 		}
@@ -1467,9 +1467,9 @@ internal class ToolbarIcons {
 			}
 		}
 	}
-	public class InfoIcon : ControlBase
+	public class CrossIcon : ControlBase
 	{
-		public InfoIcon(float y) : base(0f, y, 24f, 24f, 128u)
+		public CrossIcon(float y) : base(0f, y, 24f, 24f, 128u)
 		{
 		}
 
@@ -1557,9 +1557,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class PageIcon : ControlBase
+	public class CheckIcon : ControlBase
 	{
-		public PageIcon(float y) : base(0f, y, 24f, 24f, 130u)
+		public CheckIcon(float y) : base(0f, y, 24f, 24f, 130u)
 		{
 		}
 
@@ -1589,9 +1589,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteX, controlAbsoluteY, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class FolderIcon : ControlBase
+	public class BoltIcon : ControlBase
 	{
-		public FolderIcon(float y) : base(0f, y, 24f, 24f, 131u)
+		public BoltIcon(float y) : base(0f, y, 24f, 24f, 131u)
 		{
 		}
 
@@ -1817,9 +1817,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class CurvedArrowLeftIcon : ControlBase
+	public class FlagLeftIcon : ControlBase
 	{
-		public CurvedArrowLeftIcon(float y) : base(0f, y, 24f, 24f, 135u)
+		public FlagLeftIcon(float y) : base(0f, y, 24f, 24f, 135u)
 		{
 		}
 
@@ -1862,9 +1862,9 @@ internal class ToolbarIcons {
 			ToolbarIcons.DrawFrame(batcher, controlAbsoluteXoriginal, controlAbsoluteYoriginal, Width, Height, brightness, pointerOverHighlightPercentage, false);
 		}
 	}
-	public class CurvedArrowRightIcon : ControlBase
+	public class FlagRightIcon : ControlBase
 	{
-		public CurvedArrowRightIcon(float y) : base(0f, y, 24f, 24f, 136u)
+		public FlagRightIcon(float y) : base(0f, y, 24f, 24f, 136u)
 		{
 		}
 
