@@ -32,7 +32,7 @@ internal class AudioOptionsScreen : GlowButtonBase {
         effectsSlider.Percent = GameEngine.Instance.HostView.EffectsVolume;
     }
     public override void OnUpdated() {
-        if (effectsSlider.IsDragging && GameEngine.Instance.ElapsedTicks2 % 60 == 0L) {
+        if (effectsSlider.IsDragging && GameEngine.Instance.FrameNumber % 60 == 0L) {
             GameEngine.Instance.HostView.PlayEffect(1u, 4u, 35f, 1f);
         }
     }

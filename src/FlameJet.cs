@@ -145,7 +145,7 @@ internal class FlameJet : GameEntity
             mesh.Transform = pose;
             mesh.Update();
 
-            if (GameEngine.Instance.ElapsedTicks2 % 2 == 0)  // every other tick
+            if (GameEngine.Instance.FrameNumber % 2 == 0)  // every other tick
             {
                 SpawnTrail();
             }

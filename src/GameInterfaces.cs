@@ -622,7 +622,7 @@ internal interface ILogSink
 
 internal interface IGameContext
 {
-    long ElapsedTicks2 { get; }
+    long FrameNumber { get; }
     IDialogue InputState { get; }
     IAudioBank Settings { get; }
     ILogSink Sound { get; }

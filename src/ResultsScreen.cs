@@ -175,7 +175,7 @@ internal class ResultsScreen : GlowButtonBase
         {
             return baseAngle;
         }
-        long phase = GameEngine.Instance.ElapsedTicks2 % period;
+        long phase = GameEngine.Instance.FrameNumber % period;
         return baseAngle + (float)phase / (float)period * 360f;
     }
 

@@ -788,7 +788,7 @@ internal class GameEngine : IGameContext
         get { return screenResources.CurrentLevelName; }
     }
 
-    public long ElapsedTicks2
+    public long FrameNumber
     {
         get { return renderer.FrameNumber; }
     }
