@@ -166,7 +166,7 @@ class DelayedSignalSwitch : SwitchablePart
 	{
 		base.Simulate(gameTimeElapsed);
 
-		if (_isRunning == YesNo.Yes && GameSession.Instance.State.HasVelocity)
+		if (_isRunning == YesNo.Yes && GameSession.Instance.Rat.HasVelocity)
 		{
 			if ((_delayCounter += 1 / 60f) >= _delayToTrigger)
 			{

@@ -99,7 +99,7 @@ internal class EffectsSpawner
           {
             Vector bounce = drop.Bounce(start, end, 0.5f, 0.35f, rand, 180f);
             drop.Size *= 1.25f;
-            GameSession.Instance.State.Nudge(bounce, drop.Speed / FixedValues.Setting40 * 1.5f);
+            GameSession.Instance.Rat.Nudge(bounce, drop.Speed / FixedValues.Setting40 * 1.5f);
           }
         }
         else

@@ -428,7 +428,7 @@ internal abstract class FlameJetGroup : GameEntity
 
     public override void Simulate(float elapsed)
     {
-        if (GameSession.Instance.State.State != NoOpState.Instance)
+        if (GameSession.Instance.Rat.State != NoOpState.Instance)
         {
             return;
         }
@@ -457,7 +457,7 @@ internal abstract class FlameJetGroup : GameEntity
 
         if (allLit)
         {
-            GameSession.Instance.State.SetState(IntroState.Instance);
+            GameSession.Instance.Rat.SetState(IntroState.Instance);
             GameEngine.Instance.SetPaused(true);
         }
     }

@@ -140,7 +140,7 @@ class RepeatingSwitch : SwitchablePart
 	{
 		base.Simulate(gameTimeElapsed);
 
-		if (!IntersectsCircle(GameSession.Instance.State.Position, RatController.ImpulseStrength))
+		if (!IntersectsCircle(GameSession.Instance.Rat.Position, RatController.ImpulseStrength))
 		{
 			if (_isRepeatable == YesNo.Yes || _pressDownAnimation.Value < 1)
 			{

@@ -58,8 +58,8 @@ class Switch : Segment
       if (rAlphaPercentage > 1f) rAlphaPercentage = 1f;
 
       float fClosest, fCurve;
-      float xPlayer = GameSession.Instance.State.Position.X;
-      float yPlayer = GameSession.Instance.State.Position.Y;
+      float xPlayer = GameSession.Instance.Rat.Position.X;
+      float yPlayer = GameSession.Instance.Rat.Position.Y;
       float testClosestFirst = Geometry.Distance(Start.X - xPlayer, Start.Y - yPlayer);
       float testClosestNext = Geometry.Distance(End.X - xPlayer, End.Y - yPlayer);
 

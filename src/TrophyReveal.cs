@@ -127,7 +127,7 @@ internal class MedalSparkle : GameEntity
 
     public override void Simulate(float elapsed)
     {
-        if (GameSession.Instance.State.Progress.Value == 0)
+        if (GameSession.Instance.Rat.Progress.Value == 0)
         {
             return;
         }

@@ -236,7 +236,7 @@ namespace RetroRatRace.Tests
 
         public static RatController Rat
         {
-            get { return GameSession.Instance.State; }
+            get { return GameSession.Instance.Rat; }
         }
 
         public static string LevelName

@@ -270,7 +270,7 @@ class GameSession
     currentLevel.UpdateRat(rat, GameEngine.Instance.HostView);
     currentLevel.UpdateEffects(effects, GameEngine.Instance.HostView);
     effects.ApplyForceField(rat, GameEngine.Instance.HostView);
-    if (!State.HasVelocity && State.IsInteractive)
+    if (!Rat.HasVelocity && Rat.IsInteractive)
     {
       fade.Value += 0.03f;
     }
@@ -460,7 +460,7 @@ class GameSession
     return overlay.GetFadeFactor(distance);
   }
 
-  public RatController State
+  public RatController Rat
   {
     get { return rat; }
   }

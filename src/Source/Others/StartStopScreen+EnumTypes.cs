@@ -169,10 +169,10 @@ internal class StartStopScreen : UiScreen
 
     private void SkipIntro()
     {
-        if (GameSession.Instance.State.IsInteractive)
+        if (GameSession.Instance.Rat.IsInteractive)
         {
             ProgressStore.Instance.HintsEnabled = true;
-            GameSession.Instance.State.Celebrate(GameEngine.Instance.HostView);
+            GameSession.Instance.Rat.Celebrate(GameEngine.Instance.HostView);
             GameSession.Instance.BeginTimeTracking();
         }
     }

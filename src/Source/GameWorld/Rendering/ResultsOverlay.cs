@@ -462,7 +462,7 @@ internal class ResultsOverlay : IRenderContext
         float distance = Geometry.Distance(x, y);
         if ((distance < this.FadeStartDistance) || ((visibility > 0.5f) && ((flags & DisplayFlags.SkipPrimary) != DisplayFlags.SkipPrimary)))
         {
-            GameSession.Instance.State.DrawGlow(writer);
+            GameSession.Instance.Rat.DrawGlow(writer);
         }
         if (distance >= this.FadeStartDistance)
         {
