@@ -31,7 +31,7 @@ class RatController
 	RatState state;
 	
 	Vector ratPos;
-	Vector oldRatPos;
+	Vector velocity;
 	
 	Mesh ratModel , groundModel;
 	
@@ -191,8 +191,8 @@ class RatController
 	{
 		this.ratPos.X = 0f;
 		this.ratPos.Y = 0f;
-		this.oldRatPos.X = 0f;
-		this.oldRatPos.Y = 0f;
+		this.velocity.X = 0f;
+		this.velocity.Y = 0f;
 		this.turnSpeed = 0f;
 		this.flipAngle.Angle = 0f;
 		this.planner.SetZoom(robotSpeed);
@@ -296,27 +296,27 @@ class RatController
 	
 	public void Advance()
 	{
-		this.ratPos.Add(this.oldRatPos);
+		this.ratPos.Add(this.velocity);
 	}
 
 	public Vector Velocity
 	{
 		get
 		{
-			return this.oldRatPos;
+			return this.velocity;
 		}
 	}
 	
 	public void Damp(float sec)
 	{
-		this.oldRatPos.Decay(sec);
+		this.velocity.Decay(sec);
 	}
 	
 	public void Move(bool fwd, bool atStart = true)
 	{
 		if(this.rampageTimer >= 0.1f)
 		{
-			this.oldRatPos.Decay(0.02f);
+			this.velocity.Decay(0.02f);
 			this.ground.Phase = 1f;
 		}
 		else
@@ -339,11 +339,11 @@ class RatController
 		
 		if(this.rampageTimer < 0.1f)
 		{
-			Vector orig = Vector.Scaled(this.oldRatPos, 0.15f);
+			Vector orig = Vector.Scaled(this.velocity, 0.15f);
 			
 			float geomFactor = 0.1f + 0.9f * this.lunge;
 			
-			float horAlpha = 0.35f + 0.65f * oldRatPos.Length * geomFactor;
+			float horAlpha = 0.35f + 0.65f * velocity.Length * geomFactor;
 			
 			if(horAlpha > 1f) horAlpha = 1f;
 			if(horAlpha > 0.1f)
@@ -351,7 +351,7 @@ class RatController
 				GameSession.Instance.Effects.SpawnHeavyStreak(this.ratModel.GetPoint(1u).Translated(this.ratPos), this.ratModel.GetPoint(2u).Translated(this.ratPos), orig, horAlpha);
 			}
 			
-			float vertAlpha = oldRatPos.Length * geomFactor;
+			float vertAlpha = velocity.Length * geomFactor;
 			if(vertAlpha > 1f) vertAlpha = 1f;
 			if(vertAlpha > 0.1f)
 			{
@@ -365,7 +365,7 @@ class RatController
 	
 	public void Tick(float elapsedSeconds)
 	{
-		this.ratPos.Add(this.oldRatPos);
+		this.ratPos.Add(this.velocity);
 		
 		float ease, speed;
 		Pose pose = new Pose();
@@ -380,8 +380,8 @@ class RatController
 		this.ratModel.Transform = pose;
 		this.ratModel.Project(elapsedSeconds, true);
 		
-		ease = 0.05f + 0.95f * (this.oldRatPos.Length / 4f);
-		speed = 25f + 50f * (this.oldRatPos.Length / 4f);
+		ease = 0.05f + 0.95f * (this.velocity.Length / 4f);
+		speed = 25f + 50f * (this.velocity.Length / 4f);
 		
 		if(speed > 75f) speed = 75f;
 		
@@ -398,7 +398,7 @@ class RatController
 	public void Nudge(Vector direction, float strength)
 	{
 		Vector push = Vector.Scaled(direction, strength * 0.04f);
-		this.oldRatPos.Add(push);
+		this.velocity.Add(push);
 	}
 	
 	public void DrawBody(IMeshWriter writer)
@@ -435,7 +435,7 @@ class RatController
 		if(this.lunge > 1f) this.lunge = 1f;
 		
 		Vector local = new Vector();
-		local.CopyFrom(this.oldRatPos);
+		local.CopyFrom(this.velocity);
 		local.Rotate(-this.ratTime.Angle);
 		
 		float side = local.X;
@@ -444,16 +444,16 @@ class RatController
 		push.SetPolar(this.planner.TargetSpeed, 1f);
 		push.Scale(0.04f * this.lunge);
 		
-		this.oldRatPos.Add(push);
+		this.velocity.Add(push);
 		
-		float comp = this.oldRatPos.Length;
+		float comp = this.velocity.Length;
 		
 		if(comp > 4f)
 		{
-			this.oldRatPos.Scale(4f / comp);
+			this.velocity.Scale(4f / comp);
 		}
 		
-		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
 		
 		if(side < 0f)
 		{
@@ -470,19 +470,19 @@ class RatController
 		this.lunge = 0f;
 		this.ground.Phase = 1f;
 		
-		if(this.oldRatPos.Length < 0.01f)
+		if(this.velocity.Length < 0.01f)
 		{
-			this.oldRatPos.Set(0f, 0f);
+			this.velocity.Set(0f, 0f);
 			return;
 		}
 		
-		Vector difVec = new Vector(-this.oldRatPos.X, -this.oldRatPos.Y);
-		this.moveRatTowards(this.oldRatPos.Length, difVec.Angle, 0f);
+		Vector difVec = new Vector(-this.velocity.X, -this.velocity.Y);
+		this.moveRatTowards(this.velocity.Length, difVec.Angle, 0f);
 		
 		float factorX = 0f, factorY = 0f;
 		
 		Vector myVec = new Vector();
-		myVec.CopyFrom(this.oldRatPos);
+		myVec.CopyFrom(this.velocity);
 		myVec.Rotate(-this.ratTime.Angle);
 
 		float absY = -myVec.Y;
@@ -508,20 +508,20 @@ class RatController
 		
 		if(absY < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		else if(absY > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		
 		if(absX < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 		else if(absX > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 	}
 	
@@ -532,11 +532,11 @@ class RatController
 			comp = 0.03f;
 		}
 		
-		this.oldRatPos.Offset(Geometry.PolarX(radAngle, comp), Geometry.PolarY(radAngle, comp));
+		this.velocity.Offset(Geometry.PolarX(radAngle, comp), Geometry.PolarY(radAngle, comp));
 		
 		if(comp >= 0.03f && factor > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, radAngle - 180f, RatController.ImpulseStrength, factor);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, radAngle - 180f, RatController.ImpulseStrength, factor);
 		}
 	}
 	
@@ -552,7 +552,7 @@ class RatController
 			return;
 		}
 		
-		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
 	}
 	
 	public void SteerFromInput()
@@ -603,10 +603,10 @@ class RatController
 	
 	public void Collide(Vector rubberCurRatPos, IMotionTracker tracker, bool fwd, float factor)
 	{
-		Vector bandWoRobotPos = new Vector(this.oldRatPos);
+		Vector bandWoRobotPos = new Vector(this.velocity);
 		Vector difVec;
 		
-		this.oldRatPos = Collision.Reflect(this.ratPos, rubberCurRatPos, this.oldRatPos, out difVec);
+		this.velocity = Collision.Reflect(this.ratPos, rubberCurRatPos, this.velocity, out difVec);
 		
 		this.ratPos.Subtract(bandWoRobotPos);
 		
@@ -628,18 +628,18 @@ class RatController
 				tracker.PlayEffect(0u, 0u, f1, f2);
 			}
 			
-			float comp = this.oldRatPos.Length;
+			float comp = this.velocity.Length;
 			
-			Accumulator vec = new Accumulator(this.oldRatPos.Angle);
+			Accumulator vec = new Accumulator(this.velocity.Angle);
 			vec.SnapTo(45f);
-			this.oldRatPos.SetPolar(vec.Angle, comp);
+			this.velocity.SetPolar(vec.Angle, comp);
 			
 			this.lunge = 0f;
 			
 			if(factor > 0f && bandWoRobotPos.Length > 0f)
 			{
-				Vector newOldRatPos = Vector.Scaled(this.oldRatPos, relativeDif * factor);
-				this.oldRatPos.Subtract(newOldRatPos);
+				Vector velocityLoss = Vector.Scaled(this.velocity, relativeDif * factor);
+				this.velocity.Subtract(velocityLoss);
 			}
 		}
 		else if(bandWoRobotPos.Length > 0f)
@@ -650,10 +650,10 @@ class RatController
 			
 			if(factor > 0f)
 			{
-				Vector newOldRatPos = Vector.Scaled(this.oldRatPos, relativeDif * factor);
-				this.oldRatPos.Subtract(newOldRatPos);
+				Vector velocityLoss = Vector.Scaled(this.velocity, relativeDif * factor);
+				this.velocity.Subtract(velocityLoss);
 				
-				this.oldRatPos.Decay(0.04f);
+				this.velocity.Decay(0.04f);
 			}
 			
 			this.rampageTimer = val;
@@ -744,7 +744,7 @@ class RatController
 	{
 		if(this.lastPickup == null) return;
 		
-		this.oldRatPos.Decay(0.4f);
+		this.velocity.Decay(0.4f);
 		
 		Vector center = new Vector(this.lastPickup.PositionX + this.lastPickup.Width * 0.5f, this.lastPickup.PositionY + this.lastPickup.Height * 0.5f);
 		Vector dif = Vector.Subtract(center, this.ratPos);
