@@ -51,7 +51,7 @@ class RatController
 	float rampageAngle;
 	
 	Glimmer ground = new Glimmer();
-	Accumulator ratTime = new Accumulator(0f);
+	Accumulator heading = new Accumulator(0f);
 	Accumulator flipAngle = new Accumulator(0f);
 	ManeuverPlanner planner = new ManeuverPlanner();
 	string lastDescKeyName = "";
@@ -201,7 +201,7 @@ class RatController
 		if(this.ratModel == null)
 		{
 			this.ratModel = CreateBodyShape();
-			this.ratTime.Angle = robotSpeed;
+			this.heading.Angle = robotSpeed;
 		}
 		
 		if(this.groundModel == null)
@@ -333,7 +333,7 @@ class RatController
 			}
 			else
 			{
-				this.Release(this.ratTime.Angle);
+				this.Release(this.heading.Angle);
 			}
 		}
 		
@@ -376,7 +376,7 @@ class RatController
 			pose.Flip(this.flipAngle.Angle);
 		}
 		
-		pose.Rotate(this.ratTime.Angle);
+		pose.Rotate(this.heading.Angle);
 		this.ratModel.Transform = pose;
 		this.ratModel.Project(elapsedSeconds, true);
 		
@@ -436,7 +436,7 @@ class RatController
 		
 		Vector local = new Vector();
 		local.CopyFrom(this.velocity);
-		local.Rotate(-this.ratTime.Angle);
+		local.Rotate(-this.heading.Angle);
 		
 		float side = local.X;
 		
@@ -457,11 +457,11 @@ class RatController
 		
 		if(side < 0f)
 		{
-			this.moveRatTowards(-side, this.ratTime.Angle + 90f, 0.35f);
+			this.moveRatTowards(-side, this.heading.Angle + 90f, 0.35f);
 		}
 		else if(side > 0f)
 		{
-			this.moveRatTowards(side, this.ratTime.Angle - 90f, 0.35f);
+			this.moveRatTowards(side, this.heading.Angle - 90f, 0.35f);
 		}
 	}
 	
@@ -483,7 +483,7 @@ class RatController
 		
 		Vector myVec = new Vector();
 		myVec.CopyFrom(this.velocity);
-		myVec.Rotate(-this.ratTime.Angle);
+		myVec.Rotate(-this.heading.Angle);
 
 		float absY = -myVec.Y;
 		float absX = myVec.X;
@@ -508,20 +508,20 @@ class RatController
 		
 		if(absY < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		else if(absY > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		
 		if(absX < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 		else if(absX > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 	}
 	
@@ -564,20 +564,20 @@ class RatController
 	{
 		Accumulator target = new Accumulator(angle);
 		
-		if(this.ratTime.DeltaTo(target) < -112f || this.ratTime.DeltaTo(target) > 112f)
+		if(this.heading.DeltaTo(target) < -112f || this.heading.DeltaTo(target) > 112f)
 		{
 			if(this.flipAngle.Angle == 0f)
 			{
 				this.flipAngle.Angle = 174f;
-				this.ratTime.Angle = 180f;
+				this.heading.Angle = 180f;
 			}
 		}
 		
-		if(this.ratTime.DeltaTo(target) < 0f)
+		if(this.heading.DeltaTo(target) < 0f)
 		{
 			this.turnSpeed = Geometry.Approach(this.turnSpeed, 0.5f, 6f);
 		}
-		else if(this.ratTime.DeltaTo(target) > 0f)
+		else if(this.heading.DeltaTo(target) > 0f)
 		{
 			this.turnSpeed = Geometry.Approach(this.turnSpeed, 0.5f, -6f);
 		}
@@ -586,7 +586,7 @@ class RatController
 			this.turnSpeed = Geometry.Settle(this.turnSpeed, 0.5f);
 		}
 		
-		this.ratTime.TurnTowards(target, this.turnSpeed);
+		this.heading.TurnTowards(target, this.turnSpeed);
 		
 		this.ResetHeading();
 	}
