@@ -56,7 +56,7 @@ class RatController
 	ManeuverPlanner planner = new ManeuverPlanner();
 	string lastDescKeyName = "";
 	string lastDescSpecialKeyName = "";
-	BonusMeter ttAlpha = new BonusMeter(0f);
+	BonusMeter progress = new BonusMeter(0f);
 	
 	public static Mesh CreateBodyShape()
 	{
@@ -168,7 +168,7 @@ class RatController
 	{
 		get
 		{
-			return this.ttAlpha;
+			return this.progress;
 		}
 	}
 	
@@ -216,7 +216,7 @@ class RatController
 		lastDescSpecialKeyName = "";
 		lastEffect = PreResultsEffects.None;
 		
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		this.lastPickup = null;
 		
@@ -673,7 +673,7 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		tracker.PlayEffect(0u, 2u, 100f, 1f);
 		
@@ -696,7 +696,7 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		this.SetState(SpinState.Instance);
 		
@@ -729,7 +729,7 @@ class RatController
 	
 	public void EnterNextState(bool waitForInput)
 	{
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		if(waitForInput && !AwaitInputState.ButtonHeld)
 		{
@@ -772,7 +772,7 @@ class RatController
 		this.lastDescKeyName = title;
 		this.lastEffect = effects;
 		this.lastDescSpecialKeyName = subtitle;
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		this.lastPickup = pickup;
 		
 		this.SetState(ResultsState.Instance);
