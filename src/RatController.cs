@@ -601,31 +601,31 @@ class RatController
 		}
 	}
 	
-	public void Collide(Vector rubberCurRatPos, IMotionTracker tracker, bool fwd, float factor)
+	public void Collide(Vector contact, IMotionTracker tracker, bool fwd, float factor)
 	{
-		Vector bandWoRobotPos = new Vector(this.velocity);
+		Vector previousVelocity = new Vector(this.velocity);
 		Vector difVec;
 		
-		this.velocity = Collision.Reflect(this.ratPos, rubberCurRatPos, this.velocity, out difVec);
+		this.velocity = Collision.Reflect(this.ratPos, contact, this.velocity, out difVec);
 		
-		this.ratPos.Subtract(bandWoRobotPos);
+		this.ratPos.Subtract(previousVelocity);
 		
-		float difX = Collision.Distance(difVec, bandWoRobotPos);
+		float difX = Collision.Distance(difVec, previousVelocity);
 		
-		float relativeDif = difX / bandWoRobotPos.Length;
+		float relativeDif = difX / previousVelocity.Length;
 		
-		float relativeDif100 = difX / 4f;
+		float impactStrength = difX / 4f;
 		
-		if(relativeDif100 > 1f) relativeDif100 = 1f;
+		if(impactStrength > 1f) impactStrength = 1f;
 		
 		if(fwd)
 		{
-			if(relativeDif100 > 0.005f)
+			if(impactStrength > 0.005f)
 			{
-				float f1 = 5f + (50f - 5f) * relativeDif100;
-				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
+				float effectValue = 5f + (50f - 5f) * impactStrength;
+				float effectWeight = 0.6f + (0.4f - 0.6f) * impactStrength;
 				
-				tracker.PlayEffect(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, effectValue, effectWeight);
 			}
 			
 			float comp = this.velocity.Length;
@@ -636,13 +636,13 @@ class RatController
 			
 			this.lunge = 0f;
 			
-			if(factor > 0f && bandWoRobotPos.Length > 0f)
+			if(factor > 0f && previousVelocity.Length > 0f)
 			{
 				Vector velocityLoss = Vector.Scaled(this.velocity, relativeDif * factor);
 				this.velocity.Subtract(velocityLoss);
 			}
 		}
-		else if(bandWoRobotPos.Length > 0f)
+		else if(previousVelocity.Length > 0f)
 		{
 			float val = difX / 2f;
 			
@@ -659,12 +659,12 @@ class RatController
 			this.rampageTimer = val;
 			this.rampageAngle = val;
 			
-			if(relativeDif100 > 0.005f)
+			if(impactStrength > 0.005f)
 			{
-				float f1 = 5f + (50f - 5f) * relativeDif100;
-				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
+				float effectValue = 5f + (50f - 5f) * impactStrength;
+				float effectWeight = 0.6f + (0.4f - 0.6f) * impactStrength;
 				
-				tracker.PlayEffect(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, effectValue, effectWeight);
 			}
 		}
 	}
