@@ -288,9 +288,9 @@ internal class FlameJet : GameEntity
         {
             float dir = random.Next(0, 359);
             float vel = speed * .9f + speed * .2f * (float)random.NextDouble();
-            float fric = .1f + (float).5f * (float)random.NextDouble();
+            float fric = .1f + .5f * (float)random.NextDouble();
             float lf = 45 + 60f * (float)random.NextDouble();
-            float start = .05f + (float).45f * (float)random.NextDouble();
+            float start = .05f + .45f * (float)random.NextDouble();
             float end = .75f;
 
             po.SetParticle(x, y, dir, vel, fric, end, end / lf, FixedValues.Instance.Tuning19, FixedValues.Instance.Tuning20, c);

@@ -355,7 +355,7 @@ class GameSession
   public void Draw(ISpriteBatch batcher, bool showControls)
   {
     overlay.SetOrigin(rat.Position.X, rat.Position.Y);
-    batcher.Submit(new Rgb((byte)0, (byte)0, (byte)0));
+    batcher.Submit(new Rgb(0, 0, 0));
     bool allowsPause = rat.AllowsPause;
     float margin;
     if (rat.ShowsResults)
@@ -406,7 +406,7 @@ class GameSession
       timeText.AppendFormat(StringTable.Get(10632), ElapsedSeconds);
       batcher.DrawWrappedText(2u, 20f, batcher.Bounds.Left + margin, batcher.Bounds.Top + margin,
         batcher.Bounds.Width - margin * 2f, 20f, timeText, SpriteFlags.Outline, Alignment.Center,
-        new Rgba((byte)0, (byte)255, (byte)255, (byte)128), false, default(float?));
+        new Rgba(0, 255, 255, 128), false, default(float?));
     }
     if (bestTime > 0f)
     {
@@ -414,7 +414,7 @@ class GameSession
       timeText.AppendFormat(StringTable.Get(10632), bestTime);
       batcher.DrawWrappedText(2u, 20f, batcher.Bounds.Left + margin, batcher.Bounds.Top + margin,
         batcher.Bounds.Width - margin * 2f, 20f, timeText, SpriteFlags.Outline | SpriteFlags.RightAligned,
-        Alignment.Center, new Rgba((byte)0, (byte)255, (byte)255, (byte)128), false, default(float?));
+        Alignment.Center, new Rgba(0, 255, 255, 128), false, default(float?));
     }
     if (fade.Current > 0f)
     {
