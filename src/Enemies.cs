@@ -476,7 +476,7 @@ internal abstract class FlameJetGroup : GameEntity
         var color = new Rgba(.5f, 1, 1, labelFade.Current * .9f);
 
         spriteBatch.DrawWrapped(3, 18f * labelFade.Lerp(.4f, 1f),
-            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.Current * 5, spriteBatch.Bounds.Width - 20, 60, SpriteId, (SpriteFlags)5, (Alignment)1, color, 2f);
+            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.Current * 5, spriteBatch.Bounds.Width - 20, 60, SpriteId, SpriteFlags.MiddleAligned, Alignment.Center, color, 2f);
     }
 
     public override bool IsSolid

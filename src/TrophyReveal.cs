@@ -382,8 +382,8 @@ internal class ResultsPanel : GameEntity
             spriteBatch.Bounds.Width - 20,
             40,
             text,
-            (SpriteFlags)5,
-            (Alignment)1,
+            SpriteFlags.MiddleAligned,
+            Alignment.Center,
             c,
             false,
             2f);
@@ -393,7 +393,7 @@ internal class ResultsPanel : GameEntity
             spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.Tilt * .125f,
             spriteBatch.Bounds.Right,
             spriteBatch.Bounds.Top + 50 + GameSession.Instance.Renderer.Tilt * .125f,
-            GameSession.Instance.Renderer.ScaleToPixels(30f) * glimmer.Oscillate(.8f, 1), (Alignment)1,
+            GameSession.Instance.Renderer.ScaleToPixels(30f) * glimmer.Oscillate(.8f, 1), Alignment.Center,
             new Rgba(GameSession.Instance.Renderer.ScaleToPixels(.4f) * glimmer.Oscillate(.8f, 1f)));
     }
 
