@@ -167,8 +167,6 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     // Private method for setting the step based on duration as frame count.
     void SetFadeTimeFromFrames(float durationInFrames)
     {
-        float phew = 100.0f / durationInFrames / 60.0f;
-
-        fadeTimeStep = phew;
+        fadeTimeStep = 100.0f / durationInFrames / 60.0f;
     }
 }
