@@ -2,7 +2,7 @@ using System;
 
 abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
 {
-    const uint theInvalidTextureIndex = uint.MaxValue;
+    const uint theInvalidMusicIndex = uint.MaxValue;
 
     // Target value reached per unit of game logic time.
     float fadeTotalTime;
@@ -11,7 +11,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     float fadeTimeStep;
 
     // Identifies the sound this ramp currently drives.
-    uint textureIndex = theInvalidTextureIndex;
+    uint musicIndex = theInvalidMusicIndex;
 
     bool disposed;
 
@@ -77,7 +77,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     }
 
     // Starts ramping over time.
-    public void Begin(T obj, uint texture, float initialFade, float durationInFrames, bool setDirectly, float gameLogicTimeStep)
+    public void Begin(T obj, uint musicIndex, float initialFade, float durationInFrames, bool setDirectly, float gameLogicTimeStep)
     {
         this.fadeTotalTime = initialFade;
 
@@ -86,10 +86,10 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
         if (durationInFrames <= 0.0f)
             startIteAngleFade = initialFade * gameLogicTimeStep;
 
-        if (!IsOwnedBy(texture) | setDirectly)
+        if (!IsOwnedBy(musicIndex) | setDirectly)
         {
             BeginTransition(obj, startIteAngleFade, 1.0f);
-            this.textureIndex = texture;
+            this.musicIndex = musicIndex;
         }
         else
             ApplyTarget(startIteAngleFade, 1.0f);
@@ -107,7 +107,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
 
     public void Release()
     {
-        if (this.textureIndex != theInvalidTextureIndex && this.fadeTotalTime > 0.0f)
+        if (this.musicIndex != theInvalidMusicIndex && this.fadeTotalTime > 0.0f)
             ApplyTarget(0.0f, 1.0f);
     }
 
@@ -126,9 +126,9 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
         }
     }
 
-    public bool IsOwnedBy(uint texture)
+    public bool IsOwnedBy(uint musicIndex)
     {
-        return this.textureIndex == texture;
+        return this.musicIndex == musicIndex;
     }
 
     public float Value
