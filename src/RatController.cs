@@ -54,8 +54,8 @@ class RatController
 	Accumulator heading = new Accumulator(0f);
 	Accumulator flipAngle = new Accumulator(0f);
 	ManeuverPlanner planner = new ManeuverPlanner();
-	string lastDescKeyName = "";
-	string lastDescSpecialKeyName = "";
+	string title = "";
+	string subtitle = "";
 	BonusMeter progress = new BonusMeter(0f);
 	
 	public static Mesh CreateBodyShape()
@@ -144,7 +144,7 @@ class RatController
 	{
 		get
 		{
-			return lastDescKeyName;
+			return title;
 		}
 	}
 	
@@ -152,7 +152,7 @@ class RatController
 	{
 		get
 		{
-			return lastDescSpecialKeyName;
+			return subtitle;
 		}
 	}
 	
@@ -212,8 +212,8 @@ class RatController
 		
 		GameSession.Instance.Renderer.Tilt = -500f;
 		
-		lastDescKeyName = "";
-		lastDescSpecialKeyName = "";
+		title = "";
+		subtitle = "";
 		lastEffect = PreResultsEffects.None;
 		
 		this.progress.Value = 0f;
@@ -769,9 +769,9 @@ class RatController
 		if(!this.IsInteractive) return;
 		
 		this.lastResult = result;
-		this.lastDescKeyName = title;
+		this.title = title;
 		this.lastEffect = effects;
-		this.lastDescSpecialKeyName = subtitle;
+		this.subtitle = subtitle;
 		this.progress.Value = 0f;
 		this.lastPickup = pickup;
 		
