@@ -296,7 +296,7 @@ internal class EffectsSpawner
     }
   }
 
-  public void SpawnSparkle(float xpos, float ypos, float angle, float speed)
+  public void SpawnSparkle(float xpos, float ypos, float velocityX, float velocityY)
   {
     Particle losePart = flakes.GetNextResource();
     if (losePart != null)
@@ -309,11 +309,11 @@ internal class EffectsSpawner
       float glowXInc = 0.75f;
       losePart.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning15, FixedValues.Instance.Tuning16, 10u);
-      losePart.SetVelocity(angle * scale, speed * scale);
+      losePart.SetVelocity(velocityX * scale, velocityY * scale);
     }
   }
 
-  public void SpawnTwinkle(float xpos, float ypos, float angle, float speed)
+  public void SpawnTwinkle(float xpos, float ypos, float velocityX, float velocityY)
   {
     Particle losePart = flakes.GetNextResource();
     if (losePart != null)
@@ -326,7 +326,7 @@ internal class EffectsSpawner
       float glowXInc = rand.Next(2, 5) * 0.1f;
       losePart.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning17, FixedValues.Instance.Tuning18, 11u);
-      losePart.SetVelocity(angle * scale, speed * scale);
+      losePart.SetVelocity(velocityX * scale, velocityY * scale);
     }
   }
 }
