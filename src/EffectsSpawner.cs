@@ -183,7 +183,7 @@ internal class EffectsSpawner
     }
   }
 
-  public void SpawnSplash(float xpos, float ypos, float angle, float speed, float speedY)
+  public void SpawnSplash(float xpos, float ypos, float angle, float velocityX, float velocityY)
   {
     Particle glowFlake = flakes.GetNextResource();
     if (glowFlake != null)
@@ -197,11 +197,11 @@ internal class EffectsSpawner
       float glowXInc = 0.75f;
       glowFlake.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning11, FixedValues.Instance.Tuning12, 10u);
-      glowFlake.SetVelocity(speed * scale, speedY * scale);
+      glowFlake.SetVelocity(velocityX * scale, velocityY * scale);
     }
   }
 
-  public void SpawnFlash(float xpos, float ypos, float angle, float speed, float speedY)
+  public void SpawnFlash(float xpos, float ypos, float angle, float velocityX, float velocityY)
   {
     Particle explodeFlake = flakes.GetNextResource();
     float size;
@@ -220,7 +220,7 @@ internal class EffectsSpawner
       float gibSpeed = 0.25f;
       explodeFlake.SetParticle(xpos, ypos, size, time, 0.0f, scale, scale / speedX,
         decay, glowFinalAlpha, 9u);
-      explodeFlake.SetVelocity(speed * gibSpeed, speedY * gibSpeed);
+      explodeFlake.SetVelocity(velocityX * gibSpeed, velocityY * gibSpeed);
     }
 
     Particle glowFlake = flakes.GetNextResource();
@@ -235,11 +235,11 @@ internal class EffectsSpawner
       float gibSpeed = 0.25f;
       glowFlake.SetParticle(xpos, ypos, glowSize, glowTime, 0.0f, glowXInc, glowXInc / glowSpeedX,
         glowDecay, glowFinalAlpha, 8u);
-      glowFlake.SetVelocity(speed * gibSpeed, speedY * gibSpeed);
+      glowFlake.SetVelocity(velocityX * gibSpeed, velocityY * gibSpeed);
     }
   }
 
-  public void SpawnRing(float xpos, float ypos, float angle, float speed, float speedY)
+  public void SpawnRing(float xpos, float ypos, float angle, float velocityX, float velocityY)
   {
     Particle ringFlake = flakes.GetNextResource();
     if (ringFlake != null)
@@ -252,7 +252,7 @@ internal class EffectsSpawner
       float glowXInc = rand.Next(7, 10) * 0.1f;
       ringFlake.SetParticle(xpos, ypos, randomAngle, randomSpeed, glowTime, glowXInc, glowXInc / glowSize,
         FixedValues.Instance.Tuning13, FixedValues.Instance.Tuning14, 11u);
-      ringFlake.SetVelocity(speed * scale, speedY * scale);
+      ringFlake.SetVelocity(velocityX * scale, velocityY * scale);
     }
   }
 
