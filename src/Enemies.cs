@@ -428,7 +428,7 @@ internal abstract class FlameJetGroup : GameEntity
 
     public override void Simulate(float elapsed)
     {
-        if (GameSession.Instance.State.State != NoOpState.Instance)
+        if (GameSession.Instance.Rat.State != NoOpState.Instance)
         {
             return;
         }
@@ -457,7 +457,7 @@ internal abstract class FlameJetGroup : GameEntity
 
         if (allLit)
         {
-            GameSession.Instance.State.SetState(IntroState.Instance);
+            GameSession.Instance.Rat.SetState(IntroState.Instance);
             GameEngine.Instance.SetPaused(true);
         }
     }
@@ -476,7 +476,7 @@ internal abstract class FlameJetGroup : GameEntity
         var color = new Rgba(.5f, 1, 1, labelFade.Current * .9f);
 
         spriteBatch.DrawWrapped(3, 18f * labelFade.Lerp(.4f, 1f),
-            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.Current * 5, spriteBatch.Bounds.Width - 20, 60, SpriteId, (SpriteFlags)5, (Alignment)1, color, 2f);
+            spriteBatch.Bounds.Left + 10, spriteBatch.Bounds.Top + 25f - labelFade.Current * 5, spriteBatch.Bounds.Width - 20, 60, SpriteId, SpriteFlags.MiddleAligned, Alignment.Center, color, 2f);
     }
 
     public override bool IsSolid

@@ -31,7 +31,7 @@ class RatController
 	RatState state;
 	
 	Vector ratPos;
-	Vector oldRatPos;
+	Vector velocity;
 	
 	Mesh ratModel , groundModel;
 	
@@ -51,12 +51,12 @@ class RatController
 	float rampageAngle;
 	
 	Glimmer ground = new Glimmer();
-	Accumulator ratTime = new Accumulator(0f);
+	Accumulator heading = new Accumulator(0f);
 	Accumulator flipAngle = new Accumulator(0f);
 	ManeuverPlanner planner = new ManeuverPlanner();
-	string lastDescKeyName = "";
-	string lastDescSpecialKeyName = "";
-	BonusMeter ttAlpha = new BonusMeter(0f);
+	string title = "";
+	string subtitle = "";
+	BonusMeter progress = new BonusMeter(0f);
 	
 	public static Mesh CreateBodyShape()
 	{
@@ -144,7 +144,7 @@ class RatController
 	{
 		get
 		{
-			return lastDescKeyName;
+			return title;
 		}
 	}
 	
@@ -152,7 +152,7 @@ class RatController
 	{
 		get
 		{
-			return lastDescSpecialKeyName;
+			return subtitle;
 		}
 	}
 	
@@ -168,7 +168,7 @@ class RatController
 	{
 		get
 		{
-			return this.ttAlpha;
+			return this.progress;
 		}
 	}
 	
@@ -191,8 +191,8 @@ class RatController
 	{
 		this.ratPos.X = 0f;
 		this.ratPos.Y = 0f;
-		this.oldRatPos.X = 0f;
-		this.oldRatPos.Y = 0f;
+		this.velocity.X = 0f;
+		this.velocity.Y = 0f;
 		this.turnSpeed = 0f;
 		this.flipAngle.Angle = 0f;
 		this.planner.SetZoom(robotSpeed);
@@ -201,7 +201,7 @@ class RatController
 		if(this.ratModel == null)
 		{
 			this.ratModel = CreateBodyShape();
-			this.ratTime.Angle = robotSpeed;
+			this.heading.Angle = robotSpeed;
 		}
 		
 		if(this.groundModel == null)
@@ -212,11 +212,11 @@ class RatController
 		
 		GameSession.Instance.Renderer.Tilt = -500f;
 		
-		lastDescKeyName = "";
-		lastDescSpecialKeyName = "";
+		title = "";
+		subtitle = "";
 		lastEffect = PreResultsEffects.None;
 		
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		this.lastPickup = null;
 		
@@ -296,27 +296,27 @@ class RatController
 	
 	public void Advance()
 	{
-		this.ratPos.Add(this.oldRatPos);
+		this.ratPos.Add(this.velocity);
 	}
 
 	public Vector Velocity
 	{
 		get
 		{
-			return this.oldRatPos;
+			return this.velocity;
 		}
 	}
 	
 	public void Damp(float sec)
 	{
-		this.oldRatPos.Decay(sec);
+		this.velocity.Decay(sec);
 	}
 	
 	public void Move(bool fwd, bool atStart = true)
 	{
 		if(this.rampageTimer >= 0.1f)
 		{
-			this.oldRatPos.Decay(0.02f);
+			this.velocity.Decay(0.02f);
 			this.ground.Phase = 1f;
 		}
 		else
@@ -333,17 +333,17 @@ class RatController
 			}
 			else
 			{
-				this.Release(this.ratTime.Angle);
+				this.Release(this.heading.Angle);
 			}
 		}
 		
 		if(this.rampageTimer < 0.1f)
 		{
-			Vector orig = Vector.Scaled(this.oldRatPos, 0.15f);
+			Vector orig = Vector.Scaled(this.velocity, 0.15f);
 			
 			float geomFactor = 0.1f + 0.9f * this.lunge;
 			
-			float horAlpha = 0.35f + 0.65f * oldRatPos.Length * geomFactor;
+			float horAlpha = 0.35f + 0.65f * velocity.Length * geomFactor;
 			
 			if(horAlpha > 1f) horAlpha = 1f;
 			if(horAlpha > 0.1f)
@@ -351,7 +351,7 @@ class RatController
 				GameSession.Instance.Effects.SpawnHeavyStreak(this.ratModel.GetPoint(1u).Translated(this.ratPos), this.ratModel.GetPoint(2u).Translated(this.ratPos), orig, horAlpha);
 			}
 			
-			float vertAlpha = oldRatPos.Length * geomFactor;
+			float vertAlpha = velocity.Length * geomFactor;
 			if(vertAlpha > 1f) vertAlpha = 1f;
 			if(vertAlpha > 0.1f)
 			{
@@ -365,7 +365,7 @@ class RatController
 	
 	public void Tick(float elapsedSeconds)
 	{
-		this.ratPos.Add(this.oldRatPos);
+		this.ratPos.Add(this.velocity);
 		
 		float ease, speed;
 		Pose pose = new Pose();
@@ -376,12 +376,12 @@ class RatController
 			pose.Flip(this.flipAngle.Angle);
 		}
 		
-		pose.Rotate(this.ratTime.Angle);
+		pose.Rotate(this.heading.Angle);
 		this.ratModel.Transform = pose;
 		this.ratModel.Project(elapsedSeconds, true);
 		
-		ease = 0.05f + 0.95f * (this.oldRatPos.Length / 4f);
-		speed = 25f + 50f * (this.oldRatPos.Length / 4f);
+		ease = 0.05f + 0.95f * (this.velocity.Length / 4f);
+		speed = 25f + 50f * (this.velocity.Length / 4f);
 		
 		if(speed > 75f) speed = 75f;
 		
@@ -398,7 +398,7 @@ class RatController
 	public void Nudge(Vector direction, float strength)
 	{
 		Vector push = Vector.Scaled(direction, strength * 0.04f);
-		this.oldRatPos.Add(push);
+		this.velocity.Add(push);
 	}
 	
 	public void DrawBody(IMeshWriter writer)
@@ -435,8 +435,8 @@ class RatController
 		if(this.lunge > 1f) this.lunge = 1f;
 		
 		Vector local = new Vector();
-		local.CopyFrom(this.oldRatPos);
-		local.Rotate(-this.ratTime.Angle);
+		local.CopyFrom(this.velocity);
+		local.Rotate(-this.heading.Angle);
 		
 		float side = local.X;
 		
@@ -444,24 +444,24 @@ class RatController
 		push.SetPolar(this.planner.TargetSpeed, 1f);
 		push.Scale(0.04f * this.lunge);
 		
-		this.oldRatPos.Add(push);
+		this.velocity.Add(push);
 		
-		float comp = this.oldRatPos.Length;
+		float comp = this.velocity.Length;
 		
 		if(comp > 4f)
 		{
-			this.oldRatPos.Scale(4f / comp);
+			this.velocity.Scale(4f / comp);
 		}
 		
-		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, push.Angle - 180f, RatController.ImpulseStrength, this.lunge);
 		
 		if(side < 0f)
 		{
-			this.moveRatTowards(-side, this.ratTime.Angle + 90f, 0.35f);
+			this.moveRatTowards(-side, this.heading.Angle + 90f, 0.35f);
 		}
 		else if(side > 0f)
 		{
-			this.moveRatTowards(side, this.ratTime.Angle - 90f, 0.35f);
+			this.moveRatTowards(side, this.heading.Angle - 90f, 0.35f);
 		}
 	}
 	
@@ -470,20 +470,20 @@ class RatController
 		this.lunge = 0f;
 		this.ground.Phase = 1f;
 		
-		if(this.oldRatPos.Length < 0.01f)
+		if(this.velocity.Length < 0.01f)
 		{
-			this.oldRatPos.Set(0f, 0f);
+			this.velocity.Set(0f, 0f);
 			return;
 		}
 		
-		Vector difVec = new Vector(-this.oldRatPos.X, -this.oldRatPos.Y);
-		this.moveRatTowards(this.oldRatPos.Length, difVec.Angle, 0f);
+		Vector difVec = new Vector(-this.velocity.X, -this.velocity.Y);
+		this.moveRatTowards(this.velocity.Length, difVec.Angle, 0f);
 		
 		float factorX = 0f, factorY = 0f;
 		
 		Vector myVec = new Vector();
-		myVec.CopyFrom(this.oldRatPos);
-		myVec.Rotate(-this.ratTime.Angle);
+		myVec.CopyFrom(this.velocity);
+		myVec.Rotate(-this.heading.Angle);
 
 		float absY = -myVec.Y;
 		float absX = myVec.X;
@@ -508,20 +508,20 @@ class RatController
 		
 		if(absY < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		else if(absY > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle, RatController.ImpulseStrength, 0.5f * factorX);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle, RatController.ImpulseStrength, 0.5f * factorX);
 		}
 		
 		if(absX < 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f + 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 		else if(absX > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, this.ratTime.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, this.heading.Angle - 180f - 90f, RatController.ImpulseStrength, 0.5f * factorY);
 		}
 	}
 	
@@ -532,11 +532,11 @@ class RatController
 			comp = 0.03f;
 		}
 		
-		this.oldRatPos.Offset(Geometry.PolarX(radAngle, comp), Geometry.PolarY(radAngle, comp));
+		this.velocity.Offset(Geometry.PolarX(radAngle, comp), Geometry.PolarY(radAngle, comp));
 		
 		if(comp >= 0.03f && factor > 0f)
 		{
-			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, radAngle - 180f, RatController.ImpulseStrength, factor);
+			GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, radAngle - 180f, RatController.ImpulseStrength, factor);
 		}
 	}
 	
@@ -552,7 +552,7 @@ class RatController
 			return;
 		}
 		
-		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.oldRatPos, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
+		GameSession.Instance.Effects.SpawnTrail(this.ratPos, this.velocity, curAngle - 180f, RatController.ImpulseStrength, 0.5f);
 	}
 	
 	public void SteerFromInput()
@@ -564,20 +564,20 @@ class RatController
 	{
 		Accumulator target = new Accumulator(angle);
 		
-		if(this.ratTime.DeltaTo(target) < -112f || this.ratTime.DeltaTo(target) > 112f)
+		if(this.heading.DeltaTo(target) < -112f || this.heading.DeltaTo(target) > 112f)
 		{
 			if(this.flipAngle.Angle == 0f)
 			{
 				this.flipAngle.Angle = 174f;
-				this.ratTime.Angle = 180f;
+				this.heading.Angle = 180f;
 			}
 		}
 		
-		if(this.ratTime.DeltaTo(target) < 0f)
+		if(this.heading.DeltaTo(target) < 0f)
 		{
 			this.turnSpeed = Geometry.Approach(this.turnSpeed, 0.5f, 6f);
 		}
-		else if(this.ratTime.DeltaTo(target) > 0f)
+		else if(this.heading.DeltaTo(target) > 0f)
 		{
 			this.turnSpeed = Geometry.Approach(this.turnSpeed, 0.5f, -6f);
 		}
@@ -586,7 +586,7 @@ class RatController
 			this.turnSpeed = Geometry.Settle(this.turnSpeed, 0.5f);
 		}
 		
-		this.ratTime.TurnTowards(target, this.turnSpeed);
+		this.heading.TurnTowards(target, this.turnSpeed);
 		
 		this.ResetHeading();
 	}
@@ -601,48 +601,48 @@ class RatController
 		}
 	}
 	
-	public void Collide(Vector rubberCurRatPos, IMotionTracker tracker, bool fwd, float factor)
+	public void Collide(Vector contact, IMotionTracker tracker, bool fwd, float factor)
 	{
-		Vector bandWoRobotPos = new Vector(this.oldRatPos);
+		Vector previousVelocity = new Vector(this.velocity);
 		Vector difVec;
 		
-		this.oldRatPos = Collision.Reflect(this.ratPos, rubberCurRatPos, this.oldRatPos, out difVec);
+		this.velocity = Collision.Reflect(this.ratPos, contact, this.velocity, out difVec);
 		
-		this.ratPos.Subtract(bandWoRobotPos);
+		this.ratPos.Subtract(previousVelocity);
 		
-		float difX = Collision.Distance(difVec, bandWoRobotPos);
+		float difX = Collision.Distance(difVec, previousVelocity);
 		
-		float relativeDif = difX / bandWoRobotPos.Length;
+		float relativeDif = difX / previousVelocity.Length;
 		
-		float relativeDif100 = difX / 4f;
+		float impactStrength = difX / 4f;
 		
-		if(relativeDif100 > 1f) relativeDif100 = 1f;
+		if(impactStrength > 1f) impactStrength = 1f;
 		
 		if(fwd)
 		{
-			if(relativeDif100 > 0.005f)
+			if(impactStrength > 0.005f)
 			{
-				float f1 = 5f + (50f - 5f) * relativeDif100;
-				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
+				float effectValue = 5f + (50f - 5f) * impactStrength;
+				float effectWeight = 0.6f + (0.4f - 0.6f) * impactStrength;
 				
-				tracker.PlayEffect(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, effectValue, effectWeight);
 			}
 			
-			float comp = this.oldRatPos.Length;
+			float comp = this.velocity.Length;
 			
-			Accumulator vec = new Accumulator(this.oldRatPos.Angle);
+			Accumulator vec = new Accumulator(this.velocity.Angle);
 			vec.SnapTo(45f);
-			this.oldRatPos.SetPolar(vec.Angle, comp);
+			this.velocity.SetPolar(vec.Angle, comp);
 			
 			this.lunge = 0f;
 			
-			if(factor > 0f && bandWoRobotPos.Length > 0f)
+			if(factor > 0f && previousVelocity.Length > 0f)
 			{
-				Vector newOldRatPos = Vector.Scaled(this.oldRatPos, relativeDif * factor);
-				this.oldRatPos.Subtract(newOldRatPos);
+				Vector velocityLoss = Vector.Scaled(this.velocity, relativeDif * factor);
+				this.velocity.Subtract(velocityLoss);
 			}
 		}
-		else if(bandWoRobotPos.Length > 0f)
+		else if(previousVelocity.Length > 0f)
 		{
 			float val = difX / 2f;
 			
@@ -650,21 +650,21 @@ class RatController
 			
 			if(factor > 0f)
 			{
-				Vector newOldRatPos = Vector.Scaled(this.oldRatPos, relativeDif * factor);
-				this.oldRatPos.Subtract(newOldRatPos);
+				Vector velocityLoss = Vector.Scaled(this.velocity, relativeDif * factor);
+				this.velocity.Subtract(velocityLoss);
 				
-				this.oldRatPos.Decay(0.04f);
+				this.velocity.Decay(0.04f);
 			}
 			
 			this.rampageTimer = val;
 			this.rampageAngle = val;
 			
-			if(relativeDif100 > 0.005f)
+			if(impactStrength > 0.005f)
 			{
-				float f1 = 5f + (50f - 5f) * relativeDif100;
-				float f2 = 0.6f + (0.4f - 0.6f) * relativeDif100;
+				float effectValue = 5f + (50f - 5f) * impactStrength;
+				float effectWeight = 0.6f + (0.4f - 0.6f) * impactStrength;
 				
-				tracker.PlayEffect(0u, 0u, f1, f2);
+				tracker.PlayEffect(0u, 0u, effectValue, effectWeight);
 			}
 		}
 	}
@@ -673,7 +673,7 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		tracker.PlayEffect(0u, 2u, 100f, 1f);
 		
@@ -696,7 +696,7 @@ class RatController
 	{
 		this.rampageTimer = 0f;
 		this.lunge = 0f;
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		this.SetState(SpinState.Instance);
 		
@@ -729,7 +729,7 @@ class RatController
 	
 	public void EnterNextState(bool waitForInput)
 	{
-		this.ttAlpha.Value = 0f;
+		this.progress.Value = 0f;
 		
 		if(waitForInput && !AwaitInputState.ButtonHeld)
 		{
@@ -744,7 +744,7 @@ class RatController
 	{
 		if(this.lastPickup == null) return;
 		
-		this.oldRatPos.Decay(0.4f);
+		this.velocity.Decay(0.4f);
 		
 		Vector center = new Vector(this.lastPickup.PositionX + this.lastPickup.Width * 0.5f, this.lastPickup.PositionY + this.lastPickup.Height * 0.5f);
 		Vector dif = Vector.Subtract(center, this.ratPos);
@@ -769,10 +769,10 @@ class RatController
 		if(!this.IsInteractive) return;
 		
 		this.lastResult = result;
-		this.lastDescKeyName = title;
+		this.title = title;
 		this.lastEffect = effects;
-		this.lastDescSpecialKeyName = subtitle;
-		this.ttAlpha.Value = 0f;
+		this.subtitle = subtitle;
+		this.progress.Value = 0f;
 		this.lastPickup = pickup;
 		
 		this.SetState(ResultsState.Instance);
