@@ -721,7 +721,7 @@ internal class GameEngine : IGameContext
             resourceRegistry = null;
         }
 
-        Logger2.Instance.Close();
+        ScopeTimings.Instance.Close();
 
         isStarted = false;
     }
@@ -1242,12 +1242,12 @@ internal class ScopedTrace : System.IDisposable
         this.parent = parent;
         this.content = content;
 
-        Logger2.Instance.BeginScope(category, parent, content);
+        ScopeTimings.Instance.BeginScope(category, parent, content);
     }
 
     public void End()
     {
-        Logger2.Instance.EndScope(category, parent, content);
+        ScopeTimings.Instance.EndScope(category, parent, content);
     }
 
     public void Dispose()

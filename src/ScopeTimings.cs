@@ -4,12 +4,12 @@ using System.Text;
 /// <summary>
 /// Trace of the engine's timed scopes (ScopedTrace); its text is the debug overlay drawn over the screens
 /// </summary>
-internal class Logger2
+internal class ScopeTimings
 {
     /// <summary>
     /// singelton instance
     /// </summary>
-    private static Logger2 instance;
+    private static ScopeTimings instance;
 
     /// <summary>
     /// Scopes begun and not yet ended, innermost on top
@@ -28,13 +28,13 @@ internal class Logger2
 
     private bool isVisible;
 
-    public static Logger2 Instance
+    public static ScopeTimings Instance
     {
         get
         {
             if (instance == null)
             {
-                instance = new Logger2();
+                instance = new ScopeTimings();
             }
 
             return instance;
