@@ -336,7 +336,7 @@ internal class TurnQueue : ITextPrinter
 
             if (button == ButtonCode.Back)
             {
-                GameEngine.Instance.Resume2();
+                GameEngine.Instance.ToggleConsole();
                 return;
             }
 

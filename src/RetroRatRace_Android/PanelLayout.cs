@@ -751,7 +751,7 @@ internal class GameEngine : IGameContext
         get { return displayConfig.FullScreen; }
     }
 
-    public void Resume2()
+    public void ToggleConsole()
     {
         if (turnQueue.Current == menuPanel)
             menuPanel.ShowHelp();

@@ -6,7 +6,7 @@ using Xunit;
 namespace RetroRatRace.Tests
 {
 // The developer console (MenuPanel): opened from the main menu's console button (GameEngine.Tick) or Back
-// (GameEngine.Resume2), lines typed into its command line run as commands whose output goes to the log.
+// (GameEngine.ToggleConsole), lines typed into its command line run as commands whose output goes to the log.
 public class ConsoleTests
 {
 	// Screen pixels (1280x720) of the main menu's console button (left edge, vertically centred) and of the console

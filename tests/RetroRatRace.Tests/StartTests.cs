@@ -120,7 +120,7 @@ namespace RetroRatRace.Tests
             Assert.IsType<ResultsScreen>(h.Current);
 
             h.Settle();
-            h.Key((int)Keycode.Back); // Back: TurnQueue → GameEngine.Resume2 → the console
+            h.Key((int)Keycode.Back); // Back: TurnQueue → GameEngine.ToggleConsole → the console
             Assert.IsType<MenuPanel>(h.Current);
 
             h.Settle();
