@@ -6,14 +6,14 @@ internal class Services
     /// <summary>
     /// OOH! Plugable
     /// </summary>
-    public static GameRenderer GetClock()
+    public static GameRenderer GetRenderer()
     {
         var host = AppHost.Instance;
 
         return host;
     }
 
-    public static TextureBase CreateRenderer(SlotGroup slots)
+    public static TextureBase CreateTexture(SlotGroup slots)
     {
         var texture = new GlTexture(slots);
 
@@ -30,7 +30,7 @@ internal class Services
         return manager;
     }
 
-    public static IMedalData CreateLoader(uint id)
+    public static IMedalData CreateMedal(uint id)
     {
         var entry = new NullEntry();
 

@@ -573,7 +573,7 @@ secondarySlots[j] = default(TouchSlot);
 }
 spawnCallback = new SpawnCallback(DrawDefaultCursor);
 for (uint num = 0u; num < 4u; num++) {
-medals.Add(Services.CreateLoader(num));
+medals.Add(Services.CreateMedal(num));
 }
 }
 public void ResetLayout() {

@@ -54,7 +54,7 @@ internal class LayoutEngine
     public void VisitTile(uint font, uint id, PixelCanvas canvas, float centerX, float centerY, bool repeat, bool nearest)
     {
         SlotGroup group = Prepare(font);
-        TextureBase texture = Services.CreateRenderer(group);
+        TextureBase texture = Services.CreateTexture(group);
         texture.Load(canvas, repeat, nearest);
         group.AddTexture(texture);
         group.SetSlot(id, CreateSlot(group, texture, canvas, 0u, 0u, canvas.BaseWidth, canvas.BaseHeight, centerX, centerY));
@@ -64,7 +64,7 @@ internal class LayoutEngine
     public void VisitRow(uint font, uint id, PixelCanvas canvas, uint x, uint y, float centerX, float centerY, bool repeat, bool nearest)
     {
         SlotGroup group = Prepare(font);
-        TextureBase texture = Services.CreateRenderer(group);
+        TextureBase texture = Services.CreateTexture(group);
         texture.Load(canvas, repeat, nearest);
         group.AddTexture(texture);
         group.SetSlot(id, CreateSlot(group, texture, canvas, x, y, canvas.BaseWidth, canvas.BaseHeight, centerX, centerY));
@@ -75,7 +75,7 @@ internal class LayoutEngine
     public void VisitCell(uint font, uint id, PixelCanvas canvas, uint x, uint y, float centerX, float centerY)
     {
         SlotGroup group = Prepare(font);
-        TextureBase region = Services.CreateRenderer(group);
+        TextureBase region = Services.CreateTexture(group);
         region.SetRegion(region, x, y, canvas.BaseWidth, canvas.BaseHeight);
         Rgb snapshot;
         float variance;
@@ -215,7 +215,7 @@ internal class LayoutEngine
 
     private SlotGroup.Slot CreateSlot(SlotGroup group, TextureBase texture, PixelCanvas canvas, uint x, uint y, uint width, uint height, float centerX, float centerY)
     {
-        TextureBase region = Services.CreateRenderer(group);
+        TextureBase region = Services.CreateTexture(group);
         region.SetRegion(texture, x, y, width, height);
         Rgb snapshot;
         float variance;

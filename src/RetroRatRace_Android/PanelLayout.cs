@@ -680,7 +680,7 @@ internal class GameEngine : IGameContext
             
             if (!isStarted)
             {
-                renderer = Services.GetClock();
+                renderer = Services.GetRenderer();
                 resourceRegistry = Services.GetAudio(audioEnabled);
                 screenResources = new ScreenResources(Services.FileSystem);
 
