@@ -144,7 +144,7 @@ internal class TurnQueue : ITextPrinter
     /// <summary>
     /// Is there an effect to fade the current process
     /// </summary>
-    public bool IsCharging
+    public bool IsFading
     {
         get
         {
@@ -308,7 +308,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -329,7 +329,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -356,7 +356,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -377,7 +377,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -398,7 +398,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -419,7 +419,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -440,7 +440,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }

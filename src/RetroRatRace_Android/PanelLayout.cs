@@ -1003,7 +1003,7 @@ public abstract class GameScreen : ITextPrinter
 
     public bool IsTransitioning
     {
-        get { return (GameEngine.Instance.ScreenManager.IsCharging); }
+        get { return (GameEngine.Instance.ScreenManager.IsFading); }
     }
 
     public virtual void OnButtonDown(ButtonCode button)

@@ -135,7 +135,7 @@ namespace RetroRatRace.Tests
         // Until the screen fade is over (the screen queue takes no input while it runs), then framesAfter frames more.
         public void Settle(int framesAfter = 0)
         {
-            if (!RunUntil(() => !GameEngine.Instance.ScreenManager.IsCharging))
+            if (!RunUntil(() => !GameEngine.Instance.ScreenManager.IsFading))
                 throw new InvalidOperationException("the screens kept fading; current: " + Current);
             Frames(framesAfter);
         }

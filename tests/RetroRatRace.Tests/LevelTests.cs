@@ -115,11 +115,11 @@ namespace RetroRatRace.Tests
         {
             GameHarness h = GameHarness.StartHub();
             h.Tap(1251f, 29f);
-            Assert.True(h.RunUntil(() => h.Current is ResultsScreen && !GameEngine.Instance.ScreenManager.IsCharging));
+            Assert.True(h.RunUntil(() => h.Current is ResultsScreen && !GameEngine.Instance.ScreenManager.IsFading));
             Assert.True(GameSession.Instance.IsRunning);
             ResultsScreen menu = (ResultsScreen)h.Current;
             h.TapChild(menu, (ChildWidget)Field(menu, "resumeButton"));
-            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && !GameEngine.Instance.ScreenManager.IsCharging));
+            Assert.True(h.RunUntil(() => h.Current is StartStopScreen && !GameEngine.Instance.ScreenManager.IsFading));
             Assert.Equal("hub", LevelName);
             Assert.True(Rat.State is PlayState);
         }

@@ -30,7 +30,7 @@ public class ProfileTests
 		foreach (string name in new[] { "A1", "B2", "C3", "D4", "E5" })
 			Directory.CreateDirectory(Path.Combine(files, "profiles", name));
 		GameHarness game = GameHarness.Start(files, false);
-		Assert.True(game.RunUntil(() => game.Current == Hub.BonusTimer && !GameEngine.Instance.ScreenManager.IsCharging));
+		Assert.True(game.RunUntil(() => game.Current == Hub.BonusTimer && !GameEngine.Instance.ScreenManager.IsFading));
 		Assert.False(GameEngine.Instance.ScreenStack.IsOpen);
 
 		game.TapChild(9);                   // New with five profiles

@@ -46,7 +46,7 @@ namespace RetroRatRace.Tests
 
         static CompletionStatistics MainMenuFigures(GameHarness h)
         {
-            Assert.True(h.RunUntil(() => h.Current is ResultsScreen && !GameEngine.Instance.ScreenManager.IsCharging));
+            Assert.True(h.RunUntil(() => h.Current is ResultsScreen && !GameEngine.Instance.ScreenManager.IsFading));
             return (CompletionStatistics)Field(h.Current, "statistics");
         }
 
@@ -163,7 +163,7 @@ namespace RetroRatRace.Tests
             {
                 GameSession.Instance.StartLevel(false, Level.LevelId.First, "city", "");
                 Assert.Equal("hub", LevelName);
-                Assert.True(h.RunUntil(() => h.Current is ExtrasScreen && !GameEngine.Instance.ScreenManager.IsCharging));
+                Assert.True(h.RunUntil(() => h.Current is ExtrasScreen && !GameEngine.Instance.ScreenManager.IsFading));
                 GlowButtonBase notice = (GlowButtonBase)h.Current;
                 h.TapChild(notice, (ChildWidget)Field(notice, buttons[i]));
                 h.Frames(30);

@@ -113,7 +113,7 @@ namespace RetroRatRace.Tests
         {
             GameHarness h = GameHarness.Start();
             TurnQueue screens = GameEngine.Instance.ScreenManager;
-            Assert.True(screens.IsCharging); // the main menu is still fading in
+            Assert.True(screens.IsFading); // the main menu is still fading in
 
             h.Tap(640f, 360f);
             h.Key((int)Keycode.Back);
