@@ -269,8 +269,8 @@ internal class TurnQueue : ITextPrinter
             {
                 var game = GameEngine.Instance.Game;
 
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.0225f)), (game.Bounds.Top + (game.Bounds.Height * 0.025f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, (float?)null);
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.02f)), (game.Bounds.Top + (game.Bounds.Height * 0.02f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, (float?)null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.0225f)), (game.Bounds.Top + (game.Bounds.Height * 0.025f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.02f)), (game.Bounds.Top + (game.Bounds.Height * 0.02f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, null);
             }
 
             if (current.IsBlocking)

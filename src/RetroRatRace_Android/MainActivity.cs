@@ -31,7 +31,7 @@ namespace RetroRatRace {
       m_adView = new AdView(this);
       m_adView.AdUnitId = "YOUR_AD_UNIT_ID";
       float adViewWidthPixels = -1f;
-      float adViewHeightPixels = (((float)Resources.DisplayMetrics.HeightPixels) / (((float)Resources.DisplayMetrics.Ydpi) / 160f)) * 0.15f;
+      float adViewHeightPixels = (((float)Resources.DisplayMetrics.HeightPixels) / (Resources.DisplayMetrics.Ydpi / 160f)) * 0.15f;
       if (adViewHeightPixels > 90) {
         adViewHeightPixels = 90;
       }
