@@ -127,9 +127,9 @@ internal class Logger : ILogSink
 
         var lines = buffer.ToString().Split(new char[] { '\n' });
 
-        if (lines.Length > 250)
+        if (lines.Length > MaxLines)
         {
-            buffer = new System.Text.StringBuilder(string.Join(StringTable.Get(14472), lines, lines.Length - 250, 250));
+            buffer = new System.Text.StringBuilder(string.Join(StringTable.Get(14472), lines, lines.Length - MaxLines, MaxLines));
         }
     }
 }

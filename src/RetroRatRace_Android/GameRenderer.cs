@@ -475,7 +475,7 @@ sb2.Append(touch.Timestamp);
 DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
-for (uint num = 0u; num < 2u; num++) {
+for (uint num = 0u; num < PrimarySlotCount; num++) {
 StringBuilder sb3 = new StringBuilder();
 sb3.Append(num);
 if (HasItem(num)) {
@@ -636,8 +636,8 @@ private uint cursorSheet = 2000000u;
 private float cursorScale = 1f;
 private Rgba cursorColour = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 private SpriteBatch spriteBatch = new SpriteBatch(StringTable.Get(46696), 40u, false);
-private TouchSlot[] primarySlots = new TouchSlot[2];
-private TouchSlot[] secondarySlots = new TouchSlot[10];
+private TouchSlot[] primarySlots = new TouchSlot[PrimarySlotCount];
+private TouchSlot[] secondarySlots = new TouchSlot[SecondarySlotCount];
 private List<IMedalData> medals = new List<IMedalData>();
 private NullEntry nullMedal = new NullEntry();
 private static byte flashAlpha;

@@ -124,7 +124,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 192);
-            batch.DrawWrapped(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
+            batch.DrawWrapped(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
         }
     }
 
@@ -140,7 +140,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 128);
-            batch.DrawWrapped(2u, 4.5f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
+            batch.DrawWrapped(2u, SubtitleTextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
         }
     }
 
@@ -169,7 +169,7 @@ internal class StatusBarPanel : ObjectEditor
             if (IsValid) frameColor = new Rgba(255, 255, 255, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
             else frameColor = new Rgba(255, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
-            batch.DrawWrappedText(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, GetTextBuilder(), SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, IsBlinkOn, null);
+            batch.DrawWrappedText(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, GetTextBuilder(), SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, IsBlinkOn, null);
         }
     }
 
@@ -197,7 +197,7 @@ internal class StatusBarPanel : ObjectEditor
             if (IsMatch) frameColor = new Rgba(255, 255, 255, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
             else frameColor = new Rgba(255, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
-            batch.DrawWrappedText(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, DisplayText, SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, false, null);
+            batch.DrawWrappedText(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, DisplayText, SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, false, null);
         }
     }
 }
