@@ -8,16 +8,12 @@ internal class Services
     /// </summary>
     public static GameRenderer GetRenderer()
     {
-        var host = AppHost.Instance;
-
-        return host;
+        return AppHost.Instance;
     }
 
     public static TextureBase CreateTexture(SlotGroup slots)
     {
-        var texture = new GlTexture(slots);
-
-        return texture;
+        return new GlTexture(slots);
     }
 
     /// <summary>
@@ -25,16 +21,12 @@ internal class Services
     /// </summary>
     public static IResourceRegistry GetAudio(bool enabled)
     {
-        var manager = SoundPoolManager.Instance;
-
-        return manager;
+        return SoundPoolManager.Instance;
     }
 
     public static IMedalData CreateMedal(uint id)
     {
-        var entry = new NullEntry();
-
-        return entry;
+        return new NullEntry();
     }
 
     /// <summary>

@@ -80,9 +80,7 @@ public void Begin() {
 if (!GameEngine.Instance.Settings.ShowCursor) {
 return;
 }
-float x = PointerX;
-float y = PointerY;
-spawnCallback.Invoke(this, x, y, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
+spawnCallback.Invoke(this, PointerX, PointerY, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
 }
 protected void StartPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
@@ -259,8 +257,7 @@ yOffset += offset.Value;
 return LayoutText(font, size, 0f, 0f, 0f, text, SpriteFlags.None, yOffset, false, 0, TextPass.Width);
 }
 public float MeasureTextWidth(uint font, float size, StringBuilder text) {
-float lHeight = layout.GetFontMetrics(font).LineSpacing * size;
-return MeasureHeight(text, lHeight);
+return MeasureHeight(text, layout.GetFontMetrics(font).LineSpacing * size);
 }
 public void Submit(Rgba colour) {
 DrawGrid(Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, Alignment.Lines, colour);

@@ -311,8 +311,6 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         }
         float pivotX = fromOrigin ? frame.CenterX : frame.Width / 2f;
         float pivotY = fromOrigin ? frame.CenterY : frame.Height / 2f;
-        float sx = scaleX;
-        float sy = scaleY;
         double radians = rotation * Math.PI / 180.0;
         float cos = (float)Math.Cos(radians);
         float sin = (float)Math.Sin(radians);
@@ -322,8 +320,8 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         float[] py = new float[4];
         for (int i = 0; i < 4; i++)
         {
-            float cx = cornerX[i] * sx;
-            float cy = cornerY[i] * sy;
+            float cx = cornerX[i] * scaleX;
+            float cy = cornerY[i] * scaleY;
             px[i] = x + cx * cos - cy * sin;
             py[i] = y + cx * sin + cy * cos;
         }
