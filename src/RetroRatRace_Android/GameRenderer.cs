@@ -25,7 +25,7 @@ public TouchState GetItemIcon(uint slot) {
 if (!IsPrimarySlot(slot)) {
 return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
 }
-return new TouchState(HasItem(slot), PointerX, PointerY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY));
+return new TouchState(HasItem(slot), PointerX, PointerY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY));
 }
 public void ResetPrimaryTouches() {
 for (int a = 0; a < PrimarySlotCount; a++) {
@@ -45,19 +45,19 @@ public float GetBestTime(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return 0f;
 }
-return ToScreenX(secondarySlots[(int)slot].StartX);
+return ToScreenX(secondarySlots[(int)slot].CurrentX);
 }
 public float GetSecondaryY(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return 0f;
 }
-return ToScreenY(secondarySlots[(int)slot].StartY);
+return ToScreenY(secondarySlots[(int)slot].CurrentY);
 }
 public TouchState GetSecondaryTouch(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
 }
-return new TouchState(secondarySlots[(int)slot].IsActive, ToScreenX(secondarySlots[(int)slot].StartX), ToScreenY(secondarySlots[(int)slot].StartY), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY));
+return new TouchState(secondarySlots[(int)slot].IsActive, ToScreenX(secondarySlots[(int)slot].CurrentX), ToScreenY(secondarySlots[(int)slot].CurrentY), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY));
 }
 public void Save() {
 for (int a = 0; a < SecondarySlotCount; a++) {
@@ -108,7 +108,7 @@ protected void EndPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
 return;
 }
-GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY)));
+GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
 primarySlots[(int)slot].Reset();
 }
 protected void CancelPrimaryTouches() {
@@ -134,7 +134,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Update(GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY)));
+GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
 secondarySlots[(int)slot].Reset();
 }
 protected void CancelSecondaryTouch(uint slot) {
@@ -881,12 +881,12 @@ get {
 return isActive;
 }
 }
-public float StartX {
+public float CurrentX {
 get {
 return currentX;
 }
 }
-public float StartY {
+public float CurrentY {
 get {
 return currentY;
 }
@@ -897,12 +897,12 @@ if(lastTime <= startTime) return 0L;
 return lastTime - startTime;
 }
 }
-public float LastX {
+public float OriginX {
 get {
 return originX;
 }
 }
-public float LastY {
+public float OriginY {
 get {
 return originY;
 }
