@@ -467,24 +467,24 @@ DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignmen
 DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
 DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
 DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-StringBuilder sb2 = new StringBuilder();
-sb2.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+StringBuilder timeText = new StringBuilder();
+timeText.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, timeText, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
 for (uint num = 0u; num < PrimarySlotCount; num++) {
-StringBuilder sb3 = new StringBuilder();
-sb3.Append(num);
+StringBuilder sb = new StringBuilder();
+sb.Append(num);
 if (HasItem(num)) {
 TouchState touch = GetItemIcon(num);
 DrawGrid(touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, Alignment.Lines, colour);
 DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignment.Lines, colour);
 DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
-DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-StringBuilder sb4 = new StringBuilder();
-sb4.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb4, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+StringBuilder timeText = new StringBuilder();
+timeText.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, timeText, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
 }
@@ -690,10 +690,10 @@ rangeDriven = true;
 anchor = pivot;
 min = from;
 max = to;
-float num = Math.Abs(to - from);
-float num2 = targetUnits / sourceUnits * num;
-targetMin = -pivot * num2;
-targetMax = (1f - pivot) * num2;
+float span = Math.Abs(to - from);
+float scaledSpan = targetUnits / sourceUnits * span;
+targetMin = -pivot * scaledSpan;
+targetMax = (1f - pivot) * scaledSpan;
 if (changeHandler != null) {
 changeHandler();
 }
@@ -703,10 +703,10 @@ rangeDriven = false;
 anchor = pivot;
 targetMin = from;
 targetMax = to;
-float num = Math.Abs(to - from);
-float num2 = sourceUnits / targetUnits * num;
-min = -pivot * num2;
-max = (1f - pivot) * num2;
+float span = Math.Abs(to - from);
+float scaledSpan = sourceUnits / targetUnits * span;
+min = -pivot * scaledSpan;
+max = (1f - pivot) * scaledSpan;
 if (changeHandler != null) {
 changeHandler();
 }

@@ -1274,18 +1274,18 @@ internal struct AspectRatio : System.Collections.Generic.IComparer<AspectRatio>
         if (split.Length != 2)
             throw new EngineException("Problem splitting Res by X in: " + resString);
 
-        uint parsed1;
+        uint parsedWidth;
 
-        if (!uint.TryParse(split[0], out parsed1))
+        if (!uint.TryParse(split[0], out parsedWidth))
             throw new EngineException("Problem parsing width in: " + resString);
 
-        uint parsed2;
+        uint parsedHeight;
 
-        if (!uint.TryParse(split[1], out parsed2))
+        if (!uint.TryParse(split[1], out parsedHeight))
             throw new EngineException("Problem parsing height in: " + resString);
 
-        width = parsed1;
-        height = parsed2;
+        width = parsedWidth;
+        height = parsedHeight;
     }
 
     public override string ToString()
