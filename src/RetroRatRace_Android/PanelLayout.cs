@@ -22,8 +22,8 @@ internal class PanelLayout
     public const float BorderWidth = 2.5f;
     public class FramePanel : AnchoredPosition
     {
-        public FramePanel(AnchoredPosition.AnchorSide package, float width)
-            : base(package, width)
+        public FramePanel(AnchoredPosition.AnchorSide side, float width)
+            : base(side, width)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -37,8 +37,8 @@ internal class PanelLayout
 
     public class FadePanel : AnchoredPosition
     {
-        public FadePanel(AnchoredPosition.AnchorSide package)
-            : base(package, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
+        public FadePanel(AnchoredPosition.AnchorSide side)
+            : base(side, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -52,8 +52,8 @@ internal class PanelLayout
 
     public class EmptyPanel : DockedRegion
     {
-        public EmptyPanel(DockedRegion.DockSide package, DockedRegion.DockAlignment control)
-            : base(package, -1000000.0f, PanelLayout.WideSize, control)
+        public EmptyPanel(DockedRegion.DockSide side, DockedRegion.DockAlignment alignment)
+            : base(side, -1000000.0f, PanelLayout.WideSize, alignment)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
