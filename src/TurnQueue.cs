@@ -236,7 +236,7 @@ internal class TurnQueue : ITextPrinter
     /// <summary>
     /// Pauses the currently active phase
     /// </summary>
-    public void Wait()
+    public void Pause()
     {
         if (this.current == null)
         {
