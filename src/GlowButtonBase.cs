@@ -41,7 +41,7 @@ internal abstract class GlowButtonBase : WidgetContainer {
         DrawBackdrop(cam, augment, IsActive);
     }
     public override void DrawFrame(ISpriteBatch cam, float l, float t, float w, float h) {
-        if (TransitionPercent != 100f && NextScreen != null && !(NextScreen is WidgetContainer)) {
+        if (TransitionPercent != 100f && PreviousScreen != null && !(PreviousScreen is WidgetContainer)) {
             DrawBackdrop(cam, TransitionPercent, IsActive);
         }
     }

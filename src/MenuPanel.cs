@@ -125,8 +125,8 @@ class MenuPanel : UiScreen {
         Rgba shortBar = new Rgba(1f,1f,1f, TransitionFraction * 0.125f);
         Rgba shortBarEmptied = new Rgba(1f,1f,1f, TransitionFraction * 0.0f);
 
-        if( NextScreen != null ) {
-            NextScreen.OnInput(batcher);
+        if( PreviousScreen != null ) {
+            PreviousScreen.OnInput(batcher);
         }
 
         float panelContentWidth = batcher.Bounds.Height * (panelHeightPercentage * 0.01f);
@@ -151,7 +151,7 @@ class MenuPanel : UiScreen {
     }
     
     public override void OnPostRender(ISpriteBatch batcher, bool protrude) {
-        if( NextScreen != null &&  !IsLeaving && !protrude) {
+        if( PreviousScreen != null &&  !IsLeaving && !protrude) {
             batcher.Begin();
         }
     }
@@ -200,7 +200,7 @@ class MenuPanel : UiScreen {
     }
 
     public void ShowHelp() {
-        TransitionTo( NextScreen, PanelRatio, 0f, true);
+        TransitionTo( PreviousScreen, PanelRatio, 0f, true);
     }
 #endregion
 

@@ -239,8 +239,8 @@ internal class Navigator : GameScreen {
         if (!queue.TryDequeue()) {
             BuildMarkerMesh();
             GameEngine.Instance.Game.RegisterSpawn(new SpawnCallback(DrawMarker));
-            if (NextScreen != null) {
-                PushScreen(NextScreen, true);
+            if (PreviousScreen != null) {
+                PushScreen(PreviousScreen, true);
                 return;
             }
             IResourceTable table = GameEngine.Instance.ScreenStack;

@@ -986,7 +986,7 @@ public abstract class GameScreen : ITextPrinter
         get { return (GameEngine.Instance.ScreenManager.Current); }
     }
 
-    public GameScreen NextScreen
+    public GameScreen PreviousScreen
     {
         get { return (GameEngine.Instance.ScreenManager.GetPrevious(this)); }
     }

@@ -30,7 +30,7 @@ public abstract class IInputSink : GameScreen
 
    public virtual float PressScale { get { return 0.25f; } }
 
-   public IInputSink BackgroundScreen { get { return this.NextScreen as IInputSink; } }
+   public IInputSink BackgroundScreen { get { return this.PreviousScreen as IInputSink; } }
    public bool IsShown { get { return this.IsActive && this.TransitionPercent > 0.0f; } }
    public bool IsLeaving { get { return !this.IsActive; } }
    public bool IsDialogOpen { get { return this.dialog != null; } }

@@ -36,7 +36,7 @@ public class ConsoleTests
 		game.Tap(ConsoleButtonX, ConsoleButtonY);
 		game.Settle();
 		Assert.IsType<MenuPanel>(game.Current);
-		Assert.Same(mainMenu, game.Current.NextScreen);
+		Assert.Same(mainMenu, game.Current.PreviousScreen);
 		Assert.Equal(100f, mainMenu.TransitionPercent);   // the menu stays shown under the overlay
 
 		Enter(game, "help");

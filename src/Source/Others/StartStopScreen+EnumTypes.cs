@@ -124,9 +124,9 @@ internal class StartStopScreen : UiScreen
 
     public override void DrawContent(ISpriteBatch batch)
     {
-        if (NextScreen != null && TransitionPercent != 100f)
+        if (PreviousScreen != null && TransitionPercent != 100f)
         {
-            NextScreen.OnInput(batch);
+            PreviousScreen.OnInput(batch);
         }
         else
         {
