@@ -126,7 +126,7 @@ class MenuPanel : UiScreen {
         Rgba shortBarEmptied = new Rgba(1f,1f,1f, TransitionFraction * 0.0f);
 
         if( PreviousScreen != null ) {
-            PreviousScreen.OnInput(batcher);
+            PreviousScreen.OnDraw(batcher);
         }
 
         float panelContentWidth = batcher.Bounds.Height * (panelHeightPercentage * 0.01f);

@@ -273,7 +273,7 @@ internal class Navigator : GameScreen {
             return false;
         }
     }
-    public override void OnInput(ISpriteBatch batch) {
+    public override void OnDraw(ISpriteBatch batch) {
         if (IsActive) {
             batch.Submit(new Rgba(0f, 0f, 0f));
         } else if (GameSession.Instance.IsRunning) {

@@ -262,7 +262,7 @@ internal class TurnQueue : ITextPrinter
 
             using (new ScopedTrace(current.TypeName, StringTable.Get(10539), ""))
             {
-                current.OnInput(batch);
+                current.OnDraw(batch);
             }
 
             if (ScopeTimings.Instance.IsVisible && !GameEngine.Instance.IsPrimaryView)

@@ -948,7 +948,7 @@ public abstract class GameScreen : ITextPrinter
 
     public abstract void OnPause();
 
-    public abstract void OnInput(ISpriteBatch batch);
+    public abstract void OnDraw(ISpriteBatch batch);
 
     public abstract bool IsBlocking { get; }
 

@@ -69,7 +69,7 @@ public abstract class IInputSink : GameScreen
       this.ClearFocus();
    }
 
-   public sealed override void OnInput( ISpriteBatch batch )
+   public sealed override void OnDraw( ISpriteBatch batch )
    {
       this.Render( batch );
       if( this.dialog != null )

@@ -135,7 +135,7 @@ namespace RetroRatRace.Tests
             public override void OnEnter() { }
             public override void OnUpdate() { }
             public override void OnPause() { }
-            public override void OnInput(ISpriteBatch batch) { }
+            public override void OnDraw(ISpriteBatch batch) { }
             public override bool IsBlocking { get { return false; } }
             public override void PrintLeft(uint pointer, TouchState touch) { Primary = touch; }
             public override void PrintCenter(uint pointer, TouchState touch) { Secondary = touch; }

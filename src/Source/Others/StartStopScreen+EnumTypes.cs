@@ -126,7 +126,7 @@ internal class StartStopScreen : UiScreen
     {
         if (PreviousScreen != null && TransitionPercent != 100f)
         {
-            PreviousScreen.OnInput(batch);
+            PreviousScreen.OnDraw(batch);
         }
         else
         {
