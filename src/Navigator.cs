@@ -239,8 +239,8 @@ internal class Navigator : GameScreen {
         if (!queue.TryDequeue()) {
             BuildMarkerMesh();
             GameEngine.Instance.Game.RegisterSpawn(new SpawnCallback(DrawMarker));
-            if (NextScreen != null) {
-                PushScreen(NextScreen, true);
+            if (PreviousScreen != null) {
+                PushScreen(PreviousScreen, true);
                 return;
             }
             IResourceTable table = GameEngine.Instance.ScreenStack;
@@ -273,7 +273,7 @@ internal class Navigator : GameScreen {
             return false;
         }
     }
-    public override void OnInput(ISpriteBatch batch) {
+    public override void OnDraw(ISpriteBatch batch) {
         if (IsActive) {
             batch.Submit(new Rgba(0f, 0f, 0f));
         } else if (GameSession.Instance.IsRunning) {

@@ -144,7 +144,7 @@ internal class TurnQueue : ITextPrinter
     /// <summary>
     /// Is there an effect to fade the current process
     /// </summary>
-    public bool IsCharging
+    public bool IsFading
     {
         get
         {
@@ -236,7 +236,7 @@ internal class TurnQueue : ITextPrinter
     /// <summary>
     /// Pauses the currently active phase
     /// </summary>
-    public void Wait()
+    public void Pause()
     {
         if (this.current == null)
         {
@@ -262,15 +262,15 @@ internal class TurnQueue : ITextPrinter
 
             using (new ScopedTrace(current.TypeName, StringTable.Get(10539), ""))
             {
-                current.OnInput(batch);
+                current.OnDraw(batch);
             }
 
-            if (Logger2.Instance.IsVisible && !GameEngine.Instance.IsPrimaryView)
+            if (ScopeTimings.Instance.IsVisible && !GameEngine.Instance.IsPrimaryView)
             {
                 var game = GameEngine.Instance.Game;
 
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.0225f)), (game.Bounds.Top + (game.Bounds.Height * 0.025f)), game.Bounds.Width, game.Bounds.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, (float?)null);
-                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.02f)), (game.Bounds.Top + (game.Bounds.Height * 0.02f)), game.Bounds.Width, game.Bounds.Height, Logger2.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, (float?)null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.0225f)), (game.Bounds.Top + (game.Bounds.Height * 0.025f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0x40, 0x40, 0x40, 0xff), false, null);
+                batch.DrawWrappedText(GameEngine.Instance.Width, (game.Bounds.Height * 0.035f), (game.Bounds.Left + (game.Bounds.Width * 0.02f)), (game.Bounds.Top + (game.Bounds.Height * 0.02f)), game.Bounds.Width, game.Bounds.Height, ScopeTimings.Instance.Message, SpriteFlags.None, Alignment.Left, new Rgba(0xC0, 0xC0, 0xC0, 0xff), false, null);
             }
 
             if (current.IsBlocking)
@@ -308,7 +308,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -329,14 +329,14 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
 
             if (button == ButtonCode.Back)
             {
-                GameEngine.Instance.Resume2();
+                GameEngine.Instance.ToggleConsole();
                 return;
             }
 
@@ -356,7 +356,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -377,7 +377,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -398,7 +398,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -419,7 +419,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }
@@ -440,7 +440,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            if (this.IsCharging)
+            if (this.IsFading)
             {
                 return;
             }

@@ -25,7 +25,7 @@ public TouchState GetItemIcon(uint slot) {
 if (!IsPrimarySlot(slot)) {
 return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
 }
-return new TouchState(HasItem(slot), PointerX, PointerY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY));
+return new TouchState(HasItem(slot), PointerX, PointerY, primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY));
 }
 public void ResetPrimaryTouches() {
 for (int a = 0; a < PrimarySlotCount; a++) {
@@ -45,19 +45,19 @@ public float GetBestTime(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return 0f;
 }
-return ToScreenX(secondarySlots[(int)slot].StartX);
+return ToScreenX(secondarySlots[(int)slot].CurrentX);
 }
 public float GetSecondaryY(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return 0f;
 }
-return ToScreenY(secondarySlots[(int)slot].StartY);
+return ToScreenY(secondarySlots[(int)slot].CurrentY);
 }
 public TouchState GetSecondaryTouch(uint slot) {
 if (!IsSecondarySlot(slot)) {
 return new TouchState(false, 0f, 0f, 0L, 0f, 0f);
 }
-return new TouchState(secondarySlots[(int)slot].IsActive, ToScreenX(secondarySlots[(int)slot].StartX), ToScreenY(secondarySlots[(int)slot].StartY), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY));
+return new TouchState(secondarySlots[(int)slot].IsActive, ToScreenX(secondarySlots[(int)slot].CurrentX), ToScreenY(secondarySlots[(int)slot].CurrentY), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY));
 }
 public void Save() {
 for (int a = 0; a < SecondarySlotCount; a++) {
@@ -80,9 +80,7 @@ public void Begin() {
 if (!GameEngine.Instance.Settings.ShowCursor) {
 return;
 }
-float x = PointerX;
-float y = PointerY;
-spawnCallback.Invoke(this, x, y, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
+spawnCallback.Invoke(this, PointerX, PointerY, cursorSheet, cursorSprite, cursorScale, cursorAlignment, cursorColour);
 }
 protected void StartPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
@@ -110,7 +108,7 @@ protected void EndPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
 return;
 }
-GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].LastX), ToScreenY(primarySlots[(int)slot].LastY)));
+GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
 primarySlots[(int)slot].Reset();
 }
 protected void CancelPrimaryTouches() {
@@ -136,7 +134,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Update(GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].LastX), ToScreenY(secondarySlots[(int)slot].LastY)));
+GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
 secondarySlots[(int)slot].Reset();
 }
 protected void CancelSecondaryTouch(uint slot) {
@@ -259,8 +257,7 @@ yOffset += offset.Value;
 return LayoutText(font, size, 0f, 0f, 0f, text, SpriteFlags.None, yOffset, false, 0, TextPass.Width);
 }
 public float MeasureTextWidth(uint font, float size, StringBuilder text) {
-float lHeight = layout.GetFontMetrics(font).LineSpacing * size;
-return MeasureHeight(text, lHeight);
+return MeasureHeight(text, layout.GetFontMetrics(font).LineSpacing * size);
 }
 public void Submit(Rgba colour) {
 DrawGrid(Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, Alignment.Lines, colour);
@@ -470,24 +467,24 @@ DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignmen
 DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
 DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
 DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-StringBuilder sb2 = new StringBuilder();
-sb2.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb2, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+StringBuilder timeText = new StringBuilder();
+timeText.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, timeText, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
-for (uint num = 0u; num < 2u; num++) {
-StringBuilder sb3 = new StringBuilder();
-sb3.Append(num);
+for (uint num = 0u; num < PrimarySlotCount; num++) {
+StringBuilder sb = new StringBuilder();
+sb.Append(num);
 if (HasItem(num)) {
 TouchState touch = GetItemIcon(num);
 DrawGrid(touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, Alignment.Lines, colour);
 DrawRing(touch.EndX, touch.EndY, touch.StartX, touch.StartY, lineWidth, Alignment.Lines, colour);
 DrawGrid(touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, Alignment.Lines, colour);
-DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb3, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
-StringBuilder sb4 = new StringBuilder();
-sb4.Append(touch.Timestamp);
-DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, sb4, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
+DrawWrappedText(font, markerSize, touch.EndX - markerSize / 2f, touch.EndY - markerSize / 2f, markerSize, markerSize, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+DrawWrappedText(font, size, touch.StartX - size / 2f, touch.StartY - size / 2f, size, size, sb, SpriteFlags.CenterVertical | SpriteFlags.CenterHorizontal, Alignment.Lines, inverse, false, null);
+StringBuilder timeText = new StringBuilder();
+timeText.Append(touch.Timestamp);
+DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Width, size, timeText, SpriteFlags.CenterVertical, Alignment.Quads, colour, false, null);
 }
 }
 }
@@ -573,7 +570,7 @@ secondarySlots[j] = default(TouchSlot);
 }
 spawnCallback = new SpawnCallback(DrawDefaultCursor);
 for (uint num = 0u; num < 4u; num++) {
-medals.Add(Services.CreateLoader(num));
+medals.Add(Services.CreateMedal(num));
 }
 }
 public void ResetLayout() {
@@ -636,8 +633,8 @@ private uint cursorSheet = 2000000u;
 private float cursorScale = 1f;
 private Rgba cursorColour = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 private SpriteBatch spriteBatch = new SpriteBatch(StringTable.Get(46696), 40u, false);
-private TouchSlot[] primarySlots = new TouchSlot[2];
-private TouchSlot[] secondarySlots = new TouchSlot[10];
+private TouchSlot[] primarySlots = new TouchSlot[PrimarySlotCount];
+private TouchSlot[] secondarySlots = new TouchSlot[SecondarySlotCount];
 private List<IMedalData> medals = new List<IMedalData>();
 private NullEntry nullMedal = new NullEntry();
 private static byte flashAlpha;
@@ -693,10 +690,10 @@ rangeDriven = true;
 anchor = pivot;
 min = from;
 max = to;
-float num = Math.Abs(to - from);
-float num2 = targetUnits / sourceUnits * num;
-targetMin = -pivot * num2;
-targetMax = (1f - pivot) * num2;
+float span = Math.Abs(to - from);
+float scaledSpan = targetUnits / sourceUnits * span;
+targetMin = -pivot * scaledSpan;
+targetMax = (1f - pivot) * scaledSpan;
 if (changeHandler != null) {
 changeHandler();
 }
@@ -706,10 +703,10 @@ rangeDriven = false;
 anchor = pivot;
 targetMin = from;
 targetMax = to;
-float num = Math.Abs(to - from);
-float num2 = sourceUnits / targetUnits * num;
-min = -pivot * num2;
-max = (1f - pivot) * num2;
+float span = Math.Abs(to - from);
+float scaledSpan = sourceUnits / targetUnits * span;
+min = -pivot * scaledSpan;
+max = (1f - pivot) * scaledSpan;
 if (changeHandler != null) {
 changeHandler();
 }
@@ -884,12 +881,12 @@ get {
 return isActive;
 }
 }
-public float StartX {
+public float CurrentX {
 get {
 return currentX;
 }
 }
-public float StartY {
+public float CurrentY {
 get {
 return currentY;
 }
@@ -900,12 +897,12 @@ if(lastTime <= startTime) return 0L;
 return lastTime - startTime;
 }
 }
-public float LastX {
+public float OriginX {
 get {
 return originX;
 }
 }
-public float LastY {
+public float OriginY {
 get {
 return originY;
 }

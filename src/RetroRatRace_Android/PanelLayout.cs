@@ -22,8 +22,8 @@ internal class PanelLayout
     public const float BorderWidth = 2.5f;
     public class FramePanel : AnchoredPosition
     {
-        public FramePanel(AnchoredPosition.AnchorSide package, float width)
-            : base(package, width)
+        public FramePanel(AnchoredPosition.AnchorSide side, float width)
+            : base(side, width)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -37,8 +37,8 @@ internal class PanelLayout
 
     public class FadePanel : AnchoredPosition
     {
-        public FadePanel(AnchoredPosition.AnchorSide package)
-            : base(package, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
+        public FadePanel(AnchoredPosition.AnchorSide side)
+            : base(side, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -52,8 +52,8 @@ internal class PanelLayout
 
     public class EmptyPanel : DockedRegion
     {
-        public EmptyPanel(DockedRegion.DockSide package, DockedRegion.DockAlignment control)
-            : base(package, -1000000.0f, PanelLayout.WideSize, control)
+        public EmptyPanel(DockedRegion.DockSide side, DockedRegion.DockAlignment alignment)
+            : base(side, -1000000.0f, PanelLayout.WideSize, alignment)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -79,7 +79,7 @@ internal class StatusBarPanel : ObjectEditor
     }
 
     public StatusBarPanel()
-        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, ((PanelLayout2)SkinLayout.Instance).Resources, 107u, 2u, 3u)
+        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, SkinLayout.Instance.Resources, 107u, 2u, 3u)
     { }
 
     protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -124,7 +124,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 192);
-            batch.DrawWrapped(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
+            batch.DrawWrapped(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
         }
     }
 
@@ -140,7 +140,7 @@ internal class StatusBarPanel : ObjectEditor
         public override void DrawOverlay(UiScreen form, ISpriteBatch batch, float controlAbsoluteX, float controlAbsoluteY, float pointerOverHighlightPercentage)
         {
             Rgba hilight = new Rgba(255, 255, 255, 128);
-            batch.DrawWrapped(2u, 4.5f, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
+            batch.DrawWrapped(2u, SubtitleTextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, Value, SpriteFlags.BottomLeft, Alignment.TopLeft, hilight.ScaleAlphaPercent(form.TransitionPercent), null);
         }
     }
 
@@ -169,7 +169,7 @@ internal class StatusBarPanel : ObjectEditor
             if (IsValid) frameColor = new Rgba(255, 255, 255, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
             else frameColor = new Rgba(255, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
-            batch.DrawWrappedText(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, GetTextBuilder(), SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, IsBlinkOn, null);
+            batch.DrawWrappedText(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, GetTextBuilder(), SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, IsBlinkOn, null);
         }
     }
 
@@ -197,7 +197,7 @@ internal class StatusBarPanel : ObjectEditor
             if (IsMatch) frameColor = new Rgba(255, 255, 255, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
             else frameColor = new Rgba(255, 0, 0, 0.75f).ScaleAlphaPercent(form.TransitionPercent);
 
-            batch.DrawWrappedText(2u, 6.0f, controlAbsoluteX, controlAbsoluteY, Width, Height, DisplayText, SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, false, null);
+            batch.DrawWrappedText(2u, TextSize, controlAbsoluteX, controlAbsoluteY, Width, Height, DisplayText, SpriteFlags.BottomLeft, Alignment.TopLeft, frameColor, false, null);
         }
     }
 }
@@ -312,7 +312,7 @@ public struct Rgb
 
     private byte ScaleByte(byte origValue, float factor)
     {
-        uint result = (uint)((float)(origValue) * factor);
+        uint result = (uint)(origValue * factor);
 
         if (result > 255)
         {
@@ -585,7 +585,7 @@ public struct Rgba
 
     private byte ScaleByte(byte origValue, float factor)
     {
-        uint result = (uint)((float)(origValue) * factor);
+        uint result = (uint)(origValue * factor);
 
         if (result > 255)
         {
@@ -680,7 +680,7 @@ internal class GameEngine : IGameContext
             
             if (!isStarted)
             {
-                renderer = Services.GetClock();
+                renderer = Services.GetRenderer();
                 resourceRegistry = Services.GetAudio(audioEnabled);
                 screenResources = new ScreenResources(Services.FileSystem);
 
@@ -721,7 +721,7 @@ internal class GameEngine : IGameContext
             resourceRegistry = null;
         }
 
-        Logger2.Instance.Close();
+        ScopeTimings.Instance.Close();
 
         isStarted = false;
     }
@@ -751,7 +751,7 @@ internal class GameEngine : IGameContext
         get { return displayConfig.FullScreen; }
     }
 
-    public void Resume2()
+    public void ToggleConsole()
     {
         if (turnQueue.Current == menuPanel)
             menuPanel.ShowHelp();
@@ -948,7 +948,7 @@ public abstract class GameScreen : ITextPrinter
 
     public abstract void OnPause();
 
-    public abstract void OnInput(ISpriteBatch batch);
+    public abstract void OnDraw(ISpriteBatch batch);
 
     public abstract bool IsBlocking { get; }
 
@@ -986,7 +986,7 @@ public abstract class GameScreen : ITextPrinter
         get { return (GameEngine.Instance.ScreenManager.Current); }
     }
 
-    public GameScreen NextScreen
+    public GameScreen PreviousScreen
     {
         get { return (GameEngine.Instance.ScreenManager.GetPrevious(this)); }
     }
@@ -1003,7 +1003,7 @@ public abstract class GameScreen : ITextPrinter
 
     public bool IsTransitioning
     {
-        get { return (GameEngine.Instance.ScreenManager.IsCharging); }
+        get { return (GameEngine.Instance.ScreenManager.IsFading); }
     }
 
     public virtual void OnButtonDown(ButtonCode button)
@@ -1242,12 +1242,12 @@ internal class ScopedTrace : System.IDisposable
         this.parent = parent;
         this.content = content;
 
-        Logger2.Instance.BeginScope(category, parent, content);
+        ScopeTimings.Instance.BeginScope(category, parent, content);
     }
 
     public void End()
     {
-        Logger2.Instance.EndScope(category, parent, content);
+        ScopeTimings.Instance.EndScope(category, parent, content);
     }
 
     public void Dispose()
@@ -1274,18 +1274,18 @@ internal struct AspectRatio : System.Collections.Generic.IComparer<AspectRatio>
         if (split.Length != 2)
             throw new EngineException("Problem splitting Res by X in: " + resString);
 
-        uint parsed1;
+        uint parsedWidth;
 
-        if (!uint.TryParse(split[0], out parsed1))
+        if (!uint.TryParse(split[0], out parsedWidth))
             throw new EngineException("Problem parsing width in: " + resString);
 
-        uint parsed2;
+        uint parsedHeight;
 
-        if (!uint.TryParse(split[1], out parsed2))
+        if (!uint.TryParse(split[1], out parsedHeight))
             throw new EngineException("Problem parsing height in: " + resString);
 
-        width = parsed1;
-        height = parsed2;
+        width = parsedWidth;
+        height = parsedHeight;
     }
 
     public override string ToString()

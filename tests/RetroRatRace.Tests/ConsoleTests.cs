@@ -6,7 +6,7 @@ using Xunit;
 namespace RetroRatRace.Tests
 {
 // The developer console (MenuPanel): opened from the main menu's console button (GameEngine.Tick) or Back
-// (GameEngine.Resume2), lines typed into its command line run as commands whose output goes to the log.
+// (GameEngine.ToggleConsole), lines typed into its command line run as commands whose output goes to the log.
 public class ConsoleTests
 {
 	// Screen pixels (1280x720) of the main menu's console button (left edge, vertically centred) and of the console
@@ -36,7 +36,7 @@ public class ConsoleTests
 		game.Tap(ConsoleButtonX, ConsoleButtonY);
 		game.Settle();
 		Assert.IsType<MenuPanel>(game.Current);
-		Assert.Same(mainMenu, game.Current.NextScreen);
+		Assert.Same(mainMenu, game.Current.PreviousScreen);
 		Assert.Equal(100f, mainMenu.TransitionPercent);   // the menu stays shown under the overlay
 
 		Enter(game, "help");

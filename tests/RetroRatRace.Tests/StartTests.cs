@@ -113,14 +113,14 @@ namespace RetroRatRace.Tests
         {
             GameHarness h = GameHarness.Start();
             TurnQueue screens = GameEngine.Instance.ScreenManager;
-            Assert.True(screens.IsCharging); // the main menu is still fading in
+            Assert.True(screens.IsFading); // the main menu is still fading in
 
             h.Tap(640f, 360f);
             h.Key((int)Keycode.Back);
             Assert.IsType<ResultsScreen>(h.Current);
 
             h.Settle();
-            h.Key((int)Keycode.Back); // Back: TurnQueue → GameEngine.Resume2 → the console
+            h.Key((int)Keycode.Back); // Back: TurnQueue → GameEngine.ToggleConsole → the console
             Assert.IsType<MenuPanel>(h.Current);
 
             h.Settle();
@@ -135,7 +135,7 @@ namespace RetroRatRace.Tests
             public override void OnEnter() { }
             public override void OnUpdate() { }
             public override void OnPause() { }
-            public override void OnInput(ISpriteBatch batch) { }
+            public override void OnDraw(ISpriteBatch batch) { }
             public override bool IsBlocking { get { return false; } }
             public override void PrintLeft(uint pointer, TouchState touch) { Primary = touch; }
             public override void PrintCenter(uint pointer, TouchState touch) { Secondary = touch; }
