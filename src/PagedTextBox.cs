@@ -50,7 +50,7 @@ internal class PagedTextBox : LabelElement
     /// <param name="heightFactor">Height factor</param>
     public PagedTextBox(PanelLayout2.ButtonSpec style, float heightFactor) : base(style)
     {
-        this.Height = style.Width * heightFactor;
+        this.Height = style.Height * heightFactor;
     }
 
     /// <summary>

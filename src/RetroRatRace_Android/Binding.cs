@@ -238,17 +238,17 @@ public class Binding
 
     private float TextHeight
     {
-        get { return this.layout.LabelStyle.Width * TextRows; }
+        get { return this.layout.LabelStyle.Height * TextRows; }
     }
 
     private float ButtonHeight
     {
-        get { return this.layout.ButtonStyle.Width; }
+        get { return this.layout.ButtonStyle.Height; }
     }
 
     private float BoxHeight
     {
-        get { return this.layout.LabelStyle.Height + this.TextHeight + this.ButtonHeight * 1.5f; }
+        get { return this.layout.LabelStyle.Y + this.TextHeight + this.ButtonHeight * 1.5f; }
     }
 
     private float BoxTop
@@ -271,7 +271,7 @@ public class Binding
 
     private float ContentWidth
     {
-        get { return this.layout.LabelStyle.Y; }
+        get { return this.layout.LabelStyle.Width; }
     }
 
     private float ButtonWidth
@@ -289,7 +289,7 @@ public class Binding
 
     private float ButtonTop
     {
-        get { return this.BoxTop + this.layout.LabelStyle.Height + this.TextHeight + this.ButtonHeight * 0.25f; }
+        get { return this.BoxTop + this.layout.LabelStyle.Y + this.TextHeight + this.ButtonHeight * 0.25f; }
     }
 
     private int ButtonAt(float x, float y)
@@ -328,7 +328,7 @@ public class Binding
         this.layout.Resources.Theme(batch, bounds.Left, this.BoxTop, bounds.Width, this.BoxHeight, alpha, false);
 
         PanelLayout2.LabelSpec label = this.layout.LabelStyle;
-        batch.DrawWrappedText(label.TextId, label.Size, this.ContentLeft, this.BoxTop + label.Height, this.ContentWidth, this.TextHeight, this.text, SpriteFlags.Center, label.Font, label.BackColor.ScaleAlphaPercent(alpha), false, new float?(label.Spacing));
+        batch.DrawWrappedText(label.TextId, label.Size, this.ContentLeft, this.BoxTop + label.Y, this.ContentWidth, this.TextHeight, this.text, SpriteFlags.Center, label.Font, label.BackColor.ScaleAlphaPercent(alpha), false, new float?(label.Spacing));
 
         PanelLayout2.HighlightSpec button = this.layout.HighlightStyle;
         for (int i = 0; i < this.buttons.Length; i++)

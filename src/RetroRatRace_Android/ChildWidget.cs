@@ -30,9 +30,9 @@ public abstract class ChildWidget
         this.isEnabled = true;
         this.isVisible = true;
         this.offsetX = bounds.X;
-        this.offsetY = bounds.Height;
-        this.width = bounds.Y;
-        this.height = bounds.Width;
+        this.offsetY = bounds.Y;
+        this.width = bounds.Width;
+        this.height = bounds.Height;
         this.highlight = 0f;
         this.focusPending = false;
         this.aligner = bounds.PressHandler;

@@ -14,7 +14,7 @@ internal class Divider : ChildWidget
 
     public Divider(PanelLayout2.DividerSpec style, float factor) : base(style)
     {
-        this.Height = style.Width * factor;
+        this.Height = style.Height * factor;
     }
 
     public override void Update(WidgetContainer container, float x, float y, bool active)

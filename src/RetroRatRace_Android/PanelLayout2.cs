@@ -128,22 +128,22 @@ public class PanelLayout2
     {
         public float X;
 
-        public float Y;
-
         public float Width;
 
         public float Height;
+
+        public float Y;
 
         public ChildWidget.ElementAligner PressHandler;
 
         public ChildWidget.ElementPainter ReleaseHandler;
 
-        public ElementBounds(float x, float y, float width, float height)
+        public ElementBounds(float x, float width, float height, float y)
         {
             X = x;
-            Y = y;
             Width = width;
             Height = height;
+            Y = y;
             PressHandler = null;
             ReleaseHandler = null;
         }
@@ -173,22 +173,22 @@ public class PanelLayout2
         public SpriteFlags Alignment = SpriteFlags.Default;
         public Rgba BackColor = PanelLayout2.Gray;
 
-        public LabelSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public LabelSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.Size = width;
+            this.Size = height;
         }
     }
 
     public class ButtonSpec : PanelLayout2.LabelSpec
     {
-        public ButtonSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public ButtonSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
 
     public class DividerSpec : PanelLayout2.ElementBounds
     {
-        public DividerSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public DividerSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
@@ -199,9 +199,9 @@ public class PanelLayout2
 
         public float HoverScale = 1.1f;
 
-        public HighlightSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public HighlightSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.Size = width;
+            this.Size = height;
         }
     }
 
@@ -209,7 +209,7 @@ public class PanelLayout2
     {
         public Rgba SelectedColor = PanelLayout2.PaleGray;
 
-        public SelectionSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public SelectionSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
@@ -233,9 +233,9 @@ public class PanelLayout2
         public Rgba BackColor = PanelLayout2.Gray;
         public Rgba FocusColor = PanelLayout2.LightGray;
 
-        public TextBoxSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public TextBoxSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.FontSize = width;
+            this.FontSize = height;
         }
     }
 
@@ -250,7 +250,7 @@ public class PanelLayout2
         public float Step = 1f;
         public float RepeatRate = 2f;
 
-        public SliderSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public SliderSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }

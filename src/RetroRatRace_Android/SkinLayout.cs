@@ -13,11 +13,11 @@ class SkinLayout : PanelLayout2
 
     private SkinLayout() : base(LayoutWidth, LayoutHeight)
     {
-        largeBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Y, HighlightStyle.Width * 1.25f, HighlightStyle.Height * 1.25f);
-        smallBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Y, HighlightStyle.Width * 0.75f, HighlightStyle.Height * 0.75f);
-        tinyBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Y, HighlightStyle.Width * 0.65f, HighlightStyle.Height * 0.65f);
-        listPanel = new HighlightSpec(LabelStyle.X, LabelStyle.Y, LabelStyle.Width, LabelStyle.Height);
-        widePanel = new HighlightSpec(HighlightStyle.X, HighlightStyle.Y, HighlightStyle.Width * 1.1f, HighlightStyle.Height * 1.25f);
+        largeBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 1.25f, HighlightStyle.Y * 1.25f);
+        smallBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 0.75f, HighlightStyle.Y * 0.75f);
+        tinyBox = new LabelSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 0.65f, HighlightStyle.Y * 0.65f);
+        listPanel = new HighlightSpec(LabelStyle.X, LabelStyle.Width, LabelStyle.Height, LabelStyle.Y);
+        widePanel = new HighlightSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 1.1f, HighlightStyle.Y * 1.25f);
 
         Resources.Typeface = new Binding.VoidHandler(ShowHud);
         Resources.IconSet = new Binding.ResetHandler(HideHud);

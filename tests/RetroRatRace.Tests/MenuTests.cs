@@ -51,10 +51,10 @@ public class MenuTests
 	{
 		PanelLayout2 layout = SkinLayout.Instance;
 		IBounds b = GameEngine.Instance.Game.Bounds;
-		float boxHeight = layout.LabelStyle.Height + layout.LabelStyle.Width * 3f + layout.ButtonStyle.Width * 1.5f;
-		float top = b.Top + (b.Height - boxHeight) / 2f + layout.LabelStyle.Height + layout.LabelStyle.Width * 3f + layout.ButtonStyle.Width * 0.75f;
+		float boxHeight = layout.LabelStyle.Y + layout.LabelStyle.Height * 3f + layout.ButtonStyle.Height * 1.5f;
+		float top = b.Top + (b.Height - boxHeight) / 2f + layout.LabelStyle.Y + layout.LabelStyle.Height * 3f + layout.ButtonStyle.Height * 0.75f;
 		float left = b.Left + (b.Width - layout.Metrics.Width) / 2f + layout.LabelStyle.X;
-		return new[] { ScreenX(left + layout.LabelStyle.Y / 4f * (1 + 2 * button)), ScreenY(top) };
+		return new[] { ScreenX(left + layout.LabelStyle.Width / 4f * (1 + 2 * button)), ScreenY(top) };
 	}
 
 	static void TapDialog(GameHarness game, int button)
