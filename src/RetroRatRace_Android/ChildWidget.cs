@@ -9,12 +9,12 @@ public abstract class ChildWidget
     private float offsetY;
     private float highlight;
     private bool focusPending;
-    private ChildWidget.ElementAligner aligner;
+    private ChildWidget.FocusEffect focusEffect;
     private ChildWidget.ElementPainter painter;
 
     public delegate void WidgetHandler(ChildWidget widget);
 
-    public delegate void ElementAligner(float x, float y, float alpha, ChildWidget widget);
+    public delegate void FocusEffect(float x, float y, float alpha, ChildWidget widget);
 
     public delegate void ElementPainter(ISpriteBatch batch, float x, float y, float alpha, ChildWidget widget);
 
@@ -35,8 +35,8 @@ public abstract class ChildWidget
         this.height = bounds.Height;
         this.highlight = 0f;
         this.focusPending = false;
-        this.aligner = bounds.PressHandler;
-        this.painter = bounds.ReleaseHandler;
+        this.focusEffect = bounds.FocusEffect;
+        this.painter = bounds.HighlightPainter;
     }
 
     public abstract void Update(WidgetContainer container, float x, float y, bool active);
@@ -171,9 +171,9 @@ public abstract class ChildWidget
         }
 
         this.focusPending = false;
-        if (this.aligner != null && this.isVisible && this.parent != null)
+        if (this.focusEffect != null && this.isVisible && this.parent != null)
         {
-            this.aligner(x, y, this.parent.TransitionPercent, this);
+            this.focusEffect(x, y, this.parent.TransitionPercent, this);
         }
     }
 

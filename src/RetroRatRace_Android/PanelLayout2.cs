@@ -134,9 +134,9 @@ public class PanelLayout2
 
         public float Y;
 
-        public ChildWidget.ElementAligner PressHandler;
+        public ChildWidget.FocusEffect FocusEffect;
 
-        public ChildWidget.ElementPainter ReleaseHandler;
+        public ChildWidget.ElementPainter HighlightPainter;
 
         public ElementBounds(float x, float width, float height, float y)
         {
@@ -144,8 +144,8 @@ public class PanelLayout2
             Width = width;
             Height = height;
             Y = y;
-            PressHandler = null;
-            ReleaseHandler = null;
+            FocusEffect = null;
+            HighlightPainter = null;
         }
     }
 

@@ -30,31 +30,31 @@ class SkinLayout : PanelLayout2
         TextBoxStyle.TextId = 0x02;
         TextBoxStyle.BackColor = SelectionBackColor;
         TextBoxStyle.FocusColor = SelectionHoverColor;
-        TextBoxStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawFocusGlow);
-        TextBoxStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
+        TextBoxStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawFocusGlow);
+        TextBoxStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnSmallDebris);
         HighlightStyle.TextId = 0x03;
         HighlightStyle.Spacing = 2f;
         HighlightStyle.BackColor = HighlightBackColor;
         HighlightStyle.HoverColor = HighlightHoverColor;
-        HighlightStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawHighlight);
-        HighlightStyle.PressHandler = new ChildWidget.ElementAligner(DrawStandard);
+        HighlightStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawHighlight);
+        HighlightStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnDebris);
         AltHighlightStyle.TextId = 0x03;
         AltHighlightStyle.BackColor = AltBackColor;
         AltHighlightStyle.HoverColor = AltHoverColor;
-        AltHighlightStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawHighlight);
-        AltHighlightStyle.PressHandler = new ChildWidget.ElementAligner(DrawStandard);
+        AltHighlightStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawHighlight);
+        AltHighlightStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnDebris);
         SelectionStyle.TextId = 2;
         SelectionStyle.BackColor = SelectionBackColor;
         SelectionStyle.HoverColor = SelectionHoverColor;
         SelectionStyle.SelectedColor = SelectionTextColor;
-        SelectionStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawSelectionGlow);
-        SelectionStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
+        SelectionStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawSelectionGlow);
+        SelectionStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnSmallDebris);
         ScrollBarStyle.TextId = 3;
         ScrollBarStyle.Spacing = 2;
         ScrollBarStyle.BackColor = HighlightBackColor;
         ScrollBarStyle.HoverColor = HighlightHoverColor;
-        ScrollBarStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawFocusGlow);
-        ScrollBarStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
+        ScrollBarStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawFocusGlow);
+        ScrollBarStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnSmallDebris);
 
         largeBox.TextId = 3;
         largeBox.Spacing = 1f;
@@ -70,22 +70,22 @@ class SkinLayout : PanelLayout2
         listPanel.Spacing = 2;
         listPanel.BackColor = AltBackColor;
         listPanel.HoverColor = AltHoverColor;
-        listPanel.ReleaseHandler = new ChildWidget.ElementPainter(DrawHighlight);
-        listPanel.PressHandler = new ChildWidget.ElementAligner(DrawStandard);
+        listPanel.HighlightPainter = new ChildWidget.ElementPainter(DrawHighlight);
+        listPanel.FocusEffect = new ChildWidget.FocusEffect(SpawnDebris);
         widePanel.TextId = 3;
         widePanel.Spacing = 2;
         widePanel.BackColor = WideBackColor;
         widePanel.HoverColor = WideHoverColor;
-        widePanel.ReleaseHandler = new ChildWidget.ElementPainter(DrawHighlight);
-        widePanel.PressHandler = new ChildWidget.ElementAligner(DrawStandard);
+        widePanel.HighlightPainter = new ChildWidget.ElementPainter(DrawHighlight);
+        widePanel.FocusEffect = new ChildWidget.FocusEffect(SpawnDebris);
 
         SliderStyle.Renderer = new Slider.RenderDelegate(DrawBorderedBox);
         SliderStyle.ThumbSize = 1f;
         SliderStyle.TrackPadding = 1f;
         SliderStyle.BackColor = SliderBackColor;
         SliderStyle.ThumbColor = SliderThumbColor;
-        SliderStyle.ReleaseHandler = new ChildWidget.ElementPainter(DrawFocusGlow);
-        SliderStyle.PressHandler = new ChildWidget.ElementAligner(DrawCentered);
+        SliderStyle.HighlightPainter = new ChildWidget.ElementPainter(DrawFocusGlow);
+        SliderStyle.FocusEffect = new ChildWidget.FocusEffect(SpawnSmallDebris);
 
         LabelStyle.Size *= 0.9f;
 
@@ -361,17 +361,17 @@ class SkinLayout : PanelLayout2
         sliderBatch.End(batch);
     }
 
-    public static void DrawStandard(float x, float y, float alpha, ChildWidget widget)
+    public static void SpawnDebris(float x, float y, float alpha, ChildWidget widget)
     {
-        DrawScaledBar(x, y, alpha, widget, 1f);
+        SpawnScaledDebris(x, y, alpha, widget, 1f);
     }
 
-    public static void DrawCentered(float x, float y, float alpha, ChildWidget widget)
+    public static void SpawnSmallDebris(float x, float y, float alpha, ChildWidget widget)
     {
-        DrawScaledBar(x, y, alpha, widget, 0.5f);
+        SpawnScaledDebris(x, y, alpha, widget, 0.5f);
     }
 
-    public static void DrawScaledBar(float x, float y, float alpha,
+    public static void SpawnScaledDebris(float x, float y, float alpha,
         ChildWidget widget, float scale)
     {
         if (alpha <= 0)
