@@ -4,11 +4,11 @@ public class Binding
     private const float OpenSeconds = 0.25f;
     private const float TextRows = 3f;
 
-    public delegate void VoidHandler();
+    public delegate void OpenHandler();
 
-    public delegate void ResetHandler();
+    public delegate void UpdateHandler();
 
-    public delegate void ChangeHandler(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque);
+    public delegate void FramePainter(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque);
 
     private PanelLayout2 layout;
     private IInputSink owner;
@@ -35,7 +35,7 @@ public class Binding
         this.elapsedFrames = 0f;
     }
 
-    public static void IgnoreChange(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
+    public static void DrawNoFrame(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
     {
     }
 
@@ -72,9 +72,9 @@ public class Binding
         this.elapsedFrames = 0f;
         screen.OpenDialog(this);
 
-        if (this.layout.Resources.Typeface != null)
+        if (this.layout.DialogHooks.OnOpen != null)
         {
-            this.layout.Resources.Typeface();
+            this.layout.DialogHooks.OnOpen();
         }
     }
 
@@ -131,9 +131,9 @@ public class Binding
             }
         }
 
-        if (this.layout.Resources.IconSet != null)
+        if (this.layout.DialogHooks.OnUpdate != null)
         {
-            this.layout.Resources.IconSet();
+            this.layout.DialogHooks.OnUpdate();
         }
 
         IPlayerStats input = GameEngine.Instance.GameSurface;
@@ -325,7 +325,7 @@ public class Binding
 
         float alpha = this.Alpha;
         IBounds bounds = GameEngine.Instance.Game.Bounds;
-        this.layout.Resources.Theme(batch, bounds.Left, this.BoxTop, bounds.Width, this.BoxHeight, alpha, false);
+        this.layout.DialogHooks.DrawFrame(batch, bounds.Left, this.BoxTop, bounds.Width, this.BoxHeight, alpha, false);
 
         PanelLayout2.LabelSpec label = this.layout.LabelStyle;
         batch.DrawWrappedText(label.TextId, label.Size, this.ContentLeft, this.BoxTop + label.Y, this.ContentWidth, this.TextHeight, this.text, SpriteFlags.Center, label.Font, label.BackColor.ScaleAlphaPercent(alpha), false, new float?(label.Spacing));

@@ -79,7 +79,7 @@ internal class StatusBarPanel : ObjectEditor
     }
 
     public StatusBarPanel()
-        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, ((PanelLayout2)SkinLayout.Instance).Resources, 107u, 2u, 3u)
+        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, ((PanelLayout2)SkinLayout.Instance).DialogHooks, 107u, 2u, 3u)
     { }
 
     protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)

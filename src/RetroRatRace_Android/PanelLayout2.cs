@@ -1,6 +1,6 @@
 public class PanelLayout2
 {
-    private PanelLayout2.ResourceSet resources;
+    private PanelLayout2.DialogHookSet dialogHooks;
     private PanelLayout2.WindowMetrics metrics;
     private PanelLayout2.LabelSpec labelStyle;
     private PanelLayout2.ButtonSpec buttonStyle;
@@ -22,7 +22,7 @@ public class PanelLayout2
         float smallInsetFactor = 0.125f;
         float dividerHeight = screenHeight / 32f;
 
-        this.resources = new PanelLayout2.ResourceSet();
+        this.dialogHooks = new PanelLayout2.DialogHookSet();
         this.metrics = new PanelLayout2.WindowMetrics(screenWidth, screenHeight);
         this.labelStyle = new PanelLayout2.LabelSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
         this.buttonStyle = new PanelLayout2.ButtonSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
@@ -35,10 +35,10 @@ public class PanelLayout2
         this.sliderStyle = new PanelLayout2.SliderSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
     }
 
-    public ResourceSet Resources
+    public DialogHookSet DialogHooks
     {
-        get { return this.resources; }
-        set { this.resources = value; }
+        get { return this.dialogHooks; }
+        set { this.dialogHooks = value; }
     }
 
     public WindowMetrics Metrics
@@ -149,18 +149,18 @@ public class PanelLayout2
         }
     }
 
-    public class ResourceSet
+    public class DialogHookSet
     {
-        public Binding.VoidHandler Typeface;
+        public Binding.OpenHandler OnOpen;
 
-        public Binding.ResetHandler IconSet;
+        public Binding.UpdateHandler OnUpdate;
 
-        public Binding.ChangeHandler Theme;
+        public Binding.FramePainter DrawFrame;
 
-        public ResourceSet()
+        public DialogHookSet()
         {
-            this.IconSet = null;
-            this.Theme = new Binding.ChangeHandler(Binding.IgnoreChange);
+            this.OnUpdate = null;
+            this.DrawFrame = new Binding.FramePainter(Binding.DrawNoFrame);
         }
     }
 

@@ -19,9 +19,9 @@ class SkinLayout : PanelLayout2
         listPanel = new HighlightSpec(LabelStyle.X, LabelStyle.Width, LabelStyle.Height, LabelStyle.Y);
         widePanel = new HighlightSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 1.1f, HighlightStyle.Y * 1.25f);
 
-        Resources.Typeface = new Binding.VoidHandler(ShowHud);
-        Resources.IconSet = new Binding.ResetHandler(HideHud);
-        Resources.Theme = new Binding.ChangeHandler(DrawFrame);
+        DialogHooks.OnOpen = new Binding.OpenHandler(ClearParticles);
+        DialogHooks.OnUpdate = new Binding.UpdateHandler(UpdateParticles);
+        DialogHooks.DrawFrame = new Binding.FramePainter(DrawFrame);
         LabelStyle.TextId = 0x02;
         LabelStyle.BackColor = HighlightColor;
         ButtonStyle.TextId = 0x02;
@@ -231,12 +231,12 @@ class SkinLayout : PanelLayout2
         get { return new Rgba(0xff, 0xff, 0xa0, 0xe0); }
     }
 
-    public static void ShowHud()
+    public static void ClearParticles()
     {
         ComponentHub.Instance.PauseMenu.SetVisible(true);
     }
 
-    public static void HideHud()
+    public static void UpdateParticles()
     {
         ComponentHub.Instance.PauseMenu.ResetParticles();
     }
