@@ -36,7 +36,7 @@ internal class AudioOptionsScreen : GlowButtonBase {
             GameEngine.Instance.HostView.PlayEffect(1u, 4u, 35f, 1f);
         }
     }
-    public override void OnFocusGained(ChildWidget widget) {
+    public override void OnValueChanged(ChildWidget widget) {
         if (widget == musicSlider) {
             GameEngine.Instance.HostView.MusicVolume = musicSlider.Percent;
         } else if (widget == effectsSlider) {

@@ -23,7 +23,7 @@ internal class BrightnessScreen : GlowButtonBase {
     public override void OnShowing() {
         brightnessSlider.Percent = GameEngine.Instance.GameSurface.Health;
     }
-    public override void OnFocusGained(ChildWidget widget) {
+    public override void OnValueChanged(ChildWidget widget) {
         if (widget == brightnessSlider) {
             GameEngine.Instance.GameSurface.Health = brightnessSlider.Percent;
         }

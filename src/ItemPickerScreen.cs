@@ -114,7 +114,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         GameEngine.Instance.Game.Display.Quality = savedQuality;
         PushScreen(ComponentHub.Instance.ThrottleControl, false);
     }
-    public override void OnFocusGained(ChildWidget widget) {
+    public override void OnValueChanged(ChildWidget widget) {
         if (widget == scaleSlider) {
             GameEngine.Instance.Game.ScalePercent = (int)scaleSlider.Percent;
         } else if (widget == modeFilter) {

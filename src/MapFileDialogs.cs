@@ -121,7 +121,7 @@ abstract class TextPromptBase : WidgetContainer
         batch.Submit(new Rgba(0, 0, 0, 128).ScaleAlphaPercent(TransitionPercent));
     }
 
-    public override void OnFocusGained(ChildWidget sender)
+    public override void OnValueChanged(ChildWidget sender)
     {
         foreach (ListItem entry in entries)
         {
@@ -130,7 +130,7 @@ abstract class TextPromptBase : WidgetContainer
         }
     }
 
-    public override void OnFocusLost(ChildWidget sender)
+    public override void OnTextEdited(ChildWidget sender)
     {
         if (sender == filenameBox)
             entries[0].ClearFollowing();

@@ -88,7 +88,7 @@ internal class EnumSelector : ScalableWidget
             this.currentValue = value;
             if (this.Parent != null)
             {
-                this.Parent.OnFocusGained(this);
+                this.Parent.OnValueChanged(this);
             }
         }
     }

@@ -172,7 +172,7 @@ internal class ListItem : ScalableWidget
             return;
         }
 
-        this.Parent.OnFocusGained(this);
+        this.Parent.OnValueChanged(this);
     }
 
     private uint? FindGroupStart()

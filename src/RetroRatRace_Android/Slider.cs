@@ -108,7 +108,7 @@ public class Slider : ChildWidget
             this.percent = value;
             if (value != previous && this.Parent != null)
             {
-                this.Parent.OnFocusGained(this);
+                this.Parent.OnValueChanged(this);
             }
         }
     }

@@ -80,7 +80,7 @@ internal class TextBox2 : ChildWidget
             }
         }
 
-        this.Parent.OnFocusGained(this);
+        this.Parent.OnValueChanged(this);
     }
 
     public void SetText(System.Text.StringBuilder value)
@@ -95,7 +95,7 @@ internal class TextBox2 : ChildWidget
             }
         }
 
-        this.Parent.OnFocusGained(this);
+        this.Parent.OnValueChanged(this);
     }
 
     public string Text
@@ -267,8 +267,8 @@ internal class TextBox2 : ChildWidget
         }
 
         this.text.Append(c);
-        this.Parent.OnFocusGained(this);
-        this.Parent.OnFocusLost(this);
+        this.Parent.OnValueChanged(this);
+        this.Parent.OnTextEdited(this);
     }
 
     internal override void Backspace()
@@ -276,8 +276,8 @@ internal class TextBox2 : ChildWidget
         if (this.text.Length > 0)
         {
             this.text.Length = this.text.Length - 1;
-            this.Parent.OnFocusGained(this);
-            this.Parent.OnFocusLost(this);
+            this.Parent.OnValueChanged(this);
+            this.Parent.OnTextEdited(this);
         }
     }
 }

@@ -198,8 +198,8 @@ public abstract class WidgetContainer : IInputSink
    public virtual void OnLateUpdate() {}
    public virtual void OnSelected( ChildWidget child ) {}
    public virtual void OnDeselected( ChildWidget child ) {}
-   public virtual void OnFocusGained( ChildWidget child ) {}
-   public virtual void OnFocusLost( ChildWidget child ) {}
+   public virtual void OnValueChanged( ChildWidget child ) {}
+   public virtual void OnTextEdited( ChildWidget child ) {}
    public virtual void DrawBackground( ISpriteBatch batch ) 
    {
       batch.Submit( new Rgb( (byte) 0, (byte) 0, (byte) 0 ) );
