@@ -472,7 +472,7 @@ class MapEditor : UiScreen
         }
     }
 
-    public override void OnMouseDown(uint button, TouchState state)
+    public override void OnPointerUp(uint button, TouchState state)
     {
         if (button == 1u && panStart.HasValue)
             panStart = null;
@@ -485,7 +485,7 @@ class MapEditor : UiScreen
             pinchStart = new Vector(overlay.OriginX, overlay.OriginY);
     }
 
-    public override void OnMouseUp(uint button, TouchState state)
+    public override void OnTouchEnded(uint button, TouchState state)
     {
         if (pinchStart.HasValue && (button == 0u || button == 1u))
         {

@@ -18,9 +18,9 @@ public abstract class IInputSink : GameScreen
    public abstract void Render( ISpriteBatch batch );
    public abstract bool IsOpened { get; }
    public virtual void HandleKeyDown( ButtonCode button ) {}
-   public virtual void HandleSelect( ButtonCode button ) {}
+   public virtual void HandleKeyUp( ButtonCode button ) {}
    public virtual void HandleChar( char character ) {}
-   public virtual void HandleMouseMove( uint button, TouchState touch ) {}
+   public virtual void HandlePointerDown( uint button, TouchState touch ) {}
    public virtual void HandleClick( uint button, TouchState touch ) {}
    public virtual void HandleTouchDown( uint button, TouchState touch ) {}
    public virtual void HandleTouchUp( uint button, TouchState touch ) {}
@@ -91,7 +91,7 @@ public abstract class IInputSink : GameScreen
       if( this.dialog != null )
          this.dialog.HandleKeyUp( button );
       else
-         this.HandleSelect( button );
+         this.HandleKeyUp( button );
    }
 
    public sealed override void WriteChar( char character )
@@ -105,7 +105,7 @@ public abstract class IInputSink : GameScreen
       if( this.dialog != null )
          this.dialog.HandlePress( touch );
       else
-         this.HandleMouseMove( pointer, touch );
+         this.HandlePointerDown( pointer, touch );
    }
 
    public sealed override void PrintLeft( uint pointer, TouchState touch )

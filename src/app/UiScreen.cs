@@ -40,9 +40,9 @@ public abstract class UiScreen : IInputSink
    public virtual void OnKeyDown( ButtonCode button ) {}
    public virtual void OnKeyUp( ButtonCode button ) {}
    public virtual void OnPointerDown( uint button, TouchState state ) {}
-   public virtual void OnMouseDown( uint button, TouchState state ) {}
+   public virtual void OnPointerUp( uint button, TouchState state ) {}
    public virtual void OnTouchStarted( uint button, TouchState state ) {}
-   public virtual void OnMouseUp( uint button, TouchState state ) {}
+   public virtual void OnTouchEnded( uint button, TouchState state ) {}
 
    public bool IsHovered { get { return this.hovered != null; } }
 
@@ -183,7 +183,7 @@ public abstract class UiScreen : IInputSink
       this.OnKeyDown( button );
    }
 
-   public override void HandleSelect( ButtonCode button )
+   public override void HandleKeyUp( ButtonCode button )
    {
       this.OnKeyUp( button );
    }
@@ -194,7 +194,7 @@ public abstract class UiScreen : IInputSink
          this.focused.OnChar( character );
    }
 
-   public override void HandleMouseMove( uint button, TouchState touch )
+   public override void HandlePointerDown( uint button, TouchState touch )
    {
       this.pressed = null;
       if( button == 0 && this.TransitionPercent >= 100.0f )
@@ -214,7 +214,7 @@ public abstract class UiScreen : IInputSink
          return;
       }
 
-      this.OnMouseDown( button, touch );
+      this.OnPointerUp( button, touch );
    }
 
    public override void HandleTouchDown( uint button, TouchState touch )
@@ -224,6 +224,6 @@ public abstract class UiScreen : IInputSink
 
    public override void HandleTouchUp( uint button, TouchState touch )
    {
-      this.OnMouseUp( button, touch );
+      this.OnTouchEnded( button, touch );
    }
 }

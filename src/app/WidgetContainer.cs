@@ -590,7 +590,7 @@ public abstract class WidgetContainer : IInputSink
       }
    }
     
-   public override void HandleSelect( ButtonCode button )
+   public override void HandleKeyUp( ButtonCode button )
    {
       if( this.TransitionPercent < 100.0f )
          return;
@@ -614,10 +614,10 @@ public abstract class WidgetContainer : IInputSink
       }
    }
 
-   public override void HandleMouseMove( uint button, TouchState touch )
+   public override void HandlePointerDown( uint button, TouchState touch )
    {
       if (this.owner != null)
-          owner.HandleMouseMove(button, touch);
+          owner.HandlePointerDown(button, touch);
    }
       
    public override void HandleClick( uint button, TouchState touch )
