@@ -1,6 +1,6 @@
 internal class CreateProfileScreen : GlowButtonBase {
     private LabelElement titleLabel;
-    private TextBox2 nameBox;
+    private TextBoxElement nameBox;
     private ScalableWidget helpButton;
     private ScalableWidget suggestButton;
     private ScalableWidget okButton;
@@ -12,7 +12,7 @@ internal class CreateProfileScreen : GlowButtonBase {
         titleLabel = new LabelElement(SkinLayout.Instance.LargeBoxStyle, 69u);
         AddChild(titleLabel, true);
         AddChild(new Divider(SkinLayout.Instance, 2f), true);
-        nameBox = new TextBox2(SkinLayout.Instance);
+        nameBox = new TextBoxElement(SkinLayout.Instance);
         nameBox.AllowedChars = GameEngine.Instance.InputState.AllowedNameChars;
         nameBox.MaxLength = GameEngine.Instance.InputState.MaxNameLength;
         AddChild(nameBox, true);

@@ -7,7 +7,7 @@ abstract class TextPromptBase : WidgetContainer
 
     LabelElement titleLabel;
 
-    TextBox2 filenameBox;
+    TextBoxElement filenameBox;
 
     const int maxChecks = 6;
 
@@ -66,7 +66,7 @@ abstract class TextPromptBase : WidgetContainer
         titleLabel = new LabelElement(SkinLayout.Instance);
         AddChild(titleLabel, true);
 
-        filenameBox = new TextBox2(SkinLayout.Instance);
+        filenameBox = new TextBoxElement(SkinLayout.Instance);
         AddChild(filenameBox, true);
 
         for (int i = 0; i < maxChecks; i++)

@@ -74,7 +74,7 @@ class MapSlotDialog : GlowButtonBase
 abstract class TextEntryPanelBase : GlowButtonBase
 {
     protected LabelElement nameLabel;
-    protected TextBox2 nameField;
+    protected TextBoxElement nameField;
     protected ScalableWidget createButton;
     protected ScalableWidget enterButton;
     protected ScalableWidget cancelEntryButton;
@@ -102,7 +102,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         AddChild(new Divider(SkinLayout.Instance), true);
 
-        nameField = new TextBox2(SkinLayout.Instance);
+        nameField = new TextBoxElement(SkinLayout.Instance);
         nameField.AllowedChars = StringTable.Get(3035);
         nameField.MaxLength = 20u;
         AddChild(nameField, true);

@@ -1,4 +1,4 @@
-internal class AnyCharTextBox : TextBox2
+internal class AnyCharTextBox : TextBoxElement
 {
     public AnyCharTextBox(PanelLayout2 layout) : this(layout.TextBoxStyle)
     {

@@ -314,9 +314,9 @@ class SkinLayout : PanelLayout2
         {
             width = ((LabelElement)widget).TextWidth;
         }
-        else if (widget is TextBox2)
+        else if (widget is TextBoxElement)
         {
-            width = ((TextBox2)widget).TextWidth;
+            width = ((TextBoxElement)widget).TextWidth;
         }
         width *= 2;
         float left = x + widget.Width / 2f - width / 2f;
@@ -385,9 +385,9 @@ class SkinLayout : PanelLayout2
             width = ((ScalableWidget)widget).TextWidth;
             x += (widget.Width - width) / 2f;
         }
-        else if (widget is TextBox2)
+        else if (widget is TextBoxElement)
         {
-            width = ((TextBox2)widget).TextWidth;
+            width = ((TextBoxElement)widget).TextWidth;
             x += (widget.Width - width) / 2f;
         }
         else

@@ -153,7 +153,7 @@ public class NetworkTests : IDisposable
 		game.TapChild("optionsButton");
 		CreateProfileScreen screen = ComponentHub.Instance.HornControl;
 		Assert.Same(screen, game.Current);
-		TextBox2 box = (TextBox2)Field(screen, "nameBox");
+		TextBoxElement box = (TextBoxElement)Field(screen, "nameBox");
 
 		Assert.False(GameEngine.Instance.InputState.IsConnected);
 		game.Key(66);

@@ -20,7 +20,7 @@ public class ProfileTests
 
 	static string NameField(GameHarness game)
 	{
-		return ((TextBox2)((WidgetContainer)game.Current).GetChild(2)).Text;
+		return ((TextBoxElement)((WidgetContainer)game.Current).GetChild(2)).Text;
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 using System.Linq;
 
-internal class TextBox2 : ChildWidget
+internal class TextBoxElement : ChildWidget
 {
     private uint textId;
     private float size;
@@ -15,11 +15,11 @@ internal class TextBox2 : ChildWidget
     private Rgba focusColor;
     private bool keyboardVisible;
 
-    public TextBox2(PanelLayout2 layout) : this(layout.TextBoxStyle)
+    public TextBoxElement(PanelLayout2 layout) : this(layout.TextBoxStyle)
     {
     }
 
-    public TextBox2(PanelLayout2.TextBoxSpec style) : base(style)
+    public TextBoxElement(PanelLayout2.TextBoxSpec style) : base(style)
     {
         this.textId = style.TextId;
         this.size = style.FontSize;
