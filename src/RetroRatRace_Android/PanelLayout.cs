@@ -87,12 +87,12 @@ internal class StatusBarPanel : ObjectEditor
         GameSession.Instance.Renderer.DrawStatusBar(batcher, xpos, ypos, width, height, parentPanelForm.TransitionFraction * 0.8f);
     }
 
-    protected override TextLabel2 CreateTitle(float x, float y, float w)
+    protected override CaptionLabel CreateTitle(float x, float y, float w)
     {
         return new HighlightPanel(x, y, w, TitleHeight);
     }
 
-    protected override TextLabel2 CreateSubtitle(float x, float y, float w)
+    protected override CaptionLabel CreateSubtitle(float x, float y, float w)
     {
         return new ShadowPanel(x, y, w, SubtitleHeight);
     }
@@ -112,7 +112,7 @@ internal class StatusBarPanel : ObjectEditor
         SetOrigin(PanelLeft, GameEngine.Instance.Game.Bounds.Top);
     }
 
-    public class HighlightPanel : TextLabel2
+    public class HighlightPanel : CaptionLabel
     {
         public HighlightPanel(float x, float y, float w, float h)
             : base(x, y, w, h)
@@ -128,7 +128,7 @@ internal class StatusBarPanel : ObjectEditor
         }
     }
 
-    public class ShadowPanel : TextLabel2
+    public class ShadowPanel : CaptionLabel
     {
         public ShadowPanel(float x, float y, float w, float h)
             : base(x, y, w, h)

@@ -30,8 +30,8 @@ public abstract class ObjectEditor : IWidget
       this.bound = false;
    }
 
-   protected abstract TextLabel2 CreateTitle( float x, float y, float w );
-   protected abstract TextLabel2 CreateSubtitle( float x, float y, float w );
+   protected abstract CaptionLabel CreateTitle( float x, float y, float w );
+   protected abstract CaptionLabel CreateSubtitle( float x, float y, float w );
    protected abstract PropertyEditor CreateValueEditor( float x, float y, float w );
    protected abstract EnumEditor CreateEnumEditor( float x, float y, float w );
    public abstract void Reposition();
@@ -86,7 +86,7 @@ public abstract class ObjectEditor : IWidget
       float inner = this.width - this.marginX * 2.0f;
       float top = this.marginY;
 
-      TextLabel2 title = this.CreateTitle( this.marginX, top, inner );
+      CaptionLabel title = this.CreateTitle( this.marginX, top, inner );
       title.Value = this.titleId;
       this.AddItem( title );
       top += title.Height;
@@ -99,7 +99,7 @@ public abstract class ObjectEditor : IWidget
                continue;
 
             top += this.marginY;
-            TextLabel2 subtitle = this.CreateSubtitle( this.marginX, top, inner );
+            CaptionLabel subtitle = this.CreateSubtitle( this.marginX, top, inner );
             subtitle.Value = attribute.LabelId;
             this.AddItem( subtitle );
             top += subtitle.Height;

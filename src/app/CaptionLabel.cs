@@ -1,10 +1,10 @@
 using System;
 
-public abstract class TextLabel2 : ControlBase
+public abstract class CaptionLabel : ControlBase
 {
    private uint value;
 
-   public TextLabel2( float x, float y, float width, float height ) :
+   public CaptionLabel( float x, float y, float width, float height ) :
       base( x, y, width, height )
    {
       this.value = TextTable.DefaultId;
