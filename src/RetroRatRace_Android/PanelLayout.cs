@@ -38,7 +38,7 @@ internal class PanelLayout
     public class FadePanel : AnchoredPosition
     {
         public FadePanel(AnchoredPosition.AnchorSide package)
-            : base(package, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
+            : base(package, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justification.Default)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)

@@ -9,7 +9,7 @@ public abstract class AnchoredPosition : IWidget
       Normal = 0,
    }
 
-   public enum Justify2
+   public enum Justification
    {
       Default = 0,
    }
@@ -19,11 +19,11 @@ public abstract class AnchoredPosition : IWidget
    private float height;
 
    public AnchoredPosition( AnchoredPosition.AnchorSide side, float width ) :
-      this( side, width, DockedRegion.Auto, AnchoredPosition.Justify2.Default )
+      this( side, width, DockedRegion.Auto, AnchoredPosition.Justification.Default )
    {
    }
 
-   public AnchoredPosition( AnchoredPosition.AnchorSide side, float width, float height, AnchoredPosition.Justify2 justify )
+   public AnchoredPosition( AnchoredPosition.AnchorSide side, float width, float height, AnchoredPosition.Justification justify )
    {
       this.anchor = side;
       this.width = width;
