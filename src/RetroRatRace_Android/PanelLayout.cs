@@ -614,7 +614,7 @@ internal class GameEngine : IGameContext
     private TurnQueue turnQueue = new TurnQueue();
     private TextTable textTable = new TextTable();
     private CallbackRegistry callbackRegistry = new CallbackRegistry();
-    private ScreenResources screenResources;
+    private ProfileStore screenResources;
     private GameRenderer renderer;
     private IResourceRegistry resourceRegistry;
     private IDialogue dialogue;
@@ -682,7 +682,7 @@ internal class GameEngine : IGameContext
             {
                 renderer = Services.GetClock();
                 resourceRegistry = Services.GetAudio(audioEnabled);
-                screenResources = new ScreenResources(Services.FileSystem);
+                screenResources = new ProfileStore(Services.FileSystem);
 
                 turnQueue.SwitchTo(gameState, 0.0f, 0.0f, false);
             }
@@ -780,7 +780,7 @@ internal class GameEngine : IGameContext
 
     public IConfigStore DefaultTheme
     {
-        get { return screenResources.Themes.Default; }
+        get { return screenResources.Stores.Settings; }
     }
 
     public string BuildName
@@ -849,7 +849,7 @@ internal class GameEngine : IGameContext
 
     public IConfigStore FallbackTheme
     {
-        get { return screenResources.Themes.Fallback; }
+        get { return screenResources.Stores.Progress; }
     }
 
     public IEntityPool Game

@@ -1,26 +1,26 @@
 using System.Collections.Generic;
 
 // Player profiles (save slots), each a folder with its own settings and progress stores
-internal class ScreenResources : IResourceTable
+internal class ProfileStore : IResourceTable
 {
     private const string ProfilesFolder = "profiles";
     private const string ConfigFile = "config.txt";
     private const string ProgressFile = "progress.txt";
 
     private IFileAccess files;
-    private ThemeSet themes;
+    private StoreSet stores;
     private string currentName;
 
-    public ScreenResources(IFileAccess files)
+    public ProfileStore(IFileAccess files)
     {
         this.files = files;
-        themes = new ThemeSet(new ConfigStore(files, "", ConfigFile));
+        stores = new StoreSet(new ConfigStore(files, "", ConfigFile));
     }
 
-    // Default is the loaded profile's settings, Fallback its progress (both the app-wide store when none is loaded)
-    public ThemeSet Themes
+    // Settings is the loaded profile's settings, Progress its progress (both the app-wide store when none is loaded)
+    public StoreSet Stores
     {
-        get { return themes; }
+        get { return stores; }
     }
 
     private string[] Names
@@ -136,7 +136,7 @@ internal class ScreenResources : IResourceTable
         return true;
     }
 
-    // Loads the profile: its stores become Themes.Default and Themes.Fallback
+    // Loads the profile: its stores become Stores.Settings and Stores.Progress
     public void Unload(string name)
     {
         string existing = FindName(name);
@@ -147,8 +147,8 @@ internal class ScreenResources : IResourceTable
         }
 
         currentName = existing;
-        themes.Default = new ConfigStore(files, FolderOf(existing), ConfigFile);
-        themes.Fallback = new ConfigStore(files, FolderOf(existing), ProgressFile);
+        stores.Settings = new ConfigStore(files, FolderOf(existing), ConfigFile);
+        stores.Progress = new ConfigStore(files, FolderOf(existing), ProgressFile);
     }
 
     public bool IsOpen
@@ -165,16 +165,16 @@ internal class ScreenResources : IResourceTable
     public void Reload()
     {
         currentName = null;
-        themes.Reset();
+        stores.Reset();
     }
 
-    internal class ThemeSet
+    internal class StoreSet
     {
         private IConfigStore shared;
-        private IConfigStore fallback;
-        private IConfigStore current;
+        private IConfigStore progress;
+        private IConfigStore settings;
 
-        public ThemeSet(IConfigStore shared)
+        public StoreSet(IConfigStore shared)
         {
             this.shared = shared;
             Reset();
@@ -182,20 +182,20 @@ internal class ScreenResources : IResourceTable
 
         public void Reset()
         {
-            current = shared;
-            fallback = shared;
+            settings = shared;
+            progress = shared;
         }
 
-        public IConfigStore Default
+        public IConfigStore Settings
         {
-            get { return current; }
-            set { current = value; }
+            get { return settings; }
+            set { settings = value; }
         }
 
-        public IConfigStore Fallback
+        public IConfigStore Progress
         {
-            get { return fallback; }
-            set { fallback = value; }
+            get { return progress; }
+            set { progress = value; }
         }
     }
 }
