@@ -11,7 +11,7 @@ class MenuPanel : UiScreen {
     List<MenuItem>                 commands = new List<MenuItem>();
 
     RootPanel                      rootPanel;
-    ScrollHandle                   commandLine;
+    CommandLineBox                 commandLine;
     TextButton                     logButton;
     TextButton                     helpButton;
     TextButton                     cancelButton;
@@ -63,7 +63,7 @@ class MenuPanel : UiScreen {
     public override void Initialize() {
         rootPanel = new RootPanel();
 
-        commandLine = new ScrollHandle(appearanceCombo);
+        commandLine = new CommandLineBox(appearanceCombo);
 
         logButton = new TextButton(appearanceCombo, "Log Enabled", new Rgb(0.25f, 1.00f, 0.25f));
         helpButton = new TextButton(appearanceCombo, "Configure view to exit console command entry mode", new Rgb(0.25f, 0.65f, 1.00f));
