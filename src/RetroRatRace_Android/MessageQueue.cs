@@ -16,7 +16,7 @@ internal class MessageQueue
     }
 
     // Hands every queued message to printer, oldest first
-    public void Enqueue(ITextPrinter printer)
+    public void DispatchAll(ITextPrinter printer)
     {
         while (true)
         {

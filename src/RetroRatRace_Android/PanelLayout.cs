@@ -766,7 +766,7 @@ internal class GameEngine : IGameContext
 
     public void PostMessage(ITextPrinter container)
     {
-        messageQueue.Enqueue(container);
+        messageQueue.DispatchAll(container);
     }
     
     public void RefreshHost()
