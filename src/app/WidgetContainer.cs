@@ -291,7 +291,7 @@ public abstract class WidgetContainer : IInputSink
       this.owner = screen;
    }
 
-   public void SetPosition( float width, float height )
+   public void SetSize( float width, float height )
    {
       this.width = width;
       this.height = height;
