@@ -13,7 +13,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     private LabelElement infoLabel;
     private ScalableWidget applyButton;
     private ScalableWidget cancelButton;
-    private Binding confirmDialog;
+    private MessageDialog confirmDialog;
     private int savedScale;
     private ResultGrade savedQuality;
     public override void OnEnter() {
@@ -62,7 +62,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         AddChild(applyButton, true);
         cancelButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 1u);
         AddChild(cancelButton, true);
-        confirmDialog = new Binding(SkinLayout.Instance);
+        confirmDialog = new MessageDialog(SkinLayout.Instance);
         confirmDialog.SetTimeout(7f, 60f);
     }
     public override void OnShown() {
@@ -124,13 +124,13 @@ internal class ItemPickerScreen : GlowButtonBase {
             ApplyQuality();
         }
     }
-    public override void OnDialogResult(Binding dialog) {
+    public override void OnDialogResult(MessageDialog dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.ConfirmMode();
             PushScreen(ComponentHub.Instance.ThrottleControl, false);
         }
     }
-    public override void OnDialogCancelled(Binding dialog) {
+    public override void OnDialogCancelled(MessageDialog dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.RevertMode();
         }

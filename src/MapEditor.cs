@@ -55,10 +55,10 @@ class MapEditor : UiScreen
     ControlBase undoButton;
     ControlBase redoButton;
 
-    Binding errorPrompt;
-    Binding exitPrompt;
-    Binding newPrompt;
-    Binding openPrompt;
+    MessageDialog errorPrompt;
+    MessageDialog exitPrompt;
+    MessageDialog newPrompt;
+    MessageDialog openPrompt;
 
     StatusBarPanel statusPanel;
     LoadMapDialog loadDialog;
@@ -242,10 +242,10 @@ class MapEditor : UiScreen
         redoButton = new ToolbarIcons.FlagRightIcon(x);
         actionPanel.AddItem(redoButton);
 
-        errorPrompt = new Binding(SkinLayout.Instance);
-        exitPrompt = new Binding(SkinLayout.Instance);
-        newPrompt = new Binding(SkinLayout.Instance);
-        openPrompt = new Binding(SkinLayout.Instance);
+        errorPrompt = new MessageDialog(SkinLayout.Instance);
+        exitPrompt = new MessageDialog(SkinLayout.Instance);
+        newPrompt = new MessageDialog(SkinLayout.Instance);
+        openPrompt = new MessageDialog(SkinLayout.Instance);
 
         statusPanel = new StatusBarPanel();
         AddListener(statusPanel);
@@ -443,7 +443,7 @@ class MapEditor : UiScreen
             showHelp = !showHelp;
     }
 
-    public override void OnDialogResult(Binding sender)
+    public override void OnDialogResult(MessageDialog sender)
     {
         if (sender == exitPrompt)
             Exit();

@@ -20,7 +20,7 @@ abstract class TextPromptBase : WidgetContainer
     ScalableWidget okButton;
     ScalableWidget cancelButton;
 
-    Binding resultLabel;
+    MessageDialog resultLabel;
 
     protected abstract void ApplyInput();
 
@@ -91,7 +91,7 @@ abstract class TextPromptBase : WidgetContainer
         cancelButton.SetTextId(1u);
         AddChild(cancelButton, true);
 
-        resultLabel = new Binding(SkinLayout.Instance);
+        resultLabel = new MessageDialog(SkinLayout.Instance);
     }
 
     public override void OnShowing()
@@ -196,7 +196,7 @@ class LoadMapDialog : TextPromptBase
 
 class SaveMapDialog : TextPromptBase
 {
-    Binding overwritePrompt;
+    MessageDialog overwritePrompt;
 
     public SaveMapDialog(MapEditor screen)
         : base(screen)
@@ -208,7 +208,7 @@ class SaveMapDialog : TextPromptBase
         base.OnEnter();
 
         PromptText = StringTable.Get(2991);
-        overwritePrompt = new Binding(SkinLayout.Instance);
+        overwritePrompt = new MessageDialog(SkinLayout.Instance);
     }
 
     protected override void ApplyInput()
@@ -229,7 +229,7 @@ class SaveMapDialog : TextPromptBase
         }
     }
 
-    public override void OnDialogResult(Binding sender)
+    public override void OnDialogResult(MessageDialog sender)
     {
         if (sender == overwritePrompt)
         {

@@ -5,7 +5,7 @@ internal class NameEntryScreen : GlowButtonBase {
     private LabelElement noteLabel;
     private ScalableWidget okButton;
     private ScalableWidget backButton;
-    private Binding messageDialog;
+    private MessageDialog messageDialog;
     public override void OnEnter() {
         base.OnEnter();
         promptLabel = new LabelElement(SkinLayout.Instance, 21u);
@@ -23,7 +23,7 @@ internal class NameEntryScreen : GlowButtonBase {
         AddChild(hintLabel, true);
         noteLabel = new LabelElement(SkinLayout.Instance, 23u);
         AddChild(noteLabel, true);
-        messageDialog = new Binding(SkinLayout.Instance);
+        messageDialog = new MessageDialog(SkinLayout.Instance);
     }
     public override void OnShown() {
         nameBox.SetText("");

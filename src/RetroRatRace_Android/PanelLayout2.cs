@@ -151,16 +151,16 @@ public class PanelLayout2
 
     public class DialogHookSet
     {
-        public Binding.OpenHandler OnOpen;
+        public MessageDialog.OpenHandler OnOpen;
 
-        public Binding.UpdateHandler OnUpdate;
+        public MessageDialog.UpdateHandler OnUpdate;
 
-        public Binding.FramePainter DrawFrame;
+        public MessageDialog.FramePainter DrawFrame;
 
         public DialogHookSet()
         {
             this.OnUpdate = null;
-            this.DrawFrame = new Binding.FramePainter(Binding.DrawNoFrame);
+            this.DrawFrame = new MessageDialog.FramePainter(MessageDialog.DrawNoFrame);
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 
 public abstract class IInputSink : GameScreen
 {
-   private Binding dialog;
+   private MessageDialog dialog;
    private uint dialogTouches;
 
    public IInputSink()
@@ -25,8 +25,8 @@ public abstract class IInputSink : GameScreen
    public virtual void HandleTouchDown( uint button, TouchState touch ) {}
    public virtual void HandleTouchUp( uint button, TouchState touch ) {}
 
-   public virtual void OnDialogResult( Binding dialog ) {}
-   public virtual void OnDialogCancelled( Binding dialog ) {}
+   public virtual void OnDialogResult( MessageDialog dialog ) {}
+   public virtual void OnDialogCancelled( MessageDialog dialog ) {}
 
    public virtual float PressScale { get { return 0.25f; } }
 
@@ -35,14 +35,14 @@ public abstract class IInputSink : GameScreen
    public bool IsLeaving { get { return !this.IsActive; } }
    public bool IsDialogOpen { get { return this.dialog != null; } }
 
-   internal void OpenDialog( Binding binding )
+   internal void OpenDialog( MessageDialog dialog )
    {
-      this.dialog = binding;
+      this.dialog = dialog;
    }
 
-   internal void CloseDialog( Binding binding )
+   internal void CloseDialog( MessageDialog dialog )
    {
-      if( this.dialog == binding )
+      if( this.dialog == dialog )
          this.dialog = null;
    }
 

@@ -1,6 +1,6 @@
 public interface IScopeListener
 {
-    void Begin(Binding binding);
+    void Begin(MessageDialog binding);
 
-    void End(Binding binding);
+    void End(MessageDialog binding);
 }

@@ -1,4 +1,4 @@
-public class Binding
+public class MessageDialog
 {
     private const float FrameRate = 60f;
     private const float OpenSeconds = 0.25f;
@@ -21,7 +21,7 @@ public class Binding
     private float timeoutFrames;
     private float elapsedFrames;
 
-    public Binding(PanelLayout2 layout)
+    public MessageDialog(PanelLayout2 layout)
     {
         this.layout = layout;
         this.owner = null;
