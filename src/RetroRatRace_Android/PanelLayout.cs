@@ -1087,7 +1087,7 @@ internal abstract class DisplayConfig
     private float lineHeight;
     private float border;
     private bool fullScreen;
-    private System.Collections.Generic.List<MenuItem> items = new System.Collections.Generic.List<MenuItem>();
+    private System.Collections.Generic.List<ConsoleCommand> items = new System.Collections.Generic.List<ConsoleCommand>();
 
     public DisplayConfig(string title, string subtitle, uint width)
     {
@@ -1170,12 +1170,12 @@ internal abstract class DisplayConfig
         set { fullScreen = value; }
     }
 
-    public void AddItem(MenuItem item)
+    public void AddItem(ConsoleCommand item)
     {
         items.Add(item);
     }
 
-    internal System.Collections.Generic.List<MenuItem> Items
+    internal System.Collections.Generic.List<ConsoleCommand> Items
     {
         get { return items; }
     }

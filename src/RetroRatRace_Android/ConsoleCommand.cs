@@ -1,7 +1,7 @@
 using System;
 
 // A console command, run when a typed line matches its keywords
-internal class MenuItem
+internal class ConsoleCommand
 {
     public delegate void Command();
 
@@ -13,7 +13,7 @@ internal class MenuItem
     private CommandWithArgs commandWithArgs;
     private bool acceptsArguments;
 
-    public MenuItem(string[] keywords, string description, Command handler, bool acceptsArguments)
+    public ConsoleCommand(string[] keywords, string description, Command handler, bool acceptsArguments)
     {
         this.keywords = keywords;
         this.description = description;
@@ -21,7 +21,7 @@ internal class MenuItem
         this.acceptsArguments = acceptsArguments;
     }
 
-    public MenuItem(string[] keywords, string description, CommandWithArgs handler, bool acceptsArguments)
+    public ConsoleCommand(string[] keywords, string description, CommandWithArgs handler, bool acceptsArguments)
     {
         this.keywords = keywords;
         this.description = description;
