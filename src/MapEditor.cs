@@ -389,7 +389,7 @@ class MapEditor : UiScreen
 
         batch.DrawGrid(toolPanel.ComputedX + toolPanel.Width, batch.Bounds.Top, batch.Bounds.Width - toolPanel.Width - actionPanel.Width, batch.Bounds.Height, Alignment.None, new Rgba(16, 16, 16, 192), new Rgba(8, 8, 8, 160), new Rgba(8, 8, 8, 160), new Rgba(0, 0, 0, 128));
 
-        for (uint i = 0u; i < ((IWidget)toolPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((WidgetPanel)toolPanel).ChildCount; i++)
         {
             ControlBase control = toolPanel.GetItem(i) as ControlBase;
             if (control == null || !control.IsVisible)
@@ -407,7 +407,7 @@ class MapEditor : UiScreen
             }
         }
 
-        for (uint i = 0u; i < ((IWidget)actionPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((WidgetPanel)actionPanel).ChildCount; i++)
         {
             ControlBase button = actionPanel.GetItem(i) as ControlBase;
             if (button != null && button.IsVisible)

@@ -1,6 +1,6 @@
 using System;
 
-public abstract class AnchoredPosition : IWidget
+public abstract class AnchoredPosition : WidgetPanel
 {
    public enum AnchorSide
    {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-public abstract class ObjectEditor : IWidget
+public abstract class ObjectEditor : WidgetPanel
 {
    private float x;
    private float y;

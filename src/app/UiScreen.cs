@@ -5,7 +5,7 @@ public abstract class UiScreen : IInputSink
 {
    private const float FrameRate = 60.0f;
 
-   private List<IWidget> listeners = new List<IWidget>();
+   private List<WidgetPanel> listeners = new List<WidgetPanel>();
    private SpriteBatch batch;
    private bool initialized;
    private Widget hovered;
@@ -46,7 +46,7 @@ public abstract class UiScreen : IInputSink
 
    public bool IsHovered { get { return this.hovered != null; } }
 
-   public void AddListener( IWidget panel )
+   public void AddListener( WidgetPanel panel )
    {
       if( !this.listeners.Contains( panel ) )
          this.listeners.Add( panel );
@@ -65,7 +65,7 @@ public abstract class UiScreen : IInputSink
 
    public bool HitTest( float x, float y )
    {
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.listeners )
          if( panel.HitTest( x, y ) )
             return true;
 
@@ -96,7 +96,7 @@ public abstract class UiScreen : IInputSink
    private void UpdateHighlights()
    {
       float step = 100.0f / this.PressScale / FrameRate;
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.listeners )
          panel.UpdateHighlights( this.hovered, this.focused, step );
    }
 
@@ -150,11 +150,11 @@ public abstract class UiScreen : IInputSink
          this.batch = new SpriteBatch( this.TypeName, 256u, false );
 
       this.batch.Begin( this.ClipMask, this.ClipMode );
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.listeners )
          panel.Draw( this, this.batch );
       this.batch.End( target );
 
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.listeners )
          panel.DrawOverlay( this, target );
 
       this.DrawOverlay( target );

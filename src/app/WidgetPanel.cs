@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public abstract class IWidget
+public abstract class WidgetPanel
 {
    private List<Widget> items = new List<Widget>();
 
