@@ -88,7 +88,7 @@ class MapEditor : UiScreen
 
         float y = 0f;
         toolPanel = new PanelLayout.FramePanel(AnchoredPosition.AnchorSide.Left, 48f);
-        AddListener(toolPanel);
+        AddPanel(toolPanel);
 
         firstCategory = new ToolbarIcons.SwitchingControl(y);
         y += 24f;
@@ -206,7 +206,7 @@ class MapEditor : UiScreen
 
         float x = 0f;
         actionPanel = new PanelLayout.FramePanel(AnchoredPosition.AnchorSide.Right, 24f);
-        AddListener(actionPanel);
+        AddPanel(actionPanel);
 
         exitButton = new ToolbarIcons.XIcon(x);
         x += 24f;
@@ -248,7 +248,7 @@ class MapEditor : UiScreen
         openPrompt = new MessageDialog(SkinLayout.Instance);
 
         statusPanel = new StatusBarPanel();
-        AddListener(statusPanel);
+        AddPanel(statusPanel);
 
         loadDialog = new LoadMapDialog(this);
         saveDialog = new SaveMapDialog(this);

@@ -77,7 +77,7 @@ class MenuPanel : UiScreen {
         rootPanel.AddItem(helpButton);
         rootPanel.AddItem(cancelButton);
 
-        AddListener( rootPanel );
+        AddPanel( rootPanel );
 
     }
 

@@ -303,7 +303,7 @@ internal class ResultsScreen : GlowButtonBase
             if (GameEngine.Instance.Settings.UseTopToolbar)
             {
                 topPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Near, DockedRegion.DockAlignment.End);
-                AddListener(topPanel);
+                AddPanel(topPanel);
                 offset = PanelLayout.Gap;
                 leaderboardButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 43u, 1u);
                 topPanel.AddItem(leaderboardButton);
@@ -314,7 +314,7 @@ internal class ResultsScreen : GlowButtonBase
                 topPanel.Width = offset - PanelLayout.Gap;
             }
             bottomLeftPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.Start);
-            AddListener(bottomLeftPanel);
+            AddPanel(bottomLeftPanel);
             offset = PanelLayout.Gap;
             if (!GameEngine.Instance.Settings.UseTopToolbar)
             {
@@ -330,10 +330,10 @@ internal class ResultsScreen : GlowButtonBase
             offset += gaugeButton.Width + PanelLayout.Gap * 2f;
             bottomLeftPanel.Width = offset;
             consolePanel = new SimpleEngineDotNet.Forms.GameForms.ConsoleButtonPanel(PanelLayout.NarrowSize, 42u, 2u);
-            AddListener(consolePanel);
+            AddPanel(consolePanel);
             bottomLeftPanel.Offset = toolbarOffset;
             bottomRightPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.End);
-            AddListener(bottomRightPanel);
+            AddPanel(bottomRightPanel);
             offset = PanelLayout.Gap;
             moreGamesButton = new ToolbarIcons.CountedIconButton(offset, PanelLayout.Gap, 46u);
             bottomRightPanel.AddItem(moreGamesButton);

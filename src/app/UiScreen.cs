@@ -5,7 +5,7 @@ public abstract class UiScreen : IInputSink
 {
    private const float FrameRate = 60.0f;
 
-   private List<WidgetPanel> listeners = new List<WidgetPanel>();
+   private List<WidgetPanel> panels = new List<WidgetPanel>();
    private SpriteBatch batch;
    private bool initialized;
    private Widget hovered;
@@ -46,10 +46,10 @@ public abstract class UiScreen : IInputSink
 
    public bool IsHovered { get { return this.hovered != null; } }
 
-   public void AddListener( WidgetPanel panel )
+   public void AddPanel( WidgetPanel panel )
    {
-      if( !this.listeners.Contains( panel ) )
-         this.listeners.Add( panel );
+      if( !this.panels.Contains( panel ) )
+         this.panels.Add( panel );
    }
 
    public void SetFocus( Widget widget )
@@ -65,7 +65,7 @@ public abstract class UiScreen : IInputSink
 
    public bool HitTest( float x, float y )
    {
-      foreach( WidgetPanel panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          if( panel.HitTest( x, y ) )
             return true;
 
@@ -74,9 +74,9 @@ public abstract class UiScreen : IInputSink
 
    private Widget FindItem( float x, float y )
    {
-      for( int i = this.listeners.Count - 1; i >= 0; i-- )
+      for( int i = this.panels.Count - 1; i >= 0; i-- )
       {
-         Widget item = this.listeners[ i ].FindItem( x, y );
+         Widget item = this.panels[ i ].FindItem( x, y );
          if( item != null )
             return item;
       }
@@ -96,7 +96,7 @@ public abstract class UiScreen : IInputSink
    private void UpdateHighlights()
    {
       float step = 100.0f / this.PressScale / FrameRate;
-      foreach( WidgetPanel panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.UpdateHighlights( this.hovered, this.focused, step );
    }
 
@@ -150,11 +150,11 @@ public abstract class UiScreen : IInputSink
          this.batch = new SpriteBatch( this.TypeName, 256u, false );
 
       this.batch.Begin( this.ClipMask, this.ClipMode );
-      foreach( WidgetPanel panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.Draw( this, this.batch );
       this.batch.End( target );
 
-      foreach( WidgetPanel panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.DrawOverlay( this, target );
 
       this.DrawOverlay( target );

@@ -98,11 +98,11 @@ internal class StartStopScreen : UiScreen
     public override void Initialize()
     {
         leftAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value0));
-        AddListener(leftAnchor);
+        AddPanel(leftAnchor);
         backButton = new ToolbarIcons.ChevronLeftButton(0f);
         leftAnchor.AddItem(backButton);
         rightAnchor = new PanelLayout.FadePanel((AnchoredPosition.AnchorSide)((int)EnumTypes.Direction.Value1));
-        AddListener(rightAnchor);
+        AddPanel(rightAnchor);
         pauseButton = new ToolbarIcons.PauseButton(0f);
         rightAnchor.AddItem(pauseButton);
     }
