@@ -70,7 +70,7 @@ class MenuPanel : UiScreen {
         cancelButton = new TextButton(appearanceCombo, "Cancel", new Rgb(1.00f, 0.25f, 0.00f));
 
         commandLine.AllowedCharacters = commandLine.CharacterSet;
-        commandLine.MaxLength = (uint)80;
+        commandLine.MaxLength = 80;
 
         rootPanel.AddItem(commandLine);
         rootPanel.AddItem(logButton);
@@ -393,7 +393,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Level Defs");
 
         IResourceRegistry theLevelDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < theLevelDefs.EffectCount; ++i ) {
+        for( uint i = 0; i < theLevelDefs.EffectCount; ++i ) {
             if (theLevelDefs.Contains(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -408,7 +408,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Powerup Defs");
         
         IResourceRegistry thePowerupDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < thePowerupDefs.SourceCount; i++ ) {
+        for( uint i = 0; i < thePowerupDefs.SourceCount; i++ ) {
             if (thePowerupDefs.Release(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -422,7 +422,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("\tfont\tPoints");
         GameRenderer theFonts = GameEngine.Instance.GameLoop;
-        for( uint fontIndex = (uint)0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
+        for( uint fontIndex = 0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
             if (theFonts.IsVisited(fontIndex))
                 Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\t" + theFonts.GetSlot(fontIndex).Points );
             else
