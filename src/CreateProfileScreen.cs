@@ -1,18 +1,18 @@
 internal class CreateProfileScreen : GlowButtonBase {
     private LabelElement titleLabel;
-    private TextBox2 nameBox;
+    private TextBoxElement nameBox;
     private ScalableWidget helpButton;
     private ScalableWidget suggestButton;
     private ScalableWidget okButton;
     private ScalableWidget backButton;
-    private Binding successDialog;
-    private Binding errorDialog;
+    private MessageDialog successDialog;
+    private MessageDialog errorDialog;
     public override void OnEnter() {
         base.OnEnter();
         titleLabel = new LabelElement(SkinLayout.Instance.LargeBoxStyle, 69u);
         AddChild(titleLabel, true);
         AddChild(new Divider(SkinLayout.Instance, 2f), true);
-        nameBox = new TextBox2(SkinLayout.Instance);
+        nameBox = new TextBoxElement(SkinLayout.Instance);
         nameBox.AllowedChars = GameEngine.Instance.InputState.AllowedNameChars;
         nameBox.MaxLength = GameEngine.Instance.InputState.MaxNameLength;
         AddChild(nameBox, true);
@@ -27,8 +27,8 @@ internal class CreateProfileScreen : GlowButtonBase {
         AddChild(new Divider(SkinLayout.Instance, 1f), true);
         backButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 5u);
         AddChild(backButton, true);
-        successDialog = new Binding(SkinLayout.Instance);
-        errorDialog = new Binding(SkinLayout.Instance);
+        successDialog = new MessageDialog(SkinLayout.Instance);
+        errorDialog = new MessageDialog(SkinLayout.Instance);
     }
     public override void HandleKeyDown(ButtonCode action) {
         IPlayerStats surface = GameEngine.Instance.GameSurface;
@@ -58,7 +58,7 @@ internal class CreateProfileScreen : GlowButtonBase {
             Activate();
         }
     }
-    public override void OnDialogResult(Binding dialog) {
+    public override void OnDialogResult(MessageDialog dialog) {
         if (dialog == successDialog) {
             PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }

@@ -55,10 +55,10 @@ class MapEditor : UiScreen
     ControlBase undoButton;
     ControlBase redoButton;
 
-    Binding errorPrompt;
-    Binding exitPrompt;
-    Binding newPrompt;
-    Binding openPrompt;
+    MessageDialog errorPrompt;
+    MessageDialog exitPrompt;
+    MessageDialog newPrompt;
+    MessageDialog openPrompt;
 
     StatusBarPanel statusPanel;
     LoadMapDialog loadDialog;
@@ -88,7 +88,7 @@ class MapEditor : UiScreen
 
         float y = 0f;
         toolPanel = new PanelLayout.FramePanel(AnchoredPosition.AnchorSide.Left, 48f);
-        AddListener(toolPanel);
+        AddPanel(toolPanel);
 
         firstCategory = new ToolbarIcons.SwitchingControl(y);
         y += 24f;
@@ -206,7 +206,7 @@ class MapEditor : UiScreen
 
         float x = 0f;
         actionPanel = new PanelLayout.FramePanel(AnchoredPosition.AnchorSide.Right, 24f);
-        AddListener(actionPanel);
+        AddPanel(actionPanel);
 
         exitButton = new ToolbarIcons.XIcon(x);
         x += 24f;
@@ -242,13 +242,13 @@ class MapEditor : UiScreen
         redoButton = new ToolbarIcons.FlagRightIcon(x);
         actionPanel.AddItem(redoButton);
 
-        errorPrompt = new Binding(SkinLayout.Instance);
-        exitPrompt = new Binding(SkinLayout.Instance);
-        newPrompt = new Binding(SkinLayout.Instance);
-        openPrompt = new Binding(SkinLayout.Instance);
+        errorPrompt = new MessageDialog(SkinLayout.Instance);
+        exitPrompt = new MessageDialog(SkinLayout.Instance);
+        newPrompt = new MessageDialog(SkinLayout.Instance);
+        openPrompt = new MessageDialog(SkinLayout.Instance);
 
         statusPanel = new StatusBarPanel();
-        AddListener(statusPanel);
+        AddPanel(statusPanel);
 
         loadDialog = new LoadMapDialog(this);
         saveDialog = new SaveMapDialog(this);
@@ -389,7 +389,7 @@ class MapEditor : UiScreen
 
         batch.DrawGrid(toolPanel.ComputedX + toolPanel.Width, batch.Bounds.Top, batch.Bounds.Width - toolPanel.Width - actionPanel.Width, batch.Bounds.Height, Alignment.None, new Rgba(16, 16, 16, 192), new Rgba(8, 8, 8, 160), new Rgba(8, 8, 8, 160), new Rgba(0, 0, 0, 128));
 
-        for (uint i = 0u; i < ((IWidget)toolPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((WidgetPanel)toolPanel).ChildCount; i++)
         {
             ControlBase control = toolPanel.GetItem(i) as ControlBase;
             if (control == null || !control.IsVisible)
@@ -407,7 +407,7 @@ class MapEditor : UiScreen
             }
         }
 
-        for (uint i = 0u; i < ((IWidget)actionPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((WidgetPanel)actionPanel).ChildCount; i++)
         {
             ControlBase button = actionPanel.GetItem(i) as ControlBase;
             if (button != null && button.IsVisible)
@@ -443,7 +443,7 @@ class MapEditor : UiScreen
             showHelp = !showHelp;
     }
 
-    public override void OnDialogResult(Binding sender)
+    public override void OnDialogResult(MessageDialog sender)
     {
         if (sender == exitPrompt)
             Exit();
@@ -472,7 +472,7 @@ class MapEditor : UiScreen
         }
     }
 
-    public override void OnMouseDown(uint button, TouchState state)
+    public override void OnPointerUp(uint button, TouchState state)
     {
         if (button == 1u && panStart.HasValue)
             panStart = null;
@@ -485,7 +485,7 @@ class MapEditor : UiScreen
             pinchStart = new Vector(overlay.OriginX, overlay.OriginY);
     }
 
-    public override void OnMouseUp(uint button, TouchState state)
+    public override void OnTouchEnded(uint button, TouchState state)
     {
         if (pinchStart.HasValue && (button == 0u || button == 1u))
         {

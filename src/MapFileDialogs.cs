@@ -7,7 +7,7 @@ abstract class TextPromptBase : WidgetContainer
 
     LabelElement titleLabel;
 
-    TextBox2 filenameBox;
+    TextBoxElement filenameBox;
 
     const int maxChecks = 6;
 
@@ -20,7 +20,7 @@ abstract class TextPromptBase : WidgetContainer
     ScalableWidget okButton;
     ScalableWidget cancelButton;
 
-    Binding resultLabel;
+    MessageDialog resultLabel;
 
     protected abstract void ApplyInput();
 
@@ -66,7 +66,7 @@ abstract class TextPromptBase : WidgetContainer
         titleLabel = new LabelElement(SkinLayout.Instance);
         AddChild(titleLabel, true);
 
-        filenameBox = new TextBox2(SkinLayout.Instance);
+        filenameBox = new TextBoxElement(SkinLayout.Instance);
         AddChild(filenameBox, true);
 
         for (int i = 0; i < maxChecks; i++)
@@ -91,7 +91,7 @@ abstract class TextPromptBase : WidgetContainer
         cancelButton.SetTextId(1u);
         AddChild(cancelButton, true);
 
-        resultLabel = new Binding(SkinLayout.Instance);
+        resultLabel = new MessageDialog(SkinLayout.Instance);
     }
 
     public override void OnShowing()
@@ -121,7 +121,7 @@ abstract class TextPromptBase : WidgetContainer
         batch.Submit(new Rgba(0, 0, 0, 128).ScaleAlphaPercent(TransitionPercent));
     }
 
-    public override void OnFocusGained(ChildWidget sender)
+    public override void OnValueChanged(ChildWidget sender)
     {
         foreach (ListItem entry in entries)
         {
@@ -130,7 +130,7 @@ abstract class TextPromptBase : WidgetContainer
         }
     }
 
-    public override void OnFocusLost(ChildWidget sender)
+    public override void OnTextEdited(ChildWidget sender)
     {
         if (sender == filenameBox)
             entries[0].ClearFollowing();
@@ -196,7 +196,7 @@ class LoadMapDialog : TextPromptBase
 
 class SaveMapDialog : TextPromptBase
 {
-    Binding overwritePrompt;
+    MessageDialog overwritePrompt;
 
     public SaveMapDialog(MapEditor screen)
         : base(screen)
@@ -208,7 +208,7 @@ class SaveMapDialog : TextPromptBase
         base.OnEnter();
 
         PromptText = StringTable.Get(2991);
-        overwritePrompt = new Binding(SkinLayout.Instance);
+        overwritePrompt = new MessageDialog(SkinLayout.Instance);
     }
 
     protected override void ApplyInput()
@@ -229,7 +229,7 @@ class SaveMapDialog : TextPromptBase
         }
     }
 
-    public override void OnDialogResult(Binding sender)
+    public override void OnDialogResult(MessageDialog sender)
     {
         if (sender == overwritePrompt)
         {

@@ -74,11 +74,11 @@ class MapSlotDialog : GlowButtonBase
 abstract class TextEntryPanelBase : GlowButtonBase
 {
     protected LabelElement nameLabel;
-    protected TextBox2 nameField;
+    protected TextBoxElement nameField;
     protected ScalableWidget createButton;
     protected ScalableWidget enterButton;
     protected ScalableWidget cancelEntryButton;
-    protected Binding entryDialog;
+    protected MessageDialog entryDialog;
 
     protected TextEntryPanelBase()
     {
@@ -102,7 +102,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         AddChild(new Divider(SkinLayout.Instance), true);
 
-        nameField = new TextBox2(SkinLayout.Instance);
+        nameField = new TextBoxElement(SkinLayout.Instance);
         nameField.AllowedChars = StringTable.Get(3035);
         nameField.MaxLength = 20u;
         AddChild(nameField, true);
@@ -120,7 +120,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
         cancelEntryButton.IsVisible = false;
         cancelEntryButton.OffsetY = enterButton.OffsetY;
 
-        entryDialog = new Binding(SkinLayout.Instance);
+        entryDialog = new MessageDialog(SkinLayout.Instance);
     }
 
     public override void OnSelected(ChildWidget sender)

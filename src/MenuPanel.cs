@@ -8,10 +8,10 @@ class MenuPanel : UiScreen {
     uint                           appearanceCombo;
     float                          panelWidthPercentage;
     float                          panelHeightPercentage;
-    List<MenuItem>                 commands = new List<MenuItem>();
+    List<ConsoleCommand>           commands = new List<ConsoleCommand>();
 
     RootPanel                      rootPanel;
-    ScrollHandle                   commandLine;
+    CommandLineBox                 commandLine;
     TextButton                     logButton;
     TextButton                     helpButton;
     TextButton                     cancelButton;
@@ -30,31 +30,31 @@ class MenuPanel : UiScreen {
     }
 #endregion
 
-    public MenuPanel(uint configAppearanceCombo, float panelWidthPercentage, float panelHeightPercentage, List<MenuItem> customCommands) {
+    public MenuPanel(uint configAppearanceCombo, float panelWidthPercentage, float panelHeightPercentage, List<ConsoleCommand> customCommands) {
         appearanceCombo = configAppearanceCombo;
         this.panelWidthPercentage = panelWidthPercentage;
         this.panelHeightPercentage = panelHeightPercentage;
 
-        commands.Add( new MenuItem( new string[] { "help" }, "Print available commands", new MenuItem.Command(CmdHelp), false ) );
-        commands.Add( new MenuItem( new string[] { "dl" }, "Dump log", new MenuItem.Command(CmdDumpLog), false ) );
-        commands.Add( new MenuItem( new string[] { "achievements" }, "View achievements", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
-        commands.Add( new MenuItem( new string[] { "characters" }, "View characters", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
-        commands.Add( new MenuItem( new string[] { "edit", "config" }, "Edit configuration", new MenuItem.CommandWithArgs(CmdEditConfig), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "levels" }, "Edit levels", new MenuItem.CommandWithArgs(CmdEditLevels), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "powerups" }, "Edit powerups", new MenuItem.CommandWithArgs(CmdEditPowerups), false ) );
-        commands.Add( new MenuItem( new string[] { "edit", "timetricks" }, "Edit time tricks", new MenuItem.CommandWithArgs(CmdEditTimeTricks), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "achievements" }, "List all achievement parameters", new MenuItem.Command(CmdListAchievements), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "levels" }, "List all level parameters", new MenuItem.Command(CmdListLevels), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "powerups" }, "List all powerup parameters", new MenuItem.Command(CmdListPowerups), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "fonts" }, "List all fonts", new MenuItem.Command(CmdListFonts), false ) );
-        commands.Add( new MenuItem( new string[] { "list", "music" }, "List all background music function calls", new MenuItem.Command(CmdListMusic), false ) );
-        commands.Add( new MenuItem( new string[] { "ld", "dom" }, "List display object model", new MenuItem.Command(CmdListDom), false ) );
-        commands.Add( new MenuItem( new string[] { "ld", "timetricks" }, "List assembly details", new MenuItem.Command(CmdListAssembly), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "help" }, "Print available commands", new ConsoleCommand.Command(CmdHelp), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "dl" }, "Dump log", new ConsoleCommand.Command(CmdDumpLog), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "achievements" }, "View achievements", new ConsoleCommand.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new ConsoleCommand( new string[] { "characters" }, "View characters", new ConsoleCommand.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new ConsoleCommand( new string[] { "edit", "config" }, "Edit configuration", new ConsoleCommand.CommandWithArgs(CmdEditConfig), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "edit", "levels" }, "Edit levels", new ConsoleCommand.CommandWithArgs(CmdEditLevels), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "edit", "powerups" }, "Edit powerups", new ConsoleCommand.CommandWithArgs(CmdEditPowerups), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "edit", "timetricks" }, "Edit time tricks", new ConsoleCommand.CommandWithArgs(CmdEditTimeTricks), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "list", "achievements" }, "List all achievement parameters", new ConsoleCommand.Command(CmdListAchievements), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "list", "levels" }, "List all level parameters", new ConsoleCommand.Command(CmdListLevels), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "list", "powerups" }, "List all powerup parameters", new ConsoleCommand.Command(CmdListPowerups), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "list", "fonts" }, "List all fonts", new ConsoleCommand.Command(CmdListFonts), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "list", "music" }, "List all background music function calls", new ConsoleCommand.Command(CmdListMusic), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "ld", "dom" }, "List display object model", new ConsoleCommand.Command(CmdListDom), false ) );
+        commands.Add( new ConsoleCommand( new string[] { "ld", "timetricks" }, "List assembly details", new ConsoleCommand.Command(CmdListAssembly), false ) );
         if( GameEngine.Instance.Settings.TouchControls ) {
-            commands.Add( new MenuItem( new string[] { "dead", "car" }, "Car Dead state", new MenuItem.Command(CmdCarDead), false ) );
+            commands.Add( new ConsoleCommand( new string[] { "dead", "car" }, "Car Dead state", new ConsoleCommand.Command(CmdCarDead), false ) );
         }
-        commands.Add( new MenuItem( new string[] { "dead", "rat" }, "Rat Dead state", new MenuItem.Command(CmdRatDead), false ) );
-        foreach( MenuItem thisItem in customCommands ) {
+        commands.Add( new ConsoleCommand( new string[] { "dead", "rat" }, "Rat Dead state", new ConsoleCommand.Command(CmdRatDead), false ) );
+        foreach( ConsoleCommand thisItem in customCommands ) {
             commands.Add( thisItem );
         }
     }
@@ -63,21 +63,21 @@ class MenuPanel : UiScreen {
     public override void Initialize() {
         rootPanel = new RootPanel();
 
-        commandLine = new ScrollHandle(appearanceCombo);
+        commandLine = new CommandLineBox(appearanceCombo);
 
         logButton = new TextButton(appearanceCombo, "Log Enabled", new Rgb(0.25f, 1.00f, 0.25f));
         helpButton = new TextButton(appearanceCombo, "Configure view to exit console command entry mode", new Rgb(0.25f, 0.65f, 1.00f));
         cancelButton = new TextButton(appearanceCombo, "Cancel", new Rgb(1.00f, 0.25f, 0.00f));
 
         commandLine.AllowedCharacters = commandLine.CharacterSet;
-        commandLine.MaxLength = (uint)80;
+        commandLine.MaxLength = 80;
 
         rootPanel.AddItem(commandLine);
         rootPanel.AddItem(logButton);
         rootPanel.AddItem(helpButton);
         rootPanel.AddItem(cancelButton);
 
-        AddListener( rootPanel );
+        AddPanel( rootPanel );
 
     }
 
@@ -185,7 +185,7 @@ class MenuPanel : UiScreen {
 
     void ProcessCommand(string line) {
         if (line != "") {
-            foreach (MenuItem test in commands) {
+            foreach (ConsoleCommand test in commands) {
                 if (test.TryRun(line))
                     return;
             }
@@ -286,7 +286,7 @@ class MenuPanel : UiScreen {
 #region help
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("Available Console Commands:");
-        foreach (MenuItem thisCommand in commands) {
+        foreach (ConsoleCommand thisCommand in commands) {
             Logger.Instance.LogWarning(thisCommand.Name + "\t" + thisCommand.Description );
         }
 #endregion
@@ -393,7 +393,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Level Defs");
 
         IResourceRegistry theLevelDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < theLevelDefs.EffectCount; ++i ) {
+        for( uint i = 0; i < theLevelDefs.EffectCount; ++i ) {
             if (theLevelDefs.Contains(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -408,7 +408,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.LogWarning("Powerup Defs");
         
         IResourceRegistry thePowerupDefs = GameEngine.Instance.PlatformHost;
-        for( uint i = (uint)0; i < thePowerupDefs.SourceCount; i++ ) {
+        for( uint i = 0; i < thePowerupDefs.SourceCount; i++ ) {
             if (thePowerupDefs.Release(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
@@ -422,7 +422,7 @@ class MenuPanel : UiScreen {
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("\tfont\tPoints");
         GameRenderer theFonts = GameEngine.Instance.GameLoop;
-        for( uint fontIndex = (uint)0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
+        for( uint fontIndex = 0; fontIndex < theFonts.LayoutVersion; fontIndex++ ) {
             if (theFonts.IsVisited(fontIndex))
                 Logger.Instance.LogWarning("\t" + fontIndex.ToString() + ".\t" + theFonts.GetSlot(fontIndex).Points );
             else

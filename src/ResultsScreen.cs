@@ -9,8 +9,8 @@ internal class ResultsScreen : GlowButtonBase
     private ScalableWidget resumeButton;
     private ScalableWidget throttleButton;
     private ScalableWidget restoreButton;
-    private Binding restoreDialog;
-    private Binding quitDialog;
+    private MessageDialog restoreDialog;
+    private MessageDialog quitDialog;
     private const float MedalSize = 16f;
     private const float RowSpacing = 20f;
     private SpriteBatch medalBatch = new SpriteBatch(StringTable.Get(2858), 60u, true);
@@ -67,8 +67,8 @@ internal class ResultsScreen : GlowButtonBase
             hornButton.SetTextId(32u);
             AddChild(hornButton, true);
         }
-        restoreDialog = new Binding(SkinLayout.Instance);
-        quitDialog = new Binding(SkinLayout.Instance);
+        restoreDialog = new MessageDialog(SkinLayout.Instance);
+        quitDialog = new MessageDialog(SkinLayout.Instance);
         if (progressGradient.Count == 0)
         {
             progressGradient.Add(0f, new FloatColor((byte)128, (byte)128, (byte)128, (byte)128));
@@ -217,7 +217,7 @@ internal class ResultsScreen : GlowButtonBase
         }
     }
 
-    public override void OnDialogResult(Binding dialog)
+    public override void OnDialogResult(MessageDialog dialog)
     {
         if (dialog == restoreDialog)
         {
@@ -303,7 +303,7 @@ internal class ResultsScreen : GlowButtonBase
             if (GameEngine.Instance.Settings.UseTopToolbar)
             {
                 topPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Near, DockedRegion.DockAlignment.End);
-                AddListener(topPanel);
+                AddPanel(topPanel);
                 offset = PanelLayout.Gap;
                 leaderboardButton = new ToolbarIcons.SpriteIconButton(offset, PanelLayout.Gap, 43u, 1u);
                 topPanel.AddItem(leaderboardButton);
@@ -314,7 +314,7 @@ internal class ResultsScreen : GlowButtonBase
                 topPanel.Width = offset - PanelLayout.Gap;
             }
             bottomLeftPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.Start);
-            AddListener(bottomLeftPanel);
+            AddPanel(bottomLeftPanel);
             offset = PanelLayout.Gap;
             if (!GameEngine.Instance.Settings.UseTopToolbar)
             {
@@ -330,10 +330,10 @@ internal class ResultsScreen : GlowButtonBase
             offset += gaugeButton.Width + PanelLayout.Gap * 2f;
             bottomLeftPanel.Width = offset;
             consolePanel = new SimpleEngineDotNet.Forms.GameForms.ConsoleButtonPanel(PanelLayout.NarrowSize, 42u, 2u);
-            AddListener(consolePanel);
+            AddPanel(consolePanel);
             bottomLeftPanel.Offset = toolbarOffset;
             bottomRightPanel = new PanelLayout.EmptyPanel(DockedRegion.DockSide.Far, DockedRegion.DockAlignment.End);
-            AddListener(bottomRightPanel);
+            AddPanel(bottomRightPanel);
             offset = PanelLayout.Gap;
             moreGamesButton = new ToolbarIcons.CountedIconButton(offset, PanelLayout.Gap, 46u);
             bottomRightPanel.AddItem(moreGamesButton);

@@ -38,7 +38,7 @@ internal class PanelLayout
     public class FadePanel : AnchoredPosition
     {
         public FadePanel(AnchoredPosition.AnchorSide side)
-            : base(side, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justify2.Default)
+            : base(side, PanelLayout.ToggleSize, PanelLayout.ToggleSize, AnchoredPosition.Justification.Default)
         { }
 
         protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -79,7 +79,7 @@ internal class StatusBarPanel : ObjectEditor
     }
 
     public StatusBarPanel()
-        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, SkinLayout.Instance.Resources, 107u, 2u, 3u)
+        : base(PanelLeft, GameEngine.Instance.Game.Bounds.Top, PanelWidth, 0.0f, MarginX, MarginY, SkinLayout.Instance, SkinLayout.Instance.DialogHooks, 107u, 2u, 3u)
     { }
 
     protected override void DrawPanel(UiScreen parentPanelForm, SpriteBatch batcher, float xpos, float ypos, float width, float height)
@@ -87,12 +87,12 @@ internal class StatusBarPanel : ObjectEditor
         GameSession.Instance.Renderer.DrawStatusBar(batcher, xpos, ypos, width, height, parentPanelForm.TransitionFraction * 0.8f);
     }
 
-    protected override TextLabel2 CreateTitle(float x, float y, float w)
+    protected override CaptionLabel CreateTitle(float x, float y, float w)
     {
         return new HighlightPanel(x, y, w, TitleHeight);
     }
 
-    protected override TextLabel2 CreateSubtitle(float x, float y, float w)
+    protected override CaptionLabel CreateSubtitle(float x, float y, float w)
     {
         return new ShadowPanel(x, y, w, SubtitleHeight);
     }
@@ -112,7 +112,7 @@ internal class StatusBarPanel : ObjectEditor
         SetOrigin(PanelLeft, GameEngine.Instance.Game.Bounds.Top);
     }
 
-    public class HighlightPanel : TextLabel2
+    public class HighlightPanel : CaptionLabel
     {
         public HighlightPanel(float x, float y, float w, float h)
             : base(x, y, w, h)
@@ -128,7 +128,7 @@ internal class StatusBarPanel : ObjectEditor
         }
     }
 
-    public class ShadowPanel : TextLabel2
+    public class ShadowPanel : CaptionLabel
     {
         public ShadowPanel(float x, float y, float w, float h)
             : base(x, y, w, h)
@@ -614,7 +614,7 @@ internal class GameEngine : IGameContext
     private TurnQueue turnQueue = new TurnQueue();
     private TextTable textTable = new TextTable();
     private CallbackRegistry callbackRegistry = new CallbackRegistry();
-    private ScreenResources screenResources;
+    private ProfileStore screenResources;
     private GameRenderer renderer;
     private IResourceRegistry resourceRegistry;
     private IDialogue dialogue;
@@ -682,7 +682,7 @@ internal class GameEngine : IGameContext
             {
                 renderer = Services.GetRenderer();
                 resourceRegistry = Services.GetAudio(audioEnabled);
-                screenResources = new ScreenResources(Services.FileSystem);
+                screenResources = new ProfileStore(Services.FileSystem);
 
                 turnQueue.SwitchTo(gameState, 0.0f, 0.0f, false);
             }
@@ -766,7 +766,7 @@ internal class GameEngine : IGameContext
 
     public void PostMessage(ITextPrinter container)
     {
-        messageQueue.Enqueue(container);
+        messageQueue.DispatchAll(container);
     }
     
     public void RefreshHost()
@@ -780,7 +780,7 @@ internal class GameEngine : IGameContext
 
     public IConfigStore DefaultTheme
     {
-        get { return screenResources.Themes.Default; }
+        get { return screenResources.Stores.Settings; }
     }
 
     public string BuildName
@@ -849,7 +849,7 @@ internal class GameEngine : IGameContext
 
     public IConfigStore FallbackTheme
     {
-        get { return screenResources.Themes.Fallback; }
+        get { return screenResources.Stores.Progress; }
     }
 
     public IEntityPool Game
@@ -1087,7 +1087,7 @@ internal abstract class DisplayConfig
     private float lineHeight;
     private float border;
     private bool fullScreen;
-    private System.Collections.Generic.List<MenuItem> items = new System.Collections.Generic.List<MenuItem>();
+    private System.Collections.Generic.List<ConsoleCommand> items = new System.Collections.Generic.List<ConsoleCommand>();
 
     public DisplayConfig(string title, string subtitle, uint width)
     {
@@ -1170,12 +1170,12 @@ internal abstract class DisplayConfig
         set { fullScreen = value; }
     }
 
-    public void AddItem(MenuItem item)
+    public void AddItem(ConsoleCommand item)
     {
         items.Add(item);
     }
 
-    internal System.Collections.Generic.List<MenuItem> Items
+    internal System.Collections.Generic.List<ConsoleCommand> Items
     {
         get { return items; }
     }

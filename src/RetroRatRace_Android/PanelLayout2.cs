@@ -1,6 +1,6 @@
 public class PanelLayout2
 {
-    private PanelLayout2.ResourceSet resources;
+    private PanelLayout2.DialogHookSet dialogHooks;
     private PanelLayout2.WindowMetrics metrics;
     private PanelLayout2.LabelSpec labelStyle;
     private PanelLayout2.ButtonSpec buttonStyle;
@@ -22,7 +22,7 @@ public class PanelLayout2
         float smallInsetFactor = 0.125f;
         float dividerHeight = screenHeight / 32f;
 
-        this.resources = new PanelLayout2.ResourceSet();
+        this.dialogHooks = new PanelLayout2.DialogHookSet();
         this.metrics = new PanelLayout2.WindowMetrics(screenWidth, screenHeight);
         this.labelStyle = new PanelLayout2.LabelSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
         this.buttonStyle = new PanelLayout2.ButtonSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
@@ -35,10 +35,10 @@ public class PanelLayout2
         this.sliderStyle = new PanelLayout2.SliderSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
     }
 
-    public ResourceSet Resources
+    public DialogHookSet DialogHooks
     {
-        get { return this.resources; }
-        set { this.resources = value; }
+        get { return this.dialogHooks; }
+        set { this.dialogHooks = value; }
     }
 
     public WindowMetrics Metrics
@@ -128,39 +128,39 @@ public class PanelLayout2
     {
         public float X;
 
-        public float Y;
-
         public float Width;
 
         public float Height;
 
-        public ChildWidget.ElementAligner PressHandler;
+        public float Y;
 
-        public ChildWidget.ElementPainter ReleaseHandler;
+        public ChildWidget.FocusEffect FocusEffect;
 
-        public ElementBounds(float x, float y, float width, float height)
+        public ChildWidget.ElementPainter HighlightPainter;
+
+        public ElementBounds(float x, float width, float height, float y)
         {
             X = x;
-            Y = y;
             Width = width;
             Height = height;
-            PressHandler = null;
-            ReleaseHandler = null;
+            Y = y;
+            FocusEffect = null;
+            HighlightPainter = null;
         }
     }
 
-    public class ResourceSet
+    public class DialogHookSet
     {
-        public Binding.VoidHandler Typeface;
+        public MessageDialog.OpenHandler OnOpen;
 
-        public Binding.ResetHandler IconSet;
+        public MessageDialog.UpdateHandler OnUpdate;
 
-        public Binding.ChangeHandler Theme;
+        public MessageDialog.FramePainter DrawFrame;
 
-        public ResourceSet()
+        public DialogHookSet()
         {
-            this.IconSet = null;
-            this.Theme = new Binding.ChangeHandler(Binding.IgnoreChange);
+            this.OnUpdate = null;
+            this.DrawFrame = new MessageDialog.FramePainter(MessageDialog.DrawNoFrame);
         }
     }
 
@@ -173,22 +173,22 @@ public class PanelLayout2
         public SpriteFlags Alignment = SpriteFlags.Default;
         public Rgba BackColor = PanelLayout2.Gray;
 
-        public LabelSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public LabelSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.Size = width;
+            this.Size = height;
         }
     }
 
     public class ButtonSpec : PanelLayout2.LabelSpec
     {
-        public ButtonSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public ButtonSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
 
     public class DividerSpec : PanelLayout2.ElementBounds
     {
-        public DividerSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public DividerSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
@@ -199,9 +199,9 @@ public class PanelLayout2
 
         public float HoverScale = 1.1f;
 
-        public HighlightSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public HighlightSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.Size = width;
+            this.Size = height;
         }
     }
 
@@ -209,7 +209,7 @@ public class PanelLayout2
     {
         public Rgba SelectedColor = PanelLayout2.PaleGray;
 
-        public SelectionSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public SelectionSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }
@@ -233,9 +233,9 @@ public class PanelLayout2
         public Rgba BackColor = PanelLayout2.Gray;
         public Rgba FocusColor = PanelLayout2.LightGray;
 
-        public TextBoxSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public TextBoxSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
-            this.FontSize = width;
+            this.FontSize = height;
         }
     }
 
@@ -250,7 +250,7 @@ public class PanelLayout2
         public float Step = 1f;
         public float RepeatRate = 2f;
 
-        public SliderSpec(float x, float y, float width, float height) : base(x, y, width, height)
+        public SliderSpec(float x, float width, float height, float y) : base(x, width, height, y)
         {
         }
     }

@@ -2,7 +2,7 @@ using System;
 
 public abstract class IInputSink : GameScreen
 {
-   private Binding dialog;
+   private MessageDialog dialog;
    private uint dialogTouches;
 
    public IInputSink()
@@ -18,15 +18,15 @@ public abstract class IInputSink : GameScreen
    public abstract void Render( ISpriteBatch batch );
    public abstract bool IsOpened { get; }
    public virtual void HandleKeyDown( ButtonCode button ) {}
-   public virtual void HandleSelect( ButtonCode button ) {}
+   public virtual void HandleKeyUp( ButtonCode button ) {}
    public virtual void HandleChar( char character ) {}
-   public virtual void HandleMouseMove( uint button, TouchState touch ) {}
+   public virtual void HandlePointerDown( uint button, TouchState touch ) {}
    public virtual void HandleClick( uint button, TouchState touch ) {}
    public virtual void HandleTouchDown( uint button, TouchState touch ) {}
    public virtual void HandleTouchUp( uint button, TouchState touch ) {}
 
-   public virtual void OnDialogResult( Binding dialog ) {}
-   public virtual void OnDialogCancelled( Binding dialog ) {}
+   public virtual void OnDialogResult( MessageDialog dialog ) {}
+   public virtual void OnDialogCancelled( MessageDialog dialog ) {}
 
    public virtual float PressScale { get { return 0.25f; } }
 
@@ -35,14 +35,14 @@ public abstract class IInputSink : GameScreen
    public bool IsLeaving { get { return !this.IsActive; } }
    public bool IsDialogOpen { get { return this.dialog != null; } }
 
-   internal void OpenDialog( Binding binding )
+   internal void OpenDialog( MessageDialog dialog )
    {
-      this.dialog = binding;
+      this.dialog = dialog;
    }
 
-   internal void CloseDialog( Binding binding )
+   internal void CloseDialog( MessageDialog dialog )
    {
-      if( this.dialog == binding )
+      if( this.dialog == dialog )
          this.dialog = null;
    }
 
@@ -91,7 +91,7 @@ public abstract class IInputSink : GameScreen
       if( this.dialog != null )
          this.dialog.HandleKeyUp( button );
       else
-         this.HandleSelect( button );
+         this.HandleKeyUp( button );
    }
 
    public sealed override void WriteChar( char character )
@@ -105,7 +105,7 @@ public abstract class IInputSink : GameScreen
       if( this.dialog != null )
          this.dialog.HandlePress( touch );
       else
-         this.HandleMouseMove( pointer, touch );
+         this.HandlePointerDown( pointer, touch );
    }
 
    public sealed override void PrintLeft( uint pointer, TouchState touch )

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-public abstract class ObjectEditor : IWidget
+public abstract class ObjectEditor : WidgetPanel
 {
    private float x;
    private float y;
@@ -16,7 +16,7 @@ public abstract class ObjectEditor : IWidget
    private bool bound;
    private List<PropertyEditor> editors = new List<PropertyEditor>();
 
-   public ObjectEditor( float x, float y, float width, float height, float marginX, float marginY, PanelLayout2 layout, PanelLayout2.ResourceSet resources, uint emptyTitleId, uint titleFont, uint textFont )
+   public ObjectEditor( float x, float y, float width, float height, float marginX, float marginY, PanelLayout2 layout, PanelLayout2.DialogHookSet dialogHooks, uint emptyTitleId, uint titleFont, uint textFont )
    {
       this.x = x;
       this.y = y;
@@ -30,8 +30,8 @@ public abstract class ObjectEditor : IWidget
       this.bound = false;
    }
 
-   protected abstract TextLabel2 CreateTitle( float x, float y, float w );
-   protected abstract TextLabel2 CreateSubtitle( float x, float y, float w );
+   protected abstract CaptionLabel CreateTitle( float x, float y, float w );
+   protected abstract CaptionLabel CreateSubtitle( float x, float y, float w );
    protected abstract PropertyEditor CreateValueEditor( float x, float y, float w );
    protected abstract EnumEditor CreateEnumEditor( float x, float y, float w );
    public abstract void Reposition();
@@ -86,7 +86,7 @@ public abstract class ObjectEditor : IWidget
       float inner = this.width - this.marginX * 2.0f;
       float top = this.marginY;
 
-      TextLabel2 title = this.CreateTitle( this.marginX, top, inner );
+      CaptionLabel title = this.CreateTitle( this.marginX, top, inner );
       title.Value = this.titleId;
       this.AddItem( title );
       top += title.Height;
@@ -99,7 +99,7 @@ public abstract class ObjectEditor : IWidget
                continue;
 
             top += this.marginY;
-            TextLabel2 subtitle = this.CreateSubtitle( this.marginX, top, inner );
+            CaptionLabel subtitle = this.CreateSubtitle( this.marginX, top, inner );
             subtitle.Value = attribute.LabelId;
             this.AddItem( subtitle );
             top += subtitle.Height;

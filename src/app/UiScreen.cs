@@ -5,7 +5,7 @@ public abstract class UiScreen : IInputSink
 {
    private const float FrameRate = 60.0f;
 
-   private List<IWidget> listeners = new List<IWidget>();
+   private List<WidgetPanel> panels = new List<WidgetPanel>();
    private SpriteBatch batch;
    private bool initialized;
    private Widget hovered;
@@ -40,16 +40,16 @@ public abstract class UiScreen : IInputSink
    public virtual void OnKeyDown( ButtonCode button ) {}
    public virtual void OnKeyUp( ButtonCode button ) {}
    public virtual void OnPointerDown( uint button, TouchState state ) {}
-   public virtual void OnMouseDown( uint button, TouchState state ) {}
+   public virtual void OnPointerUp( uint button, TouchState state ) {}
    public virtual void OnTouchStarted( uint button, TouchState state ) {}
-   public virtual void OnMouseUp( uint button, TouchState state ) {}
+   public virtual void OnTouchEnded( uint button, TouchState state ) {}
 
    public bool IsHovered { get { return this.hovered != null; } }
 
-   public void AddListener( IWidget panel )
+   public void AddPanel( WidgetPanel panel )
    {
-      if( !this.listeners.Contains( panel ) )
-         this.listeners.Add( panel );
+      if( !this.panels.Contains( panel ) )
+         this.panels.Add( panel );
    }
 
    public void SetFocus( Widget widget )
@@ -65,7 +65,7 @@ public abstract class UiScreen : IInputSink
 
    public bool HitTest( float x, float y )
    {
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          if( panel.HitTest( x, y ) )
             return true;
 
@@ -74,9 +74,9 @@ public abstract class UiScreen : IInputSink
 
    private Widget FindItem( float x, float y )
    {
-      for( int i = this.listeners.Count - 1; i >= 0; i-- )
+      for( int i = this.panels.Count - 1; i >= 0; i-- )
       {
-         Widget item = this.listeners[ i ].FindItem( x, y );
+         Widget item = this.panels[ i ].FindItem( x, y );
          if( item != null )
             return item;
       }
@@ -96,7 +96,7 @@ public abstract class UiScreen : IInputSink
    private void UpdateHighlights()
    {
       float step = 100.0f / this.PressScale / FrameRate;
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.UpdateHighlights( this.hovered, this.focused, step );
    }
 
@@ -150,11 +150,11 @@ public abstract class UiScreen : IInputSink
          this.batch = new SpriteBatch( this.TypeName, 256u, false );
 
       this.batch.Begin( this.ClipMask, this.ClipMode );
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.Draw( this, this.batch );
       this.batch.End( target );
 
-      foreach( IWidget panel in this.listeners )
+      foreach( WidgetPanel panel in this.panels )
          panel.DrawOverlay( this, target );
 
       this.DrawOverlay( target );
@@ -183,7 +183,7 @@ public abstract class UiScreen : IInputSink
       this.OnKeyDown( button );
    }
 
-   public override void HandleSelect( ButtonCode button )
+   public override void HandleKeyUp( ButtonCode button )
    {
       this.OnKeyUp( button );
    }
@@ -194,7 +194,7 @@ public abstract class UiScreen : IInputSink
          this.focused.OnChar( character );
    }
 
-   public override void HandleMouseMove( uint button, TouchState touch )
+   public override void HandlePointerDown( uint button, TouchState touch )
    {
       this.pressed = null;
       if( button == 0 && this.TransitionPercent >= 100.0f )
@@ -214,7 +214,7 @@ public abstract class UiScreen : IInputSink
          return;
       }
 
-      this.OnMouseDown( button, touch );
+      this.OnPointerUp( button, touch );
    }
 
    public override void HandleTouchDown( uint button, TouchState touch )
@@ -224,6 +224,6 @@ public abstract class UiScreen : IInputSink
 
    public override void HandleTouchUp( uint button, TouchState touch )
    {
-      this.OnMouseUp( button, touch );
+      this.OnTouchEnded( button, touch );
    }
 }

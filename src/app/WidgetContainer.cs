@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public abstract class DockedRegion : IWidget
+public abstract class DockedRegion : WidgetPanel
 {
    public const float Auto = -1e+06f;
    public DockedRegion.DockSide Edge { get { return this.edge; } }
@@ -198,8 +198,8 @@ public abstract class WidgetContainer : IInputSink
    public virtual void OnLateUpdate() {}
    public virtual void OnSelected( ChildWidget child ) {}
    public virtual void OnDeselected( ChildWidget child ) {}
-   public virtual void OnFocusGained( ChildWidget child ) {}
-   public virtual void OnFocusLost( ChildWidget child ) {}
+   public virtual void OnValueChanged( ChildWidget child ) {}
+   public virtual void OnTextEdited( ChildWidget child ) {}
    public virtual void DrawBackground( ISpriteBatch batch ) 
    {
       batch.Submit( new Rgb( (byte) 0, (byte) 0, (byte) 0 ) );
@@ -291,7 +291,7 @@ public abstract class WidgetContainer : IInputSink
       this.owner = screen;
    }
 
-   public void SetPosition( float width, float height )
+   public void SetSize( float width, float height )
    {
       this.width = width;
       this.height = height;
@@ -590,7 +590,7 @@ public abstract class WidgetContainer : IInputSink
       }
    }
     
-   public override void HandleSelect( ButtonCode button )
+   public override void HandleKeyUp( ButtonCode button )
    {
       if( this.TransitionPercent < 100.0f )
          return;
@@ -614,10 +614,10 @@ public abstract class WidgetContainer : IInputSink
       }
    }
 
-   public override void HandleMouseMove( uint button, TouchState touch )
+   public override void HandlePointerDown( uint button, TouchState touch )
    {
       if (this.owner != null)
-          owner.HandleMouseMove(button, touch);
+          owner.HandlePointerDown(button, touch);
    }
       
    public override void HandleClick( uint button, TouchState touch )

@@ -79,7 +79,7 @@ public class NetworkTests : IDisposable
 		game.Settle();
 	}
 
-	// The text of the dialog the screen shows (its Binding field), or null when none is open.
+	// The text of the dialog the screen shows (its MessageDialog field), or null when none is open.
 	static string Shown(WidgetContainer screen, string dialog)
 	{
 		return screen.IsDialogOpen ? Field(Field(screen, dialog), "text").ToString() : null;
@@ -153,7 +153,7 @@ public class NetworkTests : IDisposable
 		game.TapChild("optionsButton");
 		CreateProfileScreen screen = ComponentHub.Instance.CreateProfileScreen;
 		Assert.Same(screen, game.Current);
-		TextBox2 box = (TextBox2)Field(screen, "nameBox");
+		TextBoxElement box = (TextBoxElement)Field(screen, "nameBox");
 
 		Assert.False(GameEngine.Instance.InputState.IsConnected);
 		game.Key(66);

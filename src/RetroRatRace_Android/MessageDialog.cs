@@ -1,14 +1,14 @@
-public class Binding
+public class MessageDialog
 {
     private const float FrameRate = 60f;
     private const float OpenSeconds = 0.25f;
     private const float TextRows = 3f;
 
-    public delegate void VoidHandler();
+    public delegate void OpenHandler();
 
-    public delegate void ResetHandler();
+    public delegate void UpdateHandler();
 
-    public delegate void ChangeHandler(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque);
+    public delegate void FramePainter(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque);
 
     private PanelLayout2 layout;
     private IInputSink owner;
@@ -21,7 +21,7 @@ public class Binding
     private float timeoutFrames;
     private float elapsedFrames;
 
-    public Binding(PanelLayout2 layout)
+    public MessageDialog(PanelLayout2 layout)
     {
         this.layout = layout;
         this.owner = null;
@@ -35,7 +35,7 @@ public class Binding
         this.elapsedFrames = 0f;
     }
 
-    public static void IgnoreChange(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
+    public static void DrawNoFrame(ISpriteBatch batch, float x, float y, float width, float height, float alpha, bool opaque)
     {
     }
 
@@ -72,9 +72,9 @@ public class Binding
         this.elapsedFrames = 0f;
         screen.OpenDialog(this);
 
-        if (this.layout.Resources.Typeface != null)
+        if (this.layout.DialogHooks.OnOpen != null)
         {
-            this.layout.Resources.Typeface();
+            this.layout.DialogHooks.OnOpen();
         }
     }
 
@@ -131,9 +131,9 @@ public class Binding
             }
         }
 
-        if (this.layout.Resources.IconSet != null)
+        if (this.layout.DialogHooks.OnUpdate != null)
         {
-            this.layout.Resources.IconSet();
+            this.layout.DialogHooks.OnUpdate();
         }
 
         IPlayerStats input = GameEngine.Instance.GameSurface;
@@ -238,17 +238,17 @@ public class Binding
 
     private float TextHeight
     {
-        get { return this.layout.LabelStyle.Width * TextRows; }
+        get { return this.layout.LabelStyle.Height * TextRows; }
     }
 
     private float ButtonHeight
     {
-        get { return this.layout.ButtonStyle.Width; }
+        get { return this.layout.ButtonStyle.Height; }
     }
 
     private float BoxHeight
     {
-        get { return this.layout.LabelStyle.Height + this.TextHeight + this.ButtonHeight * 1.5f; }
+        get { return this.layout.LabelStyle.Y + this.TextHeight + this.ButtonHeight * 1.5f; }
     }
 
     private float BoxTop
@@ -271,7 +271,7 @@ public class Binding
 
     private float ContentWidth
     {
-        get { return this.layout.LabelStyle.Y; }
+        get { return this.layout.LabelStyle.Width; }
     }
 
     private float ButtonWidth
@@ -289,7 +289,7 @@ public class Binding
 
     private float ButtonTop
     {
-        get { return this.BoxTop + this.layout.LabelStyle.Height + this.TextHeight + this.ButtonHeight * 0.25f; }
+        get { return this.BoxTop + this.layout.LabelStyle.Y + this.TextHeight + this.ButtonHeight * 0.25f; }
     }
 
     private int ButtonAt(float x, float y)
@@ -325,10 +325,10 @@ public class Binding
 
         float alpha = this.Alpha;
         IBounds bounds = GameEngine.Instance.Game.Bounds;
-        this.layout.Resources.Theme(batch, bounds.Left, this.BoxTop, bounds.Width, this.BoxHeight, alpha, false);
+        this.layout.DialogHooks.DrawFrame(batch, bounds.Left, this.BoxTop, bounds.Width, this.BoxHeight, alpha, false);
 
         PanelLayout2.LabelSpec label = this.layout.LabelStyle;
-        batch.DrawWrappedText(label.TextId, label.Size, this.ContentLeft, this.BoxTop + label.Height, this.ContentWidth, this.TextHeight, this.text, SpriteFlags.Center, label.Font, label.BackColor.ScaleAlphaPercent(alpha), false, new float?(label.Spacing));
+        batch.DrawWrappedText(label.TextId, label.Size, this.ContentLeft, this.BoxTop + label.Y, this.ContentWidth, this.TextHeight, this.text, SpriteFlags.Center, label.Font, label.BackColor.ScaleAlphaPercent(alpha), false, new float?(label.Spacing));
 
         PanelLayout2.HighlightSpec button = this.layout.HighlightStyle;
         for (int i = 0; i < this.buttons.Length; i++)
