@@ -5,8 +5,8 @@ internal class CreateProfileScreen : GlowButtonBase {
     private ScalableWidget suggestButton;
     private ScalableWidget okButton;
     private ScalableWidget backButton;
-    private MessageDialog successDialog;
-    private MessageDialog errorDialog;
+    private Binding successDialog;
+    private Binding errorDialog;
     public override void OnEnter() {
         base.OnEnter();
         titleLabel = new LabelElement(SkinLayout.Instance.LargeBoxStyle, 69u);
@@ -27,8 +27,8 @@ internal class CreateProfileScreen : GlowButtonBase {
         AddChild(new Divider(SkinLayout.Instance, 1f), true);
         backButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 5u);
         AddChild(backButton, true);
-        successDialog = new MessageDialog(SkinLayout.Instance);
-        errorDialog = new MessageDialog(SkinLayout.Instance);
+        successDialog = new Binding(SkinLayout.Instance);
+        errorDialog = new Binding(SkinLayout.Instance);
     }
     public override void HandleKeyDown(ButtonCode action) {
         IPlayerStats surface = GameEngine.Instance.GameSurface;
@@ -58,7 +58,7 @@ internal class CreateProfileScreen : GlowButtonBase {
             Activate();
         }
     }
-    public override void OnDialogResult(MessageDialog dialog) {
+    public override void OnDialogResult(Binding dialog) {
         if (dialog == successDialog) {
             PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }

@@ -13,7 +13,7 @@ internal class ItemPickerScreen : GlowButtonBase {
     private LabelElement infoLabel;
     private ScalableWidget applyButton;
     private ScalableWidget cancelButton;
-    private MessageDialog confirmDialog;
+    private Binding confirmDialog;
     private int savedScale;
     private ResultGrade savedQuality;
     public override void OnEnter() {
@@ -62,7 +62,7 @@ internal class ItemPickerScreen : GlowButtonBase {
         AddChild(applyButton, true);
         cancelButton = new ScalableWidget(SkinLayout.Instance.ListPanelStyle, 1u);
         AddChild(cancelButton, true);
-        confirmDialog = new MessageDialog(SkinLayout.Instance);
+        confirmDialog = new Binding(SkinLayout.Instance);
         confirmDialog.SetTimeout(7f, 60f);
     }
     public override void OnShown() {
@@ -123,13 +123,13 @@ internal class ItemPickerScreen : GlowButtonBase {
             ApplyQuality();
         }
     }
-    public override void OnDialogResult(MessageDialog dialog) {
+    public override void OnDialogResult(Binding dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.ConfirmMode();
             PushScreen(ComponentHub.Instance.ExtraMenu, false);
         }
     }
-    public override void OnDialogCancelled(MessageDialog dialog) {
+    public override void OnDialogCancelled(Binding dialog) {
         if (dialog == confirmDialog) {
             GameEngine.Instance.Game.Display.RevertMode();
         }

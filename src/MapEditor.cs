@@ -55,10 +55,10 @@ class MapEditor : UiScreen
     ControlBase undoButton;
     ControlBase redoButton;
 
-    MessageDialog errorPrompt;
-    MessageDialog exitPrompt;
-    MessageDialog newPrompt;
-    MessageDialog openPrompt;
+    Binding errorPrompt;
+    Binding exitPrompt;
+    Binding newPrompt;
+    Binding openPrompt;
 
     StatusBarPanel statusPanel;
     LoadMapDialog loadDialog;
@@ -242,10 +242,10 @@ class MapEditor : UiScreen
         redoButton = new ToolbarIcons.FlagRightIcon(x);
         actionPanel.AddItem(redoButton);
 
-        errorPrompt = new MessageDialog(SkinLayout.Instance);
-        exitPrompt = new MessageDialog(SkinLayout.Instance);
-        newPrompt = new MessageDialog(SkinLayout.Instance);
-        openPrompt = new MessageDialog(SkinLayout.Instance);
+        errorPrompt = new Binding(SkinLayout.Instance);
+        exitPrompt = new Binding(SkinLayout.Instance);
+        newPrompt = new Binding(SkinLayout.Instance);
+        openPrompt = new Binding(SkinLayout.Instance);
 
         statusPanel = new StatusBarPanel();
         AddPanel(statusPanel);
@@ -389,7 +389,7 @@ class MapEditor : UiScreen
 
         batch.DrawGrid(toolPanel.ComputedX + toolPanel.Width, batch.Bounds.Top, batch.Bounds.Width - toolPanel.Width - actionPanel.Width, batch.Bounds.Height, Alignment.None, new Rgba(16, 16, 16, 192), new Rgba(8, 8, 8, 160), new Rgba(8, 8, 8, 160), new Rgba(0, 0, 0, 128));
 
-        for (uint i = 0u; i < ((WidgetPanel)toolPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((IWidget)toolPanel).ChildCount; i++)
         {
             ControlBase control = toolPanel.GetItem(i) as ControlBase;
             if (control == null || !control.IsVisible)
@@ -407,7 +407,7 @@ class MapEditor : UiScreen
             }
         }
 
-        for (uint i = 0u; i < ((WidgetPanel)actionPanel).ChildCount; i++)
+        for (uint i = 0u; i < ((IWidget)actionPanel).ChildCount; i++)
         {
             ControlBase button = actionPanel.GetItem(i) as ControlBase;
             if (button != null && button.IsVisible)
@@ -443,7 +443,7 @@ class MapEditor : UiScreen
             showHelp = !showHelp;
     }
 
-    public override void OnDialogResult(MessageDialog sender)
+    public override void OnDialogResult(Binding sender)
     {
         if (sender == exitPrompt)
             Exit();

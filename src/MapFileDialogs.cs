@@ -20,7 +20,7 @@ abstract class TextPromptBase : WidgetContainer
     ScalableWidget okButton;
     ScalableWidget cancelButton;
 
-    MessageDialog resultLabel;
+    Binding resultLabel;
 
     protected abstract void ApplyInput();
 
@@ -91,7 +91,7 @@ abstract class TextPromptBase : WidgetContainer
         cancelButton.SetTextId(1u);
         AddChild(cancelButton, true);
 
-        resultLabel = new MessageDialog(SkinLayout.Instance);
+        resultLabel = new Binding(SkinLayout.Instance);
     }
 
     public override void OnShowing()
@@ -196,7 +196,7 @@ class LoadMapDialog : TextPromptBase
 
 class SaveMapDialog : TextPromptBase
 {
-    MessageDialog overwritePrompt;
+    Binding overwritePrompt;
 
     public SaveMapDialog(MapEditor screen)
         : base(screen)
@@ -208,7 +208,7 @@ class SaveMapDialog : TextPromptBase
         base.OnEnter();
 
         PromptText = StringTable.Get(2991);
-        overwritePrompt = new MessageDialog(SkinLayout.Instance);
+        overwritePrompt = new Binding(SkinLayout.Instance);
     }
 
     protected override void ApplyInput()
@@ -229,7 +229,7 @@ class SaveMapDialog : TextPromptBase
         }
     }
 
-    public override void OnDialogResult(MessageDialog sender)
+    public override void OnDialogResult(Binding sender)
     {
         if (sender == overwritePrompt)
         {

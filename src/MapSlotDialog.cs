@@ -78,7 +78,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
     protected ScalableWidget createButton;
     protected ScalableWidget enterButton;
     protected ScalableWidget cancelEntryButton;
-    protected MessageDialog entryDialog;
+    protected Binding entryDialog;
 
     protected TextEntryPanelBase()
     {
@@ -120,7 +120,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
         cancelEntryButton.IsVisible = false;
         cancelEntryButton.OffsetY = enterButton.OffsetY;
 
-        entryDialog = new MessageDialog(SkinLayout.Instance);
+        entryDialog = new Binding(SkinLayout.Instance);
     }
 
     public override void OnSelected(ChildWidget sender)

@@ -8,10 +8,10 @@ class MenuPanel : UiScreen {
     uint                           appearanceCombo;
     float                          panelWidthPercentage;
     float                          panelHeightPercentage;
-    List<ConsoleCommand>           commands = new List<ConsoleCommand>();
+    List<MenuItem>           commands = new List<MenuItem>();
 
     RootPanel                      rootPanel;
-    CommandLineBox                 commandLine;
+    ScrollHandle                 commandLine;
     TextButton                     logButton;
     TextButton                     helpButton;
     TextButton                     cancelButton;
@@ -30,31 +30,31 @@ class MenuPanel : UiScreen {
     }
 #endregion
 
-    public MenuPanel(uint configAppearanceCombo, float panelWidthPercentage, float panelHeightPercentage, List<ConsoleCommand> customCommands) {
+    public MenuPanel(uint configAppearanceCombo, float panelWidthPercentage, float panelHeightPercentage, List<MenuItem> customCommands) {
         appearanceCombo = configAppearanceCombo;
         this.panelWidthPercentage = panelWidthPercentage;
         this.panelHeightPercentage = panelHeightPercentage;
 
-        commands.Add( new ConsoleCommand( new string[] { "help" }, "Print available commands", new ConsoleCommand.Command(CmdHelp), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "dl" }, "Dump log", new ConsoleCommand.Command(CmdDumpLog), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "achievements" }, "View achievements", new ConsoleCommand.CommandWithArgs(CmdPassThrough), true ) );
-        commands.Add( new ConsoleCommand( new string[] { "characters" }, "View characters", new ConsoleCommand.CommandWithArgs(CmdPassThrough), true ) );
-        commands.Add( new ConsoleCommand( new string[] { "edit", "config" }, "Edit configuration", new ConsoleCommand.CommandWithArgs(CmdEditConfig), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "edit", "levels" }, "Edit levels", new ConsoleCommand.CommandWithArgs(CmdEditLevels), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "edit", "powerups" }, "Edit powerups", new ConsoleCommand.CommandWithArgs(CmdEditPowerups), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "edit", "timetricks" }, "Edit time tricks", new ConsoleCommand.CommandWithArgs(CmdEditTimeTricks), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "list", "achievements" }, "List all achievement parameters", new ConsoleCommand.Command(CmdListAchievements), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "list", "levels" }, "List all level parameters", new ConsoleCommand.Command(CmdListLevels), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "list", "powerups" }, "List all powerup parameters", new ConsoleCommand.Command(CmdListPowerups), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "list", "fonts" }, "List all fonts", new ConsoleCommand.Command(CmdListFonts), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "list", "music" }, "List all background music function calls", new ConsoleCommand.Command(CmdListMusic), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "ld", "dom" }, "List display object model", new ConsoleCommand.Command(CmdListDom), false ) );
-        commands.Add( new ConsoleCommand( new string[] { "ld", "timetricks" }, "List assembly details", new ConsoleCommand.Command(CmdListAssembly), false ) );
+        commands.Add( new MenuItem( new string[] { "help" }, "Print available commands", new MenuItem.Command(CmdHelp), false ) );
+        commands.Add( new MenuItem( new string[] { "dl" }, "Dump log", new MenuItem.Command(CmdDumpLog), false ) );
+        commands.Add( new MenuItem( new string[] { "achievements" }, "View achievements", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "characters" }, "View characters", new MenuItem.CommandWithArgs(CmdPassThrough), true ) );
+        commands.Add( new MenuItem( new string[] { "edit", "config" }, "Edit configuration", new MenuItem.CommandWithArgs(CmdEditConfig), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "levels" }, "Edit levels", new MenuItem.CommandWithArgs(CmdEditLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "powerups" }, "Edit powerups", new MenuItem.CommandWithArgs(CmdEditPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "edit", "timetricks" }, "Edit time tricks", new MenuItem.CommandWithArgs(CmdEditTimeTricks), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "achievements" }, "List all achievement parameters", new MenuItem.Command(CmdListAchievements), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "levels" }, "List all level parameters", new MenuItem.Command(CmdListLevels), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "powerups" }, "List all powerup parameters", new MenuItem.Command(CmdListPowerups), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "fonts" }, "List all fonts", new MenuItem.Command(CmdListFonts), false ) );
+        commands.Add( new MenuItem( new string[] { "list", "music" }, "List all background music function calls", new MenuItem.Command(CmdListMusic), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "dom" }, "List display object model", new MenuItem.Command(CmdListDom), false ) );
+        commands.Add( new MenuItem( new string[] { "ld", "timetricks" }, "List assembly details", new MenuItem.Command(CmdListAssembly), false ) );
         if( GameEngine.Instance.Settings.TouchControls ) {
-            commands.Add( new ConsoleCommand( new string[] { "dead", "car" }, "Car Dead state", new ConsoleCommand.Command(CmdCarDead), false ) );
+            commands.Add( new MenuItem( new string[] { "dead", "car" }, "Car Dead state", new MenuItem.Command(CmdCarDead), false ) );
         }
-        commands.Add( new ConsoleCommand( new string[] { "dead", "rat" }, "Rat Dead state", new ConsoleCommand.Command(CmdRatDead), false ) );
-        foreach( ConsoleCommand thisItem in customCommands ) {
+        commands.Add( new MenuItem( new string[] { "dead", "rat" }, "Rat Dead state", new MenuItem.Command(CmdRatDead), false ) );
+        foreach( MenuItem thisItem in customCommands ) {
             commands.Add( thisItem );
         }
     }
@@ -63,7 +63,7 @@ class MenuPanel : UiScreen {
     public override void Initialize() {
         rootPanel = new RootPanel();
 
-        commandLine = new CommandLineBox(appearanceCombo);
+        commandLine = new ScrollHandle(appearanceCombo);
 
         logButton = new TextButton(appearanceCombo, "Log Enabled", new Rgb(0.25f, 1.00f, 0.25f));
         helpButton = new TextButton(appearanceCombo, "Configure view to exit console command entry mode", new Rgb(0.25f, 0.65f, 1.00f));
@@ -185,7 +185,7 @@ class MenuPanel : UiScreen {
 
     void ProcessCommand(string line) {
         if (line != "") {
-            foreach (ConsoleCommand test in commands) {
+            foreach (MenuItem test in commands) {
                 if (test.TryRun(line))
                     return;
             }
@@ -286,7 +286,7 @@ class MenuPanel : UiScreen {
 #region help
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("Available Console Commands:");
-        foreach (ConsoleCommand thisCommand in commands) {
+        foreach (MenuItem thisCommand in commands) {
             Logger.Instance.LogWarning(thisCommand.Name + "\t" + thisCommand.Description );
         }
 #endregion

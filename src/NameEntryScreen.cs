@@ -5,7 +5,7 @@ internal class NameEntryScreen : GlowButtonBase {
     private LabelElement noteLabel;
     private ScalableWidget okButton;
     private ScalableWidget backButton;
-    private MessageDialog messageDialog;
+    private Binding messageDialog;
     public override void OnEnter() {
         base.OnEnter();
         promptLabel = new LabelElement(SkinLayout.Instance, 21u);
@@ -23,7 +23,7 @@ internal class NameEntryScreen : GlowButtonBase {
         AddChild(hintLabel, true);
         noteLabel = new LabelElement(SkinLayout.Instance, 23u);
         AddChild(noteLabel, true);
-        messageDialog = new MessageDialog(SkinLayout.Instance);
+        messageDialog = new Binding(SkinLayout.Instance);
     }
     public override void OnShown() {
         nameBox.SetText("");

@@ -9,8 +9,8 @@ internal class ResultsScreen : GlowButtonBase
     private ScalableWidget resumeButton;
     private ScalableWidget throttleButton;
     private ScalableWidget restoreButton;
-    private MessageDialog restoreDialog;
-    private MessageDialog quitDialog;
+    private Binding restoreDialog;
+    private Binding quitDialog;
     private const float MedalSize = 16f;
     private const float RowSpacing = 20f;
     private SpriteBatch medalBatch = new SpriteBatch(StringTable.Get(2858), 60u, true);
@@ -67,8 +67,8 @@ internal class ResultsScreen : GlowButtonBase
             hornButton.SetTextId(32u);
             AddChild(hornButton, true);
         }
-        restoreDialog = new MessageDialog(SkinLayout.Instance);
-        quitDialog = new MessageDialog(SkinLayout.Instance);
+        restoreDialog = new Binding(SkinLayout.Instance);
+        quitDialog = new Binding(SkinLayout.Instance);
         if (progressGradient.Count == 0)
         {
             progressGradient.Add(0f, new FloatColor((byte)128, (byte)128, (byte)128, (byte)128));
@@ -217,7 +217,7 @@ internal class ResultsScreen : GlowButtonBase
         }
     }
 
-    public override void OnDialogResult(MessageDialog dialog)
+    public override void OnDialogResult(Binding dialog)
     {
         if (dialog == restoreDialog)
         {

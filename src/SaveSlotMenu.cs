@@ -9,9 +9,9 @@ internal class SaveSlotMenu : GlowButtonBase {
     private ScalableWidget editButton;
     private ScalableWidget deleteButton;
     private ScalableWidget exitButton;
-    private MessageDialog deleteConfirm;
-    private MessageDialog messageDialog;
-    private MessageDialog exitConfirm;
+    private Binding deleteConfirm;
+    private Binding messageDialog;
+    private Binding exitConfirm;
     public override void OnEnter() {
         titleLabel = new LabelElement(SkinLayout.Instance.SmallBoxStyle, 6u);
         AddChild(titleLabel, true);
@@ -34,9 +34,9 @@ internal class SaveSlotMenu : GlowButtonBase {
             exitButton = new ScalableWidget(SkinLayout.Instance, 36u);
             AddChild(exitButton, true);
         }
-        deleteConfirm = new MessageDialog(SkinLayout.Instance);
-        messageDialog = new MessageDialog(SkinLayout.Instance);
-        exitConfirm = new MessageDialog(SkinLayout.Instance);
+        deleteConfirm = new Binding(SkinLayout.Instance);
+        messageDialog = new Binding(SkinLayout.Instance);
+        exitConfirm = new Binding(SkinLayout.Instance);
         RefreshSlots("");
     }
     public override void OnShown() {
@@ -103,7 +103,7 @@ internal class SaveSlotMenu : GlowButtonBase {
             }
         }
     }
-    public override void OnDialogResult(MessageDialog dialog) {
+    public override void OnDialogResult(Binding dialog) {
         if (dialog == deleteConfirm) {
             if (GetSelectedName() == "") {
                 return;

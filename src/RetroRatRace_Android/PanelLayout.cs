@@ -614,7 +614,7 @@ internal class GameEngine : IGameContext
     private TurnQueue turnQueue = new TurnQueue();
     private TextTable textTable = new TextTable();
     private CallbackRegistry callbackRegistry = new CallbackRegistry();
-    private ProfileStore screenResources;
+    private ScreenResources screenResources;
     private GameRenderer renderer;
     private IResourceRegistry resourceRegistry;
     private IDialogue dialogue;
@@ -682,7 +682,7 @@ internal class GameEngine : IGameContext
             {
                 renderer = Services.GetRenderer();
                 resourceRegistry = Services.GetAudio(audioEnabled);
-                screenResources = new ProfileStore(Services.FileSystem);
+                screenResources = new ScreenResources(Services.FileSystem);
 
                 turnQueue.SwitchTo(gameState, 0.0f, 0.0f, false);
             }
@@ -1087,7 +1087,7 @@ internal abstract class DisplayConfig
     private float lineHeight;
     private float border;
     private bool fullScreen;
-    private System.Collections.Generic.List<ConsoleCommand> items = new System.Collections.Generic.List<ConsoleCommand>();
+    private System.Collections.Generic.List<MenuItem> items = new System.Collections.Generic.List<MenuItem>();
 
     public DisplayConfig(string title, string subtitle, uint width)
     {
@@ -1170,12 +1170,12 @@ internal abstract class DisplayConfig
         set { fullScreen = value; }
     }
 
-    public void AddItem(ConsoleCommand item)
+    public void AddItem(MenuItem item)
     {
         items.Add(item);
     }
 
-    internal System.Collections.Generic.List<ConsoleCommand> Items
+    internal System.Collections.Generic.List<MenuItem> Items
     {
         get { return items; }
     }

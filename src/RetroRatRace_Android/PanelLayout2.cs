@@ -1,6 +1,6 @@
 public class PanelLayout2
 {
-    private PanelLayout2.DialogHookSet dialogHooks;
+    private PanelLayout2.ResourceSet dialogHooks;
     private PanelLayout2.WindowMetrics metrics;
     private PanelLayout2.LabelSpec labelStyle;
     private PanelLayout2.ButtonSpec buttonStyle;
@@ -22,7 +22,7 @@ public class PanelLayout2
         float smallInsetFactor = 0.125f;
         float dividerHeight = screenHeight / 32f;
 
-        this.dialogHooks = new PanelLayout2.DialogHookSet();
+        this.dialogHooks = new PanelLayout2.ResourceSet();
         this.metrics = new PanelLayout2.WindowMetrics(screenWidth, screenHeight);
         this.labelStyle = new PanelLayout2.LabelSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
         this.buttonStyle = new PanelLayout2.ButtonSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
@@ -35,7 +35,7 @@ public class PanelLayout2
         this.sliderStyle = new PanelLayout2.SliderSpec(margin, contentWidth, rowHeight, rowHeight * insetFactor);
     }
 
-    public DialogHookSet DialogHooks
+    public ResourceSet DialogHooks
     {
         get { return this.dialogHooks; }
         set { this.dialogHooks = value; }
@@ -149,18 +149,18 @@ public class PanelLayout2
         }
     }
 
-    public class DialogHookSet
+    public class ResourceSet
     {
-        public MessageDialog.OpenHandler OnOpen;
+        public Binding.OpenHandler OnOpen;
 
-        public MessageDialog.UpdateHandler OnUpdate;
+        public Binding.UpdateHandler OnUpdate;
 
-        public MessageDialog.FramePainter DrawFrame;
+        public Binding.FramePainter DrawFrame;
 
-        public DialogHookSet()
+        public ResourceSet()
         {
             this.OnUpdate = null;
-            this.DrawFrame = new MessageDialog.FramePainter(MessageDialog.DrawNoFrame);
+            this.DrawFrame = new Binding.FramePainter(Binding.DrawNoFrame);
         }
     }
 

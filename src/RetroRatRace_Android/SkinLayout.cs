@@ -19,9 +19,9 @@ class SkinLayout : PanelLayout2
         listPanel = new HighlightSpec(LabelStyle.X, LabelStyle.Width, LabelStyle.Height, LabelStyle.Y);
         widePanel = new HighlightSpec(HighlightStyle.X, HighlightStyle.Width, HighlightStyle.Height * 1.1f, HighlightStyle.Y * 1.25f);
 
-        DialogHooks.OnOpen = new MessageDialog.OpenHandler(ClearParticles);
-        DialogHooks.OnUpdate = new MessageDialog.UpdateHandler(UpdateParticles);
-        DialogHooks.DrawFrame = new MessageDialog.FramePainter(DrawFrame);
+        DialogHooks.OnOpen = new Binding.OpenHandler(ClearParticles);
+        DialogHooks.OnUpdate = new Binding.UpdateHandler(UpdateParticles);
+        DialogHooks.DrawFrame = new Binding.FramePainter(DrawFrame);
         LabelStyle.TextId = 0x02;
         LabelStyle.BackColor = HighlightColor;
         ButtonStyle.TextId = 0x02;

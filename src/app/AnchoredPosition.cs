@@ -1,6 +1,6 @@
 using System;
 
-public abstract class AnchoredPosition : WidgetPanel
+public abstract class AnchoredPosition : IWidget
 {
    public enum AnchorSide
    {

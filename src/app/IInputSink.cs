@@ -2,7 +2,7 @@ using System;
 
 public abstract class IInputSink : GameScreen
 {
-   private MessageDialog dialog;
+   private Binding dialog;
    private uint dialogTouches;
 
    public IInputSink()
@@ -25,8 +25,8 @@ public abstract class IInputSink : GameScreen
    public virtual void HandleTouchDown( uint button, TouchState touch ) {}
    public virtual void HandleTouchUp( uint button, TouchState touch ) {}
 
-   public virtual void OnDialogResult( MessageDialog dialog ) {}
-   public virtual void OnDialogCancelled( MessageDialog dialog ) {}
+   public virtual void OnDialogResult( Binding dialog ) {}
+   public virtual void OnDialogCancelled( Binding dialog ) {}
 
    public virtual float PressScale { get { return 0.25f; } }
 
@@ -35,12 +35,12 @@ public abstract class IInputSink : GameScreen
    public bool IsLeaving { get { return !this.IsActive; } }
    public bool IsDialogOpen { get { return this.dialog != null; } }
 
-   internal void OpenDialog( MessageDialog dialog )
+   internal void OpenDialog( Binding dialog )
    {
       this.dialog = dialog;
    }
 
-   internal void CloseDialog( MessageDialog dialog )
+   internal void CloseDialog( Binding dialog )
    {
       if( this.dialog == dialog )
          this.dialog = null;

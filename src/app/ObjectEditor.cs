@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-public abstract class ObjectEditor : WidgetPanel
+public abstract class ObjectEditor : IWidget
 {
    private float x;
    private float y;
@@ -16,7 +16,7 @@ public abstract class ObjectEditor : WidgetPanel
    private bool bound;
    private List<PropertyEditor> editors = new List<PropertyEditor>();
 
-   public ObjectEditor( float x, float y, float width, float height, float marginX, float marginY, PanelLayout2 layout, PanelLayout2.DialogHookSet dialogHooks, uint emptyTitleId, uint titleFont, uint textFont )
+   public ObjectEditor( float x, float y, float width, float height, float marginX, float marginY, PanelLayout2 layout, PanelLayout2.ResourceSet dialogHooks, uint emptyTitleId, uint titleFont, uint textFont )
    {
       this.x = x;
       this.y = y;

@@ -5,7 +5,7 @@ public abstract class UiScreen : IInputSink
 {
    private const float FrameRate = 60.0f;
 
-   private List<WidgetPanel> panels = new List<WidgetPanel>();
+   private List<IWidget> panels = new List<IWidget>();
    private SpriteBatch batch;
    private bool initialized;
    private Widget hovered;
@@ -46,7 +46,7 @@ public abstract class UiScreen : IInputSink
 
    public bool IsHovered { get { return this.hovered != null; } }
 
-   public void AddPanel( WidgetPanel panel )
+   public void AddPanel( IWidget panel )
    {
       if( !this.panels.Contains( panel ) )
          this.panels.Add( panel );
@@ -65,7 +65,7 @@ public abstract class UiScreen : IInputSink
 
    public bool HitTest( float x, float y )
    {
-      foreach( WidgetPanel panel in this.panels )
+      foreach( IWidget panel in this.panels )
          if( panel.HitTest( x, y ) )
             return true;
 
@@ -96,7 +96,7 @@ public abstract class UiScreen : IInputSink
    private void UpdateHighlights()
    {
       float step = 100.0f / this.PressScale / FrameRate;
-      foreach( WidgetPanel panel in this.panels )
+      foreach( IWidget panel in this.panels )
          panel.UpdateHighlights( this.hovered, this.focused, step );
    }
 
@@ -150,11 +150,11 @@ public abstract class UiScreen : IInputSink
          this.batch = new SpriteBatch( this.TypeName, 256u, false );
 
       this.batch.Begin( this.ClipMask, this.ClipMode );
-      foreach( WidgetPanel panel in this.panels )
+      foreach( IWidget panel in this.panels )
          panel.Draw( this, this.batch );
       this.batch.End( target );
 
-      foreach( WidgetPanel panel in this.panels )
+      foreach( IWidget panel in this.panels )
          panel.DrawOverlay( this, target );
 
       this.DrawOverlay( target );

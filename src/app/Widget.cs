@@ -9,7 +9,7 @@ public abstract class Widget
    private bool isVisible;
    private bool isEnabled;
    private float highlight;
-   private WidgetPanel panel;
+   private IWidget panel;
    private bool hasFocus;
 
    public Widget( float x, float y, float width, float height )
@@ -30,7 +30,7 @@ public abstract class Widget
    public float Height { get { return this.height; } set { this.height = value; } }
    public bool IsVisible { get { return this.isVisible; } set { this.isVisible = value; } }
    public bool IsEnabled { get { return this.isEnabled; } set { this.isEnabled = value; } }
-   public WidgetPanel Panel { get { return this.panel; } }
+   public IWidget Panel { get { return this.panel; } }
    public float HighlightPercent { get { return this.highlight; } }
    public bool HasFocus { get { return this.hasFocus; } internal set { this.hasFocus = value; } }
 
@@ -64,7 +64,7 @@ public abstract class Widget
       return pointX >= this.ScreenX && pointX <= this.ScreenX + this.width && pointY >= this.ScreenY && pointY <= this.ScreenY + this.height;
    }
 
-   internal void SetPanel( WidgetPanel owner )
+   internal void SetPanel( IWidget owner )
    {
       this.panel = owner;
    }

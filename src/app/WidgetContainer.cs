@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public abstract class DockedRegion : WidgetPanel
+public abstract class DockedRegion : IWidget
 {
    public const float Auto = -1e+06f;
    public DockedRegion.DockSide Edge { get { return this.edge; } }

@@ -44,8 +44,8 @@ public class EditorTests
 	// Taps button i of the open message, as a finger does.
 	static void TapMessageButton(GameHarness game, int i)
 	{
-		MessageDialog dialog = (MessageDialog)Field(game.Current, "dialog");
-		Func<string, float> get = name => (float)typeof(MessageDialog).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+		Binding dialog = (Binding)Field(game.Current, "dialog");
+		Func<string, float> get = name => (float)typeof(Binding).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
 		game.Frames(20);
 		game.Tap(ScreenX(get("ContentLeft") + get("ButtonWidth") * (i + 0.5f)), ScreenY(get("ButtonTop") + get("ButtonHeight") / 2));
 	}

@@ -198,7 +198,7 @@ namespace RetroRatRace.Tests
         // The text of the message the screen in front shows ("" if none).
         public string Message()
         {
-            MessageDialog dialog = (MessageDialog)Field(Current, "dialog");
+            Binding dialog = (Binding)Field(Current, "dialog");
             return dialog == null ? "" : Field(dialog, "text").ToString();
         }
 

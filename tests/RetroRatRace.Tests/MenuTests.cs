@@ -46,7 +46,7 @@ public class MenuTests
 		game.Frames(2);
 	}
 
-	// Where MessageDialog lays out the dialog's first (yes/OK) or second (no) button, in device pixels.
+	// Where Binding lays out the dialog's first (yes/OK) or second (no) button, in device pixels.
 	static float[] DialogButton(int button)
 	{
 		PanelLayout2 layout = SkinLayout.Instance;

@@ -79,7 +79,7 @@ public class NetworkTests : IDisposable
 		game.Settle();
 	}
 
-	// The text of the dialog the screen shows (its MessageDialog field), or null when none is open.
+	// The text of the dialog the screen shows (its Binding field), or null when none is open.
 	static string Shown(WidgetContainer screen, string dialog)
 	{
 		return screen.IsDialogOpen ? Field(Field(screen, dialog), "text").ToString() : null;

@@ -8,7 +8,7 @@ using static RetroRatRace.Tests.GameHarness;
 namespace RetroRatRace.Tests
 {
 // Profiles (issue 6): SaveSlotMenu lists, loads and deletes them; CreateFolderPanel and RenameFolderPanel make and rename them;
-// ProfileStore keeps each one as a folder under profiles/ in the files folder, with its settings and its progress.
+// ScreenResources keeps each one as a folder under profiles/ in the files folder, with its settings and its progress.
 public class ProfileTests
 {
 	static ComponentHub Hub { get { return ComponentHub.Instance; } }

@@ -1,6 +1,6 @@
 public interface IScopeListener
 {
-    void Begin(MessageDialog binding);
+    void Begin(Binding binding);
 
-    void End(MessageDialog binding);
+    void End(Binding binding);
 }

@@ -1,11 +1,11 @@
-class CommandLineBox : TextBox {
+class ScrollHandle : TextBox {
 
     uint          appearanceCombo;
 
     const float   BorderRatio = 0.1f;
     const float   TextHeightRatio = 0.6f;
 
-    public CommandLineBox(uint configAppearanceCombo) : base( 0f, 0f, 0f, 0f ) {
+    public ScrollHandle(uint configAppearanceCombo) : base( 0f, 0f, 0f, 0f ) {
         appearanceCombo = configAppearanceCombo;
     }
     

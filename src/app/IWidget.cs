@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public abstract class WidgetPanel
+public abstract class IWidget
 {
    private List<Widget> items = new List<Widget>();
 

@@ -1,24 +1,24 @@
 using System.Collections.Generic;
 
 // Player profiles (save slots), each a folder with its own settings and progress stores
-internal class ProfileStore : IResourceTable
+internal class ScreenResources : IResourceTable
 {
     private const string ProfilesFolder = "profiles";
     private const string ConfigFile = "config.txt";
     private const string ProgressFile = "progress.txt";
 
     private IFileAccess files;
-    private StoreSet stores;
+    private ThemeSet stores;
     private string currentName;
 
-    public ProfileStore(IFileAccess files)
+    public ScreenResources(IFileAccess files)
     {
         this.files = files;
-        stores = new StoreSet(new ConfigStore(files, "", ConfigFile));
+        stores = new ThemeSet(new ConfigStore(files, "", ConfigFile));
     }
 
     // Settings is the loaded profile's settings, Progress its progress (both the app-wide store when none is loaded)
-    public StoreSet Stores
+    public ThemeSet Stores
     {
         get { return stores; }
     }
@@ -168,13 +168,13 @@ internal class ProfileStore : IResourceTable
         stores.Reset();
     }
 
-    internal class StoreSet
+    internal class ThemeSet
     {
         private IConfigStore shared;
         private IConfigStore progress;
         private IConfigStore settings;
 
-        public StoreSet(IConfigStore shared)
+        public ThemeSet(IConfigStore shared)
         {
             this.shared = shared;
             Reset();

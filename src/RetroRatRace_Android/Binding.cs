@@ -1,4 +1,4 @@
-public class MessageDialog
+public class Binding
 {
     private const float FrameRate = 60f;
     private const float OpenSeconds = 0.25f;
@@ -21,7 +21,7 @@ public class MessageDialog
     private float timeoutFrames;
     private float elapsedFrames;
 
-    public MessageDialog(PanelLayout2 layout)
+    public Binding(PanelLayout2 layout)
     {
         this.layout = layout;
         this.owner = null;

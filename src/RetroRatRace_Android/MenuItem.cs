@@ -1,7 +1,7 @@
 using System;
 
 // A console command, run when a typed line matches its keywords
-internal class ConsoleCommand
+internal class MenuItem
 {
     public delegate void Command();
 
@@ -13,7 +13,7 @@ internal class ConsoleCommand
     private CommandWithArgs commandWithArgs;
     private bool acceptsArguments;
 
-    public ConsoleCommand(string[] keywords, string description, Command handler, bool acceptsArguments)
+    public MenuItem(string[] keywords, string description, Command handler, bool acceptsArguments)
     {
         this.keywords = keywords;
         this.description = description;
@@ -21,7 +21,7 @@ internal class ConsoleCommand
         this.acceptsArguments = acceptsArguments;
     }
 
-    public ConsoleCommand(string[] keywords, string description, CommandWithArgs handler, bool acceptsArguments)
+    public MenuItem(string[] keywords, string description, CommandWithArgs handler, bool acceptsArguments)
     {
         this.keywords = keywords;
         this.description = description;
