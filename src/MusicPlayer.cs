@@ -44,7 +44,7 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 	// Length of music in seconds.
 	// </summ>
 
-	public override float MinValue {
+	public override float Duration {
 		get {
 			if (!this.opValid)
 				return (0.0f);
@@ -57,7 +57,7 @@ internal class MusicPlayer : ValueRamp<AudioSource>
 	// Current position in music in seconds.
 	// </summ>
 
-	public override float MaxValue {
+	public override float Position {
 		get {
 			if (!this.opValid)
 				return (0.0f);

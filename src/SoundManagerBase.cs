@@ -446,7 +446,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 			if (this.keMusicActive == null)
 				return (0f);
 
-			return (this.keMusicActive.MinValue);
+			return (this.keMusicActive.Duration);
 		}
 	}
 
@@ -456,7 +456,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 			if (this.keMusicActive == null)
 				return (0f);
 
-			return (this.keMusicActive.MaxValue);
+			return (this.keMusicActive.Position);
 		}
 	}
 

@@ -15,9 +15,9 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
 
     bool disposed;
 
-    public abstract float MinValue{ get; }
+    public abstract float Duration{ get; }
 
-    public abstract float MaxValue{ get; }
+    public abstract float Position{ get; }
 
     // Defines whether the derived ramp is active or not.
     protected abstract bool IsEnabled{ get; }
