@@ -5,7 +5,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     const uint theInvalidMusicIndex = uint.MaxValue;
 
     // Target value reached per unit of game logic time.
-    float fadeTotalTime;
+    float targetValue;
 
     // How far the value moves per unit of game logic time.
     float fadeTimeStep;
@@ -39,7 +39,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     // Moves the current value one step towards the target.
     public void Tick(float gameLogicTimeStep)
     {
-        float pulseValue = fadeTotalTime * gameLogicTimeStep;
+        float target = targetValue * gameLogicTimeStep;
         float step = fadeTimeStep * gameLogicTimeStep;
 
         if (step <= 0.0f) // Fast exit - ramp disabled.
@@ -48,17 +48,17 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
         if (!IsEnabled)
             return;
 
-        if (this.CurrentValue == pulseValue) // Fast exit - already at the target.
+        if (this.CurrentValue == target) // Fast exit - already at the target.
             return;
 
         float finalValue;
 
-        if (pulseValue > this.CurrentValue)
+        if (target > this.CurrentValue)
         {
             finalValue = this.CurrentValue + step;
 
-            if (finalValue >= pulseValue)
-                finalValue = pulseValue;
+            if (finalValue >= target)
+                finalValue = target;
 
             this.CurrentValue = finalValue;
         }
@@ -66,8 +66,8 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
         {
             finalValue = this.CurrentValue - step;
 
-            if (finalValue <= pulseValue)
-                finalValue = pulseValue;
+            if (finalValue <= target)
+                finalValue = target;
 
             this.CurrentValue = finalValue;
 
@@ -79,7 +79,7 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
     // Starts ramping over time.
     public void Begin(T obj, uint musicIndex, float initialFade, float durationInFrames, bool setDirectly, float gameLogicTimeStep)
     {
-        this.fadeTotalTime = initialFade;
+        this.targetValue = initialFade;
 
         float startIteAngleFade = 0.0f;
 
@@ -107,14 +107,14 @@ abstract class ValueRamp<T> : IDisposable where T : AudioSourceBase
 
     public void Release()
     {
-        if (this.musicIndex != theInvalidMusicIndex && this.fadeTotalTime > 0.0f)
+        if (this.musicIndex != theInvalidMusicIndex && this.targetValue > 0.0f)
             ApplyTarget(0.0f, 1.0f);
     }
 
     public void Stop(float durationInFrames)
     {
         SetFadeTimeFromFrames(durationInFrames);
-        this.fadeTotalTime = 0.0f;
+        this.targetValue = 0.0f;
     }
 
     public float Level
