@@ -290,18 +290,18 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	// Reset sound volume to default
 	public float DefaultEffectsVolume ()
 	{
-		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46497), GameEngine.Instance.ContentWidth, true);
+		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46497), GameEngine.Instance.DefaultEffectsVolume, true);
 
-		return (GameEngine.Instance.ContentWidth);
+		return (GameEngine.Instance.DefaultEffectsVolume);
 	}
 
 	// Get or set sound volume
 	public float EffectsVolume {
 		get {
 			if (!GameEngine.Instance.ScreenStack.IsOpen)
-				return (GameEngine.Instance.ContentWidth);
+				return (GameEngine.Instance.DefaultEffectsVolume);
 
-			return (GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46497), GameEngine.Instance.ContentWidth));
+			return (GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46497), GameEngine.Instance.DefaultEffectsVolume));
 		}
 
 		set {
@@ -369,9 +369,9 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	// Reset music volume to default
 	public float DefaultMusicVolume ()
 	{
-		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46559), GameEngine.Instance.ContentHeight, true);
+		GameEngine.Instance.DefaultTheme.Write (StringTable.Get (46559), GameEngine.Instance.DefaultMusicVolume, true);
 
-		return (GameEngine.Instance.ContentHeight);
+		return (GameEngine.Instance.DefaultMusicVolume);
 	}
 
 	// Get or set music volume, rescales both music players when it changed
@@ -380,9 +380,9 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 			float rgVolume;
 
 			if (!GameEngine.Instance.ScreenStack.IsOpen)
-				rgVolume = GameEngine.Instance.ContentHeight;
+				rgVolume = GameEngine.Instance.DefaultMusicVolume;
 			else
-				rgVolume = GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46559), GameEngine.Instance.ContentHeight);
+				rgVolume = GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46559), GameEngine.Instance.DefaultMusicVolume);
 
 			if (this.rgMusicVolumeLast != rgVolume) {
 				float rgScale;

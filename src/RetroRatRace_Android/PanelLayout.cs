@@ -731,12 +731,12 @@ internal class GameEngine : IGameContext
         get { return displayConfig.Width; }
     }
 
-    internal int ContentWidth
+    internal int DefaultEffectsVolume
     {
         get { return displayConfig.ContentWidth; }
     }
 
-    internal int ContentHeight
+    internal int DefaultMusicVolume
     {
         get { return displayConfig.ContentHeight; }
     }
