@@ -347,14 +347,14 @@ class SkinLayout : PanelLayout2
         float right = x + slider.Width - slider.ThumbSize * 0.5f;
         float bottom = y + slider.Height - slider.ThumbSize * 0.5f;
 
-        sliderBatch.WriteTexCoord(3, left, top, right, top, FixedValues.Setting37, lineColor);
-        sliderBatch.WriteTexCoord(3, left, bottom, right, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.WriteTexCoord(3, left, top, left, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.WriteTexCoord(3, right, top, right, bottom, FixedValues.Setting37, lineColor);
-        sliderBatch.WriteDot(2, left, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteDot(2, right, top, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteDot(2, left, bottom, FixedValues.Setting38, cornerColor);
-        sliderBatch.WriteDot(2, right, bottom, FixedValues.Setting38, cornerColor);
+        sliderBatch.WriteTexCoord(3, left, top, right, top, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteTexCoord(3, left, bottom, right, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteTexCoord(3, left, top, left, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteTexCoord(3, right, top, right, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteDot(2, left, top, FixedValues.SliderCornerSize, cornerColor);
+        sliderBatch.WriteDot(2, right, top, FixedValues.SliderCornerSize, cornerColor);
+        sliderBatch.WriteDot(2, left, bottom, FixedValues.SliderCornerSize, cornerColor);
+        sliderBatch.WriteDot(2, right, bottom, FixedValues.SliderCornerSize, cornerColor);
         float inset = slider.ThumbSize + slider.TrackPadding;
         sliderBatch.WriteRect(8, x + inset, y + inset, (slider.Width - inset * 2f) * slider.Percent / 100f, slider.Height - inset * 2f, fillColor);
 

@@ -197,12 +197,12 @@ internal class FixedValues
         get { return 12f; }
     }
 
-    public static float Setting37
+    public static float SliderLineWidth
     {
         get { return 8f; }
     }
 
-    public static float Setting38
+    public static float SliderCornerSize
     {
         get { return 9f; }
     }
