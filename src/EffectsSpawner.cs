@@ -72,7 +72,7 @@ internal class EffectsSpawner
     if (drop != null)
     {
       float time = 0.75f * (0.25f + strength * 0.75f);
-      float baseSize = FixedValues.Setting40;
+      float baseSize = FixedValues.TrailDropBaseSize;
       float size = baseSize * (0.25f + strength * 0.75f);
       float spread = 5f * (0.5f + strength * 0.5f);
       float decay = FixedValues.Setting39 * (0.25f + strength * 0.75f);
@@ -99,7 +99,7 @@ internal class EffectsSpawner
           {
             Vector bounce = drop.Bounce(start, end, 0.5f, 0.35f, rand, 180f);
             drop.Size *= 1.25f;
-            GameSession.Instance.Rat.Nudge(bounce, drop.Speed / FixedValues.Setting40 * 1.5f);
+            GameSession.Instance.Rat.Nudge(bounce, drop.Speed / FixedValues.TrailDropBaseSize * 1.5f);
           }
         }
         else

@@ -212,7 +212,7 @@ internal class FixedValues
         get { return 23f; }
     }
 
-    public static float Setting40
+    public static float TrailDropBaseSize
     {
         get { return 1.5f; }
     }
