@@ -11,7 +11,7 @@ internal class Edge : CommandBase
 
 	public override void Draw(IMeshWriter writer, float x0, float y0, float x1, float y1, float alpha)
 	{
-		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, new Rgba(alpha));
+		writer.WriteLine(ShapeId, x0, y0, x1, y1, Weight, new Rgba(alpha));
 	}
 }
 
@@ -49,7 +49,7 @@ internal class ColoredLink : Edge
 
 	public override void Draw(IMeshWriter writer, float x0, float y0, float x1, float y1, float alpha)
 	{
-		writer.WriteTexCoord(ShapeId, x0, y0, x1, y1, Weight, Color.ScaleAlpha(alpha));
+		writer.WriteLine(ShapeId, x0, y0, x1, y1, Weight, Color.ScaleAlpha(alpha));
 	}
 }
 

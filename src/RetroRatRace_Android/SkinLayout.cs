@@ -347,10 +347,10 @@ class SkinLayout : PanelLayout2
         float right = x + slider.Width - slider.ThumbSize * 0.5f;
         float bottom = y + slider.Height - slider.ThumbSize * 0.5f;
 
-        sliderBatch.WriteTexCoord(3, left, top, right, top, FixedValues.SliderLineWidth, lineColor);
-        sliderBatch.WriteTexCoord(3, left, bottom, right, bottom, FixedValues.SliderLineWidth, lineColor);
-        sliderBatch.WriteTexCoord(3, left, top, left, bottom, FixedValues.SliderLineWidth, lineColor);
-        sliderBatch.WriteTexCoord(3, right, top, right, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteLine(3, left, top, right, top, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteLine(3, left, bottom, right, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteLine(3, left, top, left, bottom, FixedValues.SliderLineWidth, lineColor);
+        sliderBatch.WriteLine(3, right, top, right, bottom, FixedValues.SliderLineWidth, lineColor);
         sliderBatch.WriteDot(2, left, top, FixedValues.SliderCornerSize, cornerColor);
         sliderBatch.WriteDot(2, right, top, FixedValues.SliderCornerSize, cornerColor);
         sliderBatch.WriteDot(2, left, bottom, FixedValues.SliderCornerSize, cornerColor);

@@ -181,36 +181,36 @@ public class SpriteBatch : IMeshWriter, IMeshSource
         WriteRect(index, x - half, y - half, size, size, color, color, color, color);
     }
 
-    // A line from (x, y) to (z, u), v thick: the frame stretched along it
-    public void WriteTexCoord(uint index, float x, float y, float z, float u, float v)
+    // A line from (x1, y1) to (x2, y2), width thick: the frame stretched along it
+    public void WriteLine(uint index, float x1, float y1, float x2, float y2, float width)
     {
         Rgba white = new Rgba(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
-        WriteTexCoord(index, x, y, z, u, v, white, white);
+        WriteLine(index, x1, y1, x2, y2, width, white, white);
     }
 
-    public void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color)
+    public void WriteLine(uint index, float x1, float y1, float x2, float y2, float width, Rgba color)
     {
-        WriteTexCoord(index, x, y, z, u, v, color, color);
+        WriteLine(index, x1, y1, x2, y2, width, color, color);
     }
 
-    public void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color, Rgba secondColor)
+    public void WriteLine(uint index, float x1, float y1, float x2, float y2, float width, Rgba color, Rgba secondColor)
     {
         SlotGroup.Slot frame = GetFrame(index);
         if (frame == null)
         {
             return;
         }
-        float dx = z - x;
-        float dy = u - y;
+        float dx = x2 - x1;
+        float dy = y2 - y1;
         float length = (float)Math.Sqrt(dx * dx + dy * dy);
         float nx = 0f;
-        float ny = v / 2f;
+        float ny = width / 2f;
         if (length > 0f)
         {
-            nx = -dy / length * v / 2f;
-            ny = dx / length * v / 2f;
+            nx = -dy / length * width / 2f;
+            ny = dx / length * width / 2f;
         }
-        AddQuad(frame, x - nx, y - ny, z - nx, u - ny, x + nx, y + ny, z + nx, u + ny, color, secondColor, color, secondColor);
+        AddQuad(frame, x1 - nx, y1 - ny, x2 - nx, y2 - ny, x1 + nx, y1 + ny, x2 + nx, y2 + ny, color, secondColor, color, secondColor);
     }
 
     // A sprite: the frame with its origin on (x, y)

@@ -2,10 +2,10 @@ internal interface IMeshWriter
 {
     void WriteDot(float x, float y, float size);
     void WriteDot(uint index, float x, float y, float size);
-    void WriteTexCoord(uint index, float x, float y, float z, float u, float v);
+    void WriteLine(uint index, float x1, float y1, float x2, float y2, float width);
     void WriteDot(uint index, float x, float y, float size, Rgba color);
-    void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color);
-    void WriteTexCoord(uint index, float x, float y, float z, float u, float v, Rgba color, Rgba secondColor);
+    void WriteLine(uint index, float x1, float y1, float x2, float y2, float width, Rgba color);
+    void WriteLine(uint index, float x1, float y1, float x2, float y2, float width, Rgba color, Rgba secondColor);
     void WriteSprite(uint index, float x, float y);
     void WriteSprite(uint index, float x, float y, float rotation, float scale);
     void WriteSprite(uint index, float x, float y, float rotation, float scaleX, float scaleY);

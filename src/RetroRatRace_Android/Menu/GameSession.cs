@@ -439,10 +439,10 @@ class GameSession
         float width = batcher.Bounds.Width * 0.5f;
         float height = batcher.Bounds.Height * 0.5f;
         Rgba frameColor = new Rgba(0.4f);
-        hudBatch.WriteTexCoord(3u, left, top, left + width, top, FixedValues.Setting29, frameColor);
-        hudBatch.WriteTexCoord(3u, left, top + height, left + width, top + height, FixedValues.Setting29, frameColor);
-        hudBatch.WriteTexCoord(3u, left, top, left, top + height, FixedValues.Setting29, frameColor);
-        hudBatch.WriteTexCoord(3u, left + width, top, left + width, top + height, FixedValues.Setting29, frameColor);
+        hudBatch.WriteLine(3u, left, top, left + width, top, FixedValues.Setting29, frameColor);
+        hudBatch.WriteLine(3u, left, top + height, left + width, top + height, FixedValues.Setting29, frameColor);
+        hudBatch.WriteLine(3u, left, top, left, top + height, FixedValues.Setting29, frameColor);
+        hudBatch.WriteLine(3u, left + width, top, left + width, top + height, FixedValues.Setting29, frameColor);
       }
       if (showControls && GameEngine.Instance.Settings.TouchControls)
       {

@@ -80,6 +80,6 @@ internal class Beam : IPoolItem
         {
             return;
         }
-        writer.WriteTexCoord(color, start.X - originX, start.Y - originY, end.X - originX, end.Y - originY, width, new Rgba(Math.Min(1f, this.alpha) * alpha));
+        writer.WriteLine(color, start.X - originX, start.Y - originY, end.X - originX, end.Y - originY, width, new Rgba(Math.Min(1f, this.alpha) * alpha));
     }
 }

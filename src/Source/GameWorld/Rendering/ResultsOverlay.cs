@@ -178,7 +178,7 @@ internal class ResultsOverlay : IRenderContext
         float alpha = 1f;
         this.ProjectFaded(ref x1, ref y1, ref alpha);
         this.Project(ref x2, ref y2);
-        writer.WriteTexCoord(sprite, x1, y1, x2, y2, width, new Rgba(alpha));
+        writer.WriteLine(sprite, x1, y1, x2, y2, width, new Rgba(alpha));
     }
     public void DrawIcon(IMeshWriter writer, uint sprite, float x, float y, float size)
     {
@@ -192,7 +192,7 @@ internal class ResultsOverlay : IRenderContext
         this.ProjectFaded(ref x1, ref y1, ref alpha);
         this.Project(ref x2, ref y2);
         color = new Rgba(color.RedFraction, color.GreenFraction, color.BlueFraction, alpha);
-        writer.WriteTexCoord(sprite, x1, y1, x2, y2, width, color);
+        writer.WriteLine(sprite, x1, y1, x2, y2, width, color);
     }
     public void DrawSprite(IMeshWriter writer, uint sprite, float x1, float y1, float x2, float y2, float width, Rgba startColor, Rgba endColor)
     {
@@ -202,7 +202,7 @@ internal class ResultsOverlay : IRenderContext
         this.ProjectFaded(ref x2, ref y2, ref endAlpha);
         startColor = new Rgba(startColor.RedFraction, startColor.GreenFraction, startColor.BlueFraction, startAlpha);
         endColor = new Rgba(endColor.RedFraction, endColor.GreenFraction, endColor.BlueFraction, endAlpha);
-        writer.WriteTexCoord(sprite, x1, y1, x2, y2, width, startColor, endColor);
+        writer.WriteLine(sprite, x1, y1, x2, y2, width, startColor, endColor);
     }
     public void DrawIcon(IMeshWriter writer, uint sprite, float x, float y, float size, Rgba color)
     {
@@ -276,19 +276,19 @@ internal class ResultsOverlay : IRenderContext
         }
         if (y1 > minY || !clip)
         {
-            writer.WriteTexCoord(11u, x1, y1, x2, y1, FixedValues.Setting27, new Rgba(alpha));
+            writer.WriteLine(11u, x1, y1, x2, y1, FixedValues.Setting27, new Rgba(alpha));
         }
         if (y2 < maxY || !clip)
         {
-            writer.WriteTexCoord(11u, x1, y2, x2, y2, FixedValues.Setting27, new Rgba(alpha));
+            writer.WriteLine(11u, x1, y2, x2, y2, FixedValues.Setting27, new Rgba(alpha));
         }
         if (x1 > minX || !clip)
         {
-            writer.WriteTexCoord(11u, x1, y1, x1, y2, FixedValues.Setting27, new Rgba(alpha));
+            writer.WriteLine(11u, x1, y1, x1, y2, FixedValues.Setting27, new Rgba(alpha));
         }
         if (x2 < maxX || !clip)
         {
-            writer.WriteTexCoord(11u, x2, y1, x2, y2, FixedValues.Setting27, new Rgba(alpha));
+            writer.WriteLine(11u, x2, y1, x2, y2, FixedValues.Setting27, new Rgba(alpha));
         }
     }
     public void DrawMedal(IMeshWriter writer, float x, float y, float width, float height, float depth, float rotation, float alpha, RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal medal, bool projected)
@@ -334,24 +334,24 @@ internal class ResultsOverlay : IRenderContext
         this.ProjectFaded(-depth, ref x1, ref y1, ref frontAlpha);
         this.Project(-depth, ref x2, ref y2);
         frontColor.AlphaFraction = frontAlpha;
-        writer.WriteTexCoord(7u, x1, y1, x2, y1, FixedValues.Setting27, frontColor);
-        writer.WriteTexCoord(7u, x1, y2, x2, y2, FixedValues.Setting27, frontColor);
-        writer.WriteTexCoord(7u, x1, y1, x1, y2, FixedValues.Setting27, frontColor);
-        writer.WriteTexCoord(7u, x2, y1, x2, y2, FixedValues.Setting27, frontColor);
+        writer.WriteLine(7u, x1, y1, x2, y1, FixedValues.Setting27, frontColor);
+        writer.WriteLine(7u, x1, y2, x2, y2, FixedValues.Setting27, frontColor);
+        writer.WriteLine(7u, x1, y1, x1, y2, FixedValues.Setting27, frontColor);
+        writer.WriteLine(7u, x2, y1, x2, y2, FixedValues.Setting27, frontColor);
         if (thickness != 0f)
         {
             float backAlpha = backColor.AlphaFraction;
             this.ProjectFaded(-(depth + thickness), ref backX1, ref backY1, ref backAlpha);
             this.Project(-(depth + thickness), ref backX2, ref backY2);
             backColor.AlphaFraction = backAlpha;
-            writer.WriteTexCoord(7u, backX1, backY1, backX2, backY1, FixedValues.Setting27, backColor);
-            writer.WriteTexCoord(7u, backX1, backY2, backX2, backY2, FixedValues.Setting27, backColor);
-            writer.WriteTexCoord(7u, backX1, backY1, backX1, backY2, FixedValues.Setting27, backColor);
-            writer.WriteTexCoord(7u, backX2, backY1, backX2, backY2, FixedValues.Setting27, backColor);
-            writer.WriteTexCoord(7u, x1, y1, backX1, backY1, FixedValues.Setting27, frontColor, backColor);
-            writer.WriteTexCoord(7u, x2, y1, backX2, backY1, FixedValues.Setting27, frontColor, backColor);
-            writer.WriteTexCoord(7u, x1, y2, backX1, backY2, FixedValues.Setting27, frontColor, backColor);
-            writer.WriteTexCoord(7u, x2, y2, backX2, backY2, FixedValues.Setting27, frontColor, backColor);
+            writer.WriteLine(7u, backX1, backY1, backX2, backY1, FixedValues.Setting27, backColor);
+            writer.WriteLine(7u, backX1, backY2, backX2, backY2, FixedValues.Setting27, backColor);
+            writer.WriteLine(7u, backX1, backY1, backX1, backY2, FixedValues.Setting27, backColor);
+            writer.WriteLine(7u, backX2, backY1, backX2, backY2, FixedValues.Setting27, backColor);
+            writer.WriteLine(7u, x1, y1, backX1, backY1, FixedValues.Setting27, frontColor, backColor);
+            writer.WriteLine(7u, x2, y1, backX2, backY1, FixedValues.Setting27, frontColor, backColor);
+            writer.WriteLine(7u, x1, y2, backX1, backY2, FixedValues.Setting27, frontColor, backColor);
+            writer.WriteLine(7u, x2, y2, backX2, backY2, FixedValues.Setting27, frontColor, backColor);
         }
     }
     public void DrawCornerBox(IMeshWriter writer, float x1, float y1, float x2, float y2, float lineWidth, float ringSize, float alpha, Rgb color, bool projected)
@@ -362,10 +362,10 @@ internal class ResultsOverlay : IRenderContext
             this.Project(ref x2, ref y2);
         }
         Rgba lineColor = new Rgba(color, alpha);
-        writer.WriteTexCoord(7u, x1, y1, x2, y1, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, x1, y2, x2, y2, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, x1, y1, x1, y2, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, x2, y1, x2, y2, lineWidth, lineColor);
+        writer.WriteLine(7u, x1, y1, x2, y1, lineWidth, lineColor);
+        writer.WriteLine(7u, x1, y2, x2, y2, lineWidth, lineColor);
+        writer.WriteLine(7u, x1, y1, x1, y2, lineWidth, lineColor);
+        writer.WriteLine(7u, x2, y1, x2, y2, lineWidth, lineColor);
         writer.WriteDot(6u, x1, y1, ringSize, lineColor);
         writer.WriteDot(6u, x2, y1, ringSize, lineColor);
         writer.WriteDot(6u, x1, y2, ringSize, lineColor);
@@ -381,13 +381,13 @@ internal class ResultsOverlay : IRenderContext
         float centerX = x1 + ((x2 - x1) * 0.5f);
         float centerY = y1 + ((y2 - y1) * 0.5f);
         Rgba lineColor = new Rgba(color, alpha);
-        writer.WriteTexCoord(7u, centerX, y1, x2, centerY, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, x2, centerY, centerX, y2, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, centerX, y2, x1, centerY, lineWidth, lineColor);
-        writer.WriteTexCoord(7u, x1, centerY, centerX, y1, lineWidth, lineColor);
+        writer.WriteLine(7u, centerX, y1, x2, centerY, lineWidth, lineColor);
+        writer.WriteLine(7u, x2, centerY, centerX, y2, lineWidth, lineColor);
+        writer.WriteLine(7u, centerX, y2, x1, centerY, lineWidth, lineColor);
+        writer.WriteLine(7u, x1, centerY, centerX, y1, lineWidth, lineColor);
         if (showAxis)           // Draw axis
         {
-            writer.WriteTexCoord(7u, centerX, y1, centerX, y2, FixedValues.Setting27, lineColor);
+            writer.WriteLine(7u, centerX, y1, centerX, y2, FixedValues.Setting27, lineColor);
         }
         writer.WriteDot(6u, centerX, y1, ringSize, lineColor);
         writer.WriteDot(6u, x2, centerY, ringSize, lineColor);
@@ -410,7 +410,7 @@ internal class ResultsOverlay : IRenderContext
         Vector previous = this.hexagonCorners[this.hexagonCorners.Count - 1];
         foreach (Vector corner in this.hexagonCorners)
         {
-            writer.WriteTexCoord(7u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), centerX + (corner.X * radiusX), centerY + (corner.Y * radiusY), lineWidth, lineColor);
+            writer.WriteLine(7u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), centerX + (corner.X * radiusX), centerY + (corner.Y * radiusY), lineWidth, lineColor);
             writer.WriteDot(6u, centerX + (previous.X * radiusX), centerY + (previous.Y * radiusY), ringSize, lineColor);
             previous = corner;
         }
@@ -430,10 +430,10 @@ internal class ResultsOverlay : IRenderContext
         }
         float rowHeight = (y2 - y1) / rowCount;
         Rgba frame = new Rgba(frameColor, alpha);
-        writer.WriteTexCoord(7u, x1, y1, x2, y1, lineWidth, frame);    // Top line
-        writer.WriteTexCoord(7u, x1, y2, x2, y2, lineWidth, frame);    // Bottom line
-        writer.WriteTexCoord(7u, x1, y1, x1, y2, lineWidth, frame);    // Left line
-        writer.WriteTexCoord(7u, x2, y1, x2, y2, lineWidth, frame);    // Right line
+        writer.WriteLine(7u, x1, y1, x2, y1, lineWidth, frame);    // Top line
+        writer.WriteLine(7u, x1, y2, x2, y2, lineWidth, frame);    // Bottom line
+        writer.WriteLine(7u, x1, y1, x1, y2, lineWidth, frame);    // Left line
+        writer.WriteLine(7u, x2, y1, x2, y2, lineWidth, frame);    // Right line
         writer.WriteDot(6u, x1, y1, ringSize, frame);
         writer.WriteDot(6u, x2, y1, ringSize, frame);
         writer.WriteDot(6u, x1, y2, ringSize, frame);
@@ -446,12 +446,12 @@ internal class ResultsOverlay : IRenderContext
             float right = x2 - 1.25f;
             float barY = y2 - (bar + 1) * rowHeight;
             Rgba barLine = (filledCount > bar) ? frame : emptyBar;
-            writer.WriteTexCoord(7u, left, barY, right, barY, lineWidth, barLine);
+            writer.WriteLine(7u, left, barY, right, barY, lineWidth, barLine);
             writer.WriteDot(6u, left, barY, ringSize, barLine);
             writer.WriteDot(6u, right, barY, ringSize, barLine);
             if ((filledCount > bar) && highlight)
             {
-                writer.WriteTexCoord(8u, left, barY, right, barY, lineWidth * 2f, highlightBar);
+                writer.WriteLine(8u, left, barY, right, barY, lineWidth * 2f, highlightBar);
                 writer.WriteDot(6u, left, barY, ringSize * 1.5f, highlightBar);
                 writer.WriteDot(6u, right, barY, ringSize * 1.5f, highlightBar);
             }
@@ -565,7 +565,7 @@ internal class ResultsOverlay : IRenderContext
     }
     public void DrawSegment(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha)
     {
-        writer.WriteTexCoord(3u, x1, y1, x2, y2, FixedValues.Setting29, new Rgba(alpha));
+        writer.WriteLine(3u, x1, y1, x2, y2, FixedValues.Setting29, new Rgba(alpha));
     }
     public void DrawDot(IMeshWriter writer, float x, float y, float alpha)
     {
@@ -573,7 +573,7 @@ internal class ResultsOverlay : IRenderContext
     }
     public void DrawEdge(IMeshWriter writer, float x1, float y1, float x2, float y2, float startAlpha, float endAlpha)
     {
-        writer.WriteTexCoord(3u, x1, y1, x2, y2, FixedValues.Setting29, new Rgba(startAlpha), new Rgba(endAlpha));
+        writer.WriteLine(3u, x1, y1, x2, y2, FixedValues.Setting29, new Rgba(startAlpha), new Rgba(endAlpha));
     }
     public void DrawFade(IMeshWriter writer, float x1, float y1, float x2, float y2, float alpha = 0.5f)
     {
@@ -713,7 +713,7 @@ internal class ResultsOverlay : IRenderContext
     }
     private void DrawPointerArm(IMeshWriter writer, float x1, float y1, float x2, float y2, bool enabled, bool pressed)
     {
-        writer.WriteTexCoord(1u, x1, y1, x2, y2, this.GetArmWidth(enabled, pressed), this.GetPointerColor(enabled, pressed));
+        writer.WriteLine(1u, x1, y1, x2, y2, this.GetArmWidth(enabled, pressed), this.GetPointerColor(enabled, pressed));
     }
     private void DrawPointerHead(IMeshWriter writer, float x, float y, bool enabled, bool pressed)
     {
