@@ -6,16 +6,16 @@ internal class FontMetrics {
     private float lineSpacing;
     private float baseline;
     private Dictionary<CharPair, float> kerning;
-    private uint version;
+    private uint tightening;
 
     public FontMetrics() {
         this.baseSize = 0x10;
         this.lineSpacing = 1.1f;
         this.baseline = 0.8f;
-        this.version = 0;
+        this.tightening = 0;
     }
 
-    public FontMetrics(uint baseSize, float lineSpacing, float baseline, List<KerningPair> pairs, uint version) {
+    public FontMetrics(uint baseSize, float lineSpacing, float baseline, List<KerningPair> pairs, uint tightening) {
         this.baseSize = baseSize;
         this.lineSpacing = lineSpacing;
         this.baseline = baseline;
@@ -25,7 +25,7 @@ internal class FontMetrics {
                 this.kerning.Add(new CharPair(pair.Left, pair.Right), pair.Spacing);
             }
         }
-        this.version = version;
+        this.tightening = tightening;
     }
 
     private bool IsSkipped(KerningPair pair) {
@@ -55,8 +55,8 @@ internal class FontMetrics {
         return 0f;
     }
 
-    public uint Version {
-        get { return this.version; }
+    public uint Tightening {
+        get { return this.tightening; }
     }
 
     private struct CharPair {

@@ -8,7 +8,7 @@ internal sealed class SpriteFileReader {
     private float ascent;
     private float descent;
     private System.Collections.Generic.List<KerningPair> glyphs;
-    private uint tail;
+    private uint tightening;
 
     public SpriteFileReader(System.IO.Stream stream) {
         using (new ScopedTrace(StringTable.Get(47037), StringTable.Get(47037), "")) {
@@ -52,7 +52,7 @@ internal sealed class SpriteFileReader {
             for (uint i = 0; i < value; i++) {
                 this.glyphs.Add(new KerningPair(this.reader.ReadChar(), this.reader.ReadChar(), this.reader.ReadSingle()));
             }
-            this.tail = this.reader.ReadUInt32();
+            this.tightening = this.reader.ReadUInt32();
         }
     }
 
@@ -92,8 +92,8 @@ internal sealed class SpriteFileReader {
         get { return this.glyphs; }
     }
 
-    public uint Tail {
-        get { return this.tail; }
+    public uint Tightening {
+        get { return this.tightening; }
     }
 
     public PixelCanvas ReadFrame(out uint offsetX, out uint offsetY) {

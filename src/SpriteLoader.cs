@@ -44,7 +44,7 @@ internal sealed class SpriteLoader {
                     }
                 }
                 if (file.HasFontData) {
-                    visitor.VisitZone(id, file.FontSize, file.Ascent, file.Descent, file.Glyphs, file.Tail);
+                    visitor.VisitZone(id, file.FontSize, file.Ascent, file.Descent, file.Glyphs, file.Tightening);
                 }
             }
         }

@@ -176,10 +176,10 @@ EnsureAttached();
 layout.VisitCell(font, id, canvas, columns, rows, canvas.CenterX, canvas.CenterY);
 }
 }
-public void VisitZone(uint font, uint baseSize, float lineSpacing, float baseline, List<KerningPair> kerning, uint version) {
+public void VisitZone(uint font, uint baseSize, float lineSpacing, float baseline, List<KerningPair> kerning, uint tightening) {
 using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46793), "")) {
 EnsureAttached();
-layout.SetFontMetrics(font, new FontMetrics(baseSize, lineSpacing, baseline, kerning, version));
+layout.SetFontMetrics(font, new FontMetrics(baseSize, lineSpacing, baseline, kerning, tightening));
 }
 }
 public bool IsVisited(uint font) {
@@ -250,7 +250,7 @@ return 0f;
 return MeasureTextWidth(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId));
 }
 public float MeasureWrapped(uint font, float size, StringBuilder text, float? offset = default(float?)) {
-float yOffset = -(float)layout.GetFontMetrics(font).Version;
+float yOffset = -(float)layout.GetFontMetrics(font).Tightening;
 if (offset.HasValue) {
 yOffset += offset.Value;
 }
@@ -355,7 +355,7 @@ else if ((flags & SpriteFlags.Bottom) != 0) {
 y += height - MeasureHeight(text, metrics.LineSpacing * size);
 }
 y = y + metrics.Baseline * size;
-float spacing = -(float)metrics.Version;
+float spacing = -(float)metrics.Tightening;
 if (offset.HasValue) {
 spacing += offset.Value;
 }

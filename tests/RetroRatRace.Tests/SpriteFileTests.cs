@@ -37,7 +37,7 @@ public class SpriteFileTests
 		SpriteFileReader reader = new SpriteFileReader(stream);
 		Assert.True(reader.IsAnimated);
 		Assert.True(reader.HasFontData);
-		Assert.Equal(new uint[] { 2u, 64u, 32u, 16u, 3u }, new uint[] { reader.FrameCount, reader.Width, reader.Height, reader.FontSize, reader.Tail });
+		Assert.Equal(new uint[] { 2u, 64u, 32u, 16u, 3u }, new uint[] { reader.FrameCount, reader.Width, reader.Height, reader.FontSize, reader.Tightening });
 		Assert.Equal(new float[] { 1.25f, 0.75f }, new float[] { reader.Ascent, reader.Descent });
 		Assert.Equal(2, reader.Glyphs.Count);
 		Assert.Equal(new object[] { 'T', 'o', -0.75f }, new object[] { reader.Glyphs[1].Left, reader.Glyphs[1].Right, reader.Glyphs[1].Spacing });
