@@ -31,7 +31,7 @@ internal partial class NullPlatform : IDialogue
     {
         get
         {
-            return GameEngine.Instance.FallbackTheme.ReadString(OnlineNameKey) != "";
+            return GameEngine.Instance.Progress.ReadString(OnlineNameKey) != "";
         }
     }
 
@@ -82,7 +82,7 @@ internal partial class NullPlatform : IDialogue
             }
         }
 
-        GameEngine.Instance.FallbackTheme.Write(OnlineNameKey, name, true);
+        GameEngine.Instance.Progress.Write(OnlineNameKey, name, true);
         return true;
     }
 }

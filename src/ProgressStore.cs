@@ -38,17 +38,17 @@ class ProgressStore
 	
 	public float GetScore(Level.LevelId level, string lvlPl)
 	{
-		return GameEngine.Instance.FallbackTheme.ReadInt(this.BuildKey(this.hiscoresTxt, level, lvlPl)) / this.hiscoresMult;
+		return GameEngine.Instance.Progress.ReadInt(this.BuildKey(this.hiscoresTxt, level, lvlPl)) / this.hiscoresMult;
 	}
 	
 	public void SetScore(Level.LevelId level, string lvlPl, float time)
 	{
-		GameEngine.Instance.FallbackTheme.Write(this.BuildKey(this.hiscoresTxt, level, lvlPl), (time * this.hiscoresMult).ToString(StringTable.Get(9092)), true);
+		GameEngine.Instance.Progress.Write(this.BuildKey(this.hiscoresTxt, level, lvlPl), (time * this.hiscoresMult).ToString(StringTable.Get(9092)), true);
 	}
 	
 	public Medal GetMedal(Level.LevelId level, string lvlPl)
 	{
-		string text = GameEngine.Instance.FallbackTheme.ReadString(this.BuildKey(this.hiMedaTxt, level, lvlPl));
+		string text = GameEngine.Instance.Progress.ReadString(this.BuildKey(this.hiMedaTxt, level, lvlPl));
 
 		if(!Enum.IsDefined(typeof(Medal), text))
 		{
@@ -64,10 +64,10 @@ class ProgressStore
 	{
 		if((int)medal > 0)
 		{
-			GameEngine.Instance.FallbackTheme.Write(this.hiExistsTxt, 1, false);
+			GameEngine.Instance.Progress.Write(this.hiExistsTxt, 1, false);
 		}
 		
-		GameEngine.Instance.FallbackTheme.Write(this.BuildKey(this.hiMedaTxt, level, lvlPl), medal.ToString(), true);
+		GameEngine.Instance.Progress.Write(this.BuildKey(this.hiMedaTxt, level, lvlPl), medal.ToString(), true);
 	}
 	
 	public void RecordAttempt(Level.LevelId level, string lvlPl)
@@ -87,9 +87,9 @@ class ProgressStore
 	
 	public void RecordBestScore(Level.LevelId level, string lvlPl, float time)
 	{
-		if(GameEngine.Instance.FallbackTheme.ReadInt(this.BuildKey(this.hiBestTxt, level, lvlPl)) == 0)
+		if(GameEngine.Instance.Progress.ReadInt(this.BuildKey(this.hiBestTxt, level, lvlPl)) == 0)
 		{
-			GameEngine.Instance.FallbackTheme.Write(this.BuildKey(this.hiBestTxt, level, lvlPl), (time * this.hiscoresMult).ToString(StringTable.Get(9092)), true);
+			GameEngine.Instance.Progress.Write(this.BuildKey(this.hiBestTxt, level, lvlPl), (time * this.hiscoresMult).ToString(StringTable.Get(9092)), true);
 		}
 	}
 	
@@ -117,7 +117,7 @@ class ProgressStore
 	{
 		get
 		{
-			return GameEngine.Instance.FallbackTheme.ReadInt(this.hiExistsTxt, 0) != 0;
+			return GameEngine.Instance.Progress.ReadInt(this.hiExistsTxt, 0) != 0;
 		}
 	}
 	
@@ -125,11 +125,11 @@ class ProgressStore
 	{
 		get
 		{
-			return GameEngine.Instance.FallbackTheme.ReadInt(this.hintsTxt, 0) != 0;
+			return GameEngine.Instance.Progress.ReadInt(this.hintsTxt, 0) != 0;
 		}
 		set
 		{
-			GameEngine.Instance.FallbackTheme.Write(this.hintsTxt, value ? 1 : 0, true);
+			GameEngine.Instance.Progress.Write(this.hintsTxt, value ? 1 : 0, true);
 		}
 	}
 	
@@ -137,11 +137,11 @@ class ProgressStore
 	{
 		get
 		{
-			return GameEngine.Instance.FallbackTheme.ReadInt(this.soundTxt, 1) != 0;
+			return GameEngine.Instance.Progress.ReadInt(this.soundTxt, 1) != 0;
 		}
 		set
 		{
-			GameEngine.Instance.FallbackTheme.Write(this.soundTxt, value ? 1 : 0, true);
+			GameEngine.Instance.Progress.Write(this.soundTxt, value ? 1 : 0, true);
 		}
 	}
 	
@@ -152,6 +152,6 @@ class ProgressStore
 	
 	private void Increment(string baseTxt, Level.LevelId level, string lvlPl)
 	{
-		GameEngine.Instance.FallbackTheme.Write(this.BuildKey(baseTxt, level, lvlPl), GameEngine.Instance.FallbackTheme.ReadInt(this.BuildKey(baseTxt, level, lvlPl)) + 1, true);
+		GameEngine.Instance.Progress.Write(this.BuildKey(baseTxt, level, lvlPl), GameEngine.Instance.Progress.ReadInt(this.BuildKey(baseTxt, level, lvlPl)) + 1, true);
 	}
 }

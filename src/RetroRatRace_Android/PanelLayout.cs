@@ -847,7 +847,7 @@ internal class GameEngine : IGameContext
         get { return screenResources; }
     }
 
-    public IConfigStore FallbackTheme
+    public IConfigStore Progress
     {
         get { return screenResources.Stores.Progress; }
     }

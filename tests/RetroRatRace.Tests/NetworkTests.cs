@@ -178,7 +178,7 @@ public class NetworkTests : IDisposable
 		game.Key(66);
 		Assert.True(game.RunUntil(() => game.Current is ResultsScreen));
 		Assert.True(GameEngine.Instance.InputState.IsConnected);
-		Assert.Equal("Ratty", GameEngine.Instance.FallbackTheme.ReadString("OnlineName"));
+		Assert.Equal("Ratty", GameEngine.Instance.Progress.ReadString("OnlineName"));
 	}
 }
 }
