@@ -614,7 +614,7 @@ internal class GameEngine : IGameContext
     private TurnQueue turnQueue = new TurnQueue();
     private TextTable textTable = new TextTable();
     private CallbackRegistry callbackRegistry = new CallbackRegistry();
-    private ScreenResources screenResources;
+    private ScreenResources profiles;
     private GameRenderer renderer;
     private IResourceRegistry resourceRegistry;
     private IDialogue dialogue;
@@ -682,7 +682,7 @@ internal class GameEngine : IGameContext
             {
                 renderer = Services.GetRenderer();
                 resourceRegistry = Services.GetAudio(audioEnabled);
-                screenResources = new ScreenResources(Services.FileSystem);
+                profiles = new ScreenResources(Services.FileSystem);
 
                 turnQueue.SwitchTo(gameState, 0.0f, 0.0f, false);
             }
@@ -780,12 +780,12 @@ internal class GameEngine : IGameContext
 
     public IConfigStore DefaultTheme
     {
-        get { return screenResources.Stores.Settings; }
+        get { return profiles.Stores.Settings; }
     }
 
     public string BuildName
     {
-        get { return screenResources.CurrentLevelName; }
+        get { return profiles.CurrentLevelName; }
     }
 
     public long FrameNumber
@@ -844,12 +844,12 @@ internal class GameEngine : IGameContext
 
     public IResourceTable ScreenStack
     {
-        get { return screenResources; }
+        get { return profiles; }
     }
 
     public IConfigStore Progress
     {
-        get { return screenResources.Stores.Progress; }
+        get { return profiles.Stores.Progress; }
     }
 
     public IEntityPool Game
