@@ -15,14 +15,14 @@ internal class SpriteFileWriter {
         this.WriteEnd();
     }
 
-    public SpriteFileWriter(Stream stream, uint frameCount, bool animated, uint width, uint height, uint fontSize, float ascent, float descent, System.Collections.Generic.List<KerningPair> glyphs, uint tail) {
+    public SpriteFileWriter(Stream stream, uint frameCount, bool animated, uint width, uint height, uint fontSize, float ascent, float descent, System.Collections.Generic.List<KerningPair> glyphs, uint tightening) {
         this.writer = new BinaryWriter(stream);
         int flags = 1;
         if (animated) {
             flags |= 2;
         }
         this.WriteHeader(flags, frameCount, width, height);
-        this.WriteFontData(fontSize, ascent, descent, glyphs, tail);
+        this.WriteFontData(fontSize, ascent, descent, glyphs, tightening);
         this.WriteEnd();
     }
 
@@ -37,7 +37,7 @@ internal class SpriteFileWriter {
         this.writer.Write(height);
     }
 
-    private void WriteFontData(uint fontSize, float ascent, float descent, System.Collections.Generic.List<KerningPair> glyphs, uint tail) {
+    private void WriteFontData(uint fontSize, float ascent, float descent, System.Collections.Generic.List<KerningPair> glyphs, uint tightening) {
         this.writer.Write((byte) 70);
         this.writer.Write((byte) 0x4e);
         this.writer.Write((byte) 0x54);
@@ -50,7 +50,7 @@ internal class SpriteFileWriter {
             this.writer.Write(pair.Right);
             this.writer.Write(pair.Spacing);
         }
-        this.writer.Write(tail);
+        this.writer.Write(tightening);
     }
 
     private void WriteEnd() {
