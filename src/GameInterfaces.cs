@@ -780,13 +780,13 @@ internal interface IResourceTable
     bool CanCreate(string name);
     void Create(string name);
     bool Rename(string name, string newName);
-    bool Exists(string name);
-    void Unload(string name);
+    bool Delete(string name);
+    void Load(string name);
 
     bool IsOpen { get; }
-    string CurrentLevelName { get; }
+    string ProfileName { get; }
 
-    void Reload();
+    void Unload();
 }
 
 [Flags]

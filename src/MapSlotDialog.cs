@@ -144,7 +144,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         if (sender == cancelEntryButton)
         {
-            GameEngine.Instance.ScreenStack.Reload();
+            GameEngine.Instance.ScreenStack.Unload();
             PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }
     }

@@ -245,13 +245,13 @@ internal class Navigator : GameScreen {
             }
             IResourceTable table = GameEngine.Instance.ScreenStack;
             if (table.Count == 0u) {
-                GameEngine.Instance.ScreenStack.Reload();
+                GameEngine.Instance.ScreenStack.Unload();
                 PushScreen(ComponentHub.Instance.ResultsScreen, false);
                 return;
             }
             if (table.Count == 1u) {
                 try {
-                    table.Unload(table.GetNameById(0u));
+                    table.Load(table.GetNameById(0u));
                     PushScreen(ComponentHub.Instance.ResultsScreen, false);
                     return;
                 } catch (System.Exception) {

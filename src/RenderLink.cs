@@ -125,7 +125,7 @@ internal class RenderLink : IDebugConsole
     /// </summary>
     public string SuggestedName
     {
-        get { return GameEngine.Instance.ScreenStack.CurrentLevelName; }
+        get { return GameEngine.Instance.ScreenStack.ProfileName; }
     }
 
     /// <summary>

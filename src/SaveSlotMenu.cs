@@ -108,7 +108,7 @@ internal class SaveSlotMenu : GlowButtonBase {
             if (GetSelectedName() == "") {
                 return;
             }
-            if (GameEngine.Instance.ScreenStack.Exists(GetSelectedName())) {
+            if (GameEngine.Instance.ScreenStack.Delete(GetSelectedName())) {
                 RefreshSlots("");
             } else {
                 messageDialog.ShowMessage(this, 14u, 0u);
@@ -127,7 +127,7 @@ internal class SaveSlotMenu : GlowButtonBase {
     }
     private void LoadSlot(string name) {
         try {
-            GameEngine.Instance.ScreenStack.Unload(name);
+            GameEngine.Instance.ScreenStack.Load(name);
         } catch (Exception ex) {
             GameEngine.Instance.Sound.Log(ex.Message);
             messageDialog.ShowMessage(this, 20u, 0u);

@@ -785,7 +785,7 @@ internal class GameEngine : IGameContext
 
     public string BuildName
     {
-        get { return screenResources.CurrentLevelName; }
+        get { return screenResources.ProfileName; }
     }
 
     public long FrameNumber

@@ -80,7 +80,7 @@ internal class ScreenResources : IResourceTable
         }
 
         files.CreateFolder(FolderOf(name));
-        Unload(name);
+        Load(name);
     }
 
     public bool Rename(string name, string newName)
@@ -103,14 +103,14 @@ internal class ScreenResources : IResourceTable
 
         if (existing == currentName)
         {
-            Unload(newName);
+            Load(newName);
         }
 
         return true;
     }
 
     // Deletes the profile; false if there is none of that name or it could not be deleted
-    public bool Exists(string name)
+    public bool Delete(string name)
     {
         string existing = FindName(name);
 
@@ -121,7 +121,7 @@ internal class ScreenResources : IResourceTable
 
         if (existing == currentName)
         {
-            Reload();
+            Unload();
         }
 
         try
@@ -137,7 +137,7 @@ internal class ScreenResources : IResourceTable
     }
 
     // Loads the profile: its stores become Stores.Settings and Stores.Progress
-    public void Unload(string name)
+    public void Load(string name)
     {
         string existing = FindName(name);
 
@@ -156,13 +156,13 @@ internal class ScreenResources : IResourceTable
         get { return currentName != null; }
     }
 
-    public string CurrentLevelName
+    public string ProfileName
     {
         get { return (currentName == null) ? "" : currentName; }
     }
 
     // Unloads the profile: back to the app-wide store
-    public void Reload()
+    public void Unload()
     {
         currentName = null;
         stores.Reset();

@@ -100,7 +100,7 @@ public class MenuTests
 		Assert.Same(hub.ExtraMenu, game.Current);
 
 		game = game.Restart();
-		Assert.Equal("Ann", GameEngine.Instance.ScreenStack.CurrentLevelName);
+		Assert.Equal("Ann", GameEngine.Instance.ScreenStack.ProfileName);
 		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
 		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
 		Assert.Equal(30f, GameEngine.Instance.GameSurface.Health);

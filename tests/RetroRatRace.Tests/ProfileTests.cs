@@ -108,7 +108,7 @@ public class ProfileTests
 		game.TapChild(4);
 		Assert.Same(Hub.SaveSlotMenu, game.Current);
 		Assert.Equal(new[] { "Bob" }, Directory.GetDirectories(profiles).Select(Path.GetFileName));
-		Assert.Equal("Bob", GameEngine.Instance.ScreenStack.CurrentLevelName);
+		Assert.Equal("Bob", GameEngine.Instance.ScreenStack.ProfileName);
 
 		game.TapChild(9);
 		game.Type("Carl");

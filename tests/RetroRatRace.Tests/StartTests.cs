@@ -55,7 +55,7 @@ namespace RetroRatRace.Tests
             string files = Path.Combine(Path.GetTempPath(), "rrr-test-" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(files, "profiles", "Ann"));
             GameHarness h = GameHarness.Start(files);
-            Assert.Equal("Ann", GameEngine.Instance.ScreenStack.CurrentLevelName);
+            Assert.Equal("Ann", GameEngine.Instance.ScreenStack.ProfileName);
 
             Directory.CreateDirectory(Path.Combine(files, "profiles", "Bob"));
             h = h.Restart(false);
