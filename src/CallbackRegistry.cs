@@ -96,7 +96,7 @@ internal class CallbackRegistry : IEventQueue
     {
         if (labelTexts.Keys.Contains(id))
         {
-            GameEngine.Instance.PlatformHost.Reload(id);
+            GameEngine.Instance.PlatformHost.ClearMusicSource(id);
             labelTexts[id] = text;
         }
         else
@@ -143,7 +143,7 @@ internal class CallbackRegistry : IEventQueue
 
             foreach (var key in labelTexts.Keys)
             {
-                if (GameEngine.Instance.PlatformHost.Release(key))
+                if (GameEngine.Instance.PlatformHost.HasMusicSource(key))
                 {
                     count++;
                 }
@@ -178,7 +178,7 @@ internal class CallbackRegistry : IEventQueue
 
         foreach (var key in labelTexts.Keys)
         {
-            if (!GameEngine.Instance.PlatformHost.Release(key))
+            if (!GameEngine.Instance.PlatformHost.HasMusicSource(key))
             {
                 ReloadLabel(key);
                 return true;
@@ -217,7 +217,7 @@ internal class CallbackRegistry : IEventQueue
     /// </summary>
     private void ReloadData(uint id)
     {
-        GameEngine.Instance.PlatformHost.Rename(id, dataTexts[id]);
+        GameEngine.Instance.PlatformHost.LoadEffect(id, dataTexts[id]);
 
         if (!GameEngine.Instance.PlatformHost.Contains(id))
         {
@@ -231,9 +231,9 @@ internal class CallbackRegistry : IEventQueue
     /// </summary>
     private void ReloadLabel(uint id)
     {
-        GameEngine.Instance.PlatformHost.Relabel(id, labelTexts[id]);
+        GameEngine.Instance.PlatformHost.SetMusicSource(id, labelTexts[id]);
 
-        if (!GameEngine.Instance.PlatformHost.Release(id))
+        if (!GameEngine.Instance.PlatformHost.HasMusicSource(id))
         {
             Logger.Instance.LogWarning(StringTable.Get(3918) + id + StringTable.Get(3929));
             labelTexts.Remove(id);

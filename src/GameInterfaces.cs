@@ -661,8 +661,8 @@ internal interface IMotionTracker
 
     float MusicVolume { get; set; }
 
-    void SetTarget(uint id, float x, float y, bool immediate);
-    bool IsMoving(uint id);
+    void SwitchMusic(uint id, float volume, float fade, bool restart);
+    bool IsMusicActive(uint id);
 
     float MusicDuration { get; }
     float MusicPosition { get; }

@@ -409,7 +409,7 @@ class MenuPanel : UiScreen {
         
         IResourceRegistry thePowerupDefs = GameEngine.Instance.PlatformHost;
         for( uint i = 0; i < thePowerupDefs.SourceCount; i++ ) {
-            if (thePowerupDefs.Release(i))
+            if (thePowerupDefs.HasMusicSource(i))
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\ttrue");
             else
                 Logger.Instance.LogWarning("\t" + i.ToString() + ".\tfalse or not described");

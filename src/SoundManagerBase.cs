@@ -176,7 +176,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Called by update to update music
-	public void Shutdown ()
+	public void TickMusic ()
 	{
 		float rgScale = this.MusicVolume / 100f;
 
@@ -222,7 +222,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Set audio
-	public void Rename (UInt32 tgAudioIndex, string tgShortName)
+	public void LoadEffect (UInt32 tgAudioIndex, string tgShortName)
 	{
 		if (this.keAudios == null)
 			return;
@@ -248,7 +248,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Tell if music source is set
-	public bool Release (UInt32 tgMusicIndex)
+	public bool HasMusicSource (UInt32 tgMusicIndex)
 	{
 		if (this.keStreams == null)
 			return (true);
@@ -260,7 +260,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Clear music source
-	public void Reload (UInt32 tgMusicIndex)
+	public void ClearMusicSource (UInt32 tgMusicIndex)
 	{
 		if (this.keStreams == null)
 			return;
@@ -272,7 +272,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Set music source
-	public void Relabel (UInt32 tgMusicIndex, string tgShortName)
+	public void SetMusicSource (UInt32 tgMusicIndex, string tgShortName)
 	{
 		if (this.keStreams == null)
 			return;
@@ -410,7 +410,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Switch music, fading out the active player and starting the other one
-	public void SetTarget (UInt32 tgMusicIndex, float rgVolume, float rgFade, bool opRestart)
+	public void SwitchMusic (UInt32 tgMusicIndex, float rgVolume, float rgFade, bool opRestart)
 	{
 		if (!this.ibMusicIndexValid (tgMusicIndex))
 			return;
@@ -418,7 +418,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 		if (this.keMusicActive == null)
 			this.keMusicActive = this.keMusicSecondary;
 
-		if (this.IsMoving (tgMusicIndex) && !opRestart)
+		if (this.IsMusicActive (tgMusicIndex) && !opRestart)
 			return;
 
 		this.keMusicActive.Stop (rgFade);
@@ -432,7 +432,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Tell if music is the active one
-	public bool IsMoving (UInt32 tgMusicIndex)
+	public bool IsMusicActive (UInt32 tgMusicIndex)
 	{
 		if (this.keMusicActive == null)
 			return (false);

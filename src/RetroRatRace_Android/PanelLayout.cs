@@ -774,7 +774,7 @@ internal class GameEngine : IGameContext
         if (resourceRegistry != null)
         {
             resourceRegistry.Refresh();
-            resourceRegistry.Shutdown();
+            resourceRegistry.TickMusic();
         }
     }
 

@@ -22,7 +22,7 @@ public class AudioTests
 		IMotionTracker audio = GameEngine.Instance.HostView;
 
 		Assert.Contains("[music] start menu.mp3 (looping)", output);
-		Assert.True(audio.IsMoving(0u));
+		Assert.True(audio.IsMusicActive(0u));
 		Assert.Equal(80f, audio.DefaultMusicVolume());
 		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
 
@@ -71,11 +71,11 @@ public class AudioTests
 		// as GameSession.FocusOnPlayer does for a level's music: fade over 2 (seconds of 60 frames)
 		string output = Printed(() =>
 		{
-			audio.SetTarget(1u, 100f, 2f, false);
+			audio.SwitchMusic(1u, 100f, 2f, false);
 			game.Frames(60);
 		});
 		Assert.Contains("[music] start game1.mp3 (looping)", output);
-		Assert.True(audio.IsMoving(1u));
+		Assert.True(audio.IsMusicActive(1u));
 		Assert.InRange(audio.PrimaryMusicLevel, 35f, 45f);
 		Assert.InRange(audio.SecondaryMusicLevel, 35f, 45f);
 		Assert.DoesNotContain("menu.mp3", output);
@@ -86,11 +86,11 @@ public class AudioTests
 		Assert.Equal(80f, audio.SecondaryMusicLevel);
 
 		// the same music again doesn't restart it; back to the menu's music resumes its paused player
-		output = Printed(() => audio.SetTarget(1u, 100f, 2f, false));
+		output = Printed(() => audio.SwitchMusic(1u, 100f, 2f, false));
 		Assert.Equal("", output);
 		output = Printed(() =>
 		{
-			audio.SetTarget(0u, 100f, 2f, false);
+			audio.SwitchMusic(0u, 100f, 2f, false);
 			game.Frames(125);
 		});
 		Assert.Contains("[music] start menu.mp3 (looping)", output);
@@ -118,7 +118,7 @@ public class AudioTests
 
 		string output = Printed(() =>
 		{
-			audio.SetTarget(5u, 100f, 2f, false);
+			audio.SwitchMusic(5u, 100f, 2f, false);
 			game.Frames(10);
 			audio.PlayEffect(0u, 0u, 50f);
 		});
@@ -136,9 +136,9 @@ public class AudioTests
 		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
 
 		// the menu's player, still fading out, is the one the missing track goes to
-		audio.SetTarget(1u, 100f, 2f, false);
+		audio.SwitchMusic(1u, 100f, 2f, false);
 		game.Frames(30);
-		string output = Printed(() => audio.SetTarget(5u, 100f, 2f, false));
+		string output = Printed(() => audio.SwitchMusic(5u, 100f, 2f, false));
 		Assert.Contains("[music] stop menu.mp3", output);
 		Assert.Equal(0f, audio.PrimaryMusicLevel);
 	}

@@ -8,15 +8,15 @@ internal interface IResourceRegistry : IMotionTracker, IDisposable
 
     void Remove(uint id);
 
-    void Rename(uint id, string name);
+    void LoadEffect(uint id, string name);
 
     uint SourceCount { get; }
 
-    bool Release(uint id);
+    bool HasMusicSource(uint id);
 
-    void Reload(uint id);
+    void ClearMusicSource(uint id);
 
-    void Relabel(uint id, string label);
+    void SetMusicSource(uint id, string name);
 
     void Clear();
 
@@ -24,7 +24,7 @@ internal interface IResourceRegistry : IMotionTracker, IDisposable
 
     void Refresh();
 
-    void Shutdown();
+    void TickMusic();
 
     void PlayLoop(uint id, uint targetId, float x, float y);
 }

@@ -218,7 +218,7 @@ class GameSession
 
   public void FocusOnPlayer()
   {
-    GameEngine.Instance.HostView.SetTarget(Instance.CameraTargetId, 100f, 2f, false);
+    GameEngine.Instance.HostView.SwitchMusic(Instance.CameraTargetId, 100f, 2f, false);
   }
 
   private uint CameraTargetId
