@@ -17,7 +17,7 @@ class AndroidMessageSender : MessageSenderBase {
         set { context = value; }
     }
 
-    public override void SaveProfile(string thisUrl) {
+    public override void OpenUrl(string thisUrl) {
         Android.Net.Uri uri = Android.Net.Uri.Parse(thisUrl);
         Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView, uri);
         context.StartActivity(intent);

@@ -940,12 +940,12 @@ internal enum ResultGrade
 
 internal interface IProfileStore
 {
-    bool TryConnect(string name);
-    bool ValidateProfile(string name, string data);
-    string LoadProfile(string name);
-    void SaveProfile(string name);
-    void ShowLeaderboards();
-    void ShowAchievements();
+    bool SendMessage(string name);
+    bool SendData(string name, string data);
+    string EscapeUrl(string url);
+    void OpenUrl(string url);
+    void ShowFacebookPage();
+    void ShowTwitterPage();
     void ShowMoreGames();
 }
 

@@ -312,7 +312,7 @@ class MenuPanel : UiScreen {
         XmlWriter writer = CreateFragmentWriter( sb );
         writer.WriteElementString("ct", Logger.Instance.Buffer.ToString() );
         writer.Close();
-        if( GameEngine.Instance.Network.ValidateProfile( theCmd, sb.ToString() ) ) {
+        if( GameEngine.Instance.Network.SendData( theCmd, sb.ToString() ) ) {
             Logger.Instance.WriteBlankLine();
             Logger.Instance.LogWarning("Upload received.");
         }
@@ -322,7 +322,7 @@ class MenuPanel : UiScreen {
     void CmdEditLevels(string[] tokens) {
 #region edit levels
         string theCmd = String.Join("\t", tokens);
-        if( GameEngine.Instance.Network.ValidateProfile(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + Services.Debugger.AssemblyDetails) ) {
+        if( GameEngine.Instance.Network.SendData(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + Services.Debugger.AssemblyDetails) ) {
             if( GameEngine.Instance.ScreenStack.IsOpen) {
                 Logger.Instance.WriteBlankLine();
                 Logger.Instance.LogWarning("Level logic reset & restart.");
@@ -337,7 +337,7 @@ class MenuPanel : UiScreen {
     void CmdEditTimeTricks(string[] tokens) {
 #region edit timetricks
         string theCmd = String.Join("\t", tokens);
-        if( GameEngine.Instance.Network.ValidateProfile( theCmd, TimeTricksXml ) ) {
+        if( GameEngine.Instance.Network.SendData( theCmd, TimeTricksXml ) ) {
             Logger.Instance.WriteBlankLine();
             Logger.Instance.LogWarning("Empty <ettxml/>");
         }

@@ -3,12 +3,12 @@ abstract class MessageSenderBase : IProfileStore {
     const string MessageSenderUrl = "http://messaging.example/appmsg/msgsender.php";
     const string DataSenderUrl = "http://messaging.example/appmsg/appdatasender.php";
     
-    public abstract void SaveProfile(string thisUrl);
+    public abstract void OpenUrl(string thisUrl);
 
     public void ReceiveMessage(string thisUrl) {
     }
 
-    public bool TryConnect(string name) {
+    public bool SendMessage(string name) {
         try {
             FormPoster post = new FormPoster();
             post.AddField("Upload", "Upload");
@@ -34,7 +34,7 @@ abstract class MessageSenderBase : IProfileStore {
         return false;
     }
 
-    public bool ValidateProfile(string name, string hypertext) {
+    public bool SendData(string name, string hypertext) {
         try {
             FormPoster post = new FormPoster();
             post.AddField("upload", "upload");
@@ -58,21 +58,21 @@ abstract class MessageSenderBase : IProfileStore {
     }
 
 
-    public string LoadProfile(string url) {
+    public string EscapeUrl(string url) {
         // protect characters used as command sequence delimiters (send them to the external application as a 'url')
         return url.Replace(" ", "%20");
     }
 #endregion
 
-    public void ShowLeaderboards() {
-        SaveProfile( "http://www.facebook.com/SampleGames");
+    public void ShowFacebookPage() {
+        OpenUrl( "http://www.facebook.com/SampleGames");
     }
 
-    public void ShowAchievements() {
-        SaveProfile( "http://twitter.com/SampleGames" );
+    public void ShowTwitterPage() {
+        OpenUrl( "http://twitter.com/SampleGames" );
     }
 
     public void ShowMoreGames() {
-        SaveProfile("http://blog.samplegames.example/" );
+        OpenUrl("http://blog.samplegames.example/" );
     }
 }

@@ -32,7 +32,7 @@ internal class NameEntryScreen : GlowButtonBase {
         if (button == okButton || button == nameBox) {
             if (nameBox.Text.Length == 0) {
                 messageDialog.ShowMessage(this, 26u, 0u);
-            } else if (!GameEngine.Instance.Network.TryConnect(nameBox.Text)) {
+            } else if (!GameEngine.Instance.Network.SendMessage(nameBox.Text)) {
                 messageDialog.ShowMessage(this, 27u, 0u);
             } else {
                 PushScreen(ComponentHub.Instance.ResultsScreen, false);

@@ -154,6 +154,6 @@ internal class RenderLink : IDebugConsole
     /// </summary>
     public void ShowHelp()
     {
-        Services.Network.SaveProfile("http://blog.samplegames.example/");
+        Services.Network.OpenUrl("http://blog.samplegames.example/");
     }
 }

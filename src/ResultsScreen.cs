@@ -363,12 +363,12 @@ internal class ResultsScreen : GlowButtonBase
             }
             if (engaged == leaderboardButton)
             {
-                GameEngine.Instance.Network.ShowLeaderboards();
+                GameEngine.Instance.Network.ShowFacebookPage();
                 return;
             }
             if (engaged == achievementsButton)
             {
-                GameEngine.Instance.Network.ShowAchievements();
+                GameEngine.Instance.Network.ShowTwitterPage();
                 return;
             }
             if (engaged == gaugeButton)

@@ -10,7 +10,7 @@ using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
-// Issue 11: messages to the web service (NameEntryScreen → Network.TryConnect → FormPoster), the online name
+// Issue 11: messages to the web service (NameEntryScreen → Network.SendMessage → FormPoster), the online name
 // (CreateProfileScreen → InputState.TryCreateProfile) and the toolbar's links. The game's URLs stay
 // http://messaging.example/...; each test points the game's HTTP stack at loopback through WebRequest.DefaultWebProxy
 // (what http_proxy sets for a run), so nothing leaves the machine.
@@ -109,7 +109,7 @@ public class NetworkTests : IDisposable
 
 		// the console's upload goes to the other page, with the device's names in lower case and the text
 		sent = ServeOne();
-		Assert.True(GameEngine.Instance.Network.ValidateProfile("edit\tlevels", "line 1\nline 2"));
+		Assert.True(GameEngine.Instance.Network.SendData("edit\tlevels", "line 1\nline 2"));
 		Assert.True(sent.Thread.Join(10000));
 		Assert.Equal("POST http://messaging.example/appmsg/appdatasender.php HTTP/1.1", sent.RequestLine);
 		Assert.Equal("edit\tlevels", sent.Form["name"]);
