@@ -625,12 +625,12 @@ internal interface IGameContext
     long FrameNumber { get; }
     IDialogue InputState { get; }
     IAudioBank Settings { get; }
-    ILogSink Sound { get; }
+    ILogSink Log { get; }
 
     void Initialize();
 
-    IGridBuffer TouchInput { get; }
-    IEventQueue KeyInput { get; }
+    IGridBuffer Texts { get; }
+    IEventQueue LoadQueue { get; }
     IPathService DefaultFont { get; }
     IPathService SecondaryFont { get; }
     IResourceTable ScreenStack { get; }
@@ -641,7 +641,7 @@ internal interface IGameContext
     IMotionTracker HostView { get; }
     IProfileStore Network { get; }
 
-    void Tick();
+    void OpenConsole();
     bool HandleInput(GameScreen screen);
     void Resume();
     void SetPaused(bool paused);

@@ -46,7 +46,7 @@ abstract class TextPromptBase : WidgetContainer
         else
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(GameEngine.Instance.TouchInput.BuildLabel(resultId));
+            sb.Append(GameEngine.Instance.Texts.BuildLabel(resultId));
             sb.Append(StringTable.Get(14472));
             sb.Append(extraInfo);
             resultLabel.ShowText(this, sb, 0u);

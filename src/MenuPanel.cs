@@ -435,7 +435,7 @@ class MenuPanel : UiScreen {
 #region list music
         Logger.Instance.WriteBlankLine();
         Logger.Instance.LogWarning("Music");
-        IGridBuffer theMusicControl = GameEngine.Instance.TouchInput;
+        IGridBuffer theMusicControl = GameEngine.Instance.Texts;
         foreach( uint i in theMusicControl.Cells ) {
             if (theMusicControl.IsOccupied(i)) {
                 Logger.Instance.LogWarning("\t" + i.ToString() + "\ttrue");

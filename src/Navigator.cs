@@ -5,9 +5,9 @@ internal class Navigator : GameScreen {
     public override void OnEnter() {
     }
     public override void OnUpdate() {
-        IEventQueue queue = GameEngine.Instance.KeyInput;
+        IEventQueue queue = GameEngine.Instance.LoadQueue;
         if (!labelsRegistered) {
-            IGridBuffer labels = GameEngine.Instance.TouchInput;
+            IGridBuffer labels = GameEngine.Instance.Texts;
             labels.SetLabel(5u, StringTable.Get(9088));
             labels.SetLabel(0u, StringTable.Get(9103));
             labels.SetLabel(1u, StringTable.Get(9096));
@@ -308,7 +308,7 @@ internal class Navigator : GameScreen {
         }
     }
     private void RegisterTileBuilders() {
-        IEventQueue queue = GameEngine.Instance.KeyInput;
+        IEventQueue queue = GameEngine.Instance.LoadQueue;
         queue.Enqueue(5u, new ItemCallback(BuildGrayscaleTiles), false);
         queue.Enqueue(6u, new ItemCallback(BuildGreenTiles), false);
         queue.Enqueue(7u, new ItemCallback(BuildCyanTiles), false);

@@ -216,7 +216,7 @@ internal class PagedTextBox : LabelElement
     /// <param name="id">Id of text in wordlist</param>
     public void AddMessage(uint id)
     {
-        AddPage(GameEngine.Instance.TouchInput.BuildLabel(id));
+        AddPage(GameEngine.Instance.Texts.BuildLabel(id));
     }
 
     /// <summary>

@@ -264,8 +264,8 @@ internal class ResultsScreen : GlowButtonBase
 
     private bool TryAdvance()
     {
-        GameEngine.Instance.Sound.LogWarning("");
-        GameEngine.Instance.Sound.LogWarning(StringTable.Get(2890));
+        GameEngine.Instance.Log.LogWarning("");
+        GameEngine.Instance.Log.LogWarning(StringTable.Get(2890));
         return false;
     }
 
@@ -359,7 +359,7 @@ internal class ResultsScreen : GlowButtonBase
         {
             if (engaged == consolePanel.ConsoleButton)
             {
-                GameEngine.Instance.Tick();
+                GameEngine.Instance.OpenConsole();
             }
             if (engaged == leaderboardButton)
             {

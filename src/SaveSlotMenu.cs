@@ -129,7 +129,7 @@ internal class SaveSlotMenu : GlowButtonBase {
         try {
             GameEngine.Instance.ScreenStack.Load(name);
         } catch (Exception ex) {
-            GameEngine.Instance.Sound.Log(ex.Message);
+            GameEngine.Instance.Log.Log(ex.Message);
             messageDialog.ShowMessage(this, 20u, 0u);
             return;
         }

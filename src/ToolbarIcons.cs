@@ -281,7 +281,7 @@ internal class ToolbarIcons {
 
 		public BadgeControl(float x, float y) : base(x, y, 24f, 24f, 113u)
 		{
-			badgeText.Append(GameEngine.Instance.TouchInput.BuildLabel(108u));
+			badgeText.Append(GameEngine.Instance.Texts.BuildLabel(108u));
 		}
 
 		public override void Draw(UiScreen parentPanelForm, SpriteBatch batcher, float controlAbsoluteXoriginal, float controlAbsoluteYoriginal, float pointerOverHighlightPercentage)

@@ -325,7 +325,7 @@ internal class ResultsPanel : GameEntity
 
     private void AppendText(uint item)
     {
-        text.Append(GameEngine.Instance.TouchInput.BuildLabel(item));
+        text.Append(GameEngine.Instance.Texts.BuildLabel(item));
     }
 
     private RetroRatRace.GameWorld.Entities.ResultsIntermission.Medal MedalFor(Level level, float score)

@@ -41,7 +41,7 @@ public class Binding
 
     public void ShowMessage(IInputSink owner, uint textId, uint buttonId)
     {
-        this.Open(owner, GameEngine.Instance.TouchInput.BuildLabel(textId), new uint[] { buttonId });
+        this.Open(owner, GameEngine.Instance.Texts.BuildLabel(textId), new uint[] { buttonId });
     }
 
     public void ShowText(IInputSink owner, System.Text.StringBuilder message, uint buttonId)
@@ -51,7 +51,7 @@ public class Binding
 
     public void ShowConfirm(IInputSink owner, uint textId, uint yesId, uint noId)
     {
-        this.Open(owner, GameEngine.Instance.TouchInput.BuildLabel(textId), new uint[] { yesId, noId });
+        this.Open(owner, GameEngine.Instance.Texts.BuildLabel(textId), new uint[] { yesId, noId });
     }
 
     public void SetTimeout(float seconds, float framesPerSecond)
@@ -335,7 +335,7 @@ public class Binding
         {
             Rgba color = button.BackColor.LerpPercent(button.HoverColor, this.highlights[i]);
             float size = this.layout.ButtonStyle.Size * (1f + (button.HoverScale - 1f) * this.highlights[i] / 100f);
-            batch.DrawWrappedText(button.TextId, size, this.ContentLeft + this.ButtonWidth * i, this.ButtonTop, this.ButtonWidth, this.ButtonHeight, GameEngine.Instance.TouchInput.BuildLabel(this.buttons[i]), SpriteFlags.Center, button.Font, color.ScaleAlphaPercent(alpha), false, new float?(button.Spacing));
+            batch.DrawWrappedText(button.TextId, size, this.ContentLeft + this.ButtonWidth * i, this.ButtonTop, this.ButtonWidth, this.ButtonHeight, GameEngine.Instance.Texts.BuildLabel(this.buttons[i]), SpriteFlags.Center, button.Font, color.ScaleAlphaPercent(alpha), false, new float?(button.Spacing));
         }
     }
 }

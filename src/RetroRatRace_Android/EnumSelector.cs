@@ -76,7 +76,7 @@ internal class EnumSelector : ScalableWidget
     {
         get
         {
-            return GameEngine.Instance.TouchInput.BuildLabel(IdAttribute.GetId(this.currentValue));
+            return GameEngine.Instance.Texts.BuildLabel(IdAttribute.GetId(this.currentValue));
         }
     }
 

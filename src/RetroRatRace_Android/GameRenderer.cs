@@ -241,13 +241,13 @@ public float MeasureText(uint font, float size, uint textId, float? offset = def
 if (textId == TextTable.DefaultId) {
 return 0f;
 }
-return MeasureWrapped(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId), offset);
+return MeasureWrapped(font, size, GameEngine.Instance.Texts.BuildLabel(textId), offset);
 }
 public float MeasureWidth(uint font, float size, uint textId) {
 if (textId == TextTable.DefaultId) {
 return 0f;
 }
-return MeasureTextWidth(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId));
+return MeasureTextWidth(font, size, GameEngine.Instance.Texts.BuildLabel(textId));
 }
 public float MeasureWrapped(uint font, float size, StringBuilder text, float? offset = default(float?)) {
 float yOffset = -(float)layout.GetFontMetrics(font).Version;
@@ -338,7 +338,7 @@ public void DrawWrapped(uint font, float size, float x, float y, float width, fl
 if (textId == TextTable.DefaultId) {
 return;
 }
-DrawWrappedText(font, size, x, y, width, height, GameEngine.Instance.TouchInput.BuildLabel(textId), flags, alignment, colour, false, offset);
+DrawWrappedText(font, size, x, y, width, height, GameEngine.Instance.Texts.BuildLabel(textId), flags, alignment, colour, false, offset);
 }
 public void DrawWrappedText(uint font, float size, float x, float y, float width, float height, StringBuilder text, SpriteFlags flags, Alignment alignment, Rgba colour, bool showCaret = false, float? offset = default(float?)) {
 using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46816), "")) {

@@ -83,7 +83,7 @@ public class LabelElement : ChildWidget
     {
         this.currentId = id;
         this.text.Length = 0;
-        this.text.Append(GameEngine.Instance.TouchInput.BuildLabel(id));
+        this.text.Append(GameEngine.Instance.Texts.BuildLabel(id));
     }
 
     public void SetText(string text)
@@ -119,7 +119,7 @@ public class LabelElement : ChildWidget
             this.currentId = id;
         }
 
-        this.text.Append(GameEngine.Instance.TouchInput.BuildLabel(id));
+        this.text.Append(GameEngine.Instance.Texts.BuildLabel(id));
     }
 
     public void AppendText(string text)

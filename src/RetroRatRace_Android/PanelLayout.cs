@@ -756,7 +756,7 @@ internal class GameEngine : IGameContext
         if (turnQueue.Current == menuPanel)
             menuPanel.ShowHelp();
         else
-            Tick();
+            OpenConsole();
     }
 
     public void ClearMessages()
@@ -803,7 +803,7 @@ internal class GameEngine : IGameContext
         get { return Services.Debugger; }
     }
 
-    public ILogSink Sound
+    public ILogSink Log
     {
         get { return Logger.Instance; }
     }
@@ -817,12 +817,12 @@ internal class GameEngine : IGameContext
         callbackRegistry.Initialize();
     }
 
-    public IGridBuffer TouchInput
+    public IGridBuffer Texts
     {
         get { return textTable; }
     }
 
-    public IEventQueue KeyInput
+    public IEventQueue LoadQueue
     {
         get { return callbackRegistry; }
     }
@@ -877,7 +877,7 @@ internal class GameEngine : IGameContext
         get { return Services.Network; }
     }
 
-    public void Tick()
+    public void OpenConsole()
     {
         if (turnQueue.Current != menuPanel) turnQueue.SwitchTo(menuPanel, 0.35f, 0.0f, false);
     }

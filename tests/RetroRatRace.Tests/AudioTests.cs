@@ -103,7 +103,7 @@ public class AudioTests
 	{
 		GameHarness game = GameHarness.Start();
 		IMotionTracker audio = GameEngine.Instance.HostView;
-		IEventQueue queue = GameEngine.Instance.KeyInput;
+		IEventQueue queue = GameEngine.Instance.LoadQueue;
 
 		queue.Post(6u, "nosuch", true);
 		queue.PostNow(5u, "nosuchmusic");
@@ -131,8 +131,8 @@ public class AudioTests
 	{
 		GameHarness game = GameHarness.Start();
 		IMotionTracker audio = GameEngine.Instance.HostView;
-		GameEngine.Instance.KeyInput.PostNow(5u, "nosuchmusic");
-		GameEngine.Instance.KeyInput.Flush();
+		GameEngine.Instance.LoadQueue.PostNow(5u, "nosuchmusic");
+		GameEngine.Instance.LoadQueue.Flush();
 		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
 
 		// the menu's player, still fading out, is the one the missing track goes to

@@ -259,7 +259,7 @@ namespace RetroRatRace.Tests
         // The text of one of the game's labels.
         public static string Label(uint id)
         {
-            return GameEngine.Instance.TouchInput.BuildLabel(id).ToString();
+            return GameEngine.Instance.Texts.BuildLabel(id).ToString();
         }
 
         // What run printed to the console (the stand-ins print a line when a sound or a track starts or stops).

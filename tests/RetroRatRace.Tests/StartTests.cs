@@ -33,8 +33,8 @@ namespace RetroRatRace.Tests
             // Every sprite/font sheet and tile atlas, sound and music track is loaded; the log is in the files folder.
             for (uint sheet = 0u; sheet < 8u; sheet++)
                 Assert.True(GameEngine.Instance.Clock.IsVisited(sheet));
-            Assert.Equal(19u, GameEngine.Instance.KeyInput.PendingCount);
-            Assert.Equal(19u, GameEngine.Instance.KeyInput.TickCount);
+            Assert.Equal(19u, GameEngine.Instance.LoadQueue.PendingCount);
+            Assert.Equal(19u, GameEngine.Instance.LoadQueue.TickCount);
             Assert.Contains("Loading music game4 into slot 4.", ReadLog(h));
 
             // A tap on Start reaches the main menu, which starts the game.
@@ -99,8 +99,8 @@ namespace RetroRatRace.Tests
                 Assert.Contains("Could not load a sound: click.wav", log);
                 Assert.Contains("Sound 4 did not load and was dropped.", log);
                 Assert.False(GameEngine.Instance.PlatformHost.Contains(4u));
-                Assert.Equal(18u, GameEngine.Instance.KeyInput.PendingCount);
-                Assert.Equal(18u, GameEngine.Instance.KeyInput.TickCount);
+                Assert.Equal(18u, GameEngine.Instance.LoadQueue.PendingCount);
+                Assert.Equal(18u, GameEngine.Instance.LoadQueue.TickCount);
             }
             finally
             {
