@@ -21,16 +21,16 @@ internal class BrightnessScreen : GlowButtonBase {
         AddChild(backButton, true);
     }
     public override void OnShowing() {
-        brightnessSlider.Percent = GameEngine.Instance.GameSurface.Health;
+        brightnessSlider.Percent = GameEngine.Instance.GameSurface.DeadZone;
     }
     public override void OnValueChanged(ChildWidget widget) {
         if (widget == brightnessSlider) {
-            GameEngine.Instance.GameSurface.Health = brightnessSlider.Percent;
+            GameEngine.Instance.GameSurface.DeadZone = brightnessSlider.Percent;
         }
     }
     public override void OnSelected(ChildWidget button) {
         if (button == defaultsButton) {
-            brightnessSlider.Percent = GameEngine.Instance.GameSurface.GetScore();
+            brightnessSlider.Percent = GameEngine.Instance.GameSurface.DefaultDeadZone();
         }
         if (button == backButton) {
             Activate();

@@ -586,9 +586,9 @@ internal interface ITextPrinter
 
 internal interface IPlayerStats
 {
-    float GetScore();
+    float DefaultDeadZone();
 
-    float Health { get; set; }
+    float DeadZone { get; set; }
 
     string GetButtonName(ButtonCode button);
     bool IsButtonDown(ButtonCode button);

@@ -488,11 +488,11 @@ DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Wi
 }
 }
 }
-public float GetScore() {
+public float DefaultDeadZone() {
 GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval, true);
 return GameEngine.Instance.MinUpdateInterval;
 }
-public float Health {
+public float DeadZone {
 get {
 if (!GameEngine.Instance.ScreenStack.IsOpen) {
 return GameEngine.Instance.MinUpdateInterval;
@@ -504,7 +504,7 @@ GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), (int)value, true)
 }
 }
 public float ApplyDeadZone(float value) {
-float a = this.Health * 0.01f;
+float a = this.DeadZone * 0.01f;
 if (value <= a) {
 return 0f;
 }

@@ -92,9 +92,9 @@ public class MenuTests
 		GameEngine.Instance.ScreenManager.SwitchTo(hub.BrightnessScreen, hub.BrightnessScreen.DefaultFadeSpeed, hub.BrightnessScreen.DefaultPercent);
 		game.Frames(60);
 		Drag(game, hub.BrightnessScreen, ChildOf<Slider>(hub.BrightnessScreen), 40f);
-		Assert.Equal(40f, GameEngine.Instance.GameSurface.Health);
+		Assert.Equal(40f, GameEngine.Instance.GameSurface.DeadZone);
 		game.TapChild(hub.BrightnessScreen, Child(hub.BrightnessScreen, 55u), framesAfter: 60);
-		Assert.Equal((float)GameEngine.Instance.MinUpdateInterval, GameEngine.Instance.GameSurface.Health);
+		Assert.Equal((float)GameEngine.Instance.MinUpdateInterval, GameEngine.Instance.GameSurface.DeadZone);
 		Drag(game, hub.BrightnessScreen, ChildOf<Slider>(hub.BrightnessScreen), 30f);
 		game.TapChild(hub.BrightnessScreen, Child(hub.BrightnessScreen, 5u), framesAfter: 60);
 		Assert.Same(hub.ExtraMenu, game.Current);
@@ -103,7 +103,7 @@ public class MenuTests
 		Assert.Equal("Ann", GameEngine.Instance.ScreenStack.ProfileName);
 		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
 		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
-		Assert.Equal(30f, GameEngine.Instance.GameSurface.Health);
+		Assert.Equal(30f, GameEngine.Instance.GameSurface.DeadZone);
 		game.Frames(60);
 		hub = ComponentHub.Instance;
 		game.TapChild(hub.ResultsScreen, Child(hub.ResultsScreen, 35u), framesAfter: 60);
