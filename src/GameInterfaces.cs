@@ -576,12 +576,12 @@ public enum ButtonCode
 internal interface ITextPrinter
 {
     void OnButtonDown(ButtonCode button);
-    void SetButtonHint(ButtonCode button);
+    void OnButtonUp(ButtonCode button);
     void WriteChar(char character);
-    void PrintAt(uint textId, TouchState position);
-    void PrintLeft(uint textId, TouchState position);
-    void PrintRight(uint textId, TouchState position);
-    void PrintCenter(uint textId, TouchState position);
+    void OnPrimaryTouchDown(uint pointer, TouchState touch);
+    void OnPrimaryTouchUp(uint pointer, TouchState touch);
+    void OnSecondaryTouchDown(uint pointer, TouchState touch);
+    void OnSecondaryTouchUp(uint pointer, TouchState touch);
 }
 
 internal interface IPlayerStats

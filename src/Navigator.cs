@@ -302,7 +302,7 @@ internal class Navigator : GameScreen {
             batch.DrawGrid(batch.Bounds.Left + marginX + border, batch.Bounds.Top + barTop + border + (barHeight - border * 2f) * 0.25f, (barWidth - border * 2f) * loadProgress, (barHeight - border * 2f) * 0.75f, Alignment.TopLeft, new Rgba(highlightHalf, highlight, highlight).ScaleAlpha(TransitionFraction), new Rgba(shadeHalf, shade, shade).ScaleAlpha(TransitionFraction), new Rgba((byte)0, (byte)32, (byte)32).ScaleAlpha(TransitionFraction), new Rgba((byte)0, (byte)24, (byte)24).ScaleAlpha(TransitionFraction));
         }
     }
-    public override void SetButtonHint(ButtonCode button) {
+    public override void OnButtonUp(ButtonCode button) {
         if (button == ButtonCode.Back) {
             GameEngine.Instance.Resume();
         }

@@ -320,7 +320,7 @@ internal class TurnQueue : ITextPrinter
         /// <summary>
     /// Event
     /// </summary>
-    public void SetButtonHint(ButtonCode button)
+    public void OnButtonUp(ButtonCode button)
     {
         using (new ScopedTrace(StringTable.Get(3734), StringTable.Get(3748), button.ToString()))
         {
@@ -340,7 +340,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            this.current.SetButtonHint(button);
+            this.current.OnButtonUp(button);
         }
     }
 
@@ -368,7 +368,7 @@ internal class TurnQueue : ITextPrinter
     /// <summary>
     /// Event (net)
     /// </summary>
-    public void PrintAt(uint id, TouchState state)
+    public void OnPrimaryTouchDown(uint id, TouchState state)
     {
         using (new ScopedTrace(StringTable.Get(3734), StringTable.Get(3782), id.ToString()))
         {
@@ -382,14 +382,14 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            this.current.PrintAt(id, state);
+            this.current.OnPrimaryTouchDown(id, state);
         }
     }
 
     /// <summary>
     /// Event (net)
     /// </summary>
-    public void PrintLeft(uint id, TouchState state)
+    public void OnPrimaryTouchUp(uint id, TouchState state)
     {
         using (new ScopedTrace(StringTable.Get(3734), StringTable.Get(3784), id.ToString()))
         {
@@ -403,14 +403,14 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            this.current.PrintLeft(id, state);
+            this.current.OnPrimaryTouchUp(id, state);
         }
     }
 
     /// <summary>
     /// Event (net)
     /// </summary>
-    public void PrintCenter(uint id, TouchState state)
+    public void OnSecondaryTouchUp(uint id, TouchState state)
     {
         using (new ScopedTrace(StringTable.Get(3734), StringTable.Get(3838), id.ToString()))
         {
@@ -424,14 +424,14 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            this.current.PrintCenter(id, state);
+            this.current.OnSecondaryTouchUp(id, state);
         }
     }
 
     /// <summary>
     /// Event (net)
     /// </summary>
-    public void PrintRight(uint id, TouchState state)
+    public void OnSecondaryTouchDown(uint id, TouchState state)
     {
         using (new ScopedTrace(StringTable.Get(3734), StringTable.Get(3820), id.ToString()))
         {
@@ -445,7 +445,7 @@ internal class TurnQueue : ITextPrinter
                 return;
             }
 
-            this.current.PrintRight(id, state);
+            this.current.OnSecondaryTouchDown(id, state);
         }
     }
 }

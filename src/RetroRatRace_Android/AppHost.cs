@@ -266,7 +266,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         }
         else if (!handedOn && e.Action == KeyEventActions.Up && e.UnicodeChar == 0)
         {
-            GameEngine.Instance.ScreenManager.SetButtonHint(button);
+            GameEngine.Instance.ScreenManager.OnButtonUp(button);
         }
         return view.OnKey(v, keyCode, e);
     }
@@ -316,7 +316,7 @@ internal class AppHost : GameRenderer, View.IOnTouchListener, View.IOnKeyListene
         else
         {
             heldButtons.Remove(button);
-            GameEngine.Instance.ScreenManager.SetButtonHint(button);
+            GameEngine.Instance.ScreenManager.OnButtonUp(button);
         }
     }
 

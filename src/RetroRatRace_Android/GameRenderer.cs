@@ -87,7 +87,7 @@ if (!IsPrimarySlot(slot)) {
 return;
 }
 primarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintAt(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+GameEngine.Instance.ScreenManager.OnPrimaryTouchDown(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
 }
 protected void MovePrimaryTouches(float x, float y) {
 for (uint c = 0u; c < PrimarySlotCount; c++) {
@@ -108,7 +108,7 @@ protected void EndPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
 return;
 }
-GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
+GameEngine.Instance.ScreenManager.OnPrimaryTouchUp(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
 primarySlots[(int)slot].Reset();
 }
 protected void CancelPrimaryTouches() {
@@ -121,7 +121,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintRight(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+GameEngine.Instance.ScreenManager.OnSecondaryTouchDown(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
 }
 protected void MoveSecondaryTouch(uint slot, float x, float y) {
 if (!IsSecondarySlot(slot)) {
@@ -134,7 +134,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Update(GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
+GameEngine.Instance.ScreenManager.OnSecondaryTouchUp(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
 secondarySlots[(int)slot].Reset();
 }
 protected void CancelSecondaryTouch(uint slot) {

@@ -1011,7 +1011,7 @@ public abstract class GameScreen : ITextPrinter
         return;
     }
 
-    public virtual void SetButtonHint(ButtonCode button)
+    public virtual void OnButtonUp(ButtonCode button)
     {
         return;
     }
@@ -1021,22 +1021,22 @@ public abstract class GameScreen : ITextPrinter
         return;
     }
 
-    public virtual void PrintAt(uint pointer, TouchState touch)
+    public virtual void OnPrimaryTouchDown(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintLeft(uint pointer, TouchState touch)
+    public virtual void OnPrimaryTouchUp(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintRight(uint pointer, TouchState touch)
+    public virtual void OnSecondaryTouchDown(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintCenter(uint pointer, TouchState touch)
+    public virtual void OnSecondaryTouchUp(uint pointer, TouchState touch)
     {
         return;
     }

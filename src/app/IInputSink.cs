@@ -86,7 +86,7 @@ public abstract class IInputSink : GameScreen
          this.HandleKeyDown( button );
    }
 
-   public sealed override void SetButtonHint( ButtonCode button )
+   public sealed override void OnButtonUp( ButtonCode button )
    {
       if( this.dialog != null )
          this.dialog.HandleKeyUp( button );
@@ -100,7 +100,7 @@ public abstract class IInputSink : GameScreen
          this.HandleChar( character );
    }
 
-   public sealed override void PrintAt( uint pointer, TouchState touch )
+   public sealed override void OnPrimaryTouchDown( uint pointer, TouchState touch )
    {
       if( this.dialog != null )
          this.dialog.HandlePress( touch );
@@ -108,7 +108,7 @@ public abstract class IInputSink : GameScreen
          this.HandlePointerDown( pointer, touch );
    }
 
-   public sealed override void PrintLeft( uint pointer, TouchState touch )
+   public sealed override void OnPrimaryTouchUp( uint pointer, TouchState touch )
    {
       if( this.dialog != null )
          this.dialog.HandleRelease( touch );
@@ -116,7 +116,7 @@ public abstract class IInputSink : GameScreen
          this.HandleClick( pointer, touch );
    }
 
-   public sealed override void PrintRight( uint pointer, TouchState touch )
+   public sealed override void OnSecondaryTouchDown( uint pointer, TouchState touch )
    {
       if( this.dialog == null )
          this.HandleTouchDown( pointer, touch );
@@ -125,7 +125,7 @@ public abstract class IInputSink : GameScreen
    }
 
    // A touch that went down on a dialog ends there too, even when the dialog closed on its primary release.
-   public sealed override void PrintCenter( uint pointer, TouchState touch )
+   public sealed override void OnSecondaryTouchUp( uint pointer, TouchState touch )
    {
       uint bit = 1u << (int) pointer;
       if( this.dialog == null && ( this.dialogTouches & bit ) == 0 )

@@ -137,8 +137,8 @@ namespace RetroRatRace.Tests
             public override void OnPause() { }
             public override void OnDraw(ISpriteBatch batch) { }
             public override bool IsBlocking { get { return false; } }
-            public override void PrintLeft(uint pointer, TouchState touch) { Primary = touch; }
-            public override void PrintCenter(uint pointer, TouchState touch) { Secondary = touch; }
+            public override void OnPrimaryTouchUp(uint pointer, TouchState touch) { Primary = touch; }
+            public override void OnSecondaryTouchUp(uint pointer, TouchState touch) { Secondary = touch; }
         }
 
         [Fact]

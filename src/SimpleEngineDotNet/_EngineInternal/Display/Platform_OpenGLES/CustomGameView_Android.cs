@@ -138,7 +138,7 @@ namespace SimpleEngineDotNet._EngineInternal.Display.Platform_OpenGLES
 
                 if (keyCode == Keycode.Back)
                 {
-                    GameEngine.Instance.ScreenManager.SetButtonHint(ButtonCode.Back);
+                    GameEngine.Instance.ScreenManager.OnButtonUp(ButtonCode.Back);
                 }
                 else if (e.UnicodeChar == '\n')
                 {
