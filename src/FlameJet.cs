@@ -134,7 +134,7 @@ internal class FlameJet : GameEntity
 
             if (thrusting)
             {
-                GameEngine.Instance.HostView.SetEase(3, 1, ease, 1);
+                GameEngine.Instance.HostView.ScheduleLoop(3, 1, ease, 1);
                 velocity.Add(acceleration);
             }
 

@@ -654,9 +654,9 @@ internal interface IMotionTracker
     float EffectsVolume { get; set; }
 
     void PlayEffect(uint id, uint target, float value, float weight = 1f);
-    void SetMotionCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
-    void SetEase(uint id, uint target, float value, float weight = 1f);
-    void SetEaseCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
+    void PlayEffectAtDistance(uint id, uint effectId, float volume, float range, float distance, float rate = 1f);
+    void ScheduleLoop(uint id, uint effectId, float volume, float rate = 1f);
+    void ScheduleLoopAtDistance(uint id, uint effectId, float volume, float range, float distance, float rate = 1f);
     float DefaultMusicVolume();
 
     float MusicVolume { get; set; }

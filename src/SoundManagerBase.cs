@@ -337,13 +337,13 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Play audio with distance fade
-	public void SetMotionCurve (UInt32 tgStereoIndex, UInt32 tgAudioIndex, float rgVolume, float rgRange, float rgDistance, float rgRate = 1f)
+	public void PlayEffectAtDistance (UInt32 tgStereoIndex, UInt32 tgAudioIndex, float rgVolume, float rgRange, float rgDistance, float rgRate = 1f)
 	{
 		this.PlayEffect (tgStereoIndex, tgAudioIndex, this.ibGetDistFade (rgVolume, rgRange, rgDistance), rgRate);
 	}
 
 	// Schedule audio on a resource player group
-	public void SetEase (UInt32 tgResourceIndex, UInt32 tgAudioIndex, float rgVolume, float rgRate = 1f)
+	public void ScheduleLoop (UInt32 tgResourceIndex, UInt32 tgAudioIndex, float rgVolume, float rgRate = 1f)
 	{
 		if (!this.ibResourceIndexValid (tgResourceIndex))
 			return;
@@ -361,9 +361,9 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	}
 
 	// Schedule audio with distance fade
-	public void SetEaseCurve (UInt32 tgResourceIndex, UInt32 tgAudioIndex, float rgVolume, float rgRange, float rgDistance, float rgRate = 1f)
+	public void ScheduleLoopAtDistance (UInt32 tgResourceIndex, UInt32 tgAudioIndex, float rgVolume, float rgRange, float rgDistance, float rgRate = 1f)
 	{
-		this.SetEase (tgResourceIndex, tgAudioIndex, this.ibGetDistFade (rgVolume, rgRange, rgDistance), rgRate);
+		this.ScheduleLoop (tgResourceIndex, tgAudioIndex, this.ibGetDistFade (rgVolume, rgRange, rgDistance), rgRate);
 	}
 
 	// Reset music volume to default
