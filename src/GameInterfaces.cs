@@ -576,19 +576,19 @@ public enum ButtonCode
 internal interface ITextPrinter
 {
     void OnButtonDown(ButtonCode button);
-    void SetButtonHint(ButtonCode button);
+    void OnButtonUp(ButtonCode button);
     void WriteChar(char character);
-    void PrintAt(uint textId, TouchState position);
-    void PrintLeft(uint textId, TouchState position);
-    void PrintRight(uint textId, TouchState position);
-    void PrintCenter(uint textId, TouchState position);
+    void OnPrimaryTouchDown(uint pointer, TouchState touch);
+    void OnPrimaryTouchUp(uint pointer, TouchState touch);
+    void OnSecondaryTouchDown(uint pointer, TouchState touch);
+    void OnSecondaryTouchUp(uint pointer, TouchState touch);
 }
 
 internal interface IPlayerStats
 {
-    float GetScore();
+    float DefaultDeadZone();
 
-    float Health { get; set; }
+    float DeadZone { get; set; }
 
     string GetButtonName(ButtonCode button);
     bool IsButtonDown(ButtonCode button);
@@ -625,12 +625,12 @@ internal interface IGameContext
     long FrameNumber { get; }
     IDialogue InputState { get; }
     IAudioBank Settings { get; }
-    ILogSink Sound { get; }
+    ILogSink Log { get; }
 
     void Initialize();
 
-    IGridBuffer TouchInput { get; }
-    IEventQueue KeyInput { get; }
+    IGridBuffer Texts { get; }
+    IEventQueue LoadQueue { get; }
     IPathService DefaultFont { get; }
     IPathService SecondaryFont { get; }
     IResourceTable ScreenStack { get; }
@@ -641,7 +641,7 @@ internal interface IGameContext
     IMotionTracker HostView { get; }
     IProfileStore Network { get; }
 
-    void Tick();
+    void OpenConsole();
     bool HandleInput(GameScreen screen);
     void Resume();
     void SetPaused(bool paused);
@@ -654,15 +654,15 @@ internal interface IMotionTracker
     float EffectsVolume { get; set; }
 
     void PlayEffect(uint id, uint target, float value, float weight = 1f);
-    void SetMotionCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
-    void SetEase(uint id, uint target, float value, float weight = 1f);
-    void SetEaseCurve(uint id, uint target, float start, float end, float duration, float weight = 1f);
+    void PlayEffectAtDistance(uint id, uint effectId, float volume, float range, float distance, float rate = 1f);
+    void ScheduleLoop(uint id, uint effectId, float volume, float rate = 1f);
+    void ScheduleLoopAtDistance(uint id, uint effectId, float volume, float range, float distance, float rate = 1f);
     float DefaultMusicVolume();
 
     float MusicVolume { get; set; }
 
-    void SetTarget(uint id, float x, float y, bool immediate);
-    bool IsMoving(uint id);
+    void SwitchMusic(uint id, float volume, float fade, bool restart);
+    bool IsMusicActive(uint id);
 
     float MusicDuration { get; }
     float MusicPosition { get; }
@@ -780,13 +780,13 @@ internal interface IResourceTable
     bool CanCreate(string name);
     void Create(string name);
     bool Rename(string name, string newName);
-    bool Exists(string name);
-    void Unload(string name);
+    bool Delete(string name);
+    void Load(string name);
 
     bool IsOpen { get; }
-    string CurrentLevelName { get; }
+    string ProfileName { get; }
 
-    void Reload();
+    void Unload();
 }
 
 [Flags]
@@ -940,12 +940,12 @@ internal enum ResultGrade
 
 internal interface IProfileStore
 {
-    bool TryConnect(string name);
-    bool ValidateProfile(string name, string data);
-    string LoadProfile(string name);
-    void SaveProfile(string name);
-    void ShowLeaderboards();
-    void ShowAchievements();
+    bool SendMessage(string name);
+    bool SendData(string name, string data);
+    string EscapeUrl(string url);
+    void OpenUrl(string url);
+    void ShowFacebookPage();
+    void ShowTwitterPage();
     void ShowMoreGames();
 }
 

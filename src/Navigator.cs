@@ -5,9 +5,9 @@ internal class Navigator : GameScreen {
     public override void OnEnter() {
     }
     public override void OnUpdate() {
-        IEventQueue queue = GameEngine.Instance.KeyInput;
+        IEventQueue queue = GameEngine.Instance.LoadQueue;
         if (!labelsRegistered) {
-            IGridBuffer labels = GameEngine.Instance.TouchInput;
+            IGridBuffer labels = GameEngine.Instance.Texts;
             labels.SetLabel(5u, StringTable.Get(9088));
             labels.SetLabel(0u, StringTable.Get(9103));
             labels.SetLabel(1u, StringTable.Get(9096));
@@ -245,13 +245,13 @@ internal class Navigator : GameScreen {
             }
             IResourceTable table = GameEngine.Instance.ScreenStack;
             if (table.Count == 0u) {
-                GameEngine.Instance.ScreenStack.Reload();
+                GameEngine.Instance.ScreenStack.Unload();
                 PushScreen(ComponentHub.Instance.ResultsScreen, false);
                 return;
             }
             if (table.Count == 1u) {
                 try {
-                    table.Unload(table.GetNameById(0u));
+                    table.Load(table.GetNameById(0u));
                     PushScreen(ComponentHub.Instance.ResultsScreen, false);
                     return;
                 } catch (System.Exception) {
@@ -302,13 +302,13 @@ internal class Navigator : GameScreen {
             batch.DrawGrid(batch.Bounds.Left + marginX + border, batch.Bounds.Top + barTop + border + (barHeight - border * 2f) * 0.25f, (barWidth - border * 2f) * loadProgress, (barHeight - border * 2f) * 0.75f, Alignment.TopLeft, new Rgba(highlightHalf, highlight, highlight).ScaleAlpha(TransitionFraction), new Rgba(shadeHalf, shade, shade).ScaleAlpha(TransitionFraction), new Rgba((byte)0, (byte)32, (byte)32).ScaleAlpha(TransitionFraction), new Rgba((byte)0, (byte)24, (byte)24).ScaleAlpha(TransitionFraction));
         }
     }
-    public override void SetButtonHint(ButtonCode button) {
+    public override void OnButtonUp(ButtonCode button) {
         if (button == ButtonCode.Back) {
             GameEngine.Instance.Resume();
         }
     }
     private void RegisterTileBuilders() {
-        IEventQueue queue = GameEngine.Instance.KeyInput;
+        IEventQueue queue = GameEngine.Instance.LoadQueue;
         queue.Enqueue(5u, new ItemCallback(BuildGrayscaleTiles), false);
         queue.Enqueue(6u, new ItemCallback(BuildGreenTiles), false);
         queue.Enqueue(7u, new ItemCallback(BuildCyanTiles), false);

@@ -93,9 +93,9 @@ internal class ResultsScreen : GlowButtonBase
 
     public override void OnShown()
     {
-        GameEngine.Instance.HostView.SetTarget(0u, 100f, 2f, false);
+        GameEngine.Instance.HostView.SwitchMusic(0u, 100f, 2f, false);
         headerLabel.SetTextId(28u);
-        headerLabel.AppendText(GameEngine.Instance.ScreenStack.CurrentLevelName);
+        headerLabel.AppendText(GameEngine.Instance.ScreenStack.ProfileName);
         endButton.SetTextId(29u);
         if (resumeButton.IsEnabled)
         {
@@ -243,7 +243,7 @@ internal class ResultsScreen : GlowButtonBase
         resumeButton.IsEnabled = false;
         GameSession.Instance.Stop();
         PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
-        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.ScreenStack.CurrentLevelName);
+        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.ScreenStack.ProfileName);
     }
 
     public void OnPlayPressed()
@@ -264,8 +264,8 @@ internal class ResultsScreen : GlowButtonBase
 
     private bool TryAdvance()
     {
-        GameEngine.Instance.Sound.LogWarning("");
-        GameEngine.Instance.Sound.LogWarning(StringTable.Get(2890));
+        GameEngine.Instance.Log.LogWarning("");
+        GameEngine.Instance.Log.LogWarning(StringTable.Get(2890));
         return false;
     }
 
@@ -359,16 +359,16 @@ internal class ResultsScreen : GlowButtonBase
         {
             if (engaged == consolePanel.ConsoleButton)
             {
-                GameEngine.Instance.Tick();
+                GameEngine.Instance.OpenConsole();
             }
             if (engaged == leaderboardButton)
             {
-                GameEngine.Instance.Network.ShowLeaderboards();
+                GameEngine.Instance.Network.ShowFacebookPage();
                 return;
             }
             if (engaged == achievementsButton)
             {
-                GameEngine.Instance.Network.ShowAchievements();
+                GameEngine.Instance.Network.ShowTwitterPage();
                 return;
             }
             if (engaged == gaugeButton)

@@ -87,7 +87,7 @@ if (!IsPrimarySlot(slot)) {
 return;
 }
 primarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintAt(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+GameEngine.Instance.ScreenManager.OnPrimaryTouchDown(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
 }
 protected void MovePrimaryTouches(float x, float y) {
 for (uint c = 0u; c < PrimarySlotCount; c++) {
@@ -108,7 +108,7 @@ protected void EndPrimaryTouch(uint slot, float x, float y) {
 if (!IsPrimarySlot(slot)) {
 return;
 }
-GameEngine.Instance.ScreenManager.PrintLeft(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
+GameEngine.Instance.ScreenManager.OnPrimaryTouchUp(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), primarySlots[(int)slot].Duration, ToScreenX(primarySlots[(int)slot].OriginX), ToScreenY(primarySlots[(int)slot].OriginY)));
 primarySlots[(int)slot].Reset();
 }
 protected void CancelPrimaryTouches() {
@@ -121,7 +121,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Start(x, y, GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintRight(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
+GameEngine.Instance.ScreenManager.OnSecondaryTouchDown(slot, new TouchState(true, ToScreenX(x), ToScreenY(y), 0L, ToScreenX(x), ToScreenY(y)));
 }
 protected void MoveSecondaryTouch(uint slot, float x, float y) {
 if (!IsSecondarySlot(slot)) {
@@ -134,7 +134,7 @@ if (!IsSecondarySlot(slot)) {
 return;
 }
 secondarySlots[(int)slot].Update(GameEngine.Instance.ElapsedMilliseconds);
-GameEngine.Instance.ScreenManager.PrintCenter(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
+GameEngine.Instance.ScreenManager.OnSecondaryTouchUp(slot, new TouchState(false, ToScreenX(x), ToScreenY(y), secondarySlots[(int)slot].Duration, ToScreenX(secondarySlots[(int)slot].OriginX), ToScreenY(secondarySlots[(int)slot].OriginY)));
 secondarySlots[(int)slot].Reset();
 }
 protected void CancelSecondaryTouch(uint slot) {
@@ -241,13 +241,13 @@ public float MeasureText(uint font, float size, uint textId, float? offset = def
 if (textId == TextTable.DefaultId) {
 return 0f;
 }
-return MeasureWrapped(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId), offset);
+return MeasureWrapped(font, size, GameEngine.Instance.Texts.BuildLabel(textId), offset);
 }
 public float MeasureWidth(uint font, float size, uint textId) {
 if (textId == TextTable.DefaultId) {
 return 0f;
 }
-return MeasureTextWidth(font, size, GameEngine.Instance.TouchInput.BuildLabel(textId));
+return MeasureTextWidth(font, size, GameEngine.Instance.Texts.BuildLabel(textId));
 }
 public float MeasureWrapped(uint font, float size, StringBuilder text, float? offset = default(float?)) {
 float yOffset = -(float)layout.GetFontMetrics(font).Tightening;
@@ -338,7 +338,7 @@ public void DrawWrapped(uint font, float size, float x, float y, float width, fl
 if (textId == TextTable.DefaultId) {
 return;
 }
-DrawWrappedText(font, size, x, y, width, height, GameEngine.Instance.TouchInput.BuildLabel(textId), flags, alignment, colour, false, offset);
+DrawWrappedText(font, size, x, y, width, height, GameEngine.Instance.Texts.BuildLabel(textId), flags, alignment, colour, false, offset);
 }
 public void DrawWrappedText(uint font, float size, float x, float y, float width, float height, StringBuilder text, SpriteFlags flags, Alignment alignment, Rgba colour, bool showCaret = false, float? offset = default(float?)) {
 using (new ScopedTrace(StringTable.Get(46696), StringTable.Get(46816), "")) {
@@ -488,11 +488,11 @@ DrawWrappedText(font, size, touch.EndX + size, touch.EndY - size / 2f, Bounds.Wi
 }
 }
 }
-public float GetScore() {
+public float DefaultDeadZone() {
 GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval, true);
 return GameEngine.Instance.MinUpdateInterval;
 }
-public float Health {
+public float DeadZone {
 get {
 if (!GameEngine.Instance.ScreenStack.IsOpen) {
 return GameEngine.Instance.MinUpdateInterval;
@@ -504,7 +504,7 @@ GameEngine.Instance.DefaultTheme.Write(StringTable.Get(46908), (int)value, true)
 }
 }
 public float ApplyDeadZone(float value) {
-float a = this.Health * 0.01f;
+float a = this.DeadZone * 0.01f;
 if (value <= a) {
 return 0f;
 }

@@ -756,7 +756,7 @@ internal class GameEngine : IGameContext
         if (turnQueue.Current == menuPanel)
             menuPanel.ShowHelp();
         else
-            Tick();
+            OpenConsole();
     }
 
     public void ClearMessages()
@@ -774,7 +774,7 @@ internal class GameEngine : IGameContext
         if (resourceRegistry != null)
         {
             resourceRegistry.Refresh();
-            resourceRegistry.Shutdown();
+            resourceRegistry.TickMusic();
         }
     }
 
@@ -785,7 +785,7 @@ internal class GameEngine : IGameContext
 
     public string BuildName
     {
-        get { return profiles.CurrentLevelName; }
+        get { return profiles.ProfileName; }
     }
 
     public long FrameNumber
@@ -803,7 +803,7 @@ internal class GameEngine : IGameContext
         get { return Services.Debugger; }
     }
 
-    public ILogSink Sound
+    public ILogSink Log
     {
         get { return Logger.Instance; }
     }
@@ -817,12 +817,12 @@ internal class GameEngine : IGameContext
         callbackRegistry.Initialize();
     }
 
-    public IGridBuffer TouchInput
+    public IGridBuffer Texts
     {
         get { return textTable; }
     }
 
-    public IEventQueue KeyInput
+    public IEventQueue LoadQueue
     {
         get { return callbackRegistry; }
     }
@@ -877,7 +877,7 @@ internal class GameEngine : IGameContext
         get { return Services.Network; }
     }
 
-    public void Tick()
+    public void OpenConsole()
     {
         if (turnQueue.Current != menuPanel) turnQueue.SwitchTo(menuPanel, 0.35f, 0.0f, false);
     }
@@ -1011,7 +1011,7 @@ public abstract class GameScreen : ITextPrinter
         return;
     }
 
-    public virtual void SetButtonHint(ButtonCode button)
+    public virtual void OnButtonUp(ButtonCode button)
     {
         return;
     }
@@ -1021,22 +1021,22 @@ public abstract class GameScreen : ITextPrinter
         return;
     }
 
-    public virtual void PrintAt(uint pointer, TouchState touch)
+    public virtual void OnPrimaryTouchDown(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintLeft(uint pointer, TouchState touch)
+    public virtual void OnPrimaryTouchUp(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintRight(uint pointer, TouchState touch)
+    public virtual void OnSecondaryTouchDown(uint pointer, TouchState touch)
     {
         return;
     }
 
-    public virtual void PrintCenter(uint pointer, TouchState touch)
+    public virtual void OnSecondaryTouchUp(uint pointer, TouchState touch)
     {
         return;
     }
