@@ -633,7 +633,7 @@ internal interface IGameContext
     IEventQueue LoadQueue { get; }
     IPathService DefaultFont { get; }
     IPathService SecondaryFont { get; }
-    IResourceTable ScreenStack { get; }
+    IResourceTable Profiles { get; }
     IConfigStore DefaultTheme { get; }
     IEntityPool Game { get; }
     IStatsQuery GameInterface { get; }

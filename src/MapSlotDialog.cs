@@ -144,7 +144,7 @@ abstract class TextEntryPanelBase : GlowButtonBase
 
         if (sender == cancelEntryButton)
         {
-            GameEngine.Instance.ScreenStack.Unload();
+            GameEngine.Instance.Profiles.Unload();
             PushScreen(ComponentHub.Instance.ResultsScreen, false);
         }
     }
@@ -173,25 +173,25 @@ class CreateFolderPanel : TextEntryPanelBase
 
     public override void OnShown()
     {
-        enterButton.IsVisible = GameEngine.Instance.ScreenStack.Count != 0u;
+        enterButton.IsVisible = GameEngine.Instance.Profiles.Count != 0u;
         cancelEntryButton.IsVisible = !enterButton.IsVisible;
     }
 
     public override void Activate()
     {
-        if (GameEngine.Instance.ScreenStack.Count != 0u)
+        if (GameEngine.Instance.Profiles.Count != 0u)
             PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
     }
 
     protected override void CreateFolder()
     {
-        if (!GameEngine.Instance.ScreenStack.CanCreate(EnteredName()))
+        if (!GameEngine.Instance.Profiles.CanCreate(EnteredName()))
         {
             ShowEntryError(15u);
             return;
         }
 
-        GameEngine.Instance.ScreenStack.Create(EnteredName());
+        GameEngine.Instance.Profiles.Create(EnteredName());
         PushScreen(ComponentHub.Instance.ResultsScreen, false);
     }
 }
@@ -222,7 +222,7 @@ class RenameFolderPanel : TextEntryPanelBase
 
     protected override void CreateFolder()
     {
-        if (!GameEngine.Instance.ScreenStack.Rename(originalName, EnteredName()))
+        if (!GameEngine.Instance.Profiles.Rename(originalName, EnteredName()))
         {
             ShowEntryError(16u);
             return;

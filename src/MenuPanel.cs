@@ -323,7 +323,7 @@ class MenuPanel : UiScreen {
 #region edit levels
         string theCmd = String.Join("\t", tokens);
         if( GameEngine.Instance.Network.SendData(theCmd, GameEngine.Instance.BuildName + new XmlWriterSettings().NewLineChars + Services.Debugger.AssemblyDetails) ) {
-            if( GameEngine.Instance.ScreenStack.IsOpen) {
+            if( GameEngine.Instance.Profiles.IsOpen) {
                 Logger.Instance.WriteBlankLine();
                 Logger.Instance.LogWarning("Level logic reset & restart.");
             } else {

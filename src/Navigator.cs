@@ -243,9 +243,9 @@ internal class Navigator : GameScreen {
                 PushScreen(PreviousScreen, true);
                 return;
             }
-            IResourceTable table = GameEngine.Instance.ScreenStack;
+            IResourceTable table = GameEngine.Instance.Profiles;
             if (table.Count == 0u) {
-                GameEngine.Instance.ScreenStack.Unload();
+                GameEngine.Instance.Profiles.Unload();
                 PushScreen(ComponentHub.Instance.ResultsScreen, false);
                 return;
             }

@@ -125,7 +125,7 @@ internal class RenderLink : IDebugConsole
     /// </summary>
     public string SuggestedName
     {
-        get { return GameEngine.Instance.ScreenStack.ProfileName; }
+        get { return GameEngine.Instance.Profiles.ProfileName; }
     }
 
     /// <summary>

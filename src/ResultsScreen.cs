@@ -95,7 +95,7 @@ internal class ResultsScreen : GlowButtonBase
     {
         GameEngine.Instance.HostView.SwitchMusic(0u, 100f, 2f, false);
         headerLabel.SetTextId(28u);
-        headerLabel.AppendText(GameEngine.Instance.ScreenStack.ProfileName);
+        headerLabel.AppendText(GameEngine.Instance.Profiles.ProfileName);
         endButton.SetTextId(29u);
         if (resumeButton.IsEnabled)
         {
@@ -243,7 +243,7 @@ internal class ResultsScreen : GlowButtonBase
         resumeButton.IsEnabled = false;
         GameSession.Instance.Stop();
         PushScreen(ComponentHub.Instance.SaveSlotMenu, false);
-        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.ScreenStack.ProfileName);
+        ComponentHub.Instance.SaveSlotMenu.RefreshSlots(GameEngine.Instance.Profiles.ProfileName);
     }
 
     public void OnPlayPressed()

@@ -40,7 +40,7 @@ internal class SaveSlotMenu : GlowButtonBase {
         RefreshSlots("");
     }
     public override void OnShown() {
-        if (GameEngine.Instance.ScreenStack.Count == 0) {
+        if (GameEngine.Instance.Profiles.Count == 0) {
             SetFocus(newButton, false);
         } else {
             SetFocus(loadButton, false);
@@ -48,7 +48,7 @@ internal class SaveSlotMenu : GlowButtonBase {
     }
     public void RefreshSlots(string name) {
         slotItems[0].ClearFollowing();
-        IResourceTable table = GameEngine.Instance.ScreenStack;
+        IResourceTable table = GameEngine.Instance.Profiles;
         for (uint index = 0u; index < SlotCount; index++) {
             slotItems[index].SetTextId(7u);
             if (index < table.Count) {
@@ -72,7 +72,7 @@ internal class SaveSlotMenu : GlowButtonBase {
                 LoadSlot(GetSelectedName());
             }
         } else if (button == newButton) {
-            if (GameEngine.Instance.ScreenStack.Count >= SlotCount) {
+            if (GameEngine.Instance.Profiles.Count >= SlotCount) {
                 messageDialog.ShowMessage(this, 17u, 0u);
             } else {
                 PushScreen(ComponentHub.Instance.CreateFolderPanel, false);
@@ -108,7 +108,7 @@ internal class SaveSlotMenu : GlowButtonBase {
             if (GetSelectedName() == "") {
                 return;
             }
-            if (GameEngine.Instance.ScreenStack.Delete(GetSelectedName())) {
+            if (GameEngine.Instance.Profiles.Delete(GetSelectedName())) {
                 RefreshSlots("");
             } else {
                 messageDialog.ShowMessage(this, 14u, 0u);
@@ -127,7 +127,7 @@ internal class SaveSlotMenu : GlowButtonBase {
     }
     private void LoadSlot(string name) {
         try {
-            GameEngine.Instance.ScreenStack.Load(name);
+            GameEngine.Instance.Profiles.Load(name);
         } catch (Exception ex) {
             GameEngine.Instance.Log.Log(ex.Message);
             messageDialog.ShowMessage(this, 20u, 0u);

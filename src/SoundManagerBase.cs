@@ -298,7 +298,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 	// Get or set sound volume
 	public float EffectsVolume {
 		get {
-			if (!GameEngine.Instance.ScreenStack.IsOpen)
+			if (!GameEngine.Instance.Profiles.IsOpen)
 				return (GameEngine.Instance.DefaultEffectsVolume);
 
 			return (GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46497), GameEngine.Instance.DefaultEffectsVolume));
@@ -379,7 +379,7 @@ internal abstract class SoundManagerBase<TVoice, TEffect, TMusicPlayer, TMusicSo
 		get {
 			float rgVolume;
 
-			if (!GameEngine.Instance.ScreenStack.IsOpen)
+			if (!GameEngine.Instance.Profiles.IsOpen)
 				rgVolume = GameEngine.Instance.DefaultMusicVolume;
 			else
 				rgVolume = GameEngine.Instance.DefaultTheme.ReadInt (StringTable.Get (46559), GameEngine.Instance.DefaultMusicVolume);

@@ -494,7 +494,7 @@ return GameEngine.Instance.MinUpdateInterval;
 }
 public float DeadZone {
 get {
-if (!GameEngine.Instance.ScreenStack.IsOpen) {
+if (!GameEngine.Instance.Profiles.IsOpen) {
 return GameEngine.Instance.MinUpdateInterval;
 }
 return GameEngine.Instance.DefaultTheme.ReadInt(StringTable.Get(46908), GameEngine.Instance.MinUpdateInterval);

@@ -842,7 +842,7 @@ internal class GameEngine : IGameContext
         get { return Services.Input; }
     }
 
-    public IResourceTable ScreenStack
+    public IResourceTable Profiles
     {
         get { return profiles; }
     }

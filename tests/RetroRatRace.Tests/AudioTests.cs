@@ -30,7 +30,7 @@ public class AudioTests
 		audio.MusicVolume = 40f;
 		game.Frames(1);
 		Assert.Equal(80f, audio.PrimaryMusicLevel);
-		GameEngine.Instance.ScreenStack.Create("Rat");
+		GameEngine.Instance.Profiles.Create("Rat");
 		audio.MusicVolume = 40f;
 		game.Frames(1);
 		Assert.Equal(40f, audio.PrimaryMusicLevel);
@@ -41,7 +41,7 @@ public class AudioTests
 	{
 		GameHarness game = GameHarness.Start();
 		IMotionTracker audio = GameEngine.Instance.HostView;
-		GameEngine.Instance.ScreenStack.Create("Rat");
+		GameEngine.Instance.Profiles.Create("Rat");
 
 		audio.EffectsVolume = 60f;
 		game.Frames(1);

@@ -68,7 +68,7 @@ public class MenuTests
 	public void VolumesAndDeadZoneSetOnTheirScreensAreThereAfterARestart()
 	{
 		GameHarness game = GameHarness.Start();
-		GameEngine.Instance.ScreenStack.Create("Ann");
+		GameEngine.Instance.Profiles.Create("Ann");
 		game.Frames(60);
 		ComponentHub hub = ComponentHub.Instance;
 		game.TapChild(hub.ResultsScreen, Child(hub.ResultsScreen, 35u), framesAfter: 60);
@@ -100,7 +100,7 @@ public class MenuTests
 		Assert.Same(hub.ExtraMenu, game.Current);
 
 		game = game.Restart();
-		Assert.Equal("Ann", GameEngine.Instance.ScreenStack.ProfileName);
+		Assert.Equal("Ann", GameEngine.Instance.Profiles.ProfileName);
 		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
 		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
 		Assert.Equal(30f, GameEngine.Instance.GameSurface.DeadZone);
@@ -196,7 +196,7 @@ public class MenuTests
 	public void MainMenuPlaysResumesEndsTheGameAndOpensLinksAndConsole()
 	{
 		GameHarness game = GameHarness.Start();
-		GameEngine.Instance.ScreenStack.Create("Ann");
+		GameEngine.Instance.Profiles.Create("Ann");
 		game.Frames(60);
 		ComponentHub hub = ComponentHub.Instance;
 		ResultsScreen menu = hub.ResultsScreen;

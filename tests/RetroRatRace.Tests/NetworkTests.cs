@@ -147,7 +147,7 @@ public class NetworkTests : IDisposable
 	{
 		GameHarness game = GameHarness.Start();
 		game.Settle();
-		GameEngine.Instance.ScreenStack.Create("Ratty");
+		GameEngine.Instance.Profiles.Create("Ratty");
 		ComponentHub.Instance.ExtrasScreen.Flash();
 		game.Settle();
 		game.TapChild("optionsButton");

@@ -31,7 +31,7 @@ public class ProfileTests
 			Directory.CreateDirectory(Path.Combine(files, "profiles", name));
 		GameHarness game = GameHarness.Start(files, false);
 		Assert.True(game.RunUntil(() => game.Current == Hub.SaveSlotMenu && !GameEngine.Instance.ScreenManager.IsFading));
-		Assert.False(GameEngine.Instance.ScreenStack.IsOpen);
+		Assert.False(GameEngine.Instance.Profiles.IsOpen);
 
 		game.TapChild(9);                   // New with five profiles
 		Assert.Equal(Label(17), game.Message());
@@ -108,7 +108,7 @@ public class ProfileTests
 		game.TapChild(4);
 		Assert.Same(Hub.SaveSlotMenu, game.Current);
 		Assert.Equal(new[] { "Bob" }, Directory.GetDirectories(profiles).Select(Path.GetFileName));
-		Assert.Equal("Bob", GameEngine.Instance.ScreenStack.ProfileName);
+		Assert.Equal("Bob", GameEngine.Instance.Profiles.ProfileName);
 
 		game.TapChild(9);
 		game.Type("Carl");

@@ -55,13 +55,13 @@ namespace RetroRatRace.Tests
             string files = Path.Combine(Path.GetTempPath(), "rrr-test-" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(files, "profiles", "Ann"));
             GameHarness h = GameHarness.Start(files);
-            Assert.Equal("Ann", GameEngine.Instance.ScreenStack.ProfileName);
+            Assert.Equal("Ann", GameEngine.Instance.Profiles.ProfileName);
 
             Directory.CreateDirectory(Path.Combine(files, "profiles", "Bob"));
             h = h.Restart(false);
             Assert.True(h.RunUntil(() => !GameEngine.Instance.ScreenManager.IsActive(ComponentHub.Instance.Navigator)));
             Assert.IsType<SaveSlotMenu>(h.Current);
-            Assert.False(GameEngine.Instance.ScreenStack.IsOpen);
+            Assert.False(GameEngine.Instance.Profiles.IsOpen);
         }
 
         [Fact]
