@@ -28,25 +28,25 @@ internal class AudioOptionsScreen : GlowButtonBase {
         AddChild(backButton, true);
     }
     public override void OnShowing() {
-        musicSlider.Percent = GameEngine.Instance.HostView.MusicVolume;
-        effectsSlider.Percent = GameEngine.Instance.HostView.EffectsVolume;
+        musicSlider.Percent = GameEngine.Instance.Audio.MusicVolume;
+        effectsSlider.Percent = GameEngine.Instance.Audio.EffectsVolume;
     }
     public override void OnUpdated() {
         if (effectsSlider.IsDragging && GameEngine.Instance.FrameNumber % 60 == 0L) {
-            GameEngine.Instance.HostView.PlayEffect(1u, 4u, 35f, 1f);
+            GameEngine.Instance.Audio.PlayEffect(1u, 4u, 35f, 1f);
         }
     }
     public override void OnValueChanged(ChildWidget widget) {
         if (widget == musicSlider) {
-            GameEngine.Instance.HostView.MusicVolume = musicSlider.Percent;
+            GameEngine.Instance.Audio.MusicVolume = musicSlider.Percent;
         } else if (widget == effectsSlider) {
-            GameEngine.Instance.HostView.EffectsVolume = effectsSlider.Percent;
+            GameEngine.Instance.Audio.EffectsVolume = effectsSlider.Percent;
         }
     }
     public override void OnSelected(ChildWidget button) {
         if (button == defaultsButton) {
-            musicSlider.Percent = GameEngine.Instance.HostView.DefaultMusicVolume();
-            effectsSlider.Percent = GameEngine.Instance.HostView.DefaultEffectsVolume();
+            musicSlider.Percent = GameEngine.Instance.Audio.DefaultMusicVolume();
+            effectsSlider.Percent = GameEngine.Instance.Audio.DefaultEffectsVolume();
         }
         if (button == backButton) {
             Activate();

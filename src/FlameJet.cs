@@ -134,7 +134,7 @@ internal class FlameJet : GameEntity
 
             if (thrusting)
             {
-                GameEngine.Instance.HostView.ScheduleLoop(3, 1, ease, 1);
+                GameEngine.Instance.Audio.ScheduleLoop(3, 1, ease, 1);
                 velocity.Add(acceleration);
             }
 
@@ -153,7 +153,7 @@ internal class FlameJet : GameEntity
             if (HasStopped)
             {
                 var intensity = 1 + .5f * (float)random.NextDouble();
-                GameEngine.Instance.HostView.PlayEffect(0, 2, 100, intensity);
+                GameEngine.Instance.Audio.PlayEffect(0, 2, 100, intensity);
                 Burst();
             }
         }

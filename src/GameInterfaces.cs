@@ -638,7 +638,7 @@ internal interface IGameContext
     IEntityPool Game { get; }
     IStatsQuery GameInterface { get; }
     IPlayerStats GameSurface { get; }
-    IMotionTracker HostView { get; }
+    IMotionTracker Audio { get; }
     IProfileStore Network { get; }
 
     void OpenConsole();

@@ -385,7 +385,7 @@ class RatController
 		
 		if(speed > 75f) speed = 75f;
 		
-		GameEngine.Instance.HostView.ScheduleLoop(0u, 1u, speed, ease);
+		GameEngine.Instance.Audio.ScheduleLoop(0u, 1u, speed, ease);
 		
 		if(this.rampageTimer > 0f)
 		{

@@ -93,7 +93,7 @@ internal class ResultsScreen : GlowButtonBase
 
     public override void OnShown()
     {
-        GameEngine.Instance.HostView.SwitchMusic(0u, 100f, 2f, false);
+        GameEngine.Instance.Audio.SwitchMusic(0u, 100f, 2f, false);
         headerLabel.SetTextId(28u);
         headerLabel.AppendText(GameEngine.Instance.Profiles.ProfileName);
         endButton.SetTextId(29u);

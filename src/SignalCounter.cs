@@ -86,7 +86,7 @@ class SignalCounter : SwitchablePart
       {
         PropagateSwitch(ssSwitchStateSent, Duration, depth);
         Timer.Value = 1f;
-        GameEngine.Instance.HostView.PlayEffect(1u, 5u, 60f, 1f);
+        GameEngine.Instance.Audio.PlayEffect(1u, 5u, 60f, 1f);
         return;
       }
       if (Timer.Value < 0.5f)

@@ -72,7 +72,7 @@ class Switch : Segment
         fClosest = testClosestNext;
       }
       fCurve = glow.Lerp(shimmer.Oscillate(15f, 35f), shimmer.Oscillate(55f, 75f));
-      GameEngine.Instance.HostView.ScheduleLoopAtDistance(2u, 3u, fCurve, 75f, fClosest, 1f);
+      GameEngine.Instance.Audio.ScheduleLoopAtDistance(2u, 3u, fCurve, 75f, fClosest, 1f);
       return;
     }
 

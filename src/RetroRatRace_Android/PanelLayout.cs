@@ -867,7 +867,7 @@ internal class GameEngine : IGameContext
         get { return renderer; }
     }
 
-    public IMotionTracker HostView
+    public IMotionTracker Audio
     {
         get { return resourceRegistry; }
     }

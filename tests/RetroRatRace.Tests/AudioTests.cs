@@ -5,7 +5,7 @@ using static RetroRatRace.Tests.GameHarness;
 
 namespace RetroRatRace.Tests
 {
-// Sounds and music through SoundPoolManager (GameEngine.HostView / PlatformHost) as the game joins them:
+// Sounds and music through SoundPoolManager (GameEngine.Audio / PlatformHost) as the game joins them:
 // loaded by Navigator's queue, ticked by GameEngine.RefreshHost each frame, played at the volumes of the settings.
 public class AudioTests
 {
@@ -19,7 +19,7 @@ public class AudioTests
 	{
 		GameHarness game = null;
 		string output = Printed(() => game = GameHarness.Start());
-		IMotionTracker audio = GameEngine.Instance.HostView;
+		IMotionTracker audio = GameEngine.Instance.Audio;
 
 		Assert.Contains("[music] start menu.mp3 (looping)", output);
 		Assert.True(audio.IsMusicActive(0u));
@@ -40,7 +40,7 @@ public class AudioTests
 	public void AnEffectReachesThePoolScaledByTheEffectsVolume()
 	{
 		GameHarness game = GameHarness.Start();
-		IMotionTracker audio = GameEngine.Instance.HostView;
+		IMotionTracker audio = GameEngine.Instance.Audio;
 		GameEngine.Instance.Profiles.Create("Rat");
 
 		audio.EffectsVolume = 60f;
@@ -65,7 +65,7 @@ public class AudioTests
 	public void AMusicChangeCrossFadesOverItsFramesAndStopsTheOldTrack()
 	{
 		GameHarness game = GameHarness.Start();
-		IMotionTracker audio = GameEngine.Instance.HostView;
+		IMotionTracker audio = GameEngine.Instance.Audio;
 		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));
 
 		// as GameSession.FocusOnPlayer does for a level's music: fade over 2 (seconds of 60 frames)
@@ -102,7 +102,7 @@ public class AudioTests
 	public void AMissingSoundOrMusicFileIsLoggedAndPlayGoesOn()
 	{
 		GameHarness game = GameHarness.Start();
-		IMotionTracker audio = GameEngine.Instance.HostView;
+		IMotionTracker audio = GameEngine.Instance.Audio;
 		IEventQueue queue = GameEngine.Instance.LoadQueue;
 
 		queue.Post(6u, "nosuch", true);
@@ -130,7 +130,7 @@ public class AudioTests
 	public void AMusicThatFailsToOpenOnAPlayerThatHadPlayedLeavesItSilent()
 	{
 		GameHarness game = GameHarness.Start();
-		IMotionTracker audio = GameEngine.Instance.HostView;
+		IMotionTracker audio = GameEngine.Instance.Audio;
 		GameEngine.Instance.LoadQueue.PostNow(5u, "nosuchmusic");
 		GameEngine.Instance.LoadQueue.Flush();
 		Assert.True(game.RunUntil(() => audio.PrimaryMusicLevel == 80f, 200));

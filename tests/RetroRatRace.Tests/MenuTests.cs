@@ -83,8 +83,8 @@ public class MenuTests
 		});
 		// A preview sound every 60 frames while the effects slider is held, none for the music slider.
 		Assert.InRange(System.Text.RegularExpressions.Regex.Matches(device, @"\[sound\] start click\.wav").Count, 2, 3);
-		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
-		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
+		Assert.Equal(25f, GameEngine.Instance.Audio.MusicVolume);
+		Assert.Equal(60f, GameEngine.Instance.Audio.EffectsVolume);
 		game.TapChild(hub.AudioOptionsScreen, Child(hub.AudioOptionsScreen, 5u), framesAfter: 60);
 		Assert.Same(hub.ExtraMenu, game.Current);
 
@@ -101,8 +101,8 @@ public class MenuTests
 
 		game = game.Restart();
 		Assert.Equal("Ann", GameEngine.Instance.Profiles.ProfileName);
-		Assert.Equal(25f, GameEngine.Instance.HostView.MusicVolume);
-		Assert.Equal(60f, GameEngine.Instance.HostView.EffectsVolume);
+		Assert.Equal(25f, GameEngine.Instance.Audio.MusicVolume);
+		Assert.Equal(60f, GameEngine.Instance.Audio.EffectsVolume);
 		Assert.Equal(30f, GameEngine.Instance.GameSurface.DeadZone);
 		game.Frames(60);
 		hub = ComponentHub.Instance;
@@ -110,8 +110,8 @@ public class MenuTests
 		game.TapChild(hub.ExtraMenu, Child(hub.ExtraMenu, 48u), framesAfter: 60);
 		Assert.Equal(25f, ChildOf<Slider>(hub.AudioOptionsScreen).Percent);
 		game.TapChild(hub.AudioOptionsScreen, Child(hub.AudioOptionsScreen, 55u), framesAfter: 60);
-		Assert.Equal(GameEngine.Instance.HostView.DefaultMusicVolume(), GameEngine.Instance.HostView.MusicVolume);
-		Assert.Equal(GameEngine.Instance.HostView.DefaultMusicVolume(), ChildOf<Slider>(hub.AudioOptionsScreen).Percent);
+		Assert.Equal(GameEngine.Instance.Audio.DefaultMusicVolume(), GameEngine.Instance.Audio.MusicVolume);
+		Assert.Equal(GameEngine.Instance.Audio.DefaultMusicVolume(), ChildOf<Slider>(hub.AudioOptionsScreen).Percent);
 		game.Stop();
 	}
 	static string[] Modes(WidgetContainer screen)

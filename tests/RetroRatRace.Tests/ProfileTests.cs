@@ -96,7 +96,7 @@ public class ProfileTests
 		Assert.Same(Hub.ResultsScreen, game.Current);
 		Assert.Equal(Label(28) + "Alice", Header());
 		Assert.True(Directory.Exists(Path.Combine(profiles, "Alice")));
-		GameEngine.Instance.HostView.MusicVolume = 40f;
+		GameEngine.Instance.Audio.MusicVolume = 40f;
 		ProgressStore.Instance.SetMedal(Level.LevelId.First, "city", Medal.Gold);
 
 		game.TapChild(1);
@@ -114,14 +114,14 @@ public class ProfileTests
 		game.Type("Carl");
 		game.TapChild(4);
 		Assert.Equal(Label(28) + "Carl", Header());
-		Assert.NotEqual(40f, GameEngine.Instance.HostView.MusicVolume);
+		Assert.NotEqual(40f, GameEngine.Instance.Audio.MusicVolume);
 		Assert.Equal(Medal.None, ProgressStore.Instance.GetMedal(Level.LevelId.First, "city"));
 
 		game.TapChild(1);
 		game.TapChild(2);                   // slot Bob
 		game.TapChild(8);                   // OK: load
 		Assert.Equal(Label(28) + "Bob", Header());
-		Assert.Equal(40f, GameEngine.Instance.HostView.MusicVolume);
+		Assert.Equal(40f, GameEngine.Instance.Audio.MusicVolume);
 		Assert.Equal(Medal.Gold, ProgressStore.Instance.GetMedal(Level.LevelId.First, "city"));
 
 		game.TapChild(1);
@@ -133,7 +133,7 @@ public class ProfileTests
 
 		game = game.Restart();              // one profile: loaded at start
 		Assert.Equal(Label(28) + "Bob", Header());
-		Assert.Equal(40f, GameEngine.Instance.HostView.MusicVolume);
+		Assert.Equal(40f, GameEngine.Instance.Audio.MusicVolume);
 		Assert.Equal(Medal.Gold, ProgressStore.Instance.GetMedal(Level.LevelId.First, "city"));
 		Assert.True(File.Exists(Path.Combine(profiles, "Bob", "config.txt")) && File.Exists(Path.Combine(profiles, "Bob", "progress.txt")));
 	}

@@ -49,7 +49,7 @@ namespace RetroRatRace.Tests
             for (int i = 0; i < ticks; i++)
             {
                 level.Update(1f / 60f);
-                level.UpdateRat(Rat, GameEngine.Instance.HostView);
+                level.UpdateRat(Rat, GameEngine.Instance.Audio);
             }
         }
 
@@ -200,10 +200,10 @@ namespace RetroRatRace.Tests
             Rat.Nudge(new Vector(0f, -40f), 25f);
             Rat.Advance();
             Rat.Damp(1f);
-            level.UpdateRat(Rat, GameEngine.Instance.HostView);
+            level.UpdateRat(Rat, GameEngine.Instance.Audio);
             Assert.Equal(SwitchStates.Off, barrier.SwitchState);
             pad.OnSwitchChanged(SwitchStates.On, 32f, 0u);
-            level.UpdateRat(Rat, GameEngine.Instance.HostView);
+            level.UpdateRat(Rat, GameEngine.Instance.Audio);
             Assert.Equal(SwitchStates.On, barrier.SwitchState);
         }
 

@@ -218,7 +218,7 @@ class GameSession
 
   public void FocusOnPlayer()
   {
-    GameEngine.Instance.HostView.SwitchMusic(Instance.CameraTargetId, 100f, 2f, false);
+    GameEngine.Instance.Audio.SwitchMusic(Instance.CameraTargetId, 100f, 2f, false);
   }
 
   private uint CameraTargetId
@@ -267,9 +267,9 @@ class GameSession
     rat.Step(overlay.ViewDistance, acceptInput);
     currentLevel.Update(overlay.ViewDistance);
     effects.StopAll();
-    currentLevel.UpdateRat(rat, GameEngine.Instance.HostView);
-    currentLevel.UpdateEffects(effects, GameEngine.Instance.HostView);
-    effects.ApplyForceField(rat, GameEngine.Instance.HostView);
+    currentLevel.UpdateRat(rat, GameEngine.Instance.Audio);
+    currentLevel.UpdateEffects(effects, GameEngine.Instance.Audio);
+    effects.ApplyForceField(rat, GameEngine.Instance.Audio);
     if (!Rat.HasVelocity && Rat.IsInteractive)
     {
       fade.Value += 0.03f;

@@ -172,7 +172,7 @@ internal class StartStopScreen : UiScreen
         if (GameSession.Instance.Rat.IsInteractive)
         {
             ProgressStore.Instance.HintsEnabled = true;
-            GameSession.Instance.Rat.Celebrate(GameEngine.Instance.HostView);
+            GameSession.Instance.Rat.Celebrate(GameEngine.Instance.Audio);
             GameSession.Instance.BeginTimeTracking();
         }
     }
